@@ -1,0 +1,9 @@
+namespace RC15_Compression_Handler
+{
+    public enum CompressorType
+    {
+        None,
+        Gzip,
+        Deflate
+    }
+}

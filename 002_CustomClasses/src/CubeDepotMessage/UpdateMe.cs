@@ -1,0 +1,9 @@
+namespace CubeDepotMessage
+{
+	/// <summary>
+	/// Empty message type carrying no fields.
+	/// </summary>
+	public sealed class UpdateMe
+	{
+	}
+}

@@ -1,0 +1,7 @@
+internal sealed class CurrentCubeSelectorCategory
+{
+	/// <summary>
+	/// Stays on Chassis until something assigns another category.
+	/// </summary>
+	public CubeCategory selectedCategory = CubeCategory.Chassis;
+}

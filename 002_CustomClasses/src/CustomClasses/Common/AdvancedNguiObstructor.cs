@@ -1,0 +1,12 @@
+using UnityEngine;
+
+namespace CustomClasses.Common
+{
+    /// <summary>
+    /// Has no members.
+    /// </summary>
+    class AdvancedNguiObstructor
+    {
+    }
+
+}

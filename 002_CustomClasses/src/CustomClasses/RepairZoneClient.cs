@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace CustomClasses
+{
+    /// <summary>
+    /// Marker component with no members.
+    /// </summary>
+    internal class RepairZoneClient : MonoBehaviour
+    {
+    }
+}

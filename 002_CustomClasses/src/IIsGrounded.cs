@@ -1,0 +1,7 @@
+public interface IIsGrounded
+{
+    /// <summary>
+    /// Both readable and writable, so ground state can be set by a separate detector.
+    /// </summary>
+    bool isGrounded { get; set; }
+}

@@ -1,0 +1,7 @@
+public interface INetworkInitialisation
+{
+    /// <summary>
+    /// Single entry point that starts the networking setup.
+    /// </summary>
+    void Start();
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Server reply carrying the scale applied to depot sell values.
+/// </summary>
+internal class IncomeScalesSellDataResponse
+{
+	public float depotSellScale;
+}

@@ -1,0 +1,11 @@
+/// <summary>
+/// Declared in lifecycle order, from registering through to deregistered.
+/// </summary>
+internal enum LobbyState
+{
+    Registering,
+    Registered,
+    EnteringGame,
+    Deregistering,
+    Deregistered
+}

@@ -1,0 +1,21 @@
+using UnityEngine;
+using Rewired;
+
+/// <summary>
+/// Plain settable input values, so AI code can fill IMachineControl directly.
+/// </summary>
+public sealed class MachineInputWrapperAI : MonoBehaviour, IMachineControl
+{
+	public float horizontalAxis			{ get; set; }
+	public float forwardAxis			{ get; set; }
+	public bool  moveUpwards		    { get; set; }
+	public bool  moveDown			    { get; set; }
+		
+	public float mouseX					{ get; set; }
+	public float mouseY					{ get; set; }
+	public float fire1					{ get; set; }
+    public float fire2                  { get; set; }
+	public bool	 pulseAR				{ get; set; }
+
+	public bool toggleLight			    { get; set; }
+}

@@ -1,0 +1,4 @@
+/// <summary>
+/// Receives the name of the level whose additions have spawned.
+/// </summary>
+internal delegate void OnMapAdditionsSpawned(string levelName);

@@ -1,0 +1,28 @@
+/// <summary>
+/// Records current inputs and other relevant actions
+/// </summary>
+internal sealed class PlayerInputHistoryFrame : PlayerHistoryFrame, IMachineControl
+{
+	/// <summary>
+	/// One snapshot of the IMachineControl inputs, stamped through the inherited timeStamp.
+	/// </summary>
+	public float horizontalAxis { get; set; }
+
+	public float forwardAxis { get; set; }
+
+	public bool moveUpwards { get; set; }
+
+	public bool moveDown { get; set; }
+
+	public float mouseX { get; set; }
+
+	public float mouseY { get; set; }
+
+	public float fire1 { get; set; }
+
+	public float fire2 { get; set; }
+
+	public bool pulseAR { get; set; }
+
+	public bool toggleLight { get; set; }
+}

@@ -1,0 +1,17 @@
+using CustomClasses;
+using Mothership;
+using Mothership.NetworkedEvents;
+using Services.Local;
+
+/// <summary>
+/// Carries only the lose type, which is set in the constructor.
+/// </summary>
+internal class ReportLoseDependency
+{
+    public LoseType loseType;
+
+    public ReportLoseDependency (LoseType lt)
+    {
+        loseType = lt;
+    }
+}

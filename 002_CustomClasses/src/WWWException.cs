@@ -1,0 +1,11 @@
+using System;
+using UnityEngine;
+/// <summary>
+/// Exception type for a failed WWW request.
+/// </summary>
+internal class WWWException : Exception
+{
+	public WWWException(WWW www)
+	{
+	}
+}

@@ -1,0 +1,46 @@
+using LobbyServiceLayer;
+using LobbyServiceLayer.EventListeners;
+using LobbyServiceLayer.EventPayloads;
+using LobbyServiceLayer.EventRaisers;
+using Messages.In.GameDataMessage;
+using Mibemex.Platform;
+using Mibemex.QuickPlayService.Messages;
+using Mibemex.Registration.Messages;
+using Mibemex.Unsorted;
+using MibeMex.LeaderBoard;
+using Svelto.IoC;
+using Svelto.ServiceLayer;
+using UnityEngine;
+
+namespace vr.cube
+{
+    sealed partial class LobbyPresenter : IInitialize
+    {
+        [Inject(true)]
+        public ILobbyEventWrapperFactory lobbyEventWrapperFactory { private get; set; }
+
+        [Inject(true)]
+        public ILobbyEventHandlerFactory lobbylEventHandlerFactory { private get; set; }
+
+
+        private IServiceEventWrapper _lobbyEventWrapper;
+
+        /// <summary>
+        /// Runs after injection, so both factories are set. The wrapper must exist before
+        /// RegisterListeners adds listeners to it.
+        /// </summary>
+        public void OnDependenciesInjected()
+        {
+            _lobbyEventWrapper = lobbyEventWrapperFactory.Create();
+            RegisterListeners();
+        }
+        private void RegisterListeners()
+        {
+                    // The expected-players payload is discarded. Any such event is handled as an
+                    // invite.
+                    _lobbyEventWrapper.AddServiceEventListener(
+                        lobbylEventHandlerFactory.Create<ExpectedPlayersEventListener, PlayerDataDependency[]>(
+                            (a) => OnInviteReceived()));          
+        }
+    }
+}
