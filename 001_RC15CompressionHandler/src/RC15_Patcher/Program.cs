@@ -261,6 +261,8 @@ namespace RC15_Patcher
         void PatchLauncher()
         {
             string baseUrl = "https://github.com/example-org/RC15-Launcher-Public/raw/main/";
+            if (arguments.ContainsKey("launcherurl"))
+                baseUrl = arguments["launcherurl"];
             if (RuntimeInformation.IsOSPlatform(OSPlatform.Windows))
             {
                 //do nothing
@@ -279,6 +281,8 @@ namespace RC15_Patcher
             File.Move(launcher, launcher + ".old");
 
             WebHandler.DownloadFile(fileUrl, launcher, true);
+            if (!RuntimeInformation.IsOSPlatform(OSPlatform.Windows))
+                File.SetUnixFileMode(launcher, File.GetUnixFileMode(launcher + ".old")); //the download is not executable yet
             System.Threading.Thread.Sleep(1000); //wait for file creation
             StringBuilder sb = new StringBuilder();
             foreach(var item in allArgs)
@@ -292,6 +296,8 @@ namespace RC15_Patcher
         bool PatcherRequiresUpdates()
         {
             string baseUrl = "https://raw.githubusercontent.com/example-org/RC15-Launcher-Public/main/";
+            if (arguments.ContainsKey("launcherurl"))
+                baseUrl = arguments["launcherurl"];
             if (RuntimeInformation.IsOSPlatform(OSPlatform.Windows))
             {
                 //do nothing

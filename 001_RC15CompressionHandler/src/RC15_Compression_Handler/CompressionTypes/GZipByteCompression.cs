@@ -40,7 +40,7 @@ namespace RC15_Compression_Handler.CompressionTypes
                     ms.Position = 0;
                     using (var archive = new GZipStream(ms, CompressionMode.Decompress))
                     {
-                        archive.Read(buffer, 0, buffer.Length);
+                        archive.ReadExactly(buffer, 0, buffer.Length);
                     }
 
                     return buffer;
