@@ -1,6 +1,5 @@
 using UnityEngine;
 using Svelto.IoC;
-using Svelto.DataStructures;
 using CustomClasses;
 
 internal class CritHealContainer

@@ -1,12 +1,9 @@
 using System;
 using System.Collections.Generic;
 using CustomClasses;
-using CustomClasses.Item;
 using CustomClasses.Mothership;
 using CustomClasses.Simulation;
 using Fabric;
-using Framework.Platform;
-using Framework.Singletons;
 using Framework.Tick;
 using Simulation;
 using Simulation.BattleSimulator;
@@ -243,24 +240,24 @@ public sealed class CubeEnemyRadar : MonoBehaviour, IOverclockable, IOverclockab
 				{
 					if (this._currentTarget == null)
 					{
-						EventManager.Instance.PostEvent(CubeEnemyRadar.AUDIO_TARGET_LOST, EventAction.PlaySound, null, base.gameObject);
-						EventManager.Instance.PostEvent(CubeEnemyRadar.AUDIO_LOOP_SEARCHING, EventAction.PlaySound, null, base.gameObject);
+						Fabric.EventManager.Instance.PostEvent(CubeEnemyRadar.AUDIO_TARGET_LOST, EventAction.PlaySound, null, base.gameObject);
+						Fabric.EventManager.Instance.PostEvent(CubeEnemyRadar.AUDIO_LOOP_SEARCHING, EventAction.PlaySound, null, base.gameObject);
 					}
 					else
 					{
-						EventManager.Instance.PostEvent(CubeEnemyRadar.AUDIO_TARGET_ACQUIRED, EventAction.PlaySound, null, base.gameObject);
-						EventManager.Instance.PostEvent(CubeEnemyRadar.AUDIO_LOOP_SEARCHING, EventAction.StopSound, null, base.gameObject);
+						Fabric.EventManager.Instance.PostEvent(CubeEnemyRadar.AUDIO_TARGET_ACQUIRED, EventAction.PlaySound, null, base.gameObject);
+						Fabric.EventManager.Instance.PostEvent(CubeEnemyRadar.AUDIO_LOOP_SEARCHING, EventAction.StopSound, null, base.gameObject);
 					}
 				}
 				else if (this.spectateTarget == this.ownerId)
 				{
 					if (this._currentTarget == null)
 					{
-						EventManager.Instance.PostEvent(CubeEnemyRadar.AUDIO_TARGET_LOST, EventAction.PlaySound, null, base.gameObject);
+						Fabric.EventManager.Instance.PostEvent(CubeEnemyRadar.AUDIO_TARGET_LOST, EventAction.PlaySound, null, base.gameObject);
 					}
 					else
 					{
-						EventManager.Instance.PostEvent(CubeEnemyRadar.AUDIO_TARGET_ACQUIRED, EventAction.PlaySound, null, base.gameObject);
+						Fabric.EventManager.Instance.PostEvent(CubeEnemyRadar.AUDIO_TARGET_ACQUIRED, EventAction.PlaySound, null, base.gameObject);
 					}
 				}
 			}
@@ -449,7 +446,7 @@ public sealed class CubeEnemyRadar : MonoBehaviour, IOverclockable, IOverclockab
 			TickBehaviour.Instance.Remove(this);
 			if (this.playerTeamsContainer.IsMe(this.ownerId, TargetType.Player))
 			{
-				EventManager.Instance.PostEvent(CubeEnemyRadar.AUDIO_LOOP_SEARCHING, EventAction.StopSound, null, base.gameObject);
+				Fabric.EventManager.Instance.PostEvent(CubeEnemyRadar.AUDIO_LOOP_SEARCHING, EventAction.StopSound, null, base.gameObject);
 			}
 		}
 	}
@@ -467,7 +464,7 @@ public sealed class CubeEnemyRadar : MonoBehaviour, IOverclockable, IOverclockab
 			TickBehaviour.Instance.Add(this);
 			if (this.playerTeamsContainer.IsMe(this.ownerId, TargetType.Player))
 			{
-				EventManager.Instance.PostEvent(CubeEnemyRadar.AUDIO_LOOP_SEARCHING, EventAction.PlaySound, null, base.gameObject);
+				Fabric.EventManager.Instance.PostEvent(CubeEnemyRadar.AUDIO_LOOP_SEARCHING, EventAction.PlaySound, null, base.gameObject);
 			}
 		}
 	}

@@ -1,4 +1,3 @@
-using RemoteScripts;
 using UnityEngine;
 
 internal sealed class CubeGridLocation : MonoBehaviour

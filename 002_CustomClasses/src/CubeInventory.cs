@@ -4,8 +4,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using Fabric;
 using Simulation;
-using SimulationAudio;
-using Scripts.UI;
 using Svelto.Context;
 using Svelto.IoC;
 

@@ -2,7 +2,6 @@ using System.Collections;
 using Framework.Tick;
 using Simulation;
 using Svelto.IoC;
-using Svelto.Tasks;
 using UnityEngine;
 
 public class CubeRadarJammer : MonoBehaviour, IOverclockable, IOverclockableForRemotePlayer, ITickable, IPhysicallyTickable, ISkipCubeCombining

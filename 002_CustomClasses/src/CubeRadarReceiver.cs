@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Framework.Tick;
 using Simulation;
 using Svelto.IoC;
-using Svelto.Tasks;
 using UnityEngine;
 
 public sealed class CubeRadarReceiver : MonoBehaviour, IOverclockable, ITickable, ISkipCubeCombining

@@ -6,7 +6,6 @@ using CustomClasses.Mothership;
 using CustomClasses.Mothership.CubeTags;
 using CustomClasses.UI;
 using CustomClasses.Utils;
-using FullInspector;
 using Svelto.Communication.SignalChain;
 using Svelto.IoC;
 using UnityEngine;

@@ -7,7 +7,7 @@ using UnityEngine;
 /// <summary>
 /// Tag values are stored as short, so new members must stay within the short range.
 /// </summary>
-enum CustomTagEnum
+public enum CustomTagEnum
 {
     None,
     Rigidbody,
@@ -28,7 +28,13 @@ enum CustomTagEnum
     AiDroneTarget,
     AiCoreSlowDisabledMarker,
     Unknown,
-    Consoles
+    Consoles,
+    DontTeamColor = 16,
+    MetalCollisionAudio = 316,
+    MetalCollisionAudioAndHitParticle = 317,
+    CustomCubeGameObject = 1024,
+    UseGoldWeaponEffects = 1200,
+    AprilFoolsWeaponPlasmaTX2 = 4097,
 }
 
 /// <summary>

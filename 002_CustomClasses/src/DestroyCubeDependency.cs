@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using CustomClasses;
 using CustomClasses.ReadWrite;
 using CustomClasses.ReplaySystem;
-using Svelto.Tasks;
 using UnityEngine;
 
 /// <summary>

@@ -1,10 +1,5 @@
-using CustomClasses.Forms;
 using Svelto.Command;
-using Svelto.Context;
 using Svelto.IoC;
-using Svelto.Observer;
-using Svelto.Tasks;
-using Svelto.Tasks.Enumerators;
 using UnityEngine;
 
 /// <summary>

@@ -3,9 +3,6 @@ using System.Collections.Generic;
 using CustomClasses;
 using UnityEngine;
 using Random = UnityEngine.Random;
-using Svelto.DataStructures;
-using Svelto.Tasks;
-using Svelto.Tasks.Enumerators;
 
 internal sealed class DestructionGroup
 {

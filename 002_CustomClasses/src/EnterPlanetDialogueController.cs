@@ -1,16 +1,10 @@
 using System;
-using Game.Mothership.ServiceLayer.Requests;
-using Game.WorldTransitions;
-using Input;
 using Svelto.Context;
 using Svelto.IoC;
 using Svelto.ServiceLayer;
-using Svelto.Tasks.Unity;
 using UnityEngine;
 using Utility;
-using Game.Models.ServiceLayer.Dependencies;
 using CustomClasses;
-using LobbyValidation;
 using Mothership;
 
 	/// <summary>

@@ -1,4 +1,3 @@
-using Input;
 using UnityEngine;
 
 	/// <summary>

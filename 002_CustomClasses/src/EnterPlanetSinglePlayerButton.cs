@@ -1,4 +1,3 @@
-using Input;
 using Mothership;
 using Svelto.IoC;
 using UnityEngine;

@@ -1,6 +1,4 @@
 using System;
-using Svelto.Serialization;
-using Svelto.Serialization.Factories;
 
 internal class Friend
 {

@@ -1,8 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
-using Svelto.Context;
 using Svelto.Communication.SignalChain;
-using Svelto.Factories;
 using Svelto.IoC;
 using UnityEngine;
 

@@ -165,14 +165,14 @@ internal sealed class GUIInputController : IWaitForFrameworkInitialization
                 case GuiScreens.PracticeMode:
                     // Countdown and practice screens cut the generic menu-open sound before
                     // playing their own.
-                    EventManager.Instance.PostEvent(AudioFabricEvent.Name(AudioFabricGameEvents.UIMenuOpen), EventAction.StopSound);
-                    EventManager.Instance.PostEvent(AudioFabricGameEvents.UIShopOpen);
+                    Fabric.EventManager.Instance.PostEvent(AudioFabricEvent.Name(AudioFabricGameEvents.UIMenuOpen), EventAction.StopSound);
+                    Fabric.EventManager.Instance.PostEvent(AudioFabricGameEvents.UIShopOpen);
                     break;
                 case GuiScreens.Chat:
-                    EventManager.Instance.PostEvent(AudioFabricGameEvents.UIChatOpen);
+                    Fabric.EventManager.Instance.PostEvent(AudioFabricGameEvents.UIChatOpen);
                     break;
                 default:
-                    EventManager.Instance.PostEvent(AudioFabricGameEvents.UIMenuOpen);
+                    Fabric.EventManager.Instance.PostEvent(AudioFabricGameEvents.UIMenuOpen);
                     break;
             }
         }
@@ -189,13 +189,13 @@ internal sealed class GUIInputController : IWaitForFrameworkInitialization
             switch (screen)
             {
                 case GuiScreens.BattleCountdown:
-                    EventManager.Instance.PostEvent(AudioFabricGameEvents.UIMenuClosed);
+                    Fabric.EventManager.Instance.PostEvent(AudioFabricGameEvents.UIMenuClosed);
                     break;
                 case GuiScreens.Chat:
-                    EventManager.Instance.PostEvent(AudioFabricGameEvents.UIChatClosed);
+                    Fabric.EventManager.Instance.PostEvent(AudioFabricGameEvents.UIChatClosed);
                     break;
                 default:
-                    EventManager.Instance.PostEvent(AudioFabricGameEvents.UIMenuClosed);
+                    Fabric.EventManager.Instance.PostEvent(AudioFabricGameEvents.UIMenuClosed);
                     break;
             }
         }

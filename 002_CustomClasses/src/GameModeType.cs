@@ -9,4 +9,7 @@ public enum GameModeType : int
     ClassicMode = 3,
     MatchMode = 4,
     TDM = 5,
+    Battles = 6,
+    CTF = 7,
+    CircleOfDeath = 8,
 }

@@ -1,6 +1,5 @@
 using CustomClasses.ReadWrite;
 using NetworkEvents;
-using Svelto.ES.Legacy;
 
 /// <summary>
 /// A struct holding arrays. Copying it copies the array references, so copies share and can change

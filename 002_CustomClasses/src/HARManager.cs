@@ -69,16 +69,16 @@ internal sealed class HARManager : ITickable, IAlignmentRectifierPausable, IComp
     private void StartCustomBlinkRechargeAudio()
     {
         DesignByContract.Check.Require(_soundEmitter!=null, "null _soundEmitter");
-        EventManager.Instance.PostEvent("Crystal_Loop_Damaged", EventAction.PlaySound, null, _soundEmitter);
-        EventManager.Instance.PostEvent("Crystal_Loop", EventAction.PlaySound, null, _soundEmitter);
+        Fabric.EventManager.Instance.PostEvent("Crystal_Loop_Damaged", EventAction.PlaySound, null, _soundEmitter);
+        Fabric.EventManager.Instance.PostEvent("Crystal_Loop", EventAction.PlaySound, null, _soundEmitter);
     }
 
     private void StopCustomBlinkRechargeAudio()
     {
         DesignByContract.Check.Require(_soundEmitter!=null, "null _soundEmitter");
-        EventManager.Instance.PostEvent("Crystal_Loop_Damaged", EventAction.StopSound, null, _soundEmitter);
-        EventManager.Instance.PostEvent("Crystal_Loop", EventAction.StopSound, null, _soundEmitter);
-        EventManager.Instance.PostEvent("RailCannonLoopOverheatingL5", EventAction.StopSound, null, _soundEmitter);
+        Fabric.EventManager.Instance.PostEvent("Crystal_Loop_Damaged", EventAction.StopSound, null, _soundEmitter);
+        Fabric.EventManager.Instance.PostEvent("Crystal_Loop", EventAction.StopSound, null, _soundEmitter);
+        Fabric.EventManager.Instance.PostEvent("RailCannonLoopOverheatingL5", EventAction.StopSound, null, _soundEmitter);
         _playedOverheatSound = false;
     }
 
@@ -147,15 +147,15 @@ internal sealed class HARManager : ITickable, IAlignmentRectifierPausable, IComp
                 _currentHAR.applyForces = true;
                 if (ARBlinkDataContainer.IsLogicActive)
                 {
-                    EventManager.Instance.PostEvent("KUB_kube_alignment_active", EventAction.PlaySound, null, _soundEmitter);
+                    Fabric.EventManager.Instance.PostEvent("KUB_kube_alignment_active", EventAction.PlaySound, null, _soundEmitter);
                     if (_soundEmitter != null)
                         StopCustomBlinkRechargeAudio();
                     _playedOverheatSound = false;
                 }
                 else
                 {
-                    EventManager.Instance.PostEvent("KUB_kube_alignment_active", EventAction.PlaySound, null, _currentHAR.gameObject);
-                    EventManager.Instance.PostEvent("KUB_kube_alignment_ready_loop", EventAction.PlaySound, null, _currentHAR.gameObject);
+                    Fabric.EventManager.Instance.PostEvent("KUB_kube_alignment_active", EventAction.PlaySound, null, _currentHAR.gameObject);
+                    Fabric.EventManager.Instance.PostEvent("KUB_kube_alignment_ready_loop", EventAction.PlaySound, null, _currentHAR.gameObject);
                 }
                 foreach (CubeHAR cubeHAR in _cubeHARs)
                 {
@@ -185,8 +185,8 @@ internal sealed class HARManager : ITickable, IAlignmentRectifierPausable, IComp
                     }
                     else
                     {
-                        EventManager.Instance.PostEvent("KUB_kube_alignment_active", EventAction.StopSound, null, _currentHAR.gameObject);
-                        EventManager.Instance.PostEvent("KUB_kube_alignment_ready_loop", EventAction.StopSound, null, _currentHAR.gameObject);
+                        Fabric.EventManager.Instance.PostEvent("KUB_kube_alignment_active", EventAction.StopSound, null, _currentHAR.gameObject);
+                        Fabric.EventManager.Instance.PostEvent("KUB_kube_alignment_ready_loop", EventAction.StopSound, null, _currentHAR.gameObject);
                     }
                 }
                 catch (System.Exception e)
@@ -253,16 +253,16 @@ internal sealed class HARManager : ITickable, IAlignmentRectifierPausable, IComp
                     // Seconds of cooldown left. Example: cooldown 10, used at 100, now 104 gives
                     // 6, which maps the damaged loop volume to 0.4 and the clean loop to 0.6.
                     var timeSinceLastHARUse = (timeLastUsed + ARBlinkDataContainer.Data.cooldownTime) - TimeC.time;
-                    EventManager.Instance.PostEvent("Crystal_Loop_Damaged", EventAction.SetVolume, Remap(timeSinceLastHARUse, 0f, ARBlinkDataContainer.Data.cooldownTime, 1f, 0f), _soundEmitter);
-                    EventManager.Instance.PostEvent("Crystal_Loop", EventAction.SetVolume, Remap(timeSinceLastHARUse, 0f, ARBlinkDataContainer.Data.cooldownTime, 0f, 1f), _soundEmitter);
-                    EventManager.Instance.PostEvent("Crystal_Loop_Damaged", EventAction.SetPitch, Remap(timeSinceLastHARUse, 0f, ARBlinkDataContainer.Data.cooldownTime, 1f, 0.8f), _soundEmitter);
-                    EventManager.Instance.PostEvent("Crystal_Loop", EventAction.SetPitch, Remap(timeSinceLastHARUse, 0f, ARBlinkDataContainer.Data.cooldownTime, 1.2f, 0.75f), _soundEmitter);
+                    Fabric.EventManager.Instance.PostEvent("Crystal_Loop_Damaged", EventAction.SetVolume, Remap(timeSinceLastHARUse, 0f, ARBlinkDataContainer.Data.cooldownTime, 1f, 0f), _soundEmitter);
+                    Fabric.EventManager.Instance.PostEvent("Crystal_Loop", EventAction.SetVolume, Remap(timeSinceLastHARUse, 0f, ARBlinkDataContainer.Data.cooldownTime, 0f, 1f), _soundEmitter);
+                    Fabric.EventManager.Instance.PostEvent("Crystal_Loop_Damaged", EventAction.SetPitch, Remap(timeSinceLastHARUse, 0f, ARBlinkDataContainer.Data.cooldownTime, 1f, 0.8f), _soundEmitter);
+                    Fabric.EventManager.Instance.PostEvent("Crystal_Loop", EventAction.SetPitch, Remap(timeSinceLastHARUse, 0f, ARBlinkDataContainer.Data.cooldownTime, 1.2f, 0.75f), _soundEmitter);
 
                     // The overheat cue plays once, 3.5 seconds before the cooldown ends; the flag
                     // is cleared when the loops stop.
                     if (TimeC.time - timeLastUsed > (ARBlinkDataContainer.Data.cooldownTime - 3.5f) && !_playedOverheatSound)
                     {
-                        EventManager.Instance.PostEvent("RailCannonLoopOverheatingL5", EventAction.PlaySound, null, _soundEmitter);
+                        Fabric.EventManager.Instance.PostEvent("RailCannonLoopOverheatingL5", EventAction.PlaySound, null, _soundEmitter);
                         _playedOverheatSound = true;
                     }
                 }

@@ -42,7 +42,7 @@ internal class HealAuraResponseClientCommand : ICommand, IInjectableCommand
 					int targetId = kvp.Key;
 					// A fresh map per target keeps one player's parsed groups out of another
 					// player's healing.
-					Dictionary<int, Simulation.DestructionGroup> updatedCubes = new Dictionary<int, Simulation.DestructionGroup>();
+					Dictionary<int, DestructionGroup> updatedCubes = new Dictionary<int, DestructionGroup>();
 
 					// parse healing data
 					cubeParser.ParseHealedData(updatedCubes, targetId, cubes);

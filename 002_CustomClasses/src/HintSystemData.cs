@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using ArenaMode;
 using CustomClasses;
 using CustomClasses.InputSystem;
-using Overworld;
 using Svelto.IoC;
 using UnityEngine;
 

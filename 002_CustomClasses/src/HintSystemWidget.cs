@@ -4,7 +4,6 @@ using CustomClasses;
 using Fabric;
 using Holoville.HOTween;
 using Holoville.HOTween.Core;
-using Overworld;
 using Svelto.IoC;
 using UnityEngine;
 
@@ -83,7 +82,7 @@ public sealed class HintSystemWidget : MonoBehaviour
 		if (gameObject.activeInHierarchy)
 		{
 			PulseColour = hint.PulseColour;
-			EventManager.Instance.PostEvent("KUB_DEMO_fabric_GUI_HelpTickerAppear", EventAction.PlaySound);
+			Fabric.EventManager.Instance.PostEvent("KUB_DEMO_fabric_GUI_HelpTickerAppear", EventAction.PlaySound);
 			HintLabel.text = hint.DisplayText;
 			_currentHint = hint;
 			StartCoroutine(ShowHintCoroutine());
@@ -94,7 +93,7 @@ public sealed class HintSystemWidget : MonoBehaviour
 	{
 		if (!string.IsNullOrEmpty(_currentHint.ShowSoundEvent))
 		{
-			EventManager.Instance.PostEvent(_currentHint.ShowSoundEvent, EventAction.PlaySound);
+			Fabric.EventManager.Instance.PostEvent(_currentHint.ShowSoundEvent, EventAction.PlaySound);
 		}
 		ShowingHint = true;
 		if (GlowTexture != null)
@@ -111,7 +110,7 @@ public sealed class HintSystemWidget : MonoBehaviour
 		TweenColour(true);
 		if (!string.IsNullOrEmpty(_currentHint.SoundEvent))
 		{
-			EventManager.Instance.PostEvent(_currentHint.SoundEvent, EventAction.PlaySound);
+			Fabric.EventManager.Instance.PostEvent(_currentHint.SoundEvent, EventAction.PlaySound);
 		}
 		// Only the secondary animation length is taken off HintDuration, clamped at zero; e.g. 5 s
 		// with a 1.5 s clip waits 3.5 s.
@@ -123,9 +122,9 @@ public sealed class HintSystemWidget : MonoBehaviour
 	{
 		if (_currentHint != null && !string.IsNullOrEmpty(_currentHint.SoundEvent))
 		{
-			EventManager.Instance.PostEvent(_currentHint.SoundEvent, EventAction.StopSound);
+			Fabric.EventManager.Instance.PostEvent(_currentHint.SoundEvent, EventAction.StopSound);
 		}
-		EventManager.Instance.PostEvent("KUB_DEMO_fabric_GUI_HelpTickerDisappear", EventAction.PlaySound);
+		Fabric.EventManager.Instance.PostEvent("KUB_DEMO_fabric_GUI_HelpTickerDisappear", EventAction.PlaySound);
 		// Stops the show coroutine so it cannot call HideHint a second time.
 		StopAllCoroutines();
 		StartCoroutine(HideHintCoroutine());

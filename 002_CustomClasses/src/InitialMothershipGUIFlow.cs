@@ -6,7 +6,7 @@ using Svelto.Context;
 using Svelto.IoC;
 using UnityEngine;
 using Utility;
-using Svelto.Tasks;
+using Console = Utility.Console;
 using CustomClasses.ReplaySystem;
 
 /// <summary>

@@ -1,11 +1,7 @@
 using UnityEngine;
-using Svelto.Command;
-using Svelto.ServiceLayer;
 using Svelto.IoC;
-using Svelto.Tasks.Unity;
 using Simulation;
 using CustomClasses.Simulation.RobotSwitching;
-using MachineLib;
 using NetworkEvents;
 using Framework.Communication.Dispatcher;
 

@@ -1,5 +1,4 @@
 using Svelto.IoC;
-using Svelto.DataStructures;
 
 using UnityEngine;
 

@@ -1,8 +1,5 @@
 using NetworkEvents;
 
-using Svelto.Command;
-using Svelto.Context;
-using Svelto.IoC;
 
 
 internal sealed class InstantiatePlayerInputDependency : NetworkDependency

@@ -10,7 +10,6 @@ using Framework.ES;
 using Riptide;
 using Svelto.Command;
 using Svelto.DataStructures;
-using Svelto.Ticks;
 using Svelto.IoC;
 
 /// <summary>

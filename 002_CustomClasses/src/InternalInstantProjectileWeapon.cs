@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using CustomClasses;
 using UnityEngine;
 using Console = Utility.Console;
-using EventManager = Fabric.EventManager;
 using Random = UnityEngine.Random;
 
 /// <summary>
@@ -999,7 +998,7 @@ internal sealed class InternalInstantProjectileWeapon : InternalBaseWeapon, INot
 
 		if (!soundData.ContainsKey(soundEventToPlay))
 		{
-			EventManager.Instance.PostEvent(soundEventToPlay, Fabric.EventAction.PlaySound, parentTransform.gameObject);
+			Fabric.EventManager.Instance.PostEvent(soundEventToPlay, Fabric.EventAction.PlaySound, parentTransform.gameObject);
 		}
 		else
 		{
@@ -1012,7 +1011,7 @@ internal sealed class InternalInstantProjectileWeapon : InternalBaseWeapon, INot
 			}
 
 			var rndSoundEvent = AudioRandomization.GetEventToPlay(soundEventToPlay, out _rngIdx, _rngIdx, _rng);
-			EventManager.Instance.PostEvent(rndSoundEvent, Fabric.EventAction.PlaySound, parentTransform.gameObject);
+			Fabric.EventManager.Instance.PostEvent(rndSoundEvent, Fabric.EventAction.PlaySound, parentTransform.gameObject);
 		}
 
 		_lastFireSoundFrame = TimeC.framesSinceSceneStart;
@@ -1044,7 +1043,7 @@ internal sealed class InternalInstantProjectileWeapon : InternalBaseWeapon, INot
 
 		if (hitSelf)
 		{
-			EventManager.Instance.PostEvent(_effects.AudioImpactSelf, Fabric.EventAction.PlaySound, null, go);
+			Fabric.EventManager.Instance.PostEvent(_effects.AudioImpactSelf, Fabric.EventAction.PlaySound, null, go);
 		}
 		else
 		{
@@ -1056,26 +1055,26 @@ internal sealed class InternalInstantProjectileWeapon : InternalBaseWeapon, INot
 					if (hasShields)
 					{
 						eventNameToPlay = !IsSpectatedPlayersWeapon() ? _effects.AudioImpactElectroplate : _effects.AudioImpactFeedbackElectroplate;
-						EventManager.Instance.PostEvent(eventNameToPlay, Fabric.EventAction.PlaySound, null, go);
-						EventManager.Instance.PostEvent(eventNameToPlay, Fabric.EventAction.SetPitch, Random.Range(0.98f, 1.0334f) * modifiers.GetModifierValue(_ownerId, ModifierAspect.MasteryEffects_VocationWeaponShieldImpactPitch), go);
+						Fabric.EventManager.Instance.PostEvent(eventNameToPlay, Fabric.EventAction.PlaySound, null, go);
+						Fabric.EventManager.Instance.PostEvent(eventNameToPlay, Fabric.EventAction.SetPitch, Random.Range(0.98f, 1.0334f) * modifiers.GetModifierValue(_ownerId, ModifierAspect.MasteryEffects_VocationWeaponShieldImpactPitch), go);
 					}
 					else
 					{
 						eventNameToPlay = !IsSpectatedPlayersWeapon() ? _effects.AudioImpactCube : _effects.AudioImpactPlayerCube;
-						EventManager.Instance.PostEvent(eventNameToPlay, Fabric.EventAction.PlaySound, null, go);
-						EventManager.Instance.PostEvent(eventNameToPlay, Fabric.EventAction.SetPitch,
+						Fabric.EventManager.Instance.PostEvent(eventNameToPlay, Fabric.EventAction.PlaySound, null, go);
+						Fabric.EventManager.Instance.PostEvent(eventNameToPlay, Fabric.EventAction.SetPitch,
 							   hitAudioPitch * modifiers.GetModifierValue(_ownerId, ModifierAspect.MasteryEffects_VocationWeaponImpactPitch), go);
 					}
 					break;
 
 				case TargetType.FusionShield:
-					EventManager.Instance.PostEvent(_effects.AudioImpactFusionShield, Fabric.EventAction.PlaySound, null, go);
-					EventManager.Instance.PostEvent(_effects.AudioImpactFusionShield, Fabric.EventAction.SetPitch,
+					Fabric.EventManager.Instance.PostEvent(_effects.AudioImpactFusionShield, Fabric.EventAction.PlaySound, null, go);
+					Fabric.EventManager.Instance.PostEvent(_effects.AudioImpactFusionShield, Fabric.EventAction.SetPitch,
 						1.1f, go);
 					break;
 
 				case TargetType.Environment:
-					EventManager.Instance.PostEvent(_effects.AudioImpactMiss, Fabric.EventAction.PlaySound, null, go);
+					Fabric.EventManager.Instance.PostEvent(_effects.AudioImpactMiss, Fabric.EventAction.PlaySound, null, go);
 					break;
 			}
 		}

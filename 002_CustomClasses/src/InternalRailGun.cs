@@ -849,7 +849,7 @@ internal class InternalRailGun : InternalBaseWeapon, INotifyMachineRecoloured
 
     private void PlayFiringSound()
     {
-        EventManager.Instance.PostEvent(_effects.AudioFire, EventAction.PlaySound, null, transform.gameObject);
+        Fabric.EventManager.Instance.PostEvent(_effects.AudioFire, EventAction.PlaySound, null, transform.gameObject);
     }
 
     private void PlayImpactSound(WeaponRaycastUtility.HitResult hitResult, InstantiatedCube hitCube, bool hitAnything)
@@ -877,17 +877,17 @@ internal class InternalRailGun : InternalBaseWeapon, INotifyMachineRecoloured
             if (Config.Current.Misc.UseAlternativeRailGroundHitSound && hitResult.targetType == TargetType.Environment) 
             {
                 string eventName = AudioFabricEvent.Name(AudioFabricGameEvents.ProtoniumCubeHit);
-                EventManager.Instance.PostEvent(eventName, EventAction.PlaySound, null, impactAudio);
-                EventManager.Instance.PostEvent(eventName, EventAction.SetVolume, 0.2261f, impactAudio);
+                Fabric.EventManager.Instance.PostEvent(eventName, EventAction.PlaySound, null, impactAudio);
+                Fabric.EventManager.Instance.PostEvent(eventName, EventAction.SetVolume, 0.2261f, impactAudio);
             }
 
             if (_effects.AudioImpactCube == "RailCannonHitL1")
             {
-                EventManager.Instance.PostEvent("RailCannonHitL1", EventAction.PlaySound, null, impactAudio);
+                Fabric.EventManager.Instance.PostEvent("RailCannonHitL1", EventAction.PlaySound, null, impactAudio);
             }
             else//L2 //L4 //L5
             {
-                EventManager.Instance.PostEvent("RailCannonHitL2", EventAction.PlaySound, null, impactAudio);
+                Fabric.EventManager.Instance.PostEvent("RailCannonHitL2", EventAction.PlaySound, null, impactAudio);
             }
             return;
 
@@ -898,29 +898,29 @@ internal class InternalRailGun : InternalBaseWeapon, INotifyMachineRecoloured
             if (hitShields)
             {
                 string impactSound = playersWeapon ? _effects.AudioImpactFeedbackElectroplate : _effects.AudioImpactElectroplate;
-                EventManager.Instance.PostEvent(impactSound, EventAction.PlaySound, null, impactAudio);
-                EventManager.Instance.PostEvent(impactSound, EventAction.SetVolume, UnityEngine.Random.Range(0.74f, 0.78f), impactAudio);
+                Fabric.EventManager.Instance.PostEvent(impactSound, EventAction.PlaySound, null, impactAudio);
+                Fabric.EventManager.Instance.PostEvent(impactSound, EventAction.SetVolume, UnityEngine.Random.Range(0.74f, 0.78f), impactAudio);
             }
             else
             {
-                EventManager.Instance.PostEvent(playersWeapon ? _effects.AudioImpactPlayerCube : _effects.AudioImpactCube, EventAction.PlaySound, null, impactAudio);
+                Fabric.EventManager.Instance.PostEvent(playersWeapon ? _effects.AudioImpactPlayerCube : _effects.AudioImpactCube, EventAction.PlaySound, null, impactAudio);
             }
         }
         else if(hitResult.targetType == TargetType.FusionShield)
         {
-            EventManager.Instance.PostEvent(_effects.AudioImpactFusionShield, EventAction.PlaySound, null, impactAudio);
+            Fabric.EventManager.Instance.PostEvent(_effects.AudioImpactFusionShield, EventAction.PlaySound, null, impactAudio);
         }
         else if(hitAnything)
         {
             if (!Config.Current.Misc.UseAlternativeRailGroundHitSound)
             {
-                EventManager.Instance.PostEvent(_effects.AudioImpactMiss, EventAction.PlaySound, null, impactAudio);
+                Fabric.EventManager.Instance.PostEvent(_effects.AudioImpactMiss, EventAction.PlaySound, null, impactAudio);
             }
             else
             {
                 string eventName = AudioFabricEvent.Name(AudioFabricGameEvents.ProtoniumCubeHit);
-                EventManager.Instance.PostEvent(eventName, EventAction.PlaySound, null, impactAudio);
-                EventManager.Instance.PostEvent(eventName, EventAction.SetVolume, 0.2261f, impactAudio);
+                Fabric.EventManager.Instance.PostEvent(eventName, EventAction.PlaySound, null, impactAudio);
+                Fabric.EventManager.Instance.PostEvent(eventName, EventAction.SetVolume, 0.2261f, impactAudio);
             }
         }     
     }

@@ -1,7 +1,5 @@
 using PlayerIOClient;
-using Svelto.IoC;
 using LobbyServiceLayer;
-using Svelto.ServiceLayer;
 
 internal sealed class LobbyDependency
 {

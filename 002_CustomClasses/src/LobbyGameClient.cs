@@ -1,8 +1,6 @@
 using NetworkEvents;
 using UnityEngine.SceneManagement;
-using UnityGameLoop;
 using Framework.Communication.Dispatcher;
-using MobileGame.Networking.Game;
 
 public sealed class LobbyGameClient : UnityEngine.MonoBehaviour
 {

@@ -1,14 +1,7 @@
 using LobbyServiceLayer;
-using LobbyServiceLayer.EventPayloads;
-using Mibemex;
-using Mibemex.Platform;
-using Mibemex.Registration.Messages;
-using Sirenix.OdinInspector;
 using Svelto.IoC;
-using Svelto.ServiceLayer;
 using UnityEngine;
 using UnityEngine.UI;
-using MibeMex.LeaderBoard;
 
 /// <summary>
 /// The client implementation of LobbyPlayerListView.

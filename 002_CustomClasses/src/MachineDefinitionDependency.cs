@@ -1,5 +1,4 @@
 using System.IO;
-using Svelto.ECS;
 using UnityEngine;
 
 

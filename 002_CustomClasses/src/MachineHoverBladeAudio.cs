@@ -80,7 +80,7 @@ sealed internal class MachineHoverBladeAudio : MonoBehaviour
             }
         }
         // Only the highest level's event plays; level 1 maps to index 0.
-        EventManager.Instance.PostEvent(eventNames[_highestLevel - 1], EventAction.PlaySound, null, _audioSource);
+        Fabric.EventManager.Instance.PostEvent(eventNames[_highestLevel - 1], EventAction.PlaySound, null, _audioSource);
     }
 
 
@@ -125,8 +125,8 @@ sealed internal class MachineHoverBladeAudio : MonoBehaviour
             _compositePower = Mathf.Clamp01(_compositePower);
 
             // Parameters go to the event chosen in Start, so a later level change is not heard.
-            EventManager.Instance.SetParameter(eventNames[_highestLevel - 1], "MOMENTUM", forceBoost, _audioSource);
-            EventManager.Instance.SetParameter(eventNames[_highestLevel - 1], "POWER", _compositePower, _audioSource);
+            Fabric.EventManager.Instance.SetParameter(eventNames[_highestLevel - 1], "MOMENTUM", forceBoost, _audioSource);
+            Fabric.EventManager.Instance.SetParameter(eventNames[_highestLevel - 1], "POWER", _compositePower, _audioSource);
         }
         else
         {

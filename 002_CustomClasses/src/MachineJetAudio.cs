@@ -101,9 +101,9 @@ sealed internal class MachineJetAudio : MonoBehaviour
                 {
                     if (_lastJetState[level])
                     {
-                        EventManager.Instance.SetParameter(_playSound[level], "OTHER", 0f, _audioSource);
-                        EventManager.Instance.SetParameter(_loopSound[level], "OTHER", 0f, _audioSource);
-                        EventManager.Instance.SetParameter(_stopSound[level], "OTHER", 0f, _audioSource);
+                        Fabric.EventManager.Instance.SetParameter(_playSound[level], "OTHER", 0f, _audioSource);
+                        Fabric.EventManager.Instance.SetParameter(_loopSound[level], "OTHER", 0f, _audioSource);
+                        Fabric.EventManager.Instance.SetParameter(_stopSound[level], "OTHER", 0f, _audioSource);
                         _lastJetState[level] = false;
                     }
                 }
@@ -111,9 +111,9 @@ sealed internal class MachineJetAudio : MonoBehaviour
                 {
                     if (!_lastJetState[level])
                     {
-                        EventManager.Instance.SetParameter(_playSound[level], "OTHER", 1f, _audioSource);
-                        EventManager.Instance.SetParameter(_loopSound[level], "OTHER", 1f, _audioSource);
-                        EventManager.Instance.SetParameter(_stopSound[level], "OTHER", 1f, _audioSource);
+                        Fabric.EventManager.Instance.SetParameter(_playSound[level], "OTHER", 1f, _audioSource);
+                        Fabric.EventManager.Instance.SetParameter(_loopSound[level], "OTHER", 1f, _audioSource);
+                        Fabric.EventManager.Instance.SetParameter(_stopSound[level], "OTHER", 1f, _audioSource);
                         _lastJetState[level] = true;
                     }
                     
@@ -128,9 +128,9 @@ sealed internal class MachineJetAudio : MonoBehaviour
                         // ramp-up.
                         _playStopTimePerLevel[level] = Time.time;
                         _isJetLevelPlaying[level] = true;
-                        EventManager.Instance.PostEvent(_playSound[level], EventAction.PlaySound, null, _audioSource);
-                        EventManager.Instance.PostEvent(_loopSound[level], EventAction.PlaySound, null, _audioSource);
-                        EventManager.Instance.PostEvent(_stopSound[level], EventAction.StopSound, null, _audioSource);
+                        Fabric.EventManager.Instance.PostEvent(_playSound[level], EventAction.PlaySound, null, _audioSource);
+                        Fabric.EventManager.Instance.PostEvent(_loopSound[level], EventAction.PlaySound, null, _audioSource);
+                        Fabric.EventManager.Instance.PostEvent(_stopSound[level], EventAction.StopSound, null, _audioSource);
                     }
 
                     sendSignal = true;
@@ -143,8 +143,8 @@ sealed internal class MachineJetAudio : MonoBehaviour
                         // TotalFadeTime while the end sound plays.
                         _playStopTimePerLevel[level] = Time.time;
                         _isJetLevelPlaying[level] = false;
-                        EventManager.Instance.PostEvent(_playSound[level], EventAction.StopSound, null, _audioSource);
-                        EventManager.Instance.PostEvent(_stopSound[level], EventAction.PlaySound, null, _audioSource);
+                        Fabric.EventManager.Instance.PostEvent(_playSound[level], EventAction.StopSound, null, _audioSource);
+                        Fabric.EventManager.Instance.PostEvent(_stopSound[level], EventAction.PlaySound, null, _audioSource);
                     }
                 }
             }
@@ -158,9 +158,9 @@ sealed internal class MachineJetAudio : MonoBehaviour
     
     private void SetSetSoundParam(int level, float newValue)
     {
-        EventManager.Instance.SetParameter(_playSound[level], "OTHER", newValue, _audioSource);
-        EventManager.Instance.SetParameter(_loopSound[level], "OTHER", newValue, _audioSource);
-        EventManager.Instance.SetParameter(_stopSound[level], "OTHER", newValue, _audioSource);
+        Fabric.EventManager.Instance.SetParameter(_playSound[level], "OTHER", newValue, _audioSource);
+        Fabric.EventManager.Instance.SetParameter(_loopSound[level], "OTHER", newValue, _audioSource);
+        Fabric.EventManager.Instance.SetParameter(_stopSound[level], "OTHER", newValue, _audioSource);
     }
 
 
@@ -168,18 +168,18 @@ sealed internal class MachineJetAudio : MonoBehaviour
     void OnDisable()
     {
         // Nothing to stop before Start or once the event manager is gone.
-        if (!_initialized || EventManager.Instance == null) { return; }
+        if (!_initialized || Fabric.EventManager.Instance == null) { return; }
 
         for (int level = 0; level < 5; level++)
         {
             if (_isJetLevelPlaying[level])
             {
                 _isJetLevelPlaying[level] = false;
-                EventManager.Instance.PostEvent(_playSound[level], EventAction.StopSound, null, _audioSource);
-                EventManager.Instance.PostEvent(_loopSound[level], EventAction.StopSound, null, _audioSource);
+                Fabric.EventManager.Instance.PostEvent(_playSound[level], EventAction.StopSound, null, _audioSource);
+                Fabric.EventManager.Instance.PostEvent(_loopSound[level], EventAction.StopSound, null, _audioSource);
             }
             // End sounds are stopped for every level, playing or not.
-            EventManager.Instance.PostEvent(_stopSound[level], EventAction.StopSound, null, _audioSource);
+            Fabric.EventManager.Instance.PostEvent(_stopSound[level], EventAction.StopSound, null, _audioSource);
                         
         }
     }
@@ -209,7 +209,7 @@ sealed internal class MachineJetAudio : MonoBehaviour
             if (ramp != lastRamp[i])
             {
 
-            EventManager.Instance.SetParameter(_loopSound[i], "Jet_Power", ramp, _audioSource);
+            Fabric.EventManager.Instance.SetParameter(_loopSound[i], "Jet_Power", ramp, _audioSource);
                 lastRamp[i] = ramp;
             }
         }

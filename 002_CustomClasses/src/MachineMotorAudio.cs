@@ -62,7 +62,7 @@ internal sealed class MachineMotorAudio : MonoBehaviour, ITickable
 
 			if( _wheels.Length != 0 )
 			{
-				EventManager.Instance.PostEvent( _wheelSound, EventAction.PlaySound, null, _audioSource );
+				Fabric.EventManager.Instance.PostEvent( _wheelSound, EventAction.PlaySound, null, _audioSource );
 				_isWheelSoundPlaying = true;
 				int level = 0;
 				int sumLevel = 0;
@@ -89,8 +89,8 @@ internal sealed class MachineMotorAudio : MonoBehaviour, ITickable
 							// load.
 							if( _numMotorisedWheelsPerLevel[level - 1] == 0 )
 							{
-								EventManager.Instance.PostEvent( _motorSound[level - 1], EventAction.PlaySound, null, _audioSource );
-								EventManager.Instance.SetParameter( _motorSound[level - 1], "LOAD", wheel.GetLoad() * WHEEL_LOAD_SCALER, _audioSource );
+								Fabric.EventManager.Instance.PostEvent( _motorSound[level - 1], EventAction.PlaySound, null, _audioSource );
+								Fabric.EventManager.Instance.SetParameter( _motorSound[level - 1], "LOAD", wheel.GetLoad() * WHEEL_LOAD_SCALER, _audioSource );
 							}
 							_numMotorisedWheelsPerLevel[level - 1]++;
 						}
@@ -98,7 +98,7 @@ internal sealed class MachineMotorAudio : MonoBehaviour, ITickable
 				}
 
 				float meanLevel = (float)sumLevel / (float)_wheels.Length;
-				EventManager.Instance.SetParameter( _wheelSound, "Level", meanLevel, _audioSource );
+				Fabric.EventManager.Instance.SetParameter( _wheelSound, "Level", meanLevel, _audioSource );
 
 			}
 
@@ -209,13 +209,13 @@ internal sealed class MachineMotorAudio : MonoBehaviour, ITickable
 				{
 					if( _lastMotorState[i] )
 					{
-						EventManager.Instance.SetParameter( _motorSound[i], "OTHER", 0f, _audioSource );
+						Fabric.EventManager.Instance.SetParameter( _motorSound[i], "OTHER", 0f, _audioSource );
 						_lastMotorState[i] = false;
 					}
 				}
 				else if( !_lastMotorState[i] )
 				{
-					EventManager.Instance.SetParameter( _motorSound[i], "OTHER", 1f, _audioSource );
+					Fabric.EventManager.Instance.SetParameter( _motorSound[i], "OTHER", 1f, _audioSource );
 					_lastMotorState[i] = true;
 				}
 
@@ -228,17 +228,17 @@ internal sealed class MachineMotorAudio : MonoBehaviour, ITickable
 					// always sends RPM.
 					if( lastRpmScale[i] != rpmScale )
 					{
-						EventManager.Instance.SetParameter( _motorSound[i], "RPM", rpmScale, _audioSource );
+						Fabric.EventManager.Instance.SetParameter( _motorSound[i], "RPM", rpmScale, _audioSource );
 
 						// Clamp returns _clampMin exactly for idle wheels, so exact equality marks
 						// "stopped". Leaving it replays the sound.
 						if( rpmScale == _clampMin )
 						{
-							EventManager.Instance.PostEvent( _motorSound[i], EventAction.StopSound, null, _audioSource );
+							Fabric.EventManager.Instance.PostEvent( _motorSound[i], EventAction.StopSound, null, _audioSource );
 						}
 						else if( lastRpmScale[i] == _clampMin || firstUpdate )
 						{
-							EventManager.Instance.PostEvent( _motorSound[i], EventAction.PlaySound, null, _audioSource );
+							Fabric.EventManager.Instance.PostEvent( _motorSound[i], EventAction.PlaySound, null, _audioSource );
 						}
 
 						lastRpmScale[i] = rpmScale;
@@ -247,7 +247,7 @@ internal sealed class MachineMotorAudio : MonoBehaviour, ITickable
 					float loadScale = Mathf.Clamp( loadScales[i] / _numMotorisedWheelsPerLevel[i], _clampMin, _clampMax );
 					if( lastLoad[i] != loadScale )
 					{
-						EventManager.Instance.SetParameter( _motorSound[i], "LOAD", loadScale, _audioSource );
+						Fabric.EventManager.Instance.SetParameter( _motorSound[i], "LOAD", loadScale, _audioSource );
 						lastLoad[i] = loadScale;
 					}
 					hasMotor = true;
@@ -256,13 +256,13 @@ internal sealed class MachineMotorAudio : MonoBehaviour, ITickable
 
 			if( lastTotalRPMScale != totalRPMScale )
 			{
-				EventManager.Instance.SetParameter( _wheelSound, "RPM", totalRPMScale, _audioSource );
+				Fabric.EventManager.Instance.SetParameter( _wheelSound, "RPM", totalRPMScale, _audioSource );
 				lastTotalRPMScale = totalRPMScale;
 			}
 
 			if( lastWheelspinScale != wheelSpin )
 			{
-				EventManager.Instance.SetParameter( _wheelSound, "WHEELSPIN", wheelSpin, _audioSource );
+				Fabric.EventManager.Instance.SetParameter( _wheelSound, "WHEELSPIN", wheelSpin, _audioSource );
 				lastWheelspinScale = wheelSpin;
 			}
 		}
@@ -281,7 +281,7 @@ internal sealed class MachineMotorAudio : MonoBehaviour, ITickable
 
 		if (_isWheelSoundPlaying == false)
 		{
-			EventManager.Instance.PostEvent( _wheelSound, EventAction.PlaySound, null, _audioSource );
+			Fabric.EventManager.Instance.PostEvent( _wheelSound, EventAction.PlaySound, null, _audioSource );
 			_isWheelSoundPlaying = true;
 		}
 	}
@@ -291,12 +291,12 @@ internal sealed class MachineMotorAudio : MonoBehaviour, ITickable
 		// Removal from the tick list comes before the guard, so it happens even when not
 		// initialized.
 		TickBehaviour.Instance.Remove( this );
-		if( !_initialized || EventManager.Instance == null )
+		if( !_initialized || Fabric.EventManager.Instance == null )
 			return;
 
 		if (_isWheelSoundPlaying)
 		{
-			EventManager.Instance.PostEvent( _wheelSound, EventAction.StopSound, null, _audioSource );
+			Fabric.EventManager.Instance.PostEvent( _wheelSound, EventAction.StopSound, null, _audioSource );
 			_isWheelSoundPlaying = false;
 		}
 
@@ -305,7 +305,7 @@ internal sealed class MachineMotorAudio : MonoBehaviour, ITickable
 			// Only levels whose motor sound was started in Initialize are stopped.
 			if( _numMotorisedWheelsPerLevel[i] > 0 )
 			{
-				EventManager.Instance.PostEvent( _motorSound[i], EventAction.StopSound, null, _audioSource );
+				Fabric.EventManager.Instance.PostEvent( _motorSound[i], EventAction.StopSound, null, _audioSource );
 			}
 		}
 	}

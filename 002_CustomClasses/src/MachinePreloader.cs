@@ -7,7 +7,6 @@ using Svelto.Context;
 using Svelto.DataStructures;
 using Svelto.IoC;
 using Svelto.ServiceLayer;
-using Svelto.Tasks;
 using UnityEngine;
 
 /// <summary>

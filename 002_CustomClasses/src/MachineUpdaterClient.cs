@@ -1,6 +1,3 @@
-using Svelto.DataStructures;
-using Svelto.ECS;
-using Svelto.ECS.Schedulers;
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -192,7 +192,7 @@ internal sealed class MainLevel : SystemRoot, IUnityContext, IEntitySystemContex
     this.container.BindSelf<ControlsDisplay>();
     this.container.BindSelf<BalanceRefresher>();
     this.container.BindSelf<HUDEngine>();
-    this.container.BindSelf<CustomClasses.UI.GUIDrawerEngine>();
+    this.container.BindSelf<CustomClasses.Utils.GUIDrawerEngine>();
     this.container.BindSelf<CustomClasses.UI.OnlinePlayerCountDisplayEngine>();
     this.container.BindSelf<GaragePresenter>();
     this.container.BindSelf<GarageDisplay>();
@@ -326,7 +326,7 @@ internal sealed class MainLevel : SystemRoot, IUnityContext, IEntitySystemContex
     // The HUD engine is both an engine and a priority tickable, so it updates early in the frame
     // alongside input.
     this.AddPriorityTickable(hudEngine);
-    this.AddEngine(this.container.Build<CustomClasses.UI.GUIDrawerEngine>());
+    this.AddEngine(this.container.Build<CustomClasses.Utils.GUIDrawerEngine>());
     if (Utility.FramerateDisplay.ShouldBeShownInGame())
     {
       Utility.FramerateDisplay component = Utility.FramerateDisplayFactory.ResolveAndCreate();
@@ -414,7 +414,7 @@ internal sealed class MainLevel : SystemRoot, IUnityContext, IEntitySystemContex
       this.container.Inject<MonoBehaviour>(behaviour);
     if (!(behaviour is IContextAware contextAware))
       return;
-    contextAware.OnAddedToContext((IUnityContext) this);
+    contextAware.OnAddedToContext((IEntitySystemContext) this);
   }
 
   public void OnMonoBehaviourRemoved(MonoBehaviour behaviour)
@@ -427,7 +427,7 @@ internal sealed class MainLevel : SystemRoot, IUnityContext, IEntitySystemContex
       this.RemoveComponent(component);
     if (!(behaviour is IContextAware contextAware))
       return;
-    contextAware.OnRemovedFromContext((IUnityContext) this);
+    contextAware.OnRemovedFromContext((IEntitySystemContext) this);
   }
 
   /// <summary>

@@ -7,7 +7,6 @@ using Svelto.Command;
 using Svelto.Context;
 using Svelto.IoC;
 using Svelto.ServiceLayer;
-using Svelto.Tasks;
 using Framework.ES;
 using Framework.Tick;
 using SocialServiceLayer;
@@ -194,7 +193,7 @@ class MainSimulation : SystemRoot, IUnityContext, IEntitySystemContext, IComposi
 
 		container.Bind<LobbyServiceLayer.ILobbyRequestFactory>().AsSingle<LobbyServiceLayer.LobbyRequestFactory>();
 		container.Bind<ISocialRequestFactory>().AsSingle<SocialServiceLayer.SocialRequestFactory>();
-		container.Bind<IExitPlanetDialogController>().AsSingle<ExitPlanetDialogController>();
+		container.Bind<Simulation.GUI.IExitPlanetDialogController>().AsSingle<ExitPlanetDialogController>();
 
 		// A mock spot manager is bound when spotting is off, so later Build calls still resolve
 		// ISpotManager.
@@ -298,7 +297,7 @@ class MainSimulation : SystemRoot, IUnityContext, IEntitySystemContext, IComposi
 		container.BindSelf<LocalPlayerDestructionHandler>();
 		container.BindSelf<GameStartAudioTrigger>();
 		container.BindSelf<HUDEngine>();
-		container.BindSelf<GUIDrawerEngine>();
+		container.BindSelf<CustomClasses.Utils.GUIDrawerEngine>();
 		container.BindSelf<SpawnProtectionManager>();
 
 		// The sun flare controller is bound only by day and when the config enables it. Night
@@ -773,7 +772,7 @@ class MainSimulation : SystemRoot, IUnityContext, IEntitySystemContext, IComposi
 		AddPriorityTickable(hudEngine);
 		AddComponent(container.Build<StatusEffectHudController>());
 
-		GUIDrawerEngine guiDrawerEngine = container.Build<GUIDrawerEngine>();
+		CustomClasses.Utils.GUIDrawerEngine guiDrawerEngine = container.Build<CustomClasses.Utils.GUIDrawerEngine>();
 		AddEngine(guiDrawerEngine);
 
 		if (Utility.FramerateDisplay.ShouldBeShownInGame())

@@ -1,5 +1,4 @@
 using Svelto.Command;
-using Svelto.ECS;
 
 internal sealed class OnMachineDestroyedClientCommand : ICommand, IInjectableCommand
 {

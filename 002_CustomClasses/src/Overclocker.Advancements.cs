@@ -1,5 +1,4 @@
 using UnityEngine;
-using Framework.Communication.ESNet;
 
 /// <summary>
 /// Values are set only by the constructors, so an instance never changes after it is built.

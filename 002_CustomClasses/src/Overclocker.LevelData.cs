@@ -1,5 +1,4 @@
 using UnityEngine;
-using Framework.Communication.ESNet;
 
 public class OverclockerLevelData
 {

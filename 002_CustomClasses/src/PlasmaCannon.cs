@@ -1,7 +1,6 @@
 using Fabric;
 using Svelto.IoC;
 using UnityEngine;
-using SimulationNetwork;
 using Simulation;
 
 internal sealed class PlasmaCannon : BaseWeapon, IInitialize, IOverclockableForRemotePlayer

@@ -101,13 +101,13 @@ internal sealed class PlasmaCannonAudio : IInitialize
             {
                 foreach (KeyValuePair<int, FireSound> entry in _fireSound)
                 {
-                    EventManager.Instance.PostEvent(entry.Value.sound, EventAction.PlaySound, null, entry.Value.go);
+                    Fabric.EventManager.Instance.PostEvent(entry.Value.sound, EventAction.PlaySound, null, entry.Value.go);
 
                     // Level 11 plays at pitch 0.9 and every other level at 1.
                     if (entry.Value.level == 11)
-                        EventManager.Instance.PostEvent(entry.Value.sound, EventAction.SetPitch, .9f, entry.Value.go);
+                        Fabric.EventManager.Instance.PostEvent(entry.Value.sound, EventAction.SetPitch, .9f, entry.Value.go);
                     else
-                        EventManager.Instance.PostEvent(entry.Value.sound, EventAction.SetPitch, 1f, entry.Value.go);
+                        Fabric.EventManager.Instance.PostEvent(entry.Value.sound, EventAction.SetPitch, 1f, entry.Value.go);
                 }
 
                 // Cleared after the loop, since changing a Dictionary while enumerating it throws.
@@ -125,14 +125,14 @@ internal sealed class PlasmaCannonAudio : IInitialize
                     float chargeAmount = 1 - _chargeSound.charge;
                     float pitch = chargePitchBase + (chargeAmount * chargePitchScale);
                     float volume = chargeVolumeBase + (chargeAmount * chargeVolumeScale);
-                    EventManager.Instance.PostEvent(_chargeSound.chargeSound, EventAction.SetPitch, pitch, null);
-                    EventManager.Instance.PostEvent(_chargeSound.chargeSound, EventAction.SetVolume, volume, null);
+                    Fabric.EventManager.Instance.PostEvent(_chargeSound.chargeSound, EventAction.SetPitch, pitch, null);
+                    Fabric.EventManager.Instance.PostEvent(_chargeSound.chargeSound, EventAction.SetVolume, volume, null);
                 }
                 else if (_chargeSound.playing == true)
                 {
-                    EventManager.Instance.PostEvent(_chargeSound.chargeSound, EventAction.StopSound, null, null);
-                    EventManager.Instance.PostEvent(_chargeSound.finishedSound, EventAction.PlaySound, null, null);
-                    EventManager.Instance.PostEvent(_chargeSound.finishedSound, EventAction.SetVolume, 1f, null);
+                    Fabric.EventManager.Instance.PostEvent(_chargeSound.chargeSound, EventAction.StopSound, null, null);
+                    Fabric.EventManager.Instance.PostEvent(_chargeSound.finishedSound, EventAction.PlaySound, null, null);
+                    Fabric.EventManager.Instance.PostEvent(_chargeSound.finishedSound, EventAction.SetVolume, 1f, null);
                     _chargeSound.playing = false;
                     _charging = false;
                 }
@@ -145,8 +145,8 @@ internal sealed class PlasmaCannonAudio : IInitialize
         // After the finished cue has already run, nothing is stopped.
         if (_chargeSound != null && _chargeSound.playing)
         {
-            EventManager.Instance.PostEvent(_chargeSound.chargeSound, EventAction.StopSound, null, null);
-            EventManager.Instance.PostEvent(_chargeSound.finishedSound, EventAction.StopSound, null, null);
+            Fabric.EventManager.Instance.PostEvent(_chargeSound.chargeSound, EventAction.StopSound, null, null);
+            Fabric.EventManager.Instance.PostEvent(_chargeSound.finishedSound, EventAction.StopSound, null, null);
             _chargeSound.playing = false;
             _charging = false;
         }
@@ -165,9 +165,9 @@ internal sealed class PlasmaCannonAudio : IInitialize
 
     public void PlayExplosionSound(string sound, GameObject src, float minPitch = 1, float maxPitch = 1)
     {
-        EventManager.Instance.PostEvent(sound, EventAction.PlaySound, null, src);
+        Fabric.EventManager.Instance.PostEvent(sound, EventAction.PlaySound, null, src);
         // The defaults give a fixed pitch of 1.
-        EventManager.Instance.PostEvent(sound, EventAction.SetPitch, Random.Range(minPitch, maxPitch), src);
+        Fabric.EventManager.Instance.PostEvent(sound, EventAction.SetPitch, Random.Range(minPitch, maxPitch), src);
     }
 
     public void PlayChargeSound(float chargeTime, string chargeSound, string finishedSound)
@@ -179,12 +179,12 @@ internal sealed class PlasmaCannonAudio : IInitialize
             // the timer.
             _chargeSoundLastPlayedTime = TimeC.timeSinceLevelLoad;
             // Stops a finished cue still playing from the previous charge.
-            EventManager.Instance.PostEvent(finishedSound, EventAction.StopSound, null, null);
+            Fabric.EventManager.Instance.PostEvent(finishedSound, EventAction.StopSound, null, null);
 
 			// While charging, the loop is not restarted and only the timer resets.
 			if (!_charging)
 			{
-                EventManager.Instance.PostEvent(chargeSound, EventAction.PlaySound, null, null);
+                Fabric.EventManager.Instance.PostEvent(chargeSound, EventAction.PlaySound, null, null);
                 _charging = true;
             }
 			// Example: chargeTime 3 gives 2.983333. Any chargeTime up to 0.035 clamps to

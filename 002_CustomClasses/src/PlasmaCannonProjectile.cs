@@ -217,20 +217,20 @@ internal class PlasmaCannonProjectile : ProjectileBase, IPhysicallyTickable
 	protected virtual void StartAudio()
 	{
 		string trailEventName = GetTrailEventName();
-		EventManager.Instance.PostEvent(trailEventName, EventAction.PlaySound, base.gameObject);
+		Fabric.EventManager.Instance.PostEvent(trailEventName, EventAction.PlaySound, base.gameObject);
 		if (_isMegaProjectile)
 		{
 			// Mega projectiles play their trail at about two thirds volume.
-			EventManager.Instance.PostEvent(trailEventName, EventAction.SetVolume, 0.667f, base.gameObject);
+			Fabric.EventManager.Instance.PostEvent(trailEventName, EventAction.SetVolume, 0.667f, base.gameObject);
 		}
 		else
 		{
-			EventManager.Instance.PostEvent(trailEventName, EventAction.SetVolume, 1f, base.gameObject);
+			Fabric.EventManager.Instance.PostEvent(trailEventName, EventAction.SetVolume, 1f, base.gameObject);
 		}
 	}
 
 	protected virtual void StopAudio()
 	{
-		EventManager.Instance.PostEvent(GetTrailEventName(), EventAction.StopSound, base.gameObject);
+		Fabric.EventManager.Instance.PostEvent(GetTrailEventName(), EventAction.StopSound, base.gameObject);
 	}
 }

@@ -141,7 +141,7 @@ public class PlatoonReadyForBattleView : MonoBehaviour, IInitialize
 
 	private void PlaySound()
 	{
-		EventManager.Instance.PostEvent(AudioFabricEvent.Name(AudioFabricGameEvents.LobbyCountdownLoud));
+		Fabric.EventManager.Instance.PostEvent(AudioFabricEvent.Name(AudioFabricGameEvents.LobbyCountdownLoud));
 	}
 
 	private void OnCursorModeChange(Mode mode)

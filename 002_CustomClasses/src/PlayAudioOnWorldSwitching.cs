@@ -26,7 +26,7 @@ public sealed class PlayAudioOnWorldSwitching : MonoBehaviour, IComponent, IRunO
 		{
 			soundEvent = AudioFabricGameEvents.TransitionTeleFrom;
 		}
-		EventManager.Instance.PostEvent(soundEvent);
-		EventManager.Instance.PostEvent("DynamicMixer", EventAction.SetSwitch, "Mix_FadeOut_White");
+		Fabric.EventManager.Instance.PostEvent(soundEvent);
+		Fabric.EventManager.Instance.PostEvent("DynamicMixer", EventAction.SetSwitch, "Mix_FadeOut_White");
 	}
 }

@@ -1,9 +1,6 @@
 using System.Collections.Generic;
-using Framework.Event;
 using Svelto.Context;
 using Svelto.DataStructures;
-using Svelto.ECS;
-using Svelto.ECS.Extensions.Unity;
 using Svelto.IoC;
 using UnityEngine;
 using static CustomClasses.Simulation.RobotSwitching.MachineSwitchDispatcher;

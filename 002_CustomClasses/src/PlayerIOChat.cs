@@ -39,7 +39,7 @@ internal class PlayerIOChat
 
 		public void JoinRoom(Action<ChatConnection> OnConnected, Action<Exception> OnError)
 		{
-			PlayerIOUtility.Instance.WaitForClientToBeReady(delegate(Client client)
+			PlayerIOUtility.Instance.WaitForClientToBeReady(delegate(PlayerIOClient.Client client)
 			{
 				// No join is attempted during maintenance or while quitting, and then neither
 				// callback fires.
@@ -84,7 +84,7 @@ internal class PlayerIOChat
 			});
 		}
 
-		private void OnJoiningChatRoomError(Action<Exception> onError, Exception error, string roomName, Client client)
+		private void OnJoiningChatRoomError(Action<Exception> onError, Exception error, string roomName, PlayerIOClient.Client client)
 		{
 			// Error reporting and the reset of _joiningRoom run on the main thread.
 			MainThreadCaller.Instance.PushAction(delegate
@@ -213,7 +213,7 @@ internal class PlayerIOChat
 		// The name is cached after the first lookup. ClearMothershipRoomName forces a new query.
 		if (_mothershipRoomName == null)
 		{
-			PlayerIOUtility.Instance.WaitForClientToBeReady(delegate(Client client)
+			PlayerIOUtility.Instance.WaitForClientToBeReady(delegate(PlayerIOClient.Client client)
 			{
 				PlayerIOUtility.Instance.QueryWebService(delegate(WebServiceConnection serviceConnection)
 				{

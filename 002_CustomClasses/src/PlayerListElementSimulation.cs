@@ -1,5 +1,3 @@
-using Playfab;
-using Swarm.User.ServiceLayer;
 using UnityEngine;
 
 public sealed class PlayerListElementSimulation : MonoBehaviour

@@ -1,4 +1,3 @@
-using TrionicGUI;
 using UnityEngine;
 
 public sealed class PlayerListHUDWidget : MonoBehaviour

@@ -1,6 +1,4 @@
 using Svelto.IoC;
-using Svelto.DataStructures;
-using TrionicGUI;
 using System;
 using UnityEngine;
 using System.Collections.Generic;

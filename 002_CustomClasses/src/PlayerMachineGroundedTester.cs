@@ -1,12 +1,6 @@
-using Svelto.DataStructures;
 using Framework;
-using Framework.CameraUtil;
-using Framework.LiveInput;
-using Framework.Move;
 using Framework.Tick;
 using Svelto.Context;
-using Svelto.ECS;
-using Svelto.ECS.Extensions.Unity;
 using Svelto.IoC;
 using UnityEngine;
 using static CustomClasses.Simulation.RobotSwitching.MachineSwitchDispatcher;

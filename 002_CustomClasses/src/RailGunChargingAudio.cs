@@ -97,8 +97,8 @@ sealed class RailGunChargingAudio : IInitialize
         {
             // Remote charge loops are only posted in singleplayer; in multiplayer a remote gun
             // starts no charge sound here.
-            EventManager.Instance.PostEvent(chargeSound, EventAction.PlaySound, null, weapon);
-            EventManager.Instance.PostEvent(chargeSound, EventAction.SetPitch, 1f, weapon);
+            Fabric.EventManager.Instance.PostEvent(chargeSound, EventAction.PlaySound, null, weapon);
+            Fabric.EventManager.Instance.PostEvent(chargeSound, EventAction.SetPitch, 1f, weapon);
         }
     }
 
@@ -107,7 +107,7 @@ sealed class RailGunChargingAudio : IInitialize
         // Pitch rises linearly with charge: with the default step 0.15, chargeAmount 0.5 gives
         // 1.075 and 1 gives 1.15.
         var pitchChange = 1f + chargeAmount * _pitchChange;
-        EventManager.Instance.PostEvent(_chargeSound, EventAction.SetPitch, pitchChange, weapon);
+        Fabric.EventManager.Instance.PostEvent(_chargeSound, EventAction.SetPitch, pitchChange, weapon);
     }
 
     public void ChargeCompleteSound(GameObject weapon, bool isLocal)
@@ -118,7 +118,7 @@ sealed class RailGunChargingAudio : IInitialize
         }
         else
         {
-            EventManager.Instance.PostEvent(_chargeCompleteSound, EventAction.PlaySound, null, weapon);
+            Fabric.EventManager.Instance.PostEvent(_chargeCompleteSound, EventAction.PlaySound, null, weapon);
         }
     }
 
@@ -131,14 +131,14 @@ sealed class RailGunChargingAudio : IInitialize
         else
         {
             string chargeSound = _chargeSound;
-            EventManager.Instance.PostEvent(chargeSound, EventAction.StopSound, null, weapon);
-            EventManager.Instance.PostEvent(_chargeCompleteSound, EventAction.PlaySound, null, weapon);
+            Fabric.EventManager.Instance.PostEvent(chargeSound, EventAction.StopSound, null, weapon);
+            Fabric.EventManager.Instance.PostEvent(_chargeCompleteSound, EventAction.PlaySound, null, weapon);
         }
     }
 
     public void StopCharged(GameObject weapon)
     {
-        EventManager.Instance.PostEvent(_fullyChargedSound, EventAction.StopSound, null, weapon);
+        Fabric.EventManager.Instance.PostEvent(_fullyChargedSound, EventAction.StopSound, null, weapon);
     }
 
     public void AllWeaponsCharged(GameObject weapon, bool isLocal)
@@ -147,7 +147,7 @@ sealed class RailGunChargingAudio : IInitialize
         {
             // Posts the literal event name; allChargeCompleteSound from the settings is not read
             // here.
-            EventManager.Instance.PostEvent("RailCannonAllCharged", EventAction.PlaySound, null, weapon);
+            Fabric.EventManager.Instance.PostEvent("RailCannonAllCharged", EventAction.PlaySound, null, weapon);
         }
 
         if (isLocal)
@@ -165,8 +165,8 @@ sealed class RailGunChargingAudio : IInitialize
         }
         else
         {
-            EventManager.Instance.PostEvent(chargeSound, EventAction.StopSound, null, weapon);
-            EventManager.Instance.PostEvent(_chargeCompleteSound, EventAction.StopSound, null, weapon);
+            Fabric.EventManager.Instance.PostEvent(chargeSound, EventAction.StopSound, null, weapon);
+            Fabric.EventManager.Instance.PostEvent(_chargeCompleteSound, EventAction.StopSound, null, weapon);
         }
     }
 }

@@ -1,7 +1,5 @@
 using System;
 using CustomClasses.Simulation;
-using Framework.Behaviours.RemotePlayers;
-using Framework.Reactive;
 using Framework.Tick;
 using UnityEngine;
 

@@ -42,14 +42,14 @@ public sealed class RangeUpWidget : MonoBehaviour, IInitialize
     public void PlayShowAnimations()
     {
         gameObject.SetActive(true);
-        EventManager.Instance.PostEvent("KUB_DEMO_fabric_GUI_BonusMenuIn", EventAction.PlaySound);
+        Fabric.EventManager.Instance.PostEvent("KUB_DEMO_fabric_GUI_BonusMenuIn", EventAction.PlaySound);
         _animation.Play(openingAnimationName);
         _isActive = true;
     }
 
     public void PlayHideAnimations()
     {
-        EventManager.Instance.PostEvent("KUB_DEMO_fabric_GUI_BonusMenuOut", EventAction.PlaySound);
+        Fabric.EventManager.Instance.PostEvent("KUB_DEMO_fabric_GUI_BonusMenuOut", EventAction.PlaySound);
         _animation.Play(closingAnimationName);
         // Waits exactly the closing clip's length, so the object is deactivated only after the
         // clip has played out.
@@ -74,7 +74,7 @@ public sealed class RangeUpWidget : MonoBehaviour, IInitialize
 
     void AUDIO_GUI_Bonus_Detail_In()
     {
-        EventManager.Instance.PostEvent("KUB_DEMO_fabric_GUI_BonusMenuDetail", EventAction.PlaySound);
+        Fabric.EventManager.Instance.PostEvent("KUB_DEMO_fabric_GUI_BonusMenuDetail", EventAction.PlaySound);
     }
 
     void AUDIO_GUI_Bonus_Detail_Noob_In()
@@ -84,7 +84,7 @@ public sealed class RangeUpWidget : MonoBehaviour, IInitialize
 
     void AUDIO_GUI_Bonus_Detail_Total_In()
     {
-        EventManager.Instance.PostEvent("KUB_DEMO_fabric_GUI_BonusMenuDetailTotal", EventAction.PlaySound);
+        Fabric.EventManager.Instance.PostEvent("KUB_DEMO_fabric_GUI_BonusMenuDetailTotal", EventAction.PlaySound);
     }
 
     private Animation _animation;

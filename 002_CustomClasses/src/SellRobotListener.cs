@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using Svelto.IoC;
-using Svelto.Context;
 using Svelto.Communication.SignalChain;
 
 public class SellRobotListener : MonoBehaviour, IChainListener, IInitialize {

@@ -67,8 +67,8 @@ internal sealed class SetRailGunChargeStateClientCommand : ICommand, IInjectable
                 // Play for other players.
                 if (!teamsContainer.IsMe(_dependency.shooter, TargetType.Player) || _isReplay)
                 {
-                    EventManager.Instance.PostEvent("RailCannonLoopChargingL5", EventAction.PlaySound, null, railGun.transform.gameObject);
-                    EventManager.Instance.PostEvent("RailCannonLoopChargingL5", EventAction.SetVolume, 1.0f, railGun.transform.gameObject);
+                    Fabric.EventManager.Instance.PostEvent("RailCannonLoopChargingL5", EventAction.PlaySound, null, railGun.transform.gameObject);
+                    Fabric.EventManager.Instance.PostEvent("RailCannonLoopChargingL5", EventAction.SetVolume, 1.0f, railGun.transform.gameObject);
                 }
                 break;
 
@@ -76,10 +76,10 @@ internal sealed class SetRailGunChargeStateClientCommand : ICommand, IInjectable
                 // Play for other players.
                 if (!teamsContainer.IsMe(_dependency.shooter, TargetType.Player) || _isReplay)
                 {
-                    EventManager.Instance.PostEvent("RailCannonChargedClickL5", EventAction.PlaySound, null, railGun.transform.gameObject);
+                    Fabric.EventManager.Instance.PostEvent("RailCannonChargedClickL5", EventAction.PlaySound, null, railGun.transform.gameObject);
                     // This stops the charging loop started in the Charging case. It needs the same
                     // event name and game object to match.
-                    EventManager.Instance.PostEvent("RailCannonLoopChargingL5", EventAction.StopSound, null, railGun.transform.gameObject);
+                    Fabric.EventManager.Instance.PostEvent("RailCannonLoopChargingL5", EventAction.StopSound, null, railGun.transform.gameObject);
                 }
 
                 railGun.StartChargedEffect();

@@ -1,5 +1,3 @@
-using Svelto.ECS;
-using Svelto.ECS.SveltoOnUnity;
 
 internal sealed class SimulationContext : UnityContext<MainSimulation>
 {

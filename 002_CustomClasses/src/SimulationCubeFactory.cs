@@ -1,5 +1,4 @@
 using CustomClasses;
-using Svelto.Factories;
 using Svelto.IoC;
 using UnityEngine;
 

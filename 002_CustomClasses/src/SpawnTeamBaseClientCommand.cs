@@ -1,8 +1,5 @@
 using System;
-using Svelto.Tasks;
 using UnityEngine;
-using Svelto.Tasks.ExtraLean;
-using WinterWrap;
 using LobbyServiceLayer;
 
 /// <summary>

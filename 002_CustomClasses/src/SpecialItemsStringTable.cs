@@ -3,8 +3,6 @@ using System.Xml.Serialization;
 
 using UnityEngine;
 
-using Svelto.Tasks;
-using Svelto.Tasks.Unity;
 
 /// <summary>
 /// Init must run before GetString. A missing key returns null, because TryGetValue overwrites the

@@ -187,19 +187,19 @@ internal class TankTrackAudioManager
 
     protected virtual void PlayTankTrackAudio()
     {
-        EventManager.Instance.PostEvent(audioEvent, EventAction.PlaySound, null, _audioObject);
+        Fabric.EventManager.Instance.PostEvent(audioEvent, EventAction.PlaySound, null, _audioObject);
         _soundPlaying = true;
     }
 
     protected virtual void StopTankTrackAudio()
     {
-        EventManager.Instance.PostEvent(audioEvent, EventAction.StopSound, null, _audioObject);
+        Fabric.EventManager.Instance.PostEvent(audioEvent, EventAction.StopSound, null, _audioObject);
         _soundPlaying = false;
     }
 
     protected virtual void UpdateRPMRatio(float rpmRatio, float dt)
     {
         // The offset adds at most 0.075, reached after 1.725 s stopped.
-        EventManager.Instance.SetParameter(audioEvent, "MAXSPEED", rpmRatio + Mathf.Min(_rpmOffset, 0.075f), _audioObject);
+        Fabric.EventManager.Instance.SetParameter(audioEvent, "MAXSPEED", rpmRatio + Mathf.Min(_rpmOffset, 0.075f), _audioObject);
     }
 }

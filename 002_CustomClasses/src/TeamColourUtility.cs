@@ -1,5 +1,3 @@
-using fastJSON;
-using ProGrids;
 using Simulation.TeamColouring;
 using System;
 using System.Collections;

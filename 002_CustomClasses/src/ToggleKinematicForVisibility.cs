@@ -4,7 +4,6 @@ using Simulation;
 using Simulation.BlockLua;
 using Services.Web.Internal;
 using System.Collections;
-using ModestTree;
 using Utility;
 using Svelto.Tasks;
 using Svelto.IoC;

@@ -1,13 +1,10 @@
 using UnityEngine;
 using Simulation;
 using Holoville.HOTween;
-using Game;
-using copony.explosions;
 using Mothership;
 using CustomClasses.ReplaySystem;
 using Utility;
 using Svelto.IoC;
-using ModestTree;
 using Framework.ES;
 
 

@@ -1,4 +1,3 @@
-using Svelto.IoC;
 using UnityEngine;
 
 /// <summary>

@@ -90,7 +90,7 @@ public sealed class UnlockTTNodeListener : MonoBehaviour, IChainListener
     {
         new SignalChain(layoutPanelListener).Broadcast(_ttcButton, true);
 
-        EventManager.Instance.PostEvent("KUB_DEMO_fabric_GUI_KubeUnlocked");
+        Fabric.EventManager.Instance.PostEvent("KUB_DEMO_fabric_GUI_KubeUnlocked");
     }
 
     /// <summary>

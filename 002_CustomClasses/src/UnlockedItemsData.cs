@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Services;
 using Svelto.IoC;
 using Svelto.ServiceLayer;
-using Svelto.ServiceLayer.Networking;
 
 internal sealed class UnlockedItemsData : IUnlockedItemsData
 {

@@ -1,7 +1,6 @@
 using Mothership;
 using Svelto.Command;
 using Svelto.IoC;
-using Svelto.ServiceLayer;
 using UnityEngine;
 using Utility;
 

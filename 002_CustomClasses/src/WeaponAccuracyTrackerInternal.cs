@@ -1,7 +1,6 @@
 using DesignByContract;
 using UnityEngine;
 using Framework.Tick;
-using Lobby;
 
 /// <summary>
 ///  This is a non MonoBehaviour class that receives information of a weapon and keeps track of its

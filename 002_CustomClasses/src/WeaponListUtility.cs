@@ -1,8 +1,6 @@
-using Svelto.Context;
 using Svelto.IoC;
 using UnityEngine;
 using System.Collections.Generic;
-using Weapons;
 using Simulation;
 using System;
 using Random = UnityEngine.Random;

@@ -1,5 +1,4 @@
 using System;
-using CustomClasses.DevConsole;
 using CustomClasses.SveltoExt;
 using UnityEngine;
 

@@ -3,7 +3,6 @@ namespace CustomClasses
     using System;
     using System.IO;
 
-    using CustomClasses.Serialization;
     using CustomClasses.Utils;
 
     using ICSharpCode.SharpZipLib.BZip2;

@@ -4,7 +4,6 @@ namespace CustomClasses
     using System.Collections.Generic;
     using System.IO;
 
-    using CustomClasses.Serialization;
     using CustomClasses.Utils;
 
     using Services.Local;

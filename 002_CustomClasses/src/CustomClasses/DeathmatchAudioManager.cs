@@ -23,9 +23,9 @@ namespace CustomClasses
 		void OnScoresChanged(int teamId, uint teamScore)
 		{
 			if (teamsContainer.IsMyTeam(teamId))
-				EventManager.Instance.PostEvent(AudioFabricGameEvents.TDM_ScoreReceivedAlly, Random.Range(0.95f, 1.025f));
+				Fabric.EventManager.Instance.PostEvent(AudioFabricGameEvents.TDM_ScoreReceivedAlly, Random.Range(0.95f, 1.025f));
 			else
-				EventManager.Instance.PostEvent(AudioFabricGameEvents.TDM_ScoreReceivedEnemy, Random.Range(0.95f, 1.025f) - 0.30f);
+				Fabric.EventManager.Instance.PostEvent(AudioFabricGameEvents.TDM_ScoreReceivedEnemy, Random.Range(0.95f, 1.025f) - 0.30f);
 		}
 	}
 }

@@ -1,5 +1,4 @@
 using System;
-using LobbyGame.ServerSpecific;
 
 namespace CustomClasses
 {

@@ -1,4 +1,3 @@
-using CustomClasses.ClientMods;
 using UnityEngine;
 
 namespace CustomClasses

@@ -1,9 +1,7 @@
 using System;
 using Framework.Tick;
-using Svelto.Command;
 using Svelto.DataStructures;
 using Svelto.IoC;
-using Svelto.Tasks;
 using UnityEngine;
 using Random = UnityEngine.Random;
 

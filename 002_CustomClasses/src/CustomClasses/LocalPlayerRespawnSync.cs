@@ -3,8 +3,8 @@ using Framework.Tick;
 using Simulation;
 using Svelto.Context;
 using Svelto.IoC;
-using UnityExtensions.ContainersExtensions;
 using Utility;
+using Console = Utility.Console;
 
 namespace CustomClasses
 {

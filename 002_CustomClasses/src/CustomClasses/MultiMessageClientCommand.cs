@@ -2,7 +2,6 @@ namespace CustomClasses
 {
     using System;
 
-    using Simulation.Network;
     using Svelto.Command;
     using Svelto.IoC;
 

@@ -1,6 +1,5 @@
 namespace CustomClasses
 {
-    using Simulation.Network;
     using UnityEngine;
 
     internal class PlasmaCannonProjectileWithHelpRay : PlasmaCannonProjectile

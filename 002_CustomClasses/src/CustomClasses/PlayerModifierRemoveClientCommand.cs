@@ -1,7 +1,6 @@
 namespace CustomClasses
 {
     using Simulation;
-    using Simulation.Network;
     using Svelto.Command;
     using Svelto.IoC;
 

@@ -1,6 +1,5 @@
-using Framework.Attributes;
 using Framework.Tick;
-using Simulation.RailGunWeaponManager;
+using static Simulation.RailGunWeaponManager;
 using Svelto.Context;
 using Svelto.IoC;
 using System.Collections.Generic;

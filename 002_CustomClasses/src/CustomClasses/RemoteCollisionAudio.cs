@@ -1,4 +1,3 @@
-using CustomClasses.ClientMods;
 using Fabric;
 using Svelto.Context;
 using Svelto.IoC;
@@ -139,8 +138,8 @@ namespace CustomClasses
             wep.SetActive(true);
             wep.transform.position = pos;
 
-            EventManager.Instance.PostEvent(sound, EventAction.PlaySound, null, wep);
-            EventManager.Instance.SetParameter(sound, "Impact_Velocity", impact_velocity, wep);
+            Fabric.EventManager.Instance.PostEvent(sound, EventAction.PlaySound, null, wep);
+            Fabric.EventManager.Instance.SetParameter(sound, "Impact_Velocity", impact_velocity, wep);
         }
     }
 }

@@ -1,4 +1,3 @@
-using P2P;
 
 namespace CustomClasses
 {

@@ -57,7 +57,7 @@ namespace CustomClasses
                 //So we only play sounds that are close enough and limit them so that they won't stack
                 if (dist <= 200 && _nextAllowedSpawnPointSoundTime < TimeC.timeSinceLevelLoad)
                 {
-                    EventManager.Instance.PostEvent(_audioEvent, EventAction.PlaySound, null, onGameObject);
+                    Fabric.EventManager.Instance.PostEvent(_audioEvent, EventAction.PlaySound, null, onGameObject);
                     _nextAllowedSpawnPointSoundTime = TimeC.timeSinceLevelLoad + NONLOCAL_SOUND_MINIMAL_DELAY;
                     Utility.Console.Log("Playing remote spawn sound");
                 }

@@ -8,7 +8,6 @@ using Svelto.DataStructures;
 using Svelto.IoC;
 using UnityEngine;
 using Simulation;
-using UnityExtensions;
 using Random = System.Random;
 using TData = CustomClasses.TeleportAnimFinishedData;
 
@@ -138,7 +137,7 @@ namespace CustomClasses
             Transform        seat             = seatsContainer.GetDrivingSeatLookupKey(combinedLookupKey);
             bool             isMe             = teamsContainer.IsMe(playerId, TargetType.Player);
 
-            EventManager.Instance.PostEvent("KUB_DEMO_fabric_vfx_kube_teleport_seq", EventAction.PlaySound, seat.gameObject);
+            Fabric.EventManager.Instance.PostEvent("KUB_DEMO_fabric_vfx_kube_teleport_seq", EventAction.PlaySound, seat.gameObject);
 
             // The fallback pose, used when the machine dies or is too small to animate.
             Vector3    lastPos = rb.position;

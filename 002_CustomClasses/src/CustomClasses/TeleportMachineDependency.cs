@@ -1,5 +1,4 @@
 using NetworkEvents;
-using P2P;
 using Simulation;
 using System.IO;
 using UnityEngine;

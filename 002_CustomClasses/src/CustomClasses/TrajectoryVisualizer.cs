@@ -2,7 +2,6 @@ namespace CustomClasses
 {
     using Svelto.DataStructures;
     using Svelto.IoC;
-    using UI.HUD;
     using UnityEngine;
 
     /// <summary>

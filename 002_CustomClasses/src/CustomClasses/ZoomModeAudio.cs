@@ -35,14 +35,14 @@ namespace CustomClasses
             switch (mode)
             {
                 case ZoomType.Normal:
-                    EventManager.Instance.PostEvent(_EventZoomIn, (Fabric.EventAction)1);
-                    EventManager.Instance.PostEvent(_EventZoomOut, (Fabric.EventAction)0);
-                    EventManager.Instance.PostEvent(_EventZoomOut, (Fabric.EventAction)5, 1.5f);
+                    Fabric.EventManager.Instance.PostEvent(_EventZoomIn, (Fabric.EventAction)1);
+                    Fabric.EventManager.Instance.PostEvent(_EventZoomOut, (Fabric.EventAction)0);
+                    Fabric.EventManager.Instance.PostEvent(_EventZoomOut, (Fabric.EventAction)5, 1.5f);
                     break;
                 case ZoomType.Zoomed:
-                    EventManager.Instance.PostEvent(_EventZoomOut, (Fabric.EventAction)1);
-                    EventManager.Instance.PostEvent(_EventZoomIn, (Fabric.EventAction)0);
-                    EventManager.Instance.PostEvent(_EventZoomIn, (Fabric.EventAction)5, 1.5f);
+                    Fabric.EventManager.Instance.PostEvent(_EventZoomOut, (Fabric.EventAction)1);
+                    Fabric.EventManager.Instance.PostEvent(_EventZoomIn, (Fabric.EventAction)0);
+                    Fabric.EventManager.Instance.PostEvent(_EventZoomIn, (Fabric.EventAction)5, 1.5f);
                     break;
             }
         }

@@ -334,7 +334,7 @@ namespace Login {
         /// <summary>
         /// Errors while moving the cache folders are logged and never stop the login.
         /// </summary>
-        void OnLoginSuccess(Client client) {
+        void OnLoginSuccess(PlayerIOClient.Client client) {
             // Clean up old cache
             try {
                 var hintCachePath = Application.dataPath + "/../HintCache";
@@ -412,7 +412,7 @@ namespace Login {
         /// First step after connecting. A version failure hides the loader and shows the title
         /// followed by the body.
         /// </summary>
-        void OnConnected(Client client) {
+        void OnConnected(PlayerIOClient.Client client) {
             loadingScreen.text = (StringTableBase<StringTable>.Instance.GetBody(StringCode.LOGIN_CHECK_GAME_VERSION));
             CheckGameVersion.instance.CheckLatestBuild(client,
                 (version) => {

@@ -2,7 +2,6 @@ using System;
 using Svelto.IoC;
 using UnityEngine;
 using PlayerIOClient;
-using Svelto.Context;
 using Svelto.ServiceLayer;
 using Framework.Tick;
 

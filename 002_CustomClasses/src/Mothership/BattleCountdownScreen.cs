@@ -1,5 +1,4 @@
 using UnityEngine;
-using GameDatabase.Enums;
 using Svelto.IoC;
 
 namespace Mothership

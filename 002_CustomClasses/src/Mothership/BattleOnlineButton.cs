@@ -1,9 +1,5 @@
 using Svelto.IoC;
 using UnityEngine;
-using GameDatabase.Enums;
-using Svelto.FSM;
-using Svelto.WeakEvents;
-using Genesis.GameClient.FSM;
 
 namespace Mothership
 {

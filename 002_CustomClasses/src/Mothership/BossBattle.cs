@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Svelto.Command;
 using Svelto.Context;
 using Svelto.IoC;
 using Svelto.ServiceLayer;

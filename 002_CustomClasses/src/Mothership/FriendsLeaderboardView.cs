@@ -128,7 +128,7 @@ namespace Mothership
 				// the pages start at 0, 10, 20 and stop there.
 				_firstDrawnLine = (uint)Math.Max(0, _firstDrawnLine + playerLines.GetLength(0));
 				FillFriendsLeaderboard(leaderboardPresenter.GetLastFriendsLeaderboard());
-			    EventManager.Instance.PostEvent(AudioFabricEvent.Name(AudioFabricGameEvents.UIButtonSelect));
+			    Fabric.EventManager.Instance.PostEvent(AudioFabricEvent.Name(AudioFabricGameEvents.UIButtonSelect));
 			}
 		}
 
@@ -141,7 +141,7 @@ namespace Mothership
 				// index to the index of the *first* item in the list so the lowest this can go is 0 or the number of items in the list to get the prev page
 				_firstDrawnLine = (uint) Math.Max(0, _firstDrawnLine - playerLines.GetLength(0));
 				FillFriendsLeaderboard(leaderboardPresenter.GetLastFriendsLeaderboard());
-			    EventManager.Instance.PostEvent(AudioFabricEvent.Name(AudioFabricGameEvents.UIButtonSelect));
+			    Fabric.EventManager.Instance.PostEvent(AudioFabricEvent.Name(AudioFabricGameEvents.UIButtonSelect));
 			}
 		}
 

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using Svelto.Communication.SignalChain;
-using Svelto.Communication.SignalChain.DataStructures;
 using Svelto.IoC;
 using CustomClasses.Machine.Icons;
 using CustomClasses.Machine.Icons.Mothership;

@@ -1,7 +1,6 @@
 using Svelto.IoC;
 using UnityEngine;
 using Svelto.DataStructures;
-using Svelto.ECS;
 
 namespace Mothership
 {

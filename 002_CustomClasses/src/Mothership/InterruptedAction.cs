@@ -1,4 +1,3 @@
-using Svelto.DataStructures.Experimental;
 using Svelto.IoC;
 using Svelto.ServiceLayer;
 

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using Svelto.Context;
 using Svelto.IoC;
 using Svelto.ServiceLayer;
-using UberStrike.Core.Types;
-using UberStrike.WebService.Unity;
 using Services.Web;
 using CustomClasses.Common.GUI;
 using CustomClasses.UI;

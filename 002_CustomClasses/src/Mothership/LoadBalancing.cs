@@ -7,11 +7,9 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using UnityEngine;
-using UberStrike.Core.Types;
 using UnityEngine.Cloud.Analytics;
 using LobbyServiceLayer.PlayerIO;
 using SocialServiceLayer;
-using Svelto.ServiceLayer.Headers;
 
 namespace Mothership {
 	internal class LoadBalancing : IWaitForFrameworkDestruction, IInitialize, ILoadBalancing {

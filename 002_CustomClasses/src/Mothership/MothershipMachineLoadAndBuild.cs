@@ -2,7 +2,6 @@ using System;
 using Fabric;
 using Svelto.IoC;
 using Svelto.ServiceLayer;
-using Svelto.Tasks;
 using UnityEngine;
 
 namespace Mothership

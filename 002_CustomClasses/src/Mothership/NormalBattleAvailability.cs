@@ -1,5 +1,4 @@
 using System;
-using AppStateServiceLayer;
 using PlayerIOClient;
 using Svelto.IoC;
 using Svelto.ServiceLayer;

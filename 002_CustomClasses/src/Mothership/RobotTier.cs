@@ -1,4 +1,3 @@
-using Svelto.Context;
 using Svelto.IoC;
 using System;
 using System.Collections.Generic;

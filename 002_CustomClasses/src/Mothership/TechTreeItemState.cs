@@ -1,5 +1,4 @@
 using CustomClasses.UI;
-using Svelto.IoC;
 using UnityEngine;
 
 namespace Mothership

@@ -1,7 +1,6 @@
 using Framework.ES;
 using CustomClasses;
 using CustomClasses.UI;
-using Network.ServiceData;
 using Simulation;
 using Svelto.Communication.SignalChain;
 using Svelto.DataStructures;

@@ -1,6 +1,5 @@
 using Framework.Communication.Dispatcher;
 using Framework.Tick;
-using NativeGui;
 using System;
 using System.Collections.Generic;
 using System.Reflection;

@@ -12,11 +12,9 @@ using CustomClasses.Utils;
 using DesignByContract;
 using Framework;
 using Framework.Tick;
-using Framework.Core;
 using Svelto.IoC;
 using Svelto.Command;
 using System.Linq;
-using Module.Core;
 
 namespace Simulation
 {

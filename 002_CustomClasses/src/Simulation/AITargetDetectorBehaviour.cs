@@ -1,5 +1,4 @@
 using System;
-using CustomClasses.Gameplay;
 using CustomClasses.Simulation;
 using Simulation;
 using UnityEngine;

@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
 using CustomClasses.ReadWrite;
-using NetworkPacket;
-using NetworkPoolings.PacketPoolDictionary;
 using NetworkEvents;
 
 namespace Simulation

@@ -1,7 +1,5 @@
 using Svelto.Command;
-using Svelto.Context;
 using Svelto.IoC;
-using Svelto.ServiceLayer;
 using System.Collections.Generic;
 
 namespace Simulation

@@ -1,6 +1,5 @@
 using Svelto.Communication.SignalChain;
 using Svelto.IoC;
-using Svelto.Tasks;
 using UnityEngine;
 
 namespace Simulation
@@ -15,7 +14,7 @@ namespace Simulation
         public ICursorMode cursorMode { private get; set; }
 
         [Inject(true)]
-        internal IExitPlanetDialogController controller { private get; set; }
+        internal GUI.IExitPlanetDialogController controller { private get; set; }
         [Inject(true)]
         internal GUIInputController gui { private get; set; }
 

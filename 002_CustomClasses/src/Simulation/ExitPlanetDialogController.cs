@@ -1,11 +1,10 @@
 using Svelto.Command;
 using Svelto.IoC;
-using Svelto.Tasks;
 using System.Collections;
 
 namespace Simulation
 {
-    class ExitPlanetDialogController : IExitPlanetDialogController
+    class ExitPlanetDialogController : GUI.IExitPlanetDialogController
     {
         [Inject(true)]
         public NetworkMachineManager machinManager { private get; set; }

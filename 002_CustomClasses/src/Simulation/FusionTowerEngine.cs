@@ -1,6 +1,5 @@
 using System;
 using Framework.ES;
-using Svelto.Command;
 using Svelto.IoC;
 using UnityEngine;
 

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Svelto.IoC;
-using Svelto.Tasks.ExecutionHelpers;
 using System;
 using Framework;
 using Framework.Tick;

@@ -3,7 +3,6 @@ namespace Simulation
     using CustomClasses;
     using CustomClasses.ReplaySystem;
     using CustomClasses.Utils;
-    using Game.Multiplayer;
     using Network;
     using Svelto.Command;
     using Svelto.Context;
@@ -29,40 +28,40 @@ namespace Simulation
         /// </summary>
         public static GameObject loadingScreen;
 
-        [Inject(optional = true), UsedImplicitly]
+        [Inject(optional = true), JetBrains.Annotations.UsedImplicitly]
         public LobbyGameStartPresenter lobbyGameStartPresenter { private get; set; }
 
-        [Inject(optional = true), UsedImplicitly]
+        [Inject(optional = true), JetBrains.Annotations.UsedImplicitly]
         public ICursorMode cursorMode { private get; set; }
 
-        [Inject(optional = true), UsedImplicitly]
+        [Inject(optional = true), JetBrains.Annotations.UsedImplicitly]
         public GUIInputController guiinputController { private get; set; }
 
-        [Inject(optional = true), UsedImplicitly]
+        [Inject(optional = true), JetBrains.Annotations.UsedImplicitly]
         public InputController inputController { private get; set; }
 
-        [Inject(optional = true), UsedImplicitly]
+        [Inject(optional = true), JetBrains.Annotations.UsedImplicitly]
         public ChatController chatController { private get; set; }
 
-        [Inject(optional = true), UsedImplicitly]
+        [Inject(optional = true), JetBrains.Annotations.UsedImplicitly]
         public MachinePreloader machinePreloader { private get; set; }
 
-        [Inject(optional = true), UsedImplicitly]
+        [Inject(optional = true), JetBrains.Annotations.UsedImplicitly]
         public IContainer container { private get; set; }
 
-        [Inject(optional = true), UsedImplicitly]
+        [Inject(optional = true), JetBrains.Annotations.UsedImplicitly]
         public IGameObjectFactory gameObjectFactory { private get; set; }
 
-        [Inject(optional = true), UsedImplicitly]
+        [Inject(optional = true), JetBrains.Annotations.UsedImplicitly]
         public GUIInputController guiInputController { private get; set; }
 
-        [Inject(optional = true), UsedImplicitly]
+        [Inject(optional = true), JetBrains.Annotations.UsedImplicitly]
         public ICommandFactory commandFactory { private get; set; }
 
-        [Inject(optional = true), UsedImplicitly]
+        [Inject(optional = true), JetBrains.Annotations.UsedImplicitly]
         public NormalModePreloader teamBasePreloader { private get; set; }
 
-        [Inject(optional = true), UsedImplicitly]
+        [Inject(optional = true), JetBrains.Annotations.UsedImplicitly]
         public IReplayTicker replayTicker { private get; set; }
 
         public event Action OnGuiFlowComplete = () => { };

@@ -9,7 +9,6 @@ using Framework.Tick;
 using Rewired;
 using Simulation;
 using Svelto.Command;
-using Svelto.DataStructures;
 using Svelto.IoC;
 using UnityEngine;
 using Utility;
@@ -535,8 +534,8 @@ namespace Simulation
                     GameObject cubeHit = hitMachineMap.GetCubeAt(collidingCube.gridPos);
                     if (cubeHit != null)
                     {
-                        EventManager.Instance.PostEvent("KUB_kube_elecplate_player_hit", EventAction.PlaySound, null, cubeHit);
-                        EventManager.Instance.PostEvent("KUB_kube_elecplate_player_hit", EventAction.SetPitch, Random.Range(0.64f, 0.68f), cubeHit);
+                        Fabric.EventManager.Instance.PostEvent("KUB_kube_elecplate_player_hit", EventAction.PlaySound, null, cubeHit);
+                        Fabric.EventManager.Instance.PostEvent("KUB_kube_elecplate_player_hit", EventAction.SetPitch, Random.Range(0.64f, 0.68f), cubeHit);
                     }
                 }
 
@@ -649,7 +648,7 @@ namespace Simulation
             go.SetActive(true);
             go.transform.position = hitPosition;
 
-            EventManager.Instance.PostEvent(_effects.AudioOnImpact, EventAction.PlaySound, null, go);
+            Fabric.EventManager.Instance.PostEvent(_effects.AudioOnImpact, EventAction.PlaySound, null, go);
         }
 
         /// <summary>
@@ -1002,7 +1001,7 @@ namespace Simulation
         {
             if (_active)
             {
-                EventManager.Instance.PostEvent(_effects.AudioOnEnabled, EventAction.PlaySound, null, T.gameObject);
+                Fabric.EventManager.Instance.PostEvent(_effects.AudioOnEnabled, EventAction.PlaySound, null, T.gameObject);
             }
         }
 

@@ -3,7 +3,6 @@ namespace Simulation
 using System;
 using UnityEngine;
 using Framework.ES;
-using Framework.AI;
 using Svelto.IoC;
 using CustomClasses.Utils;
 

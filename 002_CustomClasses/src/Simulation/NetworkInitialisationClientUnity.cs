@@ -1,25 +1,14 @@
 using Svelto.IoC;
 using CustomClasses;
 using Framework;
-using HydraRoot;
-using FieldEngineering;
-using Svelto.DataStructures;
-using Svelto.ECS;
-using Svelto.ECS.Serialization;
-using Svelto.ECS.Internal;
-using Framework.LevelEngineering;
-using Svelto.Factories;
 using Framework.Communication;
 using Framework.Communication.Dispatcher;
 using Svelto.Command;
 using UnityEngine;
-using CustomClasses.Gamemodes;
 using Simulation.Network;
 using CustomClasses.Simulation;
 using CustomClasses.Simulation.RobotSwitching;
 using CustomClasses.ReplaySystem;
-using CustomClasses.Loading;
-using CustomClasses.FieldEngineering;
 using CustomClasses.PowerUps;
 
 namespace Simulation
@@ -157,7 +146,7 @@ namespace Simulation
 				_networkEventManager.RegisterEvent<FusionTowerRespawnDependency>(NetworkEvents.NetworkEvent.RespawnFusionTower, _commandFactory.Build<RespawnFusionTowerClientCommand>());
 
 				_networkEventManager.RegisterEvent<PlayerIdDependency>(NetworkEvents.NetworkEvent.ShowSuvivalYourBase, _commandFactory.Build<AllowRespawnClientCommand>());
-				_networkEventManager.RegisterEvent<SyncNetTimeDependency>(NetworkEvents.NetworkEvent.SyncGameTime, _commandFactory.Build<SyncGameTimeCommand>());
+				_networkEventManager.RegisterEvent<NetworkEvents.SyncNetTimeDependency>(NetworkEvents.NetworkEvent.SyncGameTime, _commandFactory.Build<SyncGameTimeCommand>());
 				_networkEventManager.RegisterEvent<GameStatsDependency>(NetworkEvents.NetworkEvent.SyncGameStats, _commandFactory.Build<UpdateGameStatsCommand>());
 				
 			}

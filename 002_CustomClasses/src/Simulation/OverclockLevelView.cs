@@ -2,7 +2,6 @@ using System.Globalization;
 using Fabric;
 using Svelto.IoC;
 using UnityEngine;
-using EventManager = Fabric.EventManager;
 
 namespace Simulation
 {
@@ -174,7 +173,7 @@ namespace Simulation
 
             if (updateHighlight || Mathf.Abs(overclockerBarHighlight.fillAmount - 1f) < 0.001)
             {
-                EventManager.Instance.PostEvent(levelUpSoundName, EventAction.PlaySound, null, gameObject);
+                Fabric.EventManager.Instance.PostEvent(levelUpSoundName, EventAction.PlaySound, null, gameObject);
                 // The label changes only here, in sync with the sound, not when LevelUp is called.
                 overclockLevelLabel.text = _levelId.ToString();
 

@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using Svelto.Context;
-using Svelto.IoC;
 
 namespace Simulation
 {

@@ -158,7 +158,7 @@ namespace Simulation
                     }
                     var effect = _componentCache.Get<LevelUpEffect>(played);
                     effect.LevelUp();
-                    EventManager.Instance.PostEvent(_overclockLevelUpEffectData.audioEffectName, EventAction.PlaySound, null, drivingSeat.gameObject);
+                    Fabric.EventManager.Instance.PostEvent(_overclockLevelUpEffectData.audioEffectName, EventAction.PlaySound, null, drivingSeat.gameObject);
                 }
             }
             catch (Exception ex)

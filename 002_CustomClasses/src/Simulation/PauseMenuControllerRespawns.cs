@@ -2,7 +2,6 @@ using System.Collections;
 using Framework.ES;
 using Svelto.IoC;
 using Svelto.Command;
-using Svelto.Command.Extensions;
 
 namespace Simulation
 {

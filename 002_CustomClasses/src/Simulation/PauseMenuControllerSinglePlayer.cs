@@ -1,7 +1,6 @@
 using Framework.ES;
 using Svelto.IoC;
 using Svelto.Command;
-using Svelto.Command.Extensions;
 
 namespace Simulation
 {

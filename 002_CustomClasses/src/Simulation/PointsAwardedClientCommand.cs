@@ -25,7 +25,7 @@ namespace Simulation
         public void Execute()
         {
             // Replay playback stops here, so nothing is credited or reported.
-            if (Simulation.WorldSwitching.GetGameState() == GameState.SimulationReplay)
+            if (WorldSwitching.GetGameState() == GameState.SimulationReplay)
             {
                 Utility.Console.LogError("PointsAwardedClientCommand should not be executed in a replay playback");
                 return;

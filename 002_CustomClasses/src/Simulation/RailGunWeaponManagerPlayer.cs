@@ -1,4 +1,3 @@
-using CommonConnection;
 using Console = Utility.Console;
 using Framework.ES;
 using System;

@@ -1,4 +1,3 @@
-using Simulation.Hardware.Movement;
 using UnityEngine;
 
 namespace Simulation

@@ -1,4 +1,3 @@
-using RemoteEvents;
 using Svelto.Command;
 using Svelto.IoC;
 

@@ -1,5 +1,4 @@
 using Fabric;
-using NetworkMatch;
 using Svelto.Command;
 using Svelto.IoC;
 using UnityEngine;

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Fabric;
-using Stateless.FSM;
 using Svelto.Command;
 using Svelto.DataStructures;
 using Svelto.IoC;
@@ -302,7 +301,7 @@ namespace Simulation
         /// </summary>
         void PlayAudioEffect(int newCount, bool enemyCaptured, int towerPreviousTeam)
         {
-            EventManager.Instance.PostEvent(AudioFabricGameEvents.FusionTowerCaptured);
+            Fabric.EventManager.Instance.PostEvent(AudioFabricGameEvents.FusionTowerCaptured);
         }
     }
 }

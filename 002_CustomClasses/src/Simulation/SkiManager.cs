@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using CustomClasses;
 using Framework.ES;
 using Framework.Tick;
-using Svelto.IoC;
 using UnityEngine;
 using Utility;
 

@@ -4,7 +4,6 @@ using CustomClasses;
 using Svelto.Command;
 using Svelto.DataStructures;
 using Svelto.IoC;
-using Svelto.Tasks;
 using UnityEngine;
 
 namespace Simulation

@@ -1,4 +1,3 @@
-using Svelto.ECS;
 using Svelto.IoC;
 using UnityEngine;
 

@@ -362,18 +362,18 @@ namespace Simulation
 
         private void PlaySpotSound(int pid, int mid)
         {
-            EventManager.Instance.PostEvent(SPOT_BEEP);
+            Fabric.EventManager.Instance.PostEvent(SPOT_BEEP);
             commandFactory.Execute<PlayVOCommand>(cmd => cmd.InjectAudioEvent(ClassToVOEvent(LobbyClientUnity.GetRobotClass(playerNamesContainer.GetPlayerName(pid), mid))));
         }
 
         private void PlaySpottedSound()
         {
-            EventManager.Instance.PostEvent("KUB_DEMO_fabric_GUI_spotted_enemy");
+            Fabric.EventManager.Instance.PostEvent("KUB_DEMO_fabric_GUI_spotted_enemy");
         }
 
         private void PlaySpotFailedSound()
         {
-            EventManager.Instance.PostEvent("KUB_DEMO_fabric_GUI_TeleCoolDownExpand");
+            Fabric.EventManager.Instance.PostEvent("KUB_DEMO_fabric_GUI_TeleCoolDownExpand");
         }
 
         private string ClassToVOEvent(RobotClass robotClass)

@@ -1,8 +1,6 @@
 using System;
-using Framework.Audio;
 using Framework.Tick;
 using log4net;
-using Svelto.ECS;
 using Svelto.IoC;
 using UnityEngine;
 using Object = UnityEngine.Object;

@@ -1,5 +1,3 @@
-using Platform;
-using Platform.CloudCode;
 using Svelto.Command;
 using Svelto.IoC;
 using UnityEngine;

@@ -14,11 +14,11 @@ namespace Simulation
 		public INetworkManager          networkManager          { private get; set; }
 	    [Inject(optional = true)]
 		public IReplayRecorder    replayRecorder          { private get; set; }
-		internal SyncNetTimeDependency _dependency;
+		internal NetworkEvents.SyncNetTimeDependency _dependency;
 
 		public ICommand Inject<T>(T dependency)
 		{
-			_dependency = dependency as SyncNetTimeDependency;
+			_dependency = dependency as NetworkEvents.SyncNetTimeDependency;
 			return this;
 		}
 

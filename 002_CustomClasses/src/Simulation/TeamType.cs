@@ -9,6 +9,7 @@ namespace Simulation
         /// </summary>
         Friend,
         Enemy,
-        Neutral
+        Neutral,
+        None
     }
 }

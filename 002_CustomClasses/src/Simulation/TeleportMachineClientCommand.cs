@@ -4,8 +4,6 @@ using Fabric;
 using Simulation;
 using Svelto.Command;
 using Svelto.IoC;
-using Svelto.DataStructures;
-using SimulationCamera = CustomClasses.SimulationCamera;
 using UnityEngine;
 
 namespace Simulation
@@ -86,11 +84,11 @@ namespace Simulation
 
                     if (teleport.animType == TeleportType.Respawn_Anim_TeleportOut_Sound)
                     {
-                        EventManager.Instance.PostEvent(_teleportOutSoundEvent, EventAction.PlaySound, pRigidbody2.gameObject);
+                        Fabric.EventManager.Instance.PostEvent(_teleportOutSoundEvent, EventAction.PlaySound, pRigidbody2.gameObject);
                     }
 					else if (teleport.animType == TeleportType.Respawn_Anim_TeleportOut_LocalSound && teamsContainer.IsMe(playerId, TargetType.Player))
                     {
-                        EventManager.Instance.PostEvent(_teleportOutSoundEvent, EventAction.PlaySound, pRigidbody2.gameObject);
+                        Fabric.EventManager.Instance.PostEvent(_teleportOutSoundEvent, EventAction.PlaySound, pRigidbody2.gameObject);
                     }
                 }
 

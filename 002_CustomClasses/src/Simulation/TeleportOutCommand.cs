@@ -1,4 +1,3 @@
-using Platform;
 using Svelto.Command;
 using Svelto.IoC;
 using UnityEngine;

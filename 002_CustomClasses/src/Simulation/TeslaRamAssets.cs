@@ -5,7 +5,6 @@ using Simulation;
 using Svelto.IoC;
 using UnityEngine;
 using CustomClasses;
-using Svelto.DataStructures;
 using CustomClasses.Simulation;
 
 namespace Simulation

@@ -1,4 +1,3 @@
-using Robocraft.NetSync;
 using Svelto.Command;
 using Svelto.IoC;
 using UnityEngine;

@@ -25,7 +25,7 @@ namespace Simulation
 				return;
 			}
 			_teleportCooldownController.TeleportAttemptEnded();
-			if (_teleportCooldownController.TeleportIsAllowed() && _cursorMode.currentMode == CursorModeType.Enabled)
+			if (_teleportCooldownController.TeleportIsAllowed() && _cursorMode.currentMode == Mode.Lock)
 			{
 				ConfirmExitPlanetCommand confirmExitPlanetCommand = _commandFactory.Build<ConfirmExitPlanetCommand>();
 				confirmExitPlanetCommand.Execute();

@@ -1,4 +1,3 @@
-using CustomClasses.Loaders;
 using Svelto.DataStructures;
 using UnityEngine;
 

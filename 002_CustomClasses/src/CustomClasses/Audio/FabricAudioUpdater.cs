@@ -1,5 +1,4 @@
 using CustomClasses.Audio;
-using CustomClasses.Loaders;
 using Fabric;
 using Svelto.Context;
 using Svelto.IoC;
@@ -84,7 +83,7 @@ namespace CustomClasses.Audio
                 }
 
                 var fabricMgr = FabricManager.Instance;
-                var fabricEvents = EventManager.Instance;
+                var fabricEvents = Fabric.EventManager.Instance;
 
                 if (fabricEvents == null)
                 {

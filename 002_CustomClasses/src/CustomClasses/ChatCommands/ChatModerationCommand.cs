@@ -1,5 +1,4 @@
 using PlayerIOClient;
-using Svelto.IoC;
 
 namespace CustomClasses.ChatCommands
 {

@@ -6,7 +6,6 @@ using Svelto.IoC;
 using UnityEngine;
 using CustomClasses.ReplaySystem;
 using CustomClasses.ReplaySystem.Events;
-using EventManager = Fabric.EventManager;
 
 namespace CustomClasses.Cubes
 {
@@ -121,9 +120,9 @@ namespace CustomClasses.Cubes
                 if (!silent)
                 {
                     if (_toggleZoom)
-                        EventManager.Instance.PostEvent(AudioFabricGameEvents.UIButtonSelect, 1.1f);
+                        Fabric.EventManager.Instance.PostEvent(AudioFabricGameEvents.UIButtonSelect, 1.1f);
                     else
-                        EventManager.Instance.PostEvent(AudioFabricGameEvents.UIButtonSelect, 0.9f);
+                        Fabric.EventManager.Instance.PostEvent(AudioFabricGameEvents.UIButtonSelect, 0.9f);
                 }
 
                 if (!hints.HintIsFinished(HintType.CameraCube_ModeSwitched))

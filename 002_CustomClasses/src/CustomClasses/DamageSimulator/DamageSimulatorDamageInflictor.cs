@@ -3,7 +3,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using System.Linq;
 using Svelto.IoC;
-using Svelto.ECS;
 using Framework.ES;
 using Simulation;
 

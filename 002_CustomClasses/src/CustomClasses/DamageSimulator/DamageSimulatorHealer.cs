@@ -1,6 +1,5 @@
 using UnityEngine;
 using Svelto.IoC;
-using Svelto.ECS;
 using Framework.ES;
 using Simulation;
 

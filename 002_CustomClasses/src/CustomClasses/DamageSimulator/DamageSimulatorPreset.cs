@@ -1,6 +1,4 @@
-using MathUtility;
 using System.Runtime.CompilerServices;
-using CustomClasses.Misc.Types;
 
 namespace CustomClasses.DamageSimulator
 {

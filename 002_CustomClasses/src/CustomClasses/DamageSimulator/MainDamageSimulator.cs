@@ -1,18 +1,8 @@
-using CustomClasses.Controllers;
-using CustomClasses.Input;
-using CustomClasses.Patches;
-using CustomClasses.SpecificPostHooks.BattleFinish;
 using CustomClasses.SveltoExt;
 using CustomClasses.UI;
 using Framework.Tick;
-using Fusion.Runtime.GGO.Settings;
-using Svelto.ECS;
-using Svelto.ECS.DataStructures;
-using Svelto.Tasks;
-using Svelto.Tasks.Lean;
 using Svelto.IoC;
 using Simulation;
-using Entities.Simulated.CharacterSync;
 using System.Runtime.CompilerServices;
 using CustomClasses.Mothership.CubeTags;
 

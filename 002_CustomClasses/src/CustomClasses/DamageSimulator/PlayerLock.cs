@@ -1,6 +1,5 @@
 namespace CustomClasses.DamageSimulator
 {
-    using Svelto.ECS.DataStructures;
     using Svelto.IoC;
     using UnityEngine;
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using WaveContent;
 
 namespace CustomClasses.GameModeUtils
 {

@@ -5,7 +5,6 @@ namespace CustomClasses.Hotbar;
 using System;
 using System.Collections.Generic;
 using Framework.Tick;
-using Game.Services;
 using Svelto.IoC;
 using UnityEngine;
 

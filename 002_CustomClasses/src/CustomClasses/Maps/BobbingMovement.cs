@@ -1,5 +1,4 @@
-using CustomClasses.Framework.Tick;
-using Rewired.Utils.Classes.Utility;
+using Framework.Tick;
 using Simulation;
 using Svelto.IoC;
 using UnityEngine;

@@ -1,4 +1,5 @@
-using CustomClasses.Framework.Tick;
+using Framework.Tick;
+using Simulation;
 using UnityEngine;
 
 namespace CustomClasses.Maps

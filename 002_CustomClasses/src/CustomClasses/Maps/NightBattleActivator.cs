@@ -1,5 +1,5 @@
 using CustomClasses.ReplaySystem;
-using CustomClasses.Utility;
+using Console = Utility.Console;
 using Svelto.Context;
 using UnityEngine;
 using UnityEngine.Rendering;

@@ -8,7 +8,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using CustomClasses.Controllers;
 using CustomClasses.Mothership.CubeTags;
 using CustomClasses.UI.Mothership;
 

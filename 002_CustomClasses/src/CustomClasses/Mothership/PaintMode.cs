@@ -1,4 +1,3 @@
-using CustomClasses.Controllers;
 using Svelto.IoC;
 using System;
 

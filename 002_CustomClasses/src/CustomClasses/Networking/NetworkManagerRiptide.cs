@@ -13,8 +13,8 @@ namespace CustomClasses.Networking
     /// </summary>
     internal class NetworkManagerRiptide : INetworkManager, IWaitForFrameworkInitialization, IWaitForFrameworkDestruction, IPhysicallyTickable
     {
-        Client _client;
-        public Client Client => _client;
+        Riptide.Client _client;
+        public Riptide.Client Client => _client;
 
         public static NetworkManagerRiptide Instance;
 
@@ -70,7 +70,7 @@ namespace CustomClasses.Networking
             Message.MaxPayloadSize = NetworkSettings.MAX_PAYLOAD_SIZE_BYTES;
             RiptideLogger.Initialize(Console.Log, Console.Log, Console.LogWarning, Console.LogError, false);
 
-            _client = new Client("Riptide Client");
+            _client = new Riptide.Client("Riptide Client");
             _client.TimeoutTime = NetworkSettings.TimeoutTime;
             _client.HeartbeatInterval = NetworkSettings.CONNECTING_HEARTBEAT_INTERVAL_MS; // default heartbeat while connecting
             _client.Connected += OnConnected;

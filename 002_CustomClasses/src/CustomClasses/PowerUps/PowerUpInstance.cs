@@ -1,5 +1,6 @@
 using UnityEngine;
 using Svelto.IoC;
+using Utility;
 
 namespace CustomClasses.PowerUps
 {

@@ -5,7 +5,6 @@ using CustomClasses.ReplaySystem.Benchmarking;
 using CustomClasses.ReplaySystem.Events;
 using Framework.Tick;
 using Simulation;
-using Svelto.Command;
 using Svelto.Context;
 using Svelto.IoC;
 using UnityEngine;

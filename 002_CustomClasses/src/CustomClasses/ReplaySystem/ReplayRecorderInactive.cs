@@ -1,6 +1,5 @@
 #nullable disable warnings
 using CustomClasses.ReplaySystem.Events;
-using CustomClasses.ReplaySystem.ReplaySim;
 using Svelto.Context;
 using Utility;
 

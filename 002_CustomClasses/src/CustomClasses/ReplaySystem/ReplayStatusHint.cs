@@ -64,7 +64,7 @@ namespace CustomClasses.ReplaySystem
             shown = obj;
             if (shown)
             {
-                EventManager.Instance.PostEvent("KUB_DEMO_fabric_GUI_TeleCoolDownClose", EventAction.PlaySound);
+                Fabric.EventManager.Instance.PostEvent("KUB_DEMO_fabric_GUI_TeleCoolDownClose", EventAction.PlaySound);
             }
         }
 

@@ -3,7 +3,7 @@ namespace CustomClasses.SpawnProtection;
 using System.Collections.Generic;
 using AttachEffects;
 using CustomClasses.UI;
-using Simulation;
+using global::Simulation;
 using Svelto.Context;
 using Svelto.IoC;
 using UnityEngine;

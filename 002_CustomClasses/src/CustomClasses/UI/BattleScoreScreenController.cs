@@ -271,7 +271,7 @@ namespace CustomClasses.UI
         /// </summary>
         public void OpenOnGameEnd()
         {
-            CustomClasses.Utility.Console.Log(string.Format("[{0}] Opened on game end", GetType()));
+            Utility.Console.Log(string.Format("[{0}] Opened on game end", GetType()));
             _openedOnGameEnd = true;
             gui.ChangeScreenState(GuiScreens.BattleScoreScreen, GuiInputType.Show);
             _screen.ActivateFooter();

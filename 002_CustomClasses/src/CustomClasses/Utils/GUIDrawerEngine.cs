@@ -1,6 +1,7 @@
 namespace CustomClasses.Utils
 {
     using System;
+    using CustomClasses.UI;
     using Framework.ES;
     using Svelto.DataStructures;
     using Utility;

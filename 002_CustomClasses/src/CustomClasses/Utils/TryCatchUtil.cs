@@ -1,5 +1,6 @@
 using System;
 using Utility;
+using Console = Utility.Console;
 
 namespace CustomClasses.Utils
 {

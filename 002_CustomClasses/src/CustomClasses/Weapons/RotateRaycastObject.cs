@@ -98,8 +98,8 @@ namespace CustomClasses.Weapons
         /// </summary>
         private void Start()
         {
-            Check.Require(horizontalTransform != null, "horizontalTransform is null");
-            Check.Require(verticalTransform != null, "verticalTransform is null");
+            DesignByContract.Check.Require(horizontalTransform != null, "horizontalTransform is null");
+            DesignByContract.Check.Require(verticalTransform != null, "verticalTransform is null");
 
             this._initialHorizontalRotation = horizontalTransform.localRotation;
             this._initialVerticalRotation = verticalTransform.localRotation;

@@ -1,6 +1,5 @@
 using Framework.Tick;
 using Framework.Tick.Internal;
-using Framework.Utility;
 using Svelto.Context;
 using System;
 using System.Collections.Generic;

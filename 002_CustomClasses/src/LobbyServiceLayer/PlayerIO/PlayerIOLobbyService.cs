@@ -38,7 +38,7 @@ namespace LobbyServiceLayer.PlayerIO
         bool            _joiningRoom;
         GameModeType _lobbyGameType;
 
-        Client                      client => PlayerIOUtility.Instance.client;
+        PlayerIOClient.Client                      client => PlayerIOUtility.Instance.client;
 
         /// <summary>
         /// Always joins as a Player. Errors are reported with true as the second argument.
@@ -140,7 +140,7 @@ namespace LobbyServiceLayer.PlayerIO
 
         void JoinLobbyRoom
             (
-            Client                          client
+            PlayerIOClient.Client                          client
           , ClientType                           clientType
           , ILoadBalancing loadBalancing
           , System.Collections.Generic.Dictionary<string, string>             joinData
@@ -175,7 +175,7 @@ namespace LobbyServiceLayer.PlayerIO
         /// _currentConnection is set before success runs, so isConnected is already true inside the
         /// callback.
         /// </summary>
-        void SetupConnection(Client client, Action<LobbyConnection> success, Connection connection)
+        void SetupConnection(PlayerIOClient.Client client, Action<LobbyConnection> success, Connection connection)
         {
             Utility.Console.Log("Lobby Room successfuly joined");
             _currentConnection = connection;
@@ -194,7 +194,7 @@ namespace LobbyServiceLayer.PlayerIO
           , ClientType                       clientType
           , ILoadBalancing loadbalancing
           , string                      type
-          , Client                        client
+          , PlayerIOClient.Client                        client
           , System.Collections.Generic.Dictionary<string, string>             joinData
           , Action<LobbyConnection>               success
           , Action<Exception>           onError
@@ -271,7 +271,7 @@ namespace LobbyServiceLayer.PlayerIO
           , ClientType                       clientType
           , ILoadBalancing loadbalancing
           , string                      roomType
-          , Client                        client
+          , PlayerIOClient.Client                        client
           , System.Collections.Generic.Dictionary<string, string>             joinData
           , Action<LobbyConnection>               success
           , Action<Exception>           onError
@@ -334,7 +334,7 @@ namespace LobbyServiceLayer.PlayerIO
           , ILoadBalancing loadBalancing
           , string name
           , string type
-          , Client client
+          , PlayerIOClient.Client client
           , System.Collections.Generic.Dictionary<string, string> joinData
           , Action<LobbyConnection> success
           , Action<Exception> onError)
@@ -361,7 +361,7 @@ namespace LobbyServiceLayer.PlayerIO
             Action<Exception> onError
           , Exception error
           , string roomName
-          , Client client
+          , PlayerIOClient.Client client
             )
         {
             // onError runs before the flag resets, so joins queued from inside onError still wait

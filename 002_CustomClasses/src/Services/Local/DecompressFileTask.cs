@@ -1,6 +1,5 @@
 using CustomClasses;
 using CustomClasses.Utils;
-using Svelto.ServiceLayer;
 using Svelto.Tasks;
 using System;
 

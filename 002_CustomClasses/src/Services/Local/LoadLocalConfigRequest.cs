@@ -1,6 +1,5 @@
 using System.IO;
 using System.Xml.Serialization;
-using Svelto.ServiceLayer;
 using Svelto.Tasks;
 using UnityEngine;
 
@@ -63,7 +62,7 @@ namespace Services.Local
                 {
                     // Writes a fresh template from default values; an I/O failure here is logged
                     // and does not stop the load.
-                    Serialize("Config_Template", new Services.Local.Config());
+                    Serialize("Config_Template", new Config());
                 }
                 catch (IOException ex)
                 {
@@ -75,7 +74,7 @@ namespace Services.Local
 
             if (!File.Exists(GetFilePath(FILENAME)))
             {
-                Serialize(FILENAME, new Services.Local.Config());
+                Serialize(FILENAME, new Config());
             }
 
             // Reserializing writes the loaded values back, so the file also gains any fields that
@@ -83,7 +82,7 @@ namespace Services.Local
             Deserialize(FILENAME, true);
         }
 
-        void Serialize(string filename, Services.Local.Config conf)
+        void Serialize(string filename, Config conf)
         {
             string path = GetFilePath(filename);
             // The writer is opened before the try, so a failure to open it is not caught here.
@@ -91,7 +90,7 @@ namespace Services.Local
 
             try
             {
-                XmlSerializer xser = new XmlSerializer(typeof(Services.Local.Config));
+                XmlSerializer xser = new XmlSerializer(typeof(Config));
                 xser.Serialize(tw, conf);
                 // Closed only on success; on a serializer error the writer is left open.
                 tw.Close();
@@ -110,15 +109,15 @@ namespace Services.Local
 
             try
             {
-                XmlSerializer xser = new XmlSerializer(typeof(Services.Local.Config));
-                Services.Local.Config.Current = (Services.Local.Config) xser.Deserialize(fs);
-                Services.Local.Config.Current.OnPostLoad();
+                XmlSerializer xser = new XmlSerializer(typeof(Config));
+                Config.Current = (Config) xser.Deserialize(fs);
+                Config.Current.OnPostLoad();
             }
             catch (System.Exception e)
             {
                 Debug.LogException(e);
                 Utility.Console.LogError("Failed to Load Config.xml. Check log for more information.");
-                Services.Local.Config.Current = new Services.Local.Config();
+                Config.Current = new Config();
                 // After a failed read, defaults are used and the broken file is not overwritten.
                 reserialize = false;
             }
@@ -126,7 +125,7 @@ namespace Services.Local
             fs.Close();
 
             if (reserialize) 
-                Serialize(filename, Services.Local.Config.Current);
+                Serialize(filename, Config.Current);
         }
 
         string GetFilePath(string filename)

@@ -1,4 +1,3 @@
-using Services.ServiceLayerCompoments;
 using Services.Web.Internal;
 using Svelto.ServiceLayer;
 

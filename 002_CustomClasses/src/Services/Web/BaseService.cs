@@ -1,6 +1,5 @@
 using System;
 using PlayerIOClient;
-using Services.ServiceLayerCompoments;
 using Svelto.ServiceLayer;
 using UnityEngine;
 

@@ -1,6 +1,5 @@
 using System;
 using PlayerIOClient;
-using Services.ServiceLayerCompoments;
 using Services.Web.Internal;
 using Svelto.ServiceLayer;
 using System.Collections.Generic;

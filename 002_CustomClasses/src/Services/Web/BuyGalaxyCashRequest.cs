@@ -1,5 +1,3 @@
-using Services.ServiceLayerCompoments;
-using SimpleJSON;
 using Svelto.ServiceLayer;
 using System.Collections.Generic;
 using System;

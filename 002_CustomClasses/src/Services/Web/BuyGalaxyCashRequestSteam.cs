@@ -1,4 +1,3 @@
-using Services.ServiceLayerCompoments;
 using PlayerIOClient;
 using UnityEngine;
 using Services.Web.Internal;

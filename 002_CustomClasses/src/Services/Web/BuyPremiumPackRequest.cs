@@ -1,6 +1,5 @@
 using PlayerIOClient;
 using System;
-using Services.ServiceLayerCompoments;
 using Services.Web.Internal;
 using Svelto.ServiceLayer;
 

@@ -1,9 +1,7 @@
 using System.Collections.Generic;
 using Services.Web.Internal;
 using PlayerIOClient;
-using Services.ServiceLayerCompoments;
 using Svelto.ServiceLayer;
-using Services.Communication;
 
 namespace Services.Web
 {

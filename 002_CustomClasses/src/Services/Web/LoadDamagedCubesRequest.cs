@@ -1,7 +1,6 @@
 using Services.Web;
 using Services.Web.Internal;
 using Svelto.ServiceLayer;
-using Svelto.Tasks;
 using System.Collections.Generic;
 using PlayerIOClient;
 

@@ -2,11 +2,7 @@ using System.Collections.Generic;
 using Services.Web;
 using Services.Web.Internal;
 using PlayerIOClient;
-using Svelto.Tasks;
 using Svelto.ServiceLayer;
-using Blocks.Gameplay.Shop;
-using Blocks.Data.Model.Currency;
-using Blocks.Data.Model.Loot;
 
 namespace Services.Web
 {

@@ -3,10 +3,6 @@ using Services.Web.Internal;
 using Svelto.ServiceLayer;
 using Utility;
 using System.Collections.Generic;
-using Blocks.Gameplay.Shop;
-using Blocks.Gameplay.Shop.Entities;
-using Blocks.Data.Model.Inventory;
-using Blocks.Data.Model.Loot;
 
 namespace Services.Web
 {

@@ -1,6 +1,5 @@
 using Services.Web.Internal;
 using Svelto.ServiceLayer;
-using Svelto.Tasks;
 
 namespace Services.Web
 {

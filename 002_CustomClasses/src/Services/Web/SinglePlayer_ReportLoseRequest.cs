@@ -1,5 +1,4 @@
 using Svelto.ServiceLayer;
-using Svelto.Tasks;
 
 namespace Services.Web
 {

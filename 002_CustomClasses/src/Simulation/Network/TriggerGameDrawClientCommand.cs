@@ -1,6 +1,5 @@
 using CustomClasses;
 using Fabric;
-using Svelto.Command;
 using UnityEngine;
 
 namespace Simulation.Network
@@ -51,8 +50,8 @@ namespace Simulation.Network
 			{
 				item.text = "DRAW";
 			}
-            EventManager.Instance.PostEvent("KUB_DEMO_fabric_GUI_PlayerDefeated", EventAction.PlaySound);
-            EventManager.Instance.PostEvent("KUB_DEMO_fabric_GUI_base_capture_all_capture_EnemyBase", EventAction.PlaySound);
+            Fabric.EventManager.Instance.PostEvent("KUB_DEMO_fabric_GUI_PlayerDefeated", EventAction.PlaySound);
+            Fabric.EventManager.Instance.PostEvent("KUB_DEMO_fabric_GUI_base_capture_all_capture_EnemyBase", EventAction.PlaySound);
 			// Leaves the battle once the HUD animation ends; a null animation skips that wait.
 			ExitOnAnimationEnd(rootObject.animation);
 		}

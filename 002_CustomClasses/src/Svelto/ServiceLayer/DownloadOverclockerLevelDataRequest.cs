@@ -6,7 +6,6 @@ using PlayerIOClient;
 using Services.Web;
 using Services.Web.Internal;
 using Svelto.Tasks;
-using Svelto.Tasks.Enumerators;
 
 namespace Svelto.ServiceLayer
 {

@@ -1,5 +1,4 @@
 using System;
-using Svelto.DataStructures;
 using Svelto.Tasks;
 using Services.Web.Internal;
 using ExitGames.Client.Photon;

@@ -1,6 +1,5 @@
 using System;
 using PlayerIOClient;
-using Svelto.DataStructures;
 using Svelto.Tasks;
 using Services.Web.Internal;
 

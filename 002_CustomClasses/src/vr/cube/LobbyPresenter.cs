@@ -1,13 +1,5 @@
 using LobbyServiceLayer;
 using LobbyServiceLayer.EventListeners;
-using LobbyServiceLayer.EventPayloads;
-using LobbyServiceLayer.EventRaisers;
-using Messages.In.GameDataMessage;
-using Mibemex.Platform;
-using Mibemex.QuickPlayService.Messages;
-using Mibemex.Registration.Messages;
-using Mibemex.Unsorted;
-using MibeMex.LeaderBoard;
 using Svelto.IoC;
 using Svelto.ServiceLayer;
 using UnityEngine;

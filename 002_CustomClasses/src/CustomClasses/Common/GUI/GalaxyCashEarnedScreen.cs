@@ -139,7 +139,7 @@ namespace CustomClasses.Common.GUI
             _showing = true;
             _animStartTime = TimeC.time;
 
-            EventManager.Instance.PostEvent("KUB_DEMO_fabric_GUI_BonusMenuIn", EventAction.PlaySound);
+            Fabric.EventManager.Instance.PostEvent("KUB_DEMO_fabric_GUI_BonusMenuIn", EventAction.PlaySound);
             // Applies the t = 0 state at once so the authored colours never flash for a frame
             // before the next Update.
             Update();
@@ -156,7 +156,7 @@ namespace CustomClasses.Common.GUI
             // Restarting the clock makes the hide curves run from fully shown down to hidden.
             _animStartTime = TimeC.time;
 
-            EventManager.Instance.PostEvent("KUB_DEMO_fabric_GUI_BonusMenuOut", EventAction.PlaySound);
+            Fabric.EventManager.Instance.PostEvent("KUB_DEMO_fabric_GUI_BonusMenuOut", EventAction.PlaySound);
         }
 
         private void Update()
@@ -169,7 +169,7 @@ namespace CustomClasses.Common.GUI
                 float middledTimeAt = 0.45f;
                 if (animTime > middledTimeAt && !_detailSoundPlayed && _showing)
                 {
-                    EventManager.Instance.PostEvent("KUB_DEMO_fabric_GUI_BonusMenuDetailNoob", EventAction.PlaySound);
+                    Fabric.EventManager.Instance.PostEvent("KUB_DEMO_fabric_GUI_BonusMenuDetailNoob", EventAction.PlaySound);
                     _detailSoundPlayed = true;
                 }
 

@@ -3,7 +3,6 @@ namespace CustomClasses.Hotbar.ServiceLayer;
 using System;
 using Services.Web;
 using PlayerIOClient;
-using Svelto.ServiceLayer;
 using Svelto.Tasks;
 
 internal sealed class SaveCubeHotbarLayout : BaseService, IAbstractTask, ISaveCubeHotbarLayout

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Svelto.Context;
-using Svelto.DataStructures;
 using UnityEngine;
 using Console = Utility.Console;
 

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Svelto.DataStructures;
 
 namespace CustomClasses.Mothership.CubeDescriptions
 {

@@ -12,7 +12,7 @@ namespace CustomClasses.ReplaySystem.Events
     internal class ReplaySetNetworkTimeEvent : ReplayEvent
     {
         [Inject(true)]
-        public Simulation.NetworkTime netTime { private get; set; }
+        public global::Simulation.NetworkTime netTime { private get; set; }
 
         private double _networkTimeValue;
 

@@ -22,7 +22,7 @@ namespace CustomClasses.Simulation.RobotSwitching
         internal LocalPlayerMachineUnderRepairs onMachineUnderRepairs;
 
         [Svelto.IoC.Inject]
-        internal CustomClasses.PlayerTeamsContainer playerTeamsContainer { private get; set; }
+        internal PlayerTeamsContainer playerTeamsContainer { private get; set; }
 
         internal void OnPlayerSwitchMachine(int playerId, int machineId)
         {

@@ -31,7 +31,7 @@ namespace CustomClasses.Simulation.RobotSwitching
         internal CustomClasses.Simulation.RobotSwitching.MachineSwitchDispatcher switchDispatcher { get; private set; }
 
         [Inject]
-        internal CustomClasses.PlayerTeamsContainer playerTeamsContainer { get; private set; }
+        internal PlayerTeamsContainer playerTeamsContainer { get; private set; }
 
         [Inject]
         internal HintSystemController hints { get; private set; }

@@ -1,4 +1,3 @@
-using Guirao.UltimateTextDamage;
 using Svelto.Command;
 using Svelto.IoC;
 using CustomClasses.SpawnProtection;
@@ -45,7 +44,7 @@ namespace CustomClasses.Simulation.RobotSwitching
         internal MachinePreloader preloader { private get; set; }
 
         [Inject]
-        internal CustomClasses.PlayerNamesContainer playerNames { private get; set; }
+        internal PlayerNamesContainer playerNames { private get; set; }
 
         [Inject]
         internal CustomClasses.SpawnProtection.SpawnProtectionManager spawnProtectionManager { private get; set; }

@@ -15,7 +15,7 @@ namespace CustomClasses.Simulation.RobotSwitching
         internal ICommandFactory commandFactory { private get; set; }
 
         [Inject]
-        internal CustomClasses.PlayerTeamsContainer teamsContainer { private get; set; }
+        internal PlayerTeamsContainer teamsContainer { private get; set; }
 
         [Inject]
         internal MachinesContainer machineContainer { private get; set; }

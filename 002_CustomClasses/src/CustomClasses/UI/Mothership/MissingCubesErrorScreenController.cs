@@ -116,7 +116,7 @@ namespace CustomClasses.UI.Mothership
             }
 
             _view.Populate(_dataList);
-            EventManager.Instance.PostEvent(AudioFabricGameEvents.UIButtonError);
+            Fabric.EventManager.Instance.PostEvent(AudioFabricGameEvents.UIButtonError);
         }
 
         public void HideWindow()
@@ -170,7 +170,7 @@ namespace CustomClasses.UI.Mothership
                 // was added.
                 if (addedAnyCubes)
                 {
-                    EventManager.Instance.PostEvent(AudioFabricGameEvents.UIAddToBasket, 1f);
+                    Fabric.EventManager.Instance.PostEvent(AudioFabricGameEvents.UIAddToBasket, 1f);
                 }
             }
         }

@@ -28,7 +28,7 @@ namespace CustomClasses.UI.RobotSwitching
 
             internal float RepairTimeLeft
             {
-                get { return netTimeRepairedAt - Simulation.NetworkTime.FloatTime; }
+                get { return netTimeRepairedAt - global::Simulation.NetworkTime.FloatTime; }
             }
         }
 

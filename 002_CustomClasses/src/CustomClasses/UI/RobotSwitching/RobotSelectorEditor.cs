@@ -1,8 +1,7 @@
 using CustomClasses.UI;
-using CustomClasses.Utility;
+using Console = Utility.Console;
 using Fabric;
 using Framework.Tick;
-using GarageServiceLayer;
 using Svelto.IoC;
 using Svelto.ServiceLayer;
 using UnityEngine;
@@ -90,14 +89,14 @@ namespace CustomClasses.UI.RobotSwitching
 
         private void OnClickClearRobotSelection(int selectedSlotId)
         {
-            EventManager.Instance.PostEvent(AudioFabricGameEvents.GUIClick, 0.9f);
+            Fabric.EventManager.Instance.PostEvent(AudioFabricGameEvents.GUIClick, 0.9f);
             // A bay of -1 marks the slot as empty.
             ConfirmRobotSelection(-1, selectedSlotId);
         }
 
         private void OnRobotSelected(int selectedSlotId)
         {
-            EventManager.Instance.PostEvent(AudioFabricGameEvents.GUIClick);
+            Fabric.EventManager.Instance.PostEvent(AudioFabricGameEvents.GUIClick);
             ConfirmRobotSelection((int)garagePresenter.currentGarageSlot, selectedSlotId);
 
             // The tag is saved once, the first time a robot is picked.

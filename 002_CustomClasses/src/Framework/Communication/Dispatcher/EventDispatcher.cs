@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Framework.Utility;
 using Svelto.Command;
 using Svelto.DataStructures;
 

@@ -1,4 +1,3 @@
-using Framework.Utility;
 
 namespace Framework.Communication.PeersLinker
 {

@@ -1,0 +1,6 @@
+public class BuyGarageSlotResponse
+{
+    public uint garageIndex;
+    public uint[] newBalance;
+    public string newGarageSlotName;
+}

@@ -1,0 +1,44 @@
+using PlayerIOClient;
+using Services.Web;
+using Svelto.ServiceLayer;
+using Services.Web.Internal;
+
+sealed class ClearMachineRequest : BaseService, IClearMachineRequest
+{
+    uint _garageSlot;
+
+    public ClearMachineRequest() : base(StringCode.SAVE_MACHINE) { }
+
+    public void Inject(uint dependency)
+    {
+        _garageSlot = dependency;
+    }
+
+    public IServiceRequest SetAnswer(IServiceAnswer answer)
+    {
+        _answer = answer;
+        return this;
+    }
+
+    protected override Message SetupMessage()
+    {
+        Message mex = Message.Create("ClearRobot");
+        mex.Add(_garageSlot);
+        return mex;
+    }
+
+    protected override void ParseData(Message mex)
+    {
+        GarageSlotData slot;
+        if (CacheDTO.garageSlots.TryGetValue(_garageSlot, out slot))
+            slot.machineModel = null;
+        CacheDTO.garageDataResponse = null;
+
+        _onSuccessCallback = () =>
+        {
+            var answer = _answer as IServiceAnswer;
+            if (answer != null && answer.succeed != null)
+                answer.succeed();
+        };
+    }
+}

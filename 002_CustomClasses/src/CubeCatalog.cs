@@ -1,0 +1,105 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Every cube type of the game by id, filled once from the cube list; code that needs it at
+/// start-up waits through RunWhenCubeCatalogReady.
+/// </summary>
+public sealed class CubeCatalog : ICubeCatalog
+{
+	const string CLONE_SUFFIX = "(Clone)";
+
+	readonly Dictionary<CubeTypeID, CubeTypeData> _cubeTypes = new Dictionary<CubeTypeID, CubeTypeData>();
+	readonly List<Action> _onReady = new List<Action>();
+	bool _isReady;
+
+	public List<CubeTypeID> cubeKeys { get; private set; }
+
+	public CubeCatalog()
+	{
+		cubeKeys = new List<CubeTypeID>();
+	}
+
+	public void InitCubeCatalog(Dictionary<uint, CubeTypeData> cubeTypes)
+	{
+		_cubeTypes.Clear();
+		cubeKeys.Clear();
+		foreach (KeyValuePair<uint, CubeTypeData> pair in cubeTypes)
+		{
+			_cubeTypes[new CubeTypeID(pair.Key)] = pair.Value;
+			cubeKeys.Add(new CubeTypeID(pair.Key));
+		}
+
+		_isReady = true;
+		for (int i = 0; i < _onReady.Count; i++)
+			_onReady[i]();
+		_onReady.Clear();
+	}
+
+	/// <summary>
+	/// Null for a type the catalog does not hold.
+	/// </summary>
+	public CubeTypeData CubeTypeDataOf(CubeTypeID index)
+	{
+		CubeTypeData data;
+		_cubeTypes.TryGetValue(index, out data);
+		return data;
+	}
+
+	public CubeTypeID GetCubeType(string cubeName)
+	{
+		foreach (KeyValuePair<CubeTypeID, CubeTypeData> pair in _cubeTypes)
+		{
+			if (pair.Value.name == cubeName)
+				return pair.Key;
+		}
+		return new CubeTypeID(0);
+	}
+
+	/// <summary>
+	/// The type whose prefab the object was made from, matched by name.
+	/// </summary>
+	public CubeTypeID GetCubeType(GameObject cubeObject)
+	{
+		string objectName = cubeObject.name;
+		if (objectName.EndsWith(CLONE_SUFFIX))
+			objectName = objectName.Substring(0, objectName.Length - CLONE_SUFFIX.Length).Trim();
+
+		foreach (KeyValuePair<CubeTypeID, CubeTypeData> pair in _cubeTypes)
+		{
+			if (pair.Value.prefab != null && pair.Value.prefab.name == objectName)
+				return pair.Key;
+		}
+		return new CubeTypeID(0);
+	}
+
+	public bool IsCubeValid(CubeTypeID type)
+	{
+		return type.ID != 0 && _cubeTypes.ContainsKey(type);
+	}
+
+	/// <summary>
+	/// The catalog records no unlock requirements, so no cube is unlocked by the catalog alone.
+	/// </summary>
+	public bool IsCubeAlwaysUnlocked(CubeTypeID type)
+	{
+		return false;
+	}
+
+	/// <summary>
+	/// Id 0: the catalog records no cube that a type needs first.
+	/// </summary>
+	public CubeTypeID GetUnlockingCube(CubeTypeID type)
+	{
+		return new CubeTypeID(0);
+	}
+
+	public void RunWhenCubeCatalogReady(Action onReady)
+	{
+		if (_isReady)
+			onReady();
+		else
+			_onReady.Add(onReady);
+	}
+}

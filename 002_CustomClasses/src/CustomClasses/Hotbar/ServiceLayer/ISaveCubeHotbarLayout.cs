@@ -1,0 +1,8 @@
+using Svelto.ServiceLayer;
+
+namespace CustomClasses.Hotbar.ServiceLayer
+{
+    interface ISaveCubeHotbarLayout : IServiceRequest, IServiceRequest<CubeTypeID?[]>
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace CustomClasses
+{
+    /// <summary>
+    /// Marks container hooks that may be swapped for debugging.
+    /// </summary>
+    interface IDebugContainerHooks
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using Svelto.ServiceLayer;
+
+namespace CustomClasses
+{
+    interface ISaveChatSettingsRequest : IServiceRequest, IServiceRequest<SaveChatSettingsDependency>, IAnswerOnComplete
+    {
+    }
+}

@@ -1,0 +1,9 @@
+using Svelto.ServiceLayer;
+using Svelto.Tasks;
+
+namespace CustomClasses.Mothership.CubeDescriptions
+{
+    interface ILoadCubeDescriptionDataRequest : IServiceRequest, ITask
+    {
+    }
+}

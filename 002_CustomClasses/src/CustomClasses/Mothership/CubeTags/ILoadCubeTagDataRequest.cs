@@ -1,0 +1,9 @@
+using Svelto.ServiceLayer;
+using Svelto.Tasks;
+
+namespace CustomClasses.Mothership.CubeTags
+{
+    interface ILoadCubeTagDataRequest : IServiceRequest, ITask
+    {
+    }
+}

@@ -1,0 +1,9 @@
+using Svelto.ServiceLayer;
+using Svelto.Tasks;
+
+namespace CustomClasses.Seasonal
+{
+    interface ILoadHolidayRequest : IServiceRequest, IAnswerOnComplete<SeasonalHolidayType>, IAbstractTask
+    {
+    }
+}

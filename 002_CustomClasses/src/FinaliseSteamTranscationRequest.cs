@@ -1,0 +1,42 @@
+using PlayerIOClient;
+using Services.Web;
+using Svelto.ServiceLayer;
+using Services.Web.Internal;
+
+sealed class FinaliseSteamTranscationRequest : BaseService, IFinaliseSteamTranscationRequest
+{
+    ulong _orderId;
+
+    public FinaliseSteamTranscationRequest() : base(StringCode.FINALISE_STEAM_TRANSACTION) { }
+
+    public void Inject(ulong dependency)
+    {
+        _orderId = dependency;
+    }
+
+    public IServiceRequest SetAnswer(IServiceAnswer answer)
+    {
+        _answer = answer;
+        return this;
+    }
+
+    protected override Message SetupMessage()
+    {
+        Message mex = Message.Create(WebServices.FinaliseSteamTransaction);
+        mex.Add(_orderId);
+        return mex;
+    }
+
+    protected override void ParseData(Message mex)
+    {
+        // The balance changed server side; the wallet is reloaded by the caller.
+        CacheDTO.wallet = null;
+
+        _onSuccessCallback = () =>
+        {
+            var answer = _answer as IServiceAnswer;
+            if (answer != null && answer.succeed != null)
+                answer.succeed();
+        };
+    }
+}

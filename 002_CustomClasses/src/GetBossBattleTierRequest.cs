@@ -1,0 +1,47 @@
+using System.Collections.Generic;
+using PlayerIOClient;
+using Services.Web;
+using Svelto.ServiceLayer;
+using Mothership;
+
+/// <summary>
+/// Sends the player count then the names; the reply is the boss battle tier.
+/// </summary>
+sealed class GetBossBattleTierRequest : BaseService, IGetBossBattleTierRequest
+{
+    List<string> _playerNames;
+
+    public GetBossBattleTierRequest() : base(StringCode.BOSS_BATTLE_TIER_REQUEST_FAILED) { }
+
+    public void Inject(List<string> dependency)
+    {
+        _playerNames = dependency;
+    }
+
+    public IServiceRequest SetAnswer(IServiceAnswer<uint> answer)
+    {
+        _answer = answer;
+        return this;
+    }
+
+    protected override Message SetupMessage()
+    {
+        Message mex = Message.Create(WebServices.GetBossBattleTier);
+        mex.Add(_playerNames.Count);
+        for (int i = 0; i < _playerNames.Count; i++)
+            mex.Add(_playerNames[i]);
+        return mex;
+    }
+
+    protected override void ParseData(Message mex)
+    {
+        uint tier = mex.GetUInt(0);
+
+        _onSuccessCallback = () =>
+        {
+            var answer = _answer as IServiceAnswer<uint>;
+            if (answer != null && answer.succeed != null)
+                answer.succeed(tier);
+        };
+    }
+}

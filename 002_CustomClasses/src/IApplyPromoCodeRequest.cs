@@ -1,0 +1,5 @@
+using Svelto.ServiceLayer;
+
+internal interface IApplyPromoCodeRequest : IServiceRequest, IServiceRequest<string>, IAnswerOnComplete
+{
+}

@@ -1,0 +1,5 @@
+using Svelto.ServiceLayer;
+
+internal interface IApplySerialKeyRequest : IServiceRequest, IServiceRequest<string>, IAnswerOnComplete<ApplySerialKeyAnswer>
+{
+}

@@ -1,0 +1,5 @@
+using Svelto.ServiceLayer;
+
+internal interface IBuyGalaxyCashRequestWithSteam : IServiceRequest, IServiceRequest<GalaxyCashShopItem>, IAnswerOnComplete<BuyGalaxyCashAnswer>
+{
+}

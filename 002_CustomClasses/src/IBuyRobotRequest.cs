@@ -1,0 +1,5 @@
+using Svelto.ServiceLayer;
+
+internal interface IBuyRobotRequest : IServiceRequest, IServiceRequest<uint>, IAnswerOnComplete<BuyRobotResponse>
+{
+}

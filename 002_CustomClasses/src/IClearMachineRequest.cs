@@ -1,0 +1,5 @@
+using Svelto.ServiceLayer;
+
+internal interface IClearMachineRequest : IServiceRequest, IServiceRequest<uint>, IAnswerOnComplete
+{
+}

@@ -1,0 +1,6 @@
+using Svelto.ServiceLayer;
+using Svelto.Tasks;
+
+internal interface IConfirmAltMachineSelection : IServiceRequest, IServiceRequest<int[]>, IAnswerOnComplete<int>, IAbstractTask
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Common root of the editor and simulation cube factories.
+/// </summary>
+public interface ICubeFactory
+{
+}

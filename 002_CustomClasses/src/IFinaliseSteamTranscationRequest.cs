@@ -1,0 +1,5 @@
+using Svelto.ServiceLayer;
+
+internal interface IFinaliseSteamTranscationRequest : IServiceRequest, IServiceRequest<ulong>, IAnswerOnComplete
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Marks a component that an IInputPlugin may register to receive input.
+/// </summary>
+public interface IInputComponent
+{
+}

@@ -1,0 +1,5 @@
+using Svelto.ServiceLayer;
+
+internal interface ILeaderboardGetFriendScoresRequest : IServiceRequest, IServiceRequest<LeaderboardGetFriendScoresDependency>, IAnswerOnComplete<LeaderboardFriendScoresServiceAnswer>
+{
+}

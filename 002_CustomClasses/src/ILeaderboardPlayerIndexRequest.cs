@@ -1,0 +1,5 @@
+using Svelto.ServiceLayer;
+
+internal interface ILeaderboardPlayerIndexRequest : IServiceRequest, IServiceRequest<uint>, IAnswerOnComplete<LeaderboardPlayerIndexServiceAnswer>
+{
+}

@@ -1,0 +1,6 @@
+using Svelto.Tasks;
+using Svelto.ServiceLayer;
+
+internal interface ILoadCubeCatalogRequest : IServiceRequest, IAnswerOnComplete<LoadCubeCatalogResult>, IAbstractTask
+{
+}

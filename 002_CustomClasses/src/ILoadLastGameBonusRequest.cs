@@ -1,0 +1,5 @@
+using Svelto.ServiceLayer;
+
+internal interface ILoadLastGameBonusRequest : IServiceRequest, IAnswerOnComplete<LastGameAwardedBonusesData>
+{
+}

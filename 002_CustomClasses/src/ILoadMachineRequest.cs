@@ -1,0 +1,5 @@
+using Svelto.ServiceLayer;
+
+internal interface ILoadMachineRequest : IServiceRequest, IServiceRequest<GarageSlotParam>, IAnswerOnComplete<LoadMachineResult>
+{
+}

@@ -1,0 +1,5 @@
+using Svelto.ServiceLayer;
+
+internal interface ILoadRobotShopItemDataRequest : IServiceRequest, IServiceRequest<uint>, IAnswerOnComplete<LoadRobotShopItemDataRequestResponse>
+{
+}

@@ -1,0 +1,6 @@
+using Svelto.Tasks;
+using Svelto.ServiceLayer;
+
+internal interface ILoadSingleplayerDataRequest : IServiceRequest, IServiceRequest<int>, IAnswerOnComplete<SingleplayerData>, IAbstractTask
+{
+}

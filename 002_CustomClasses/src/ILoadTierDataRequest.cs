@@ -1,0 +1,6 @@
+using Svelto.Tasks;
+using Svelto.ServiceLayer;
+
+internal interface ILoadTierDataRequest : IServiceRequest, IAnswerOnComplete<LoadTierDataResponse>, IAbstractTask
+{
+}

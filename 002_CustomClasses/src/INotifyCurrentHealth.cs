@@ -1,0 +1,5 @@
+using Svelto.ServiceLayer;
+
+internal interface INotifyCurrentHealth : IServiceRequest, IServiceRequest<float>, IAnswerOnComplete
+{
+}

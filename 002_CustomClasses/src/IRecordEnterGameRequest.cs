@@ -1,0 +1,5 @@
+using Svelto.ServiceLayer;
+
+internal interface IRecordEnterGameRequest : IServiceRequest, IServiceRequest<RecordEnterGameRequestDependency>, IAnswerOnComplete<bool>
+{
+}

@@ -1,0 +1,5 @@
+using Svelto.ServiceLayer;
+
+internal interface IReportLoseRequest : IServiceRequest, IServiceRequest<ReportLoseDependency>, IAnswerOnComplete
+{
+}

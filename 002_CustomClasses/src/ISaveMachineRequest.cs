@@ -1,0 +1,5 @@
+using Svelto.ServiceLayer;
+
+internal interface ISaveMachineRequest : IServiceRequest, IServiceRequest<SaveMachineDependency>, IAnswerOnComplete
+{
+}

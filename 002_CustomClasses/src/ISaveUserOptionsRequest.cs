@@ -1,0 +1,5 @@
+using Svelto.ServiceLayer;
+
+internal interface ISaveUserOptionsRequest : IServiceRequest, IServiceRequest<UserOptionsData>, IAnswerOnComplete
+{
+}

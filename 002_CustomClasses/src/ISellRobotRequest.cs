@@ -1,0 +1,5 @@
+using Svelto.ServiceLayer;
+
+internal interface ISellRobotRequest : IServiceRequest, IServiceRequest<uint>, IAnswerOnComplete<uint>
+{
+}

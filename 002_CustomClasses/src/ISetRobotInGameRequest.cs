@@ -1,0 +1,5 @@
+using Svelto.ServiceLayer;
+
+internal interface ISetRobotInGameRequest : IServiceRequest, IServiceRequest<float>, IAnswerOnComplete<bool>
+{
+}

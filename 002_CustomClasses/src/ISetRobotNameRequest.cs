@@ -1,0 +1,5 @@
+using Svelto.ServiceLayer;
+
+internal interface ISetRobotNameRequest : IServiceRequest, IServiceRequest<SetRobotNameDependency>, IAnswerOnComplete<string>
+{
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// The keyboard binding cell of an input assignment row.
+/// </summary>
+public sealed class InputAssignmentButton : MonoBehaviour
+{
+}

@@ -1,0 +1,53 @@
+using System.Collections.Generic;
+using PlayerIOClient;
+using Services.Web;
+using Svelto.ServiceLayer;
+using Mothership;
+
+sealed class LeaderboardGetFriendScoresRequest : BaseService, ILeaderboardGetFriendScoresRequest
+{
+    LeaderboardGetFriendScoresDependency _dependency;
+
+    public LeaderboardGetFriendScoresRequest() : base(StringCode.LEADERBOARD_GET_FRIEND_SCORES) { }
+
+    public void Inject(LeaderboardGetFriendScoresDependency dependency)
+    {
+        _dependency = dependency;
+    }
+
+    public IServiceRequest SetAnswer(IServiceAnswer<LeaderboardFriendScoresServiceAnswer> answer)
+    {
+        _answer = answer;
+        return this;
+    }
+
+    protected override Message SetupMessage()
+    {
+        Message mex = Message.Create(WebServices.LeaderboardGetFriendScores);
+        mex.Add(_dependency.tier);
+        mex.Add(_dependency.friends.Length);
+        for (int i = 0; i < _dependency.friends.Length; i++)
+            mex.Add(_dependency.friends[i]);
+        return mex;
+    }
+
+    protected override void ParseData(Message mex)
+    {
+        uint index = 0;
+        var result = new LeaderboardFriendScoresServiceAnswer();
+        result.tier = mex.GetUInt(index++);
+
+        // One score per friend in the order sent, then the local player's own score last.
+        int count = mex.GetInt(index++);
+        result.playerScores = new List<uint>(count);
+        for (int i = 0; i < count; i++)
+            result.playerScores.Add(mex.GetUInt(index++));
+
+        _onSuccessCallback = () =>
+        {
+            var answer = _answer as IServiceAnswer<LeaderboardFriendScoresServiceAnswer>;
+            if (answer != null && answer.succeed != null)
+                answer.succeed(result);
+        };
+    }
+}

@@ -1,0 +1,74 @@
+using CustomClasses;
+using Mothership;
+using PlayerIOClient;
+using Services.Web;
+using Services.Web.Internal;
+using Svelto.ServiceLayer;
+
+/// <summary>
+/// Loads the robot of one garage slot, from the cache when the slot already holds a model. The
+/// reply is the robot bytes then the compressed-format flag, as for LoadCurrentMachineRequest.
+/// </summary>
+sealed class LoadMachineRequest : BaseService, ILoadMachineRequest
+{
+    uint _garageSlot;
+
+    public LoadMachineRequest() : base(StringCode.LOAD_MACHINE) { }
+
+    public void Inject(GarageSlotParam dependency)
+    {
+        _garageSlot = dependency.garageSlot;
+    }
+
+    public IServiceRequest SetAnswer(IServiceAnswer<LoadMachineResult> answer)
+    {
+        _answer = answer;
+        return this;
+    }
+
+    public override void Execute()
+    {
+        GarageSlotData slot;
+        if (CacheDTO.garageSlots.TryGetValue(_garageSlot, out slot) && slot.machineModel != null)
+            Answer();
+        else
+            base.Execute();
+    }
+
+    protected override Message SetupMessage()
+    {
+        Message mex = Message.Create(WebServices.LoadMachine);
+        mex.Add(_garageSlot);
+        return mex;
+    }
+
+    protected override void ParseData(Message mex)
+    {
+        byte[] robot = mex.GetByteArray(0);
+        // The flag must be set before the bytes are decoded.
+        InternalSettings.UseCompressedMachineFormat = mex.GetBoolean(1);
+
+        MachineModel model = RobotFormatUtility.BuildMachineModel(robot);
+
+        if (!CacheDTO.garageSlots.ContainsKey(_garageSlot))
+            CacheDTO.garageSlots.Add(_garageSlot, new GarageSlotData());
+        CacheDTO.garageSlots[_garageSlot].machineModel = model;
+
+        _onSuccessCallback = Answer;
+    }
+
+    /// <summary>
+    /// Hands out a copy so callers cannot change the cached model.
+    /// </summary>
+    void Answer()
+    {
+        var answer = _answer as IServiceAnswer<LoadMachineResult>;
+        if (answer != null && answer.succeed != null)
+        {
+            LoadMachineResult result = new LoadMachineResult();
+            result.garageSlot = _garageSlot;
+            result.model = new MachineModel(CacheDTO.garageSlots[_garageSlot].machineModel);
+            answer.succeed(result);
+        }
+    }
+}

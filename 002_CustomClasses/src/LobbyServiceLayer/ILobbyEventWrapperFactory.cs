@@ -1,0 +1,9 @@
+using Svelto.ServiceLayer;
+
+namespace LobbyServiceLayer
+{
+    interface ILobbyEventWrapperFactory
+    {
+        IServiceEventWrapper Create();
+    }
+}

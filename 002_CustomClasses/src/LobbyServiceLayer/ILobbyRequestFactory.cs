@@ -1,0 +1,8 @@
+using Svelto.ServiceLayer;
+
+namespace LobbyServiceLayer
+{
+    interface ILobbyRequestFactory : IServiceRequestFactory
+    {
+    }
+}

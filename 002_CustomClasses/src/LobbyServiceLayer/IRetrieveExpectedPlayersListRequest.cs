@@ -1,0 +1,9 @@
+using Svelto.DataStructures;
+using Svelto.ServiceLayer;
+
+namespace LobbyServiceLayer
+{
+    interface IRetrieveExpectedPlayersListRequest : IServiceRequest, IAnswerOnComplete<ReadOnlyDictionary<string, PlayerDataDependency>>
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using Svelto.ServiceLayer;
+
+namespace LobbyServiceLayer
+{
+    interface IRetrieveFusionTowerModelRequest : IServiceRequest, IAnswerOnComplete<byte[]>
+    {
+    }
+}

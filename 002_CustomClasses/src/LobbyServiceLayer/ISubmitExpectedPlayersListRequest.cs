@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+using Svelto.ServiceLayer;
+
+namespace LobbyServiceLayer
+{
+    interface ISubmitExpectedPlayersListRequest : IServiceRequest, IServiceRequest<Dictionary<string, PlayerDataDependency>>
+    {
+    }
+}

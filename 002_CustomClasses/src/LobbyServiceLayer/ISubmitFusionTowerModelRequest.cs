@@ -1,0 +1,8 @@
+using Svelto.ServiceLayer;
+
+namespace LobbyServiceLayer
+{
+    interface ISubmitFusionTowerModelRequest : IServiceRequest, IServiceRequest<byte[]>, IAnswerOnComplete
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using Svelto.ServiceLayer;
+
+namespace LobbyServiceLayer
+{
+    interface ISubmitGameTierRequest : IServiceRequest, IServiceRequest<uint>, IAnswerOnComplete
+    {
+    }
+}

@@ -1,0 +1,5 @@
+public enum PaymentMethodCode
+{
+    SUPERREWARDS,
+    PAYPAL
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+internal static class QuitManager
+{
+    public static void Quit()
+    {
+        Application.Quit();
+    }
+}

@@ -1,0 +1,8 @@
+using Svelto.ServiceLayer;
+
+namespace Services.Local
+{
+    interface IGetGameStartAudioRequest : IServiceRequest, IAnswerOnComplete<string>
+    {
+    }
+}

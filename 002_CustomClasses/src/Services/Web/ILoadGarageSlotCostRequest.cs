@@ -1,0 +1,8 @@
+using Svelto.ServiceLayer;
+
+namespace Services.Web
+{
+    internal interface ILoadGarageSlotCostRequest : IServiceRequest, IAnswerOnComplete<GarageSlotCostAnswer>
+    {
+    }
+}

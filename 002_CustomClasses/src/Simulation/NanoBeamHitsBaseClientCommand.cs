@@ -1,0 +1,10 @@
+namespace Simulation
+{
+    internal sealed class NanoBeamHitsBaseClientCommand : NanoBeamHitsClientCommand
+    {
+        protected override TargetType targetType
+        {
+            get { return TargetType.TeamBase; }
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Simulation
+{
+    internal sealed class NanoBeamHitsTowerClientCommand : NanoBeamHitsClientCommand
+    {
+        protected override TargetType targetType
+        {
+            get { return TargetType.FusionTower; }
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Simulation
+{
+    /// <summary>
+    /// Weapon levels with a meaning of their own.
+    /// </summary>
+    internal enum WeaponTier
+    {
+        Mega = 11
+    }
+}

@@ -1,0 +1,8 @@
+using Svelto.ServiceLayer;
+
+namespace SocialServiceLayer
+{
+    interface ISocialRequestFactory : IServiceRequestFactory
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace SocialServiceLayer
+{
+    enum SocialEventCode : byte
+    {
+        PlatoonTierChanged
+    }
+}

@@ -1,0 +1,7 @@
+namespace Svelto.Command
+{
+	public interface ICommand
+	{
+		void Execute();
+	}
+}

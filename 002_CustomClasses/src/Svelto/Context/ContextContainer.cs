@@ -1,0 +1,196 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using CustomClasses.SveltoExt;
+using Svelto.IoC;
+
+namespace Svelto.Context
+{
+	/// <summary>
+	/// The scene container. A single binding gets its type through the hooks, which may swap it or
+	/// drop it (the contract then resolves to null). Objects it injects that wait for the
+	/// framework are told when it starts and stops, unless they are in processed: the root tells
+	/// those itself.
+	/// </summary>
+	public class ContextContainer : IContainer
+	{
+		readonly List<object> _processed;
+		readonly IContainerHooks _hooks;
+		readonly Dictionary<Type, Binding> _bindings = new Dictionary<Type, Binding>();
+		readonly List<object> _waitingForFramework = new List<object>();
+		bool _frameworkInitialized;
+
+		static readonly Dictionary<Type, List<KeyValuePair<MemberInfo, InjectAttribute>>> _injectedMembers =
+			new Dictionary<Type, List<KeyValuePair<MemberInfo, InjectAttribute>>>();
+
+		public ContextContainer(List<object> processed, IContainerHooks hooks)
+		{
+			_processed = processed;
+			_hooks = hooks;
+
+			Bind<IContainer>().AsInstance(this);
+		}
+
+		public IBinder<TContract> Bind<TContract>()
+		{
+			return new Binder<TContract>(this);
+		}
+
+		public void BindSelf<TContract>() where TContract : new()
+		{
+			Bind<TContract>().AsSingle<TContract>();
+		}
+
+		public TContract Build<TContract>()
+		{
+			return (TContract)Resolve(typeof(TContract), false);
+		}
+
+		public TContract Inject<TContract>(TContract instance)
+		{
+			foreach (var member in InjectedMembers(instance.GetType()))
+			{
+				var field = member.Key as FieldInfo;
+				var contract = field != null ? field.FieldType : ((PropertyInfo)member.Key).PropertyType;
+				var dependency = Resolve(contract, member.Value.optional);
+
+				if (dependency == null && member.Value.optional)
+					continue;
+
+				if (field != null)
+					field.SetValue(instance, dependency);
+				else
+					((PropertyInfo)member.Key).SetValue(instance, dependency);
+			}
+
+			if (instance is IInitialize)
+				(instance as IInitialize).OnDependenciesInjected();
+
+			if ((instance is IWaitForFrameworkInitialization || instance is IWaitForFrameworkDestruction) &&
+				_waitingForFramework.Contains(instance) == false)
+			{
+				_waitingForFramework.Add(instance);
+
+				// Injected after the start: it is told at once, as the start has already passed.
+				if (_frameworkInitialized && instance is IWaitForFrameworkInitialization && _processed.Contains(instance) == false)
+					(instance as IWaitForFrameworkInitialization).OnFrameworkInitialized();
+			}
+
+			return instance;
+		}
+
+		public void NotifyFrameworkInitialized()
+		{
+			_frameworkInitialized = true;
+
+			foreach (var obj in _waitingForFramework.ToArray())
+				if (obj is IWaitForFrameworkInitialization && _processed.Contains(obj) == false)
+					(obj as IWaitForFrameworkInitialization).OnFrameworkInitialized();
+		}
+
+		public void NotifyFrameworkDeinitialized()
+		{
+			foreach (var obj in _waitingForFramework.ToArray())
+				if (obj is IWaitForFrameworkDestruction && _processed.Contains(obj) == false)
+					(obj as IWaitForFrameworkDestruction).OnFrameworkDestroyed();
+		}
+
+		object Resolve(Type contract, bool optional)
+		{
+			Binding binding;
+
+			if (_bindings.TryGetValue(contract, out binding))
+			{
+				if (binding.provider != null && binding.provider.single == false)
+					return Inject(binding.provider.Create(contract));
+
+				if (binding.resolved == false)
+				{
+					// Marked and stored before the injection, so two singles that need each other
+					// both resolve.
+					binding.resolved = true;
+					if (binding.provider != null)
+						binding.instance = binding.provider.Create(contract);
+					if (binding.instance != null)
+						Inject(binding.instance);
+				}
+
+				return binding.instance;
+			}
+
+			// Engine objects are never made with new: like interfaces, they must be bound.
+			if (contract.IsInterface || contract.IsAbstract || typeof(UnityEngine.Object).IsAssignableFrom(contract))
+			{
+				if (optional)
+					return null;
+
+				throw new InvalidOperationException("Svelto.IoC: no binding for " + contract);
+			}
+
+			return Inject(Activator.CreateInstance(contract, true));
+		}
+
+		static List<KeyValuePair<MemberInfo, InjectAttribute>> InjectedMembers(Type type)
+		{
+			List<KeyValuePair<MemberInfo, InjectAttribute>> members;
+
+			if (_injectedMembers.TryGetValue(type, out members))
+				return members;
+
+			members = new List<KeyValuePair<MemberInfo, InjectAttribute>>();
+
+			const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+			for (var t = type; t != null; t = t.BaseType)
+			{
+				foreach (var field in t.GetFields(flags))
+					AddIfInjected(field, members);
+				foreach (var property in t.GetProperties(flags))
+					AddIfInjected(property, members);
+			}
+
+			_injectedMembers[type] = members;
+
+			return members;
+		}
+
+		static void AddIfInjected(MemberInfo member, List<KeyValuePair<MemberInfo, InjectAttribute>> members)
+		{
+			var attribute = member.GetCustomAttribute<InjectAttribute>();
+
+			if (attribute != null)
+				members.Add(new KeyValuePair<MemberInfo, InjectAttribute>(member, attribute));
+		}
+
+		class Binding
+		{
+			public IProvider provider;
+			public object instance;
+			public bool resolved;
+		}
+
+		class Binder<TContract> : IBinder<TContract>
+		{
+			readonly ContextContainer _container;
+
+			public Binder(ContextContainer container)
+			{
+				_container = container;
+			}
+
+			public void AsSingle<TImpl>() where TImpl : TContract, new()
+			{
+				var provider = new HookedProvider<TImpl>(typeof(TContract), _container._hooks);
+				bool isNull;
+
+				provider.SetupTypeToCreate(out isNull);
+
+				_container._bindings[typeof(TContract)] = new Binding { provider = isNull ? null : provider };
+			}
+
+			public void AsInstance<TImpl>(TImpl instance) where TImpl : TContract
+			{
+				_container._bindings[typeof(TContract)] = new Binding { instance = instance };
+			}
+		}
+	}
+}

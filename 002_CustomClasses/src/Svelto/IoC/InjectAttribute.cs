@@ -1,0 +1,29 @@
+using System;
+
+namespace Svelto.IoC
+{
+	/// <summary>
+	/// Marks a field or property the container fills. An optional one the container cannot
+	/// resolve is left as it is instead of failing the injection.
+	/// </summary>
+	[AttributeUsage(AttributeTargets.Field | AttributeTargets.Property)]
+	public class InjectAttribute : Attribute
+	{
+		public bool optional;
+
+		public bool Optional { get { return optional; } set { optional = value; } }
+
+		public bool isStrict { get; private set; }
+
+		public bool runOnHeavyThread { get; private set; }
+
+		public bool UserRegistrationForInjection { get; set; }
+
+		public InjectAttribute(bool optional = false, bool isStrict = false, bool runOnHeavyThread = false)
+		{
+			this.optional = optional;
+			this.isStrict = isStrict;
+			this.runOnHeavyThread = runOnHeavyThread;
+		}
+	}
+}

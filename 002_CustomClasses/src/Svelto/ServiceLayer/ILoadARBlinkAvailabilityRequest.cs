@@ -1,0 +1,8 @@
+using Svelto.Tasks;
+
+namespace Svelto.ServiceLayer
+{
+    internal interface ILoadARBlinkAvailabilityRequest : IServiceRequest, IAnswerOnComplete<BlinkData>, IAbstractTask
+    {
+    }
+}

@@ -1,0 +1,15 @@
+namespace Utility
+{
+	/// <summary>
+	/// The kind of line Console hands to its LogCallback.
+	/// </summary>
+	public enum ConsoleLogType
+	{
+		Log,
+		Warning,
+		System,
+		Error,
+		Exception,
+		Stack
+	}
+}

@@ -1,0 +1,10 @@
+/// <summary>
+/// Ids shared with the lobby: a platoon id of PlayerId.Unspecified means no platoon.
+/// </summary>
+internal static class igcl
+{
+	internal enum PlayerId
+	{
+		Unspecified = LobbyClientUnity.NO_PLATOON_ID,
+	}
+}

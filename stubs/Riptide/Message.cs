@@ -1,0 +1,75 @@
+// Stand-in for Riptide's Message: a send mode, a message id and a byte payload written and read in order.
+using System;
+using System.Collections.Generic;
+
+namespace Riptide
+{
+	public enum MessageSendMode : byte
+	{
+		Unreliable,
+		Reliable,
+		unreliable = Unreliable,
+		reliable = Reliable
+	}
+
+	public class Message
+	{
+		public static int MaxPayloadSize = 1225;
+
+		readonly List<byte> _bytes = new List<byte>();
+		int _readPos;
+
+		public MessageSendMode SendMode { get; private set; }
+		public ushort Id { get; private set; }
+
+		public static Message Create(MessageSendMode sendMode, ushort id)
+		{
+			return new Message { SendMode = sendMode, Id = id };
+		}
+
+		public Message AddUShort(ushort value)
+		{
+			_bytes.AddRange(BitConverter.GetBytes(value));
+			return this;
+		}
+
+		public Message AddBytes(byte[] array, bool includeLength = true)
+		{
+			if (includeLength)
+				_bytes.AddRange(BitConverter.GetBytes(array.Length));
+			_bytes.AddRange(array);
+			return this;
+		}
+
+		public ushort GetUShort()
+		{
+			ushort value = BitConverter.ToUInt16(Read(sizeof(ushort)), 0);
+			return value;
+		}
+
+		public byte[] GetBytes()
+		{
+			int length = BitConverter.ToInt32(Read(sizeof(int)), 0);
+			return Read(length);
+		}
+
+		byte[] Read(int count)
+		{
+			byte[] result = _bytes.GetRange(_readPos, count).ToArray();
+			_readPos += count;
+			return result;
+		}
+	}
+
+	public class MessageReceivedEventArgs : EventArgs
+	{
+		public Message Message { get; private set; }
+		public ushort MessageId { get; private set; }
+
+		public MessageReceivedEventArgs(Message message, ushort messageId)
+		{
+			Message = message;
+			MessageId = messageId;
+		}
+	}
+}

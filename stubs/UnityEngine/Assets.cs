@@ -1,0 +1,75 @@
+// Stands in for the Unity engine API: asset bundles, resources and web requests (bundles hold no assets; only file:// addresses are reached).
+using System;
+using System.Collections;
+using System.IO;
+
+namespace UnityEngine
+{
+	public class AsyncOperation : YieldInstruction
+	{
+		public bool isDone => true;
+	}
+
+	public class AssetBundleCreateRequest : AsyncOperation
+	{
+		public AssetBundle assetBundle { get; internal set; }
+	}
+
+	public class AssetBundle : Object
+	{
+		public static AssetBundle CreateFromFile(string path) => File.Exists(path) ? new AssetBundle { name = Path.GetFileName(path) } : null;
+		public static AssetBundleCreateRequest CreateFromMemory(byte[] binary) => new AssetBundleCreateRequest { assetBundle = new AssetBundle() };
+
+		public Object Load(string name) => null;
+		public Object Load(string name, Type type) => null;
+		public Object[] LoadAll(Type type) => new Object[0];
+		public void Unload(bool unloadAllLoadedObjects) { }
+	}
+
+	public static class Resources
+	{
+		public static Object Load(string path) => null;
+	}
+
+	// Finishes at once: a file:// address is read from disk, any other gets an error.
+	public class WWW : IDisposable, IEnumerator
+	{
+		public WWW(string url)
+		{
+			this.url = url;
+			try
+			{
+				Uri uri = new Uri(url);
+				if (uri.IsFile)
+					bytes = File.ReadAllBytes(uri.LocalPath);
+				else
+					error = "Cannot resolve destination host";
+			}
+			catch (Exception e)
+			{
+				error = e.Message;
+			}
+		}
+
+		public string url { get; }
+		public string error { get; }
+		public byte[] bytes { get; } = new byte[0];
+		public string text => System.Text.Encoding.UTF8.GetString(bytes);
+
+		public Texture2D texture
+		{
+			get
+			{
+				Texture2D tex = new Texture2D(2, 2);
+				tex.LoadImage(bytes);
+				return tex;
+			}
+		}
+
+		public void Dispose() { }
+
+		object IEnumerator.Current => null;
+		bool IEnumerator.MoveNext() => false;
+		void IEnumerator.Reset() { }
+	}
+}

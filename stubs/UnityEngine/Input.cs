@@ -1,0 +1,70 @@
+// Stands in for the Unity engine API: input devices, the screen and the machine (no device is read: nothing is pressed).
+using System;
+
+namespace UnityEngine
+{
+	public enum KeyCode
+	{
+		Escape = 27,
+		Plus = 43,
+		Minus = 45,
+		Alpha1 = 49, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
+		Equals = 61,
+		P = 112,
+		KeypadMinus = 269,
+		KeypadPlus = 270,
+		RightShift = 303,
+		LeftShift = 304,
+		LeftControl = 306,
+		RightAlt = 307,
+		LeftAlt = 308
+	}
+
+	public static class Input
+	{
+		public static Vector3 mousePosition => Vector3.zero;
+		public static Vector2 mouseScrollDelta => Vector2.zero;
+		public static bool anyKeyDown => false;
+
+		public static bool GetKey(KeyCode key) => false;
+		public static bool GetKeyDown(KeyCode key) => false;
+		public static bool GetMouseButton(int button) => false;
+		public static bool GetMouseButtonDown(int button) => false;
+		public static bool GetMouseButtonUp(int button) => false;
+		public static bool GetButton(string buttonName) => false;
+		public static bool GetButtonDown(string buttonName) => false;
+		public static bool GetButtonUp(string buttonName) => false;
+		public static float GetAxis(string axisName) => 0f;
+	}
+
+	public struct Resolution
+	{
+		public int width { get; set; }
+		public int height { get; set; }
+		public int refreshRate { get; set; }
+	}
+
+	public static class Screen
+	{
+		public static int width { get; private set; } = 1280;
+		public static int height { get; private set; } = 720;
+		public static bool fullScreen { get; set; }
+		public static bool lockCursor { get; set; }
+		public static Resolution currentResolution => new Resolution { width = width, height = height, refreshRate = 60 };
+		public static Resolution[] resolutions => new[] { currentResolution };
+
+		public static void SetResolution(int width, int height, bool fullscreen)
+		{
+			Screen.width = width;
+			Screen.height = height;
+			fullScreen = fullscreen;
+		}
+	}
+
+	public static class SystemInfo
+	{
+		public static int systemMemorySize => (int)(GC.GetGCMemoryInfo().TotalAvailableMemoryBytes / (1024 * 1024));
+		public static string processorType => Environment.GetEnvironmentVariable("PROCESSOR_IDENTIFIER") ?? System.Runtime.InteropServices.RuntimeInformation.ProcessArchitecture.ToString();
+		public static string operatingSystem => System.Runtime.InteropServices.RuntimeInformation.OSDescription;
+	}
+}
