@@ -6,7 +6,6 @@ using CustomClasses.Simulation;
 using Fabric;
 using Framework.Tick;
 using Simulation;
-using Simulation.BattleSimulator;
 using Svelto.DataStructures;
 using Svelto.IoC;
 using UnityEngine;

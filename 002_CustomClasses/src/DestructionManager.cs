@@ -9,7 +9,6 @@ using Svelto.Command;
 using Svelto.Context;
 using Svelto.DataStructures;
 using Svelto.IoC;
-using Simulation.Physics;
 
 internal sealed class DestructionManager : IWaitForFrameworkDestruction,
 	                                        IWaitForFrameworkInitialization,

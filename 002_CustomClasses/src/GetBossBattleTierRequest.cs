@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using PlayerIOClient;
 using Services.Web;
 using Svelto.ServiceLayer;
-using Mothership;
 
 /// <summary>
 /// Sends the player count then the names; the reply is the boss battle tier.

@@ -1,3 +1,4 @@
+using Mothership;
 using Svelto.ServiceLayer;
 
 internal interface ILeaderboardGetFriendScoresRequest : IServiceRequest, IServiceRequest<LeaderboardGetFriendScoresDependency>, IAnswerOnComplete<LeaderboardFriendScoresServiceAnswer>

@@ -1,3 +1,4 @@
+using Mothership;
 using Svelto.ServiceLayer;
 
 internal interface ILeaderboardPlayerIndexRequest : IServiceRequest, IServiceRequest<uint>, IAnswerOnComplete<LeaderboardPlayerIndexServiceAnswer>

@@ -1,5 +1,4 @@
 using CustomClasses;
-using Mothership;
 using PlayerIOClient;
 using Services.Web;
 using Services.Web.Internal;

@@ -1,5 +1,4 @@
 using Services.Local;
-using Simulation;
 using Svelto.ServiceLayer;
 using UnityEngine;
 

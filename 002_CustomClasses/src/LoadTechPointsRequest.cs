@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Mothership;
 using PlayerIOClient;
 using Services.Web;
 using Services.Web.Internal;

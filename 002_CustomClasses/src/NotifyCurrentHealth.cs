@@ -1,7 +1,6 @@
 using PlayerIOClient;
 using Services.Web;
 using Svelto.ServiceLayer;
-using Simulation;
 
 sealed class NotifyCurrentHealth : BaseService, INotifyCurrentHealth
 {

@@ -1,5 +1,4 @@
 using Simulation;
-using Simulation.Brains.Modifiers;
 using Svelto.Command;
 using Svelto.IoC;
 using UnityEngine;

@@ -1,6 +1,5 @@
 using CustomClasses;
 using Mothership;
-using Mothership.NetworkedEvents;
 using Services.Local;
 
 /// <summary>

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Mothership.NetworkedEvents;
 using System.IO;
 using CustomClasses.ReadWrite;
 

@@ -1,4 +1,3 @@
-using Mothership.NetworkedEvents;
 using CustomClasses.ReadWrite;
 
 internal sealed class RespawnTimeDependency : NetworkEvents.NetworkDependency

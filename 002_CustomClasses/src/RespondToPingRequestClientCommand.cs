@@ -1,4 +1,3 @@
-using Mothership.NetworkedEvents;
 using Riptide;
 using Svelto.Command;
 using Svelto.IoC;

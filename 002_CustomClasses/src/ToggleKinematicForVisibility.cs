@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using Simulation;
-using Simulation.BlockLua;
 using Services.Web.Internal;
 using System.Collections;
 using Utility;

@@ -1,6 +1,5 @@
 using CustomClasses;
 using Framework.ES;
-using Simulation.MortarFire;
 using Svelto.IoC;
 using UnityEngine;
 

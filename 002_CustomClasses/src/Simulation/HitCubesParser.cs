@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using CustomClasses.Simulation;
-using Simulation.DestroyAbility;
 using Svelto.IoC;
 using Utility;
 using UnityEngine;

@@ -123,7 +123,7 @@ namespace Framework.ES
 			throw new InvalidOperationException("RemoveEngine is not supported");
 		}
 
-		protected void AddComponent(IComponent component)
+		public virtual void AddComponent(IComponent component)
 		{
 			IWaitForFrameworkInitialization initializable = component as IWaitForFrameworkInitialization;
 			IWaitForFrameworkDestruction destructible = component as IWaitForFrameworkDestruction;
@@ -147,7 +147,7 @@ namespace Framework.ES
 			}
 		}
 
-		protected void RemoveComponent(IComponent component)
+		public virtual void RemoveComponent(IComponent component)
 		{
 			// During shutdown, engines are not told about removals.
 			if (FrameworkInfo.isClosing)

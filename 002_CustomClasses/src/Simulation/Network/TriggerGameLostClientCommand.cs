@@ -4,7 +4,6 @@ namespace Simulation.Network
 
     using Fabric;
 
-    using UI.HUD;
 
     using UnityEngine;
 
