@@ -13,4 +13,6 @@ internal enum ChatColour : int
     SpecialUserBlue = 7,
     Neutral = 8,
     Alert = 9,
+    Friend = MyTeam,
+    Enemy = OpponentTeam,
 }

@@ -42,7 +42,7 @@ static class ClientConfigData
     {
         Exception error = null;
 
-        // Only the first call parses; later calls finish without invoking OnComplete.
+        // Only the first call parses; later calls report the cached result.
         if (_cachedResults == null)
         {
             yield return WaitCache.GetWait(.05f);
@@ -59,6 +59,10 @@ static class ClientConfigData
             {
                 error = e;
             }
+        }
+        else
+        {
+            OnComplete(true);
         }
 
         if (error != null)

@@ -42,7 +42,7 @@ internal static class GameUtility
 	/// <summary>
 	/// Removes an item in constant time by moving the last item into its place; the order is lost.
 	/// </summary>
-	public static void UnorderredListRemoveAt<T>(List<T> list, int index)
+	public static void UnorderredListRemoveAt<T>(this List<T> list, int index)
 	{
 		int last = list.Count - 1;
 		list[index] = list[last];

@@ -57,4 +57,5 @@ public enum HintType : int
     CameraCube_AllowShowTip = 49,
     CameraCube_DisallowShowTip = 50,
     CameraCube_ModeSwitched = 51,
+    None = 52,
 }

@@ -897,6 +897,8 @@ internal sealed class LobbyClientEditModeUnity : IWaitForFrameworkDestruction, I
 		Normal,
 		Boss,
 		Megabot,
-		MegaBoss
+		MegaBoss,
+		Mega = Megabot,
+		Hyper = 4
 	}
 }

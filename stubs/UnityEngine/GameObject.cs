@@ -108,6 +108,8 @@ namespace UnityEngine
 			}
 			return null;
 		}
+
+		public static GameObject[] FindGameObjectsWithTag(string tag) => EngineLoop.gameObjects.FindAll(go => go.activeInHierarchy && go.tag == tag).ToArray();
 	}
 
 	public enum SendMessageOptions

@@ -5,6 +5,7 @@ namespace UnityEngine
 {
 	public enum KeyCode
 	{
+		Return = 13,
 		Escape = 27,
 		Plus = 43,
 		Minus = 45,

@@ -41,6 +41,7 @@ namespace CustomClasses
     {
         OutputLog = 0,
         Svelto = 1,
+        All = 2,
     }
 
     internal enum DominationState
@@ -144,6 +145,8 @@ namespace CustomClasses
         Respawn_Anim = 2,
         Respawn_Anim_TeleportOut_Sound = 3,
         Respawn_Anim_TeleportOut_LocalSound = 4,
+        NoAnim = No_Anim_Instant,
+        none = No_Anim_Instant,
     }
 
     /// <summary>

@@ -15,6 +15,11 @@ namespace Simulation
     {
         public event Action<int, InstantiatedCube, ShieldDamageDependency> BeforeApplyDamageToPlayer = delegate { };
 
+        /// <summary>
+        /// Cube type ids whose damage taken is lowered by the owner's overclock level.
+        /// </summary>
+        internal static readonly HashSet<uint> OverlockableDamageResistantCubes = new HashSet<uint>();
+
         static readonly int[,] NEIGHBOURS = { { 1, 0, 0 }, { -1, 0, 0 }, { 0, 1, 0 }, { 0, -1, 0 }, { 0, 0, 1 }, { 0, 0, -1 } };
 
         readonly List<InstantiatedCube> _neighbours = new List<InstantiatedCube>(6);

@@ -17,8 +17,8 @@ namespace Simulation
         internal sealed class HealthState
         {
             public IMachineMap machineMap;
-            public float currentHealth;
-            public float currentMaxHealth;
+            public int currentHealth;
+            public int currentMaxHealth;
         }
 
         public event Action<int, int> OnPlayerHealthInit = delegate { };
@@ -62,9 +62,9 @@ namespace Simulation
         public float GetCurrentHealthPercent(int playerId)
         {
             HealthState state;
-            if (!_states.TryGetValue(GetActiveKey(playerId), out state) || state.currentMaxHealth <= 0f)
+            if (!_states.TryGetValue(GetActiveKey(playerId), out state) || state.currentMaxHealth <= 0)
                 return 0f;
-            return state.currentHealth / state.currentMaxHealth;
+            return (float)state.currentHealth / state.currentMaxHealth;
         }
 
         void HandleOnSpawnedIn(SpawnInParamaters data)
@@ -76,7 +76,7 @@ namespace Simulation
             state.currentHealth = ComputeHealth(state.machineMap);
             _states[LookupKey.GetCombinedKeyPlayer(data.playerId, data.machineId)] = state;
 
-            OnPlayerHealthInit(data.playerId, (int)state.currentHealth);
+            OnPlayerHealthInit(data.playerId, state.currentHealth);
         }
 
         void HandleOnRespawnedIn(SpawnInParamaters data)
@@ -109,8 +109,8 @@ namespace Simulation
 
         void UpdateHealth(int shooterId, int playerId, HealthState state, TargetType shooterTargetType)
         {
-            float health = ComputeHealth(state.machineMap);
-            int delta = (int)(health - state.currentHealth);
+            int health = ComputeHealth(state.machineMap);
+            int delta = health - state.currentHealth;
             state.currentHealth = health;
             if (delta != 0)
                 OnPlayerHealthChanged(shooterId, playerId, delta, shooterTargetType);
@@ -121,9 +121,9 @@ namespace Simulation
             return LookupKey.GetCombinedKeyPlayer(playerId, machinesContainer.GetActiveMachineId(TargetType.Player, playerId));
         }
 
-        static float ComputeHealth(IMachineMap machineMap)
+        static int ComputeHealth(IMachineMap machineMap)
         {
-            float health = 0f;
+            int health = 0;
             foreach (InstantiatedCube cube in machineMap.GetRemainingCubes())
                 health += cube.health;
             return health;

@@ -72,7 +72,7 @@ namespace Simulation
 
         public void DoSpawnProtection(SpawnPointDependency spawnPoint)
         {
-            spawnProtectionManager.StartProtection(spawnPoint.owner, spawnPoint.protectionTime);
+            spawnProtectionManager.StartProtection(spawnPoint.owner, spawnPoint.spawnProtectionTime);
         }
 
         public void CurePlayerCubes(int playerId)
@@ -84,7 +84,7 @@ namespace Simulation
         /// Every cube of the robot gets its full health back and is shown again. showBoard also
         /// shows the robot itself; reportCured tells the healing listeners which cubes came back.
         /// </summary>
-        public void CurePlayerCubes(int playerId, int machineId, bool showBoard, bool reportCured, Action onCured)
+        public void CurePlayerCubes(int playerId, int machineId, bool showBoard = true, bool reportCured = true, Action onCured = null)
         {
             int combinedKey = LookupKey.GetCombinedKeyPlayer(playerId, machineId);
             IMachineMap machineMap = machineManager.GetMachineMapLookupKey(combinedKey);

@@ -38,16 +38,16 @@ namespace Simulation
                         wrappers.RemoveAt(i);
                         continue;
                     }
-                    wrapper.horizontalAxis = input.latestState.horizontalAxis;
-                    wrapper.forwardAxis = input.latestState.forwardAxis;
-                    wrapper.moveUpwards = input.latestState.moveUpwards;
-                    wrapper.moveDown = input.latestState.moveDown;
-                    wrapper.mouseX = input.latestState.mouseX;
-                    wrapper.mouseY = input.latestState.mouseY;
-                    wrapper.fire1 = input.latestState.fire1;
-                    wrapper.fire2 = input.latestState.fire2;
-                    wrapper.toggleLight = input.latestState.toggleLight;
-                    // A pulse is kept until the robot reads and clears it.
+                    InputCharacterData state = input.latestState;
+                    wrapper.horizontalAxis = state[CharacterInputAxis.HORIZONTAL];
+                    wrapper.forwardAxis = state[CharacterInputAxis.VERTICAL];
+                    wrapper.moveUpwards = state[CharacterInputAxis.JUMP] > 0f;
+                    wrapper.moveDown = state[CharacterInputAxis.CROUCH] > 0f;
+                    wrapper.mouseX = state[CharacterInputAxis.MOUSE_X];
+                    wrapper.mouseY = state[CharacterInputAxis.MOUSE_Y];
+                    wrapper.fire1 = state[CharacterInputAxis.FIRE_1];
+                    wrapper.fire2 = state[CharacterInputAxis.FIRE_2];
+                    wrapper.toggleLight = state[CharacterInputAxis.TOGGLE_LIGHT] > 0f;
                     wrapper.pulseAR |= input.updateState.pulseAR;
                 }
             }

@@ -170,7 +170,7 @@ namespace Simulation
             //it's not something that should be done here, there are respawn commands that deal with this and set the cube build progress accordingly
             //the defensive towers for example doesn't do partial respawn
             int towerId = _dependencyCopy.towerId;
-            int combinedKey = LookupKey.GetCombinedKey(TargetType.FusionTower, towerId);
+            int combinedKey = LookupKey.GetCombinedKey(TargetType.FusionTower, towerId, 0);
             // Prepares healing for this tower before the mesh update and the cube respawn passes.
             healingManager.PrepareForRespawn(combinedKey);
 

@@ -25,5 +25,13 @@ namespace Simulation
             spectatedPlayerId = playerId;
             spectateTargetChanged(playerId);
         }
+
+        /// <summary>
+        /// A spectate target stands for the id of the player it follows.
+        /// </summary>
+        public static implicit operator int(SpectateTarget target)
+        {
+            return target.spectatedPlayerId;
+        }
     }
 }

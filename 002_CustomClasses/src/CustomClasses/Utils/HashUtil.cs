@@ -50,9 +50,9 @@ namespace CustomClasses.Utils
             switch (hashType)
             {
                 case HashType.MD5:
-                    using (SHA256 sha256 = SHA256.Create())
+                    using (MD5 md5 = MD5.Create())
                     {
-                        result = sha256.ComputeHash(data);
+                        result = md5.ComputeHash(data);
                     }
                     break;
 

@@ -1,0 +1,34 @@
+using System;
+using System.Collections.Generic;
+using SocialServiceLayer;
+using Svelto.IoC;
+using Svelto.ServiceLayer;
+
+namespace Mothership
+{
+    /// <summary>
+    /// Loads the friends leaderboard of a tier: the accepted friends from the social server, then
+    /// their scores and the local player's from the web service.
+    /// </summary>
+    internal sealed class LeaderboardData
+    {
+        [Inject(true)] internal IServiceRequestFactory serviceFactory { private get; set; }
+        [Inject(true)] internal ISocialRequestFactory socialRequestFactory { private get; set; }
+
+        public void LoadFriendsLeaderboard(uint tier, Action<LeaderboardFriendScoresServiceAnswer, string[]> onLoaded)
+        {
+            socialRequestFactory.Create<IGetFriendListRequest>().SetAnswer(new ServiceAnswer<IList<Friend>>(friendList =>
+            {
+                List<string> friends = new List<string>();
+                foreach (Friend friend in friendList)
+                    if (friend.InviteStatus == FriendInviteStatus.Accepted)
+                        friends.Add(friend.Name);
+
+                string[] friendNames = friends.ToArray();
+                serviceFactory.Create<ILeaderboardGetFriendScoresRequest, LeaderboardGetFriendScoresDependency>(new LeaderboardGetFriendScoresDependency(tier, friendNames))
+                    .SetAnswer(new ServiceAnswer<LeaderboardFriendScoresServiceAnswer>(answer => onLoaded(answer, friendNames), ErrorWindow.ShowStandardErrorWindow))
+                    .Execute();
+            }, ErrorWindow.ShowStandardErrorWindow)).Execute();
+        }
+    }
+}
