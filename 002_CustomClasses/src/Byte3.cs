@@ -43,7 +43,7 @@ public struct Byte3 : IEquatable<Byte3>
 		return GridKey(x, y, z);
 	}
 
-	public static explicit operator Byte3(Int3 value)
+	public static implicit operator Byte3(Int3 value)
 	{
 		return new Byte3(value);
 	}

@@ -23,6 +23,11 @@ public class GameObjectPool : IWaitForFrameworkDestruction
 		_name = name;
 	}
 
+	public GameObject Use(GameObject prefab)
+	{
+		return Use(prefab, null, null);
+	}
+
 	public GameObject Use(GameObject prefab, Action<Component> onReuse, Action<GameObject> onCreate)
 	{
 		return Use(prefab, onReuse, onCreate, () => (GameObject)UnityEngine.Object.Instantiate(prefab));

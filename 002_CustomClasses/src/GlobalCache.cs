@@ -3,19 +3,19 @@ using UnityEngine;
 
 /// <summary>
 /// Caches the component looked up on effect and projectile prefab instances, so repeated spawns
-/// skip GetComponent. Cleared when a scene ends.
+/// skip GetComponent; also usable as effect.GetEffect&lt;T&gt;(). Cleared when a scene ends.
 /// </summary>
 public static class GlobalCache
 {
 	static readonly Dictionary<GameObject, Component> _effects = new Dictionary<GameObject, Component>();
 	static readonly Dictionary<GameObject, Component> _projectiles = new Dictionary<GameObject, Component>();
 
-	public static T GetEffect<T>(GameObject effect) where T : Component
+	public static T GetEffect<T>(this GameObject effect) where T : Component
 	{
 		return Get<T>(_effects, effect);
 	}
 
-	public static T GetProjectile<T>(GameObject projectile) where T : Component
+	public static T GetProjectile<T>(this GameObject projectile) where T : Component
 	{
 		return Get<T>(_projectiles, projectile);
 	}

@@ -276,6 +276,7 @@ public enum WeaponCategory
     RailGun = 3,
     NanoBeam = 4,
     TeslaRam = 5,
+    None = NotAWeapon,
 }
 
 /// <summary>

@@ -81,6 +81,15 @@ internal sealed class MachineMap : IMachineMap
 	}
 
 	/// <summary>
+	/// A removed cube counts as part of the machine again (it was healed back or respawned).
+	/// </summary>
+	public void RestoreCube(InstantiatedCube cube)
+	{
+		if (_allCubes.Contains(cube))
+			_remainingCubes.Add(cube);
+	}
+
+	/// <summary>
 	/// Takes a cube out of the map entirely, with every cell it fills, given its main cell.
 	/// </summary>
 	public void RemoveCellFromMachineMap(Byte3 gridPos)

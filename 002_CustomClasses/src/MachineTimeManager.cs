@@ -1,7 +1,8 @@
 using System.Collections.Generic;
 
 /// <summary>
-/// The machine updater of each remote player's machines, by player id and machine id.
+/// The machine updater of each remote player's machines, by player id and machine id; passes
+/// the measured ping on to all of them.
 /// </summary>
 public sealed class MachineTimeManager
 {
@@ -21,5 +22,17 @@ public sealed class MachineTimeManager
 	public void UnregisterUpdater(int playerId)
 	{
 		_updaters.Remove(playerId);
+	}
+
+	/// <summary>
+	/// Round trip time in milliseconds.
+	/// </summary>
+	public void SetPing(float ping)
+	{
+		foreach (Dictionary<int, IMachineUpdater> updaters in _updaters.Values)
+		{
+			foreach (IMachineUpdater updater in updaters.Values)
+				updater.SetPing(ping);
+		}
 	}
 }

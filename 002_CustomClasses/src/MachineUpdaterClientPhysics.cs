@@ -70,6 +70,10 @@ internal sealed class MachineUpdaterClientPhysics : IMachineUpdater
             if (rbEntity.rigidBody == null)
                 continue;
 
+            // Frames built from a motion update hold the main body only.
+            if (ind >= frame.rbStates.Length || ind >= nextFrame.rbStates.Length)
+                break;
+
             Vector3 position = Vector3.Lerp(frame.rbStates[ind].position, nextFrame.rbStates[ind].position, blend);
             Quaternion rotation = Quaternion.Slerp(frame.rbStates[ind].rotation, nextFrame.rbStates[ind].rotation, blend);
 

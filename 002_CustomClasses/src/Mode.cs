@@ -6,5 +6,6 @@ public enum Mode
     Lock,
     Free,
     LockNoKeyInput,
-    undefined
+    undefined,
+    Locked = Lock
 }

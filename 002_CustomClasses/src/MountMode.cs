@@ -4,5 +4,6 @@
 public enum MountMode
 {
     MountVertical,
-    MountHorizontal
+    MountHorizontal,
+    Free
 }

@@ -14,7 +14,7 @@ internal sealed class PremiumMembership : IInitialize, ITickable
 	[Inject(true)]
 	internal IServiceRequestFactory serviceRequestFactory { private get; set; }
 
-	public event Action onSubscriptionActivated;
+	public event Action<TimeSpan> onSubscriptionActivated;
 	public event Action onSubscriptionExpired;
 
 	public bool hasSubscription { get; private set; }
@@ -78,7 +78,7 @@ internal sealed class PremiumMembership : IInitialize, ITickable
 		hasSubscription = timeLeft > TimeSpan.Zero;
 
 		if (hasSubscription && !wasActive && onSubscriptionActivated != null)
-			onSubscriptionActivated();
+			onSubscriptionActivated(timeLeft);
 		else if (!hasSubscription && wasActive && onSubscriptionExpired != null)
 			onSubscriptionExpired();
 	}

@@ -7,5 +7,6 @@ public enum ShortCutMode
     OnlyEsc,
     OnlyGUINoSwitching,
     AllShortCuts,
-    AnyKeyClear
+    AnyKeyClear,
+    Off
 }

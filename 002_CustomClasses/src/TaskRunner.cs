@@ -29,6 +29,11 @@ public class TaskRunner
 		runner.StartCoroutine(task);
 	}
 
+	public void Run(IEnumerable task)
+	{
+		Run(task.GetEnumerator());
+	}
+
 	/// <summary>
 	/// Same as Run.
 	/// </summary>
@@ -53,6 +58,11 @@ public class TaskRunner
 	public TaskRoutine CreateTask(IEnumerator task)
 	{
 		return new TaskRoutine(task);
+	}
+
+	public TaskRoutine CreateTask(IEnumerable task)
+	{
+		return new TaskRoutine(task.GetEnumerator());
 	}
 
 	internal MonoBehaviour runner

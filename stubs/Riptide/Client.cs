@@ -14,6 +14,8 @@ namespace Riptide
 	public class Client
 	{
 		public event EventHandler Connected;
+		public event EventHandler ConnectionFailed;
+		public event EventHandler Disconnected;
 		public event EventHandler<MessageReceivedEventArgs> MessageReceived;
 
 		public string Name { get; private set; }

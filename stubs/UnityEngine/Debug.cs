@@ -73,7 +73,7 @@ namespace UnityEngine
 		}
 
 		public static void OpenURL(string url) { }
-		public static void CaptureScreenshot(string filename) { }
+		public static void CaptureScreenshot(string filename, int superSize = 0) { }
 
 		public static void Quit()
 		{

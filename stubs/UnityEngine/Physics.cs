@@ -185,6 +185,8 @@ namespace UnityEngine
 
 		public static RaycastHit[] SphereCastAll(Vector3 origin, float radius, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = -5) => new RaycastHit[0];
 
+		public static void IgnoreCollision(Collider collider1, Collider collider2, bool ignore = true) { }
+
 		public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = -1) => new Collider[0];
 	}
 }

@@ -71,7 +71,7 @@ static class UnityPlayer
 		Component root = go.AddComponent(type);
 		for (Type t = type; t != typeof(MonoBehaviour); t = t.BaseType)
 			foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-				if ((f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsNotSerialized && !f.IsInitOnly && f.GetValue(root) == null)
+				if ((f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsDefined(typeof(NonSerializedAttribute)) && !f.IsInitOnly && f.GetValue(root) == null)
 					f.SetValue(root, Placeholder(f));
 		go.SetActive(true);
 		return root;
@@ -101,6 +101,9 @@ static class UnityPlayer
 		Type caller = new StackTrace().GetFrames().Select(f => f.GetMethod()?.DeclaringType)
 			.FirstOrDefault(t => t != null && t != typeof(UnityPlayer) && t != typeof(UnityEngine.Debug) && t != typeof(Application));
 		if (caller != null && caller.Assembly == typeof(Application).Assembly)
+		{
 			escaped++;
+			Console.Error.WriteLine("escaped a script: " + condition + "\n" + stackTrace);
+		}
 	}
 }

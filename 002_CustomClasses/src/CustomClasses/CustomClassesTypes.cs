@@ -200,6 +200,7 @@ namespace CustomClasses.Maps
         Closing = 1,
         Opening = 2,
         Open = 3,
+        NONE = -1,
     }
 
     /// <summary>

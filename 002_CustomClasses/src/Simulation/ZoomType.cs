@@ -8,6 +8,7 @@ namespace Simulation
         /// NoZoom is 0, so an unset ZoomType means not zoomed.
         /// </summary>
         NoZoom,
-        Zoomed
+        Zoomed,
+        Normal = NoZoom
     }
 }

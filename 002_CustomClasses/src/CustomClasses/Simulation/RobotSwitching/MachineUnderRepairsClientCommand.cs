@@ -32,7 +32,7 @@ namespace CustomClasses.Simulation.RobotSwitching
             // warning. A time equal to now still passes.
             if (_dependency.time < global::Simulation.NetworkTime.FloatTime)
             {
-                Utility.Console.LogWarning($"received machine repair data that was in the past. {_dependency.time} vs {global::Simulation.NetworkTime.FloatTime}");
+                Utility.Console.LogWarning($"received machine repair data that was in the past. {_dependency.time} vs {(global::Simulation.NetworkTime.FloatTime)}");
                 return;
             }
 

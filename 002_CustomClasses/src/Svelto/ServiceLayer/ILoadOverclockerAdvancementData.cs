@@ -1,8 +1,0 @@
-using Svelto.Tasks;
-
-namespace Svelto.ServiceLayer
-{
-    internal interface ILoadOverclockerAdvancementData : IServiceRequest, IAnswerOnComplete<OverclockerAdvancementData>, IAbstractTask
-    {
-    }
-}

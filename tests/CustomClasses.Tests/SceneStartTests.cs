@@ -1,0 +1,74 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Xunit;
+
+// Each scene starts in its own player process (stubs/UnityPlayer), since the engine's state is per process.
+public class SceneStartTests
+{
+	static string Start(params string[] args)
+	{
+		string player = typeof(SceneStartTests).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>().First(a => a.Key == "UnityPlayer").Value;
+		var info = new ProcessStartInfo(Environment.GetEnvironmentVariable("DOTNET_HOST_PATH") ?? "dotnet") { RedirectStandardOutput = true, RedirectStandardError = true };
+		info.ArgumentList.Add(player);
+		foreach (string arg in args.Concat(new[] { "-frames", "10" }))
+			info.ArgumentList.Add(arg);
+		info.Environment["UNITY_PERSISTENT_DATA_PATH"] = Path.Combine(Path.GetTempPath(), "rc15-scene-tests");
+		using (Process process = Process.Start(info))
+		{
+			var errors = process.StandardError.ReadToEndAsync();
+			string output = process.StandardOutput.ReadToEnd();
+			Assert.True(process.WaitForExit(120000), "the player did not finish");
+			Assert.True(process.ExitCode == 0, "exit " + process.ExitCode + "\n" + output + errors.Result);
+			return output;
+		}
+	}
+
+	[Fact(Skip = "root not built yet: src/Login/Login.cs")]
+	public void LoginSceneBuildsItsScreen()
+	{
+		string output = Start("login");
+		Assert.Contains("root Login.Login", output);
+		Assert.Contains("SplashScreenHandler", output);
+	}
+
+	[Fact(Skip = "root not built yet: src/EditorContext.cs, src/MainLevel.cs")]
+	public void MothershipSceneBuildsMainLevel()
+	{
+		Assert.Contains("context EditorContext: MainLevel built, container ContextContainer", Start("mothership"));
+	}
+
+	[Fact(Skip = "root not built yet: src/SimulationContext.cs, src/MainSimulation.cs")]
+	public void BattleSceneBuildsMainSimulation()
+	{
+		Assert.Contains("context SimulationContext: MainSimulation built, container ContextContainer", Start("battle"));
+	}
+
+	[Fact(Skip = "root not built yet: src/CustomMapStarter.cs")]
+	public void CustomMapSceneBuildsMainSimulation()
+	{
+		string output = Start("custommap");
+		Assert.Contains("root CustomMapStarter", output);
+		Assert.Contains("context SimulationContext: MainSimulation built, container ContextContainer", output);
+	}
+
+	[Fact(Skip = "root not built yet: src/DamageSimulatorRoot.cs")]
+	public void DamageSimulatorSceneBuildsMainDamageSimulator()
+	{
+		string output = Start("damagesimulator");
+		Assert.Contains("root DamageSimulatorRoot", output);
+		Assert.Contains("context DamageSimulatorContext: MainDamageSimulator built, container ContextContainer", output);
+	}
+
+	[Fact(Skip = "root not built yet: src/EditorContext.cs, src/MainLevel.cs")]
+	public void ReplayArgumentIsReadByTheMothership()
+	{
+		string replay = Path.Combine(Path.GetTempPath(), "rc15-scene-test.rc15replay");
+		File.WriteAllBytes(replay, new byte[] { 1, 2, 3 });
+		string output = Start(replay);
+		Assert.Contains("context EditorContext: MainLevel built, container ContextContainer", output);
+		Assert.Contains("Found command line replay: " + replay, output);
+	}
+}
