@@ -18,11 +18,18 @@ internal sealed class AutoSaveController : ILateTickable, IInitialize
     [Inject(true)]
     internal IServiceRequestFactory serviceFactory { private get; set; }
 
-    public event Action OnRobotSaveSuccess = delegate { };
+    [Inject(true)]
+    internal GaragePresenter garage { private get; set; }
+
+    /// <summary>
+    /// Gets the garage slot the robot was saved to.
+    /// </summary>
+    public event Action<uint> OnRobotSaveSuccess = delegate { };
 
     bool _dirty;
     bool _saving;
     float _timeSinceChange;
+    uint _savingSlot;
     Action _onSaved;
 
     public void OnDependenciesInjected()
@@ -67,6 +74,7 @@ internal sealed class AutoSaveController : ILateTickable, IInitialize
     {
         _saving = true;
         _dirty = false;
+        _savingSlot = garage.currentGarageSlot;
 
         MachineModel model = MachineModel.BuildMachineModelFromCubeList(new List<InstantiatedCube>(machineMap.GetAllInstantiatedCubes()).ToArray());
         ISaveMachineRequest request = serviceFactory.Create<ISaveMachineRequest, SaveMachineDependency>(new SaveMachineDependency(model));
@@ -77,7 +85,7 @@ internal sealed class AutoSaveController : ILateTickable, IInitialize
     void OnSaveSuccess()
     {
         _saving = false;
-        OnRobotSaveSuccess();
+        OnRobotSaveSuccess(_savingSlot);
 
         Action onSaved = _onSaved;
         _onSaved = null;

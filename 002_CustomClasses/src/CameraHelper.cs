@@ -191,11 +191,17 @@ internal class CameraHelper : IInitialize
 	/// Measures from a point pushed forward along the view as the FOV narrows below 60 degrees, so
 	/// zooming in brings objects closer. For example, FOV 30 moves it 30 units.
 	/// </summary>
-	internal float GetDistanceFromPoint( Vector3 point, bool scaledByQuality = true, float outOfFovDistMult = OUT_OF_FOV_DIST_MULT )
+	internal float GetDistanceFromPoint( Vector3 point, bool scaledByQuality = true, float outOfFovDistMult = OUT_OF_FOV_DIST_MULT, bool useXZOnly = false, float m_height = 0f )
 	{
 		try
 		{
 			GetMainCameraTransform();
+			// Horizontal distance only, with the camera taken to be m_height above the point.
+			if ( useXZOnly == true )
+			{
+				Vector3 camPos = _camT.position;
+				return Vector3.Distance( new Vector3( camPos.x, point.y + m_height, camPos.z ), point );
+			}
 			Vector3 heightOffset = ( _camT.forward * Mathf.Clamp01( 1 - ( _mainCam.fieldOfView / 60f ) ) ) * 60f;
 			if ( scaledByQuality == true )   //penalty for being outwith the center of the users fov and 
 			{

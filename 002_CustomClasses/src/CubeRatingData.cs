@@ -78,7 +78,7 @@ internal sealed class CubeRatingData : IWaitForFrameworkInitialization
 		CubeListData cube;
 		if (this.TryGetCube(id, out cube))
 		{
-			return cube.robotRating;
+			return (float)cube.robotRating;
 		}
 		return 1f;
 	}

@@ -17,7 +17,7 @@ internal class FriendChatSimulation : IWaitForFrameworkInitialization, IComponen
 	{
 		foreach (string friend in FriendManager._privateChats.Keys)
 		{
-			chatController.JoinFriendChat(friend, FriendManager._privateChats[friend], shouldGainFocus: false);
+			chatController.JoinFriendChat(friend, FriendManager._privateChats[friend], autoShow: false);
 		}
 	}
 }

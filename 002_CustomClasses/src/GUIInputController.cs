@@ -67,7 +67,7 @@ internal sealed class GUIInputController : IWaitForFrameworkInitialization
     /// <summary>
     /// Does nothing while an error dialogue is showing, so no screen can open over it or close it.
     /// </summary>
-    public void ChangeScreenState(GuiScreens newScreen, GuiInputType inputType)
+    public void ChangeScreenState(GuiScreens newScreen, GuiInputType inputType = GuiInputType.Toggle)
     {
         if (_errorWindowVisible)
             return;

@@ -204,11 +204,17 @@ internal sealed class HUDEngine : IEngine, IInitialize, IWaitForFrameworkInitial
     /// <summary>
     /// Returns null when the prefab is missing or the prerequisite is false, and nothing is built.
     /// </summary>
-    internal GameObject BuildGameObjectHUD(GameObject go, bool prerequisite = true)
+    internal GameObject BuildGameObjectHUD(GameObject go, bool prerequisite = true, bool persistant = false)
     {
         if (go != null & prerequisite)
         {
-            return this.goFactory.Build(go);
+            GameObject built = this.goFactory.Build(go);
+            // A persistent element survives scene loads.
+            if (persistant)
+            {
+                UnityEngine.Object.DontDestroyOnLoad(built);
+            }
+            return built;
         }
         return null;
     }

@@ -48,9 +48,9 @@ public sealed class InstantiatedCube
 		this.gridPos = gridPos;
 		this.rotationIndex = rotationIndex;
 
-		totalHealth = persistentCubeData.health;
+		totalHealth = (int)persistentCubeData.health;
 		health = totalHealth;
-		maxShields = persistentCubeData.shields;
+		maxShields = (int)persistentCubeData.shields;
 		shields = maxShields;
 		hasShield = shields > 0;
 	}

@@ -540,7 +540,7 @@ internal class InternalRailGun : InternalBaseWeapon, INotifyMachineRecoloured
         if(hitHostile)
         {
             int randomTeam = _playerTeamsContainer.GetPlayerTeam(TargetType.Player, _ownerId);
-            int randomProtonivity = _gameStats.GetProtonivityForTeam(TargetType.FusionTower, randomTeam);
+            float randomProtonivity = _gameStats.GetProtonivityForTeam(TargetType.FusionTower, randomTeam);
 
             ProtonivityHitEffects.TrySpawn(ProtonivityHitType.Large,
                                             randomProtonivity,

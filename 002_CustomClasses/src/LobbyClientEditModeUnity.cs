@@ -320,19 +320,19 @@ internal sealed class LobbyClientEditModeUnity : IWaitForFrameworkDestruction, I
 				{
 					robotIds[i] = message.GetInt(readIndex++);
 				}
-				MachineSwitcherInfo.SubmitData(enableRobotSwitcher: true, robotIds);
+				MachineSwitcherInfo.SubmitData(enabled: true, robotIds);
 			}
 			else
 			{
 				Console.SystemLog("Robot switcher not active");
-				MachineSwitcherInfo.SubmitData(enableRobotSwitcher: false, null);
+				MachineSwitcherInfo.SubmitData(enabled: false, null);
 			}
 			Console.SystemLog("Robot switcher data reading done");
 		}
 		else
 		{
 			Console.SystemLog($"Skip Robot switcher data, not supported in replay game ver {ReplayStatic.CompatibilityGameVersion}");
-			MachineSwitcherInfo.SubmitData(enableRobotSwitcher: false, null);
+			MachineSwitcherInfo.SubmitData(enabled: false, null);
 		}
 		uint num2 = message.GetUInt(readIndex++);
 		// Flag bits in order: bit 0 ranked, bit 1 night, bit 2 radar, bit 3 spotting, bit 4 April

@@ -15,8 +15,8 @@ public class PersistentCubeData
 	public int sorting;
 
 	public uint cpuRating;
-	public int health;
-	public int shields;
+	public uint health;
+	public uint shields;
 	public float healRate;
 	public uint robotRating;
 	public float resistivity;

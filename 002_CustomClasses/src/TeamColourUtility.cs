@@ -100,11 +100,12 @@ public static class TeamColourUtility
 
     /// THE FUNCTION FOR ACTUALLY RECOLOURING A MACHINE'S PARTS
     /// THIS IS CALLED BY THE GAME. MODDERS SHOULDN'T NEED TO USE THIS UNLESS SPECIFICALLY TARGETING VANILLA MACHINES / USING PARTS OF VANILLA WITH THEIR MACHINES
-    public static void SetRobotTeamColors(bool isEnemy, GameObject root, int teamId, bool colorLights = false, bool color250lights = true, bool notifyOfRecolouring = false)
+    public static void SetRobotTeamColors(bool isEnemy, GameObject root, int teamId, bool colorLights = false, bool color250lights = true, bool notifyOfRecolouring = false,
+        bool forceUpdate = false, bool visualsOnly = false, bool transparent = false, bool setLaserColour = true, bool enableEffect = true)
     {
         // The handlers are built on the first recolour; after CleanUp the next call builds them
         // again and reads the seasonal flag anew.
-        if (!_initialized)
+        if (!_initialized || forceUpdate)
         {
             InitMaterialHandlers();
             _initialized = true;
@@ -130,20 +131,45 @@ public static class TeamColourUtility
             _materialHandlers[1].HandleRenderers(renderers, teamId);
         }
 
-        ColourParticles(isEnemy, root, teamId);
+        // Tinted copies get their original's alpha back, so see-through parts stay see-through.
+        if (transparent)
+            KeepOriginalAlpha(renderers);
+
+        // Laser beams and trails are particle systems.
+        if (setLaserColour)
+            ColourParticles(isEnemy, root, teamId);
 
         // && binds tighter than ||, so this reads: colorLights || (teamId == 250 &&
         // color250lights).
         if (colorLights || teamId == 250 && color250lights)
             ColourLights(isEnemy, root, teamId);
 
-        if (notifyOfRecolouring)
+        // The listeners (weapons among them) swap their effects for the new colours.
+        if (notifyOfRecolouring && enableEffect && !visualsOnly)
             NotifyMachineRecoloured(isEnemy, root, teamId);
     }
 
     #endregion
 
     #region CALLED INTERANLLY
+
+    static void KeepOriginalAlpha(Renderer[] renderers)
+    {
+        for (int i = 0; i < renderers.Length; i++)
+        {
+            Material[] materials = renderers[i].sharedMaterials;
+            for (int j = 0; j < materials.Length; j++)
+            {
+                Material original;
+                if (materials[j] != null && teamColouredToOriginalMatDict.TryGetValue(materials[j], out original))
+                {
+                    Color colour = materials[j].color;
+                    colour.a = original.color.a;
+                    materials[j].color = colour;
+                }
+            }
+        }
+    }
 
     public static void ColourParticles(bool isEnemy, GameObject root, int teamId, float colorMultiplier = 1f)
     {

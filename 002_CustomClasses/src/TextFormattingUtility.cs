@@ -17,6 +17,16 @@ public static class TextFormattingUtility
 		return value.ToString("N0", SPACING_FORMAT);
 	}
 
+	public static string ToStringWithSpacing(this long value)
+	{
+		return value.ToString("N0", SPACING_FORMAT);
+	}
+
+	public static string ToStringWithSpacing(this ulong value)
+	{
+		return value.ToString("N0", SPACING_FORMAT);
+	}
+
 	static NumberFormatInfo BuildSpacingFormat()
 	{
 		NumberFormatInfo format = (NumberFormatInfo)CultureInfo.InvariantCulture.NumberFormat.Clone();

@@ -28,14 +28,19 @@ namespace CustomClasses
 
         /// <summary>
         /// The same as LoadBundleAsync but for running inside a coroutine the caller owns; on a
-        /// missing file it finishes without calling back.
+        /// missing file it finishes without calling back. Unless storeBundle is set, the bundle is
+        /// unloaded after the callback (the assets taken from it stay).
         /// </summary>
-        internal static IEnumerator LoadBundleAsyncTask(string path, OnAssetBundleLoaded onBundleLoaded, bool warnMissing = true)
+        internal static IEnumerator LoadBundleAsyncTask(string path, OnAssetBundleLoaded onBundleLoaded, bool warnMissing = true, bool storeBundle = false)
         {
             DesignByContract.Check.Require(onBundleLoaded != null, "onBundleLoaded is null");
             if (File.Exists(path))
             {
-                yield return Internal_LoadBundle(path, onBundleLoaded);
+                yield return Internal_LoadBundle(path, storeBundle ? onBundleLoaded : delegate (AssetBundle bundle)
+                {
+                    onBundleLoaded(bundle);
+                    bundle.Unload(false);
+                });
             }
             else
             {

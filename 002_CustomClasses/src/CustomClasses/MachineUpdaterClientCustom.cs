@@ -44,5 +44,27 @@ namespace CustomClasses
         public void InitializeStartingValues(Vector3 centerOfMass, Vector3 startingPosition, Quaternion startingRotation)
         {
         }
+
+        // Only the starting values are built here; the machine is not moved and its time stays put.
+        public float GetCurrentTime()
+        {
+            return _currentTime;
+        }
+
+        public void SetPing(float ping)
+        {
+        }
+
+        public void FixedTick(float deltaTime)
+        {
+        }
+
+        public void Tick(float deltaTime)
+        {
+        }
+
+        public void OnEnable()
+        {
+        }
     }
 }

@@ -40,9 +40,9 @@ namespace Mothership
                 return;
 
             var mirroredPos = _ghostCube.gridPos;
-            mirroredPos.x = mirrorMode.GetMirroredX(mirroredPos.x);
+            mirroredPos.x = (byte)mirrorMode.GetMirroredX(mirroredPos.x);
             var mirroredAdjacent = _ghostCube.adjacentGridPos;
-            mirroredAdjacent.x = mirrorMode.GetMirroredX(mirroredAdjacent.x);
+            mirroredAdjacent.x = (byte)mirrorMode.GetMirroredX(mirroredAdjacent.x);
             if (mirroredPos.Equals(_ghostCube.gridPos))
                 return;
 

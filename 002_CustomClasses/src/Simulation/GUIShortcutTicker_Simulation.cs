@@ -17,7 +17,7 @@ namespace Simulation
         public void Tick(float delta)
         {
             // The quit key toggles the pause menu only while shortcut mode is not None.
-            if (this._inputController.GetShortCutMode() != GUIInputController.GUIShortCutMode.None)
+            if (this._inputController.GetShortCutMode() != ShortCutMode.NoKeyboardInputAllowed)
             {
                 if (InputRemapper.Instance.GetButtonDown("Quit"))
                 {

@@ -46,7 +46,7 @@ namespace CustomClasses.ReplaySystem
             {
                 var cubeData = cubeCatalog.CubeTypeDataOf((CubeTypeID)cubeId);
 
-                var save = new SaveData(cubeId, cubeData.cubeData.health, cubeData.cubeData.shields, cubeData.cubeData.healRate);
+                var save = new SaveData(cubeId, (int)cubeData.cubeData.health, (int)cubeData.cubeData.shields, cubeData.cubeData.healRate);
                 save.Serialize(writer);
             }
         }
