@@ -1,4 +1,3 @@
-using Mothership;
 using Svelto.ServiceLayer;
 
 internal interface ILeaderboardGetFriendScoresRequest : IServiceRequest, IServiceRequest<LeaderboardGetFriendScoresDependency>, IAnswerOnComplete<LeaderboardFriendScoresServiceAnswer>

@@ -1,4 +1,3 @@
-using Mothership;
 using Svelto.ServiceLayer;
 
 internal interface ILeaderboardPlayerIndexRequest : IServiceRequest, IServiceRequest<uint>, IAnswerOnComplete<LeaderboardPlayerIndexServiceAnswer>

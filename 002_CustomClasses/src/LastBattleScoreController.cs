@@ -1,5 +1,4 @@
 using System.Collections;
-using Services.Web;
 using Svelto.IoC;
 using Svelto.ServiceLayer;
 

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using PlayerIOClient;
 using Services.Web;
 using Svelto.ServiceLayer;
-using Mothership;
 
 sealed class LeaderboardPlayerIndexRequest : BaseService, ILeaderboardPlayerIndexRequest
 {

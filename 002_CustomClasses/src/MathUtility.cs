@@ -1,5 +1,4 @@
 using System;
-using UnityEngine;
 
 /// <summary>
 /// Random numbers shaped for weapon spread and debris.
@@ -16,8 +15,11 @@ public static class MathUtility
 		return (float)(Math.Sqrt(-2.0 * Math.Log(u1)) * Math.Cos(2.0 * Math.PI * u2));
 	}
 
-	public static Quaternion RandomRotation()
+	/// <summary>
+	/// A random angle in degrees, from 0 up to 360, for turning a spread about the aim.
+	/// </summary>
+	public static float RandomRotation()
 	{
-		return Quaternion.Euler(UnityEngine.Random.Range(0f, 360f), UnityEngine.Random.Range(0f, 360f), UnityEngine.Random.Range(0f, 360f));
+		return UnityEngine.Random.Range(0f, 360f);
 	}
 }

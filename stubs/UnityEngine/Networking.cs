@@ -33,7 +33,6 @@ namespace UnityEngine
 		int next;
 
 		public bool isReading { get; internal set; }
-		public bool isWriting => !isReading;
 
 		public void Serialize(ref int value) => Serialize<int>(ref value);
 		public void Serialize(ref short value) => Serialize<short>(ref value);

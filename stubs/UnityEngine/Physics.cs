@@ -171,8 +171,6 @@ namespace UnityEngine
 			return false;
 		}
 
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = -5) => Raycast(ray.origin, ray.direction, out hitInfo, maxDistance, layerMask);
-
 		public static bool Linecast(Vector3 start, Vector3 end, int layerMask = -5) => false;
 
 		public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo, int layerMask = -5)

@@ -1,7 +1,6 @@
 using System;
 using Framework.Tick;
 using UnityEngine;
-using UnityEngine.Serialization;
 
 
 namespace CustomClasses

@@ -7,7 +7,6 @@ using Services.Web;
 using CustomClasses.Common.GUI;
 using CustomClasses.UI;
 using UnityEngine;
-using UnityEngine.Cloud.Analytics;
 
 namespace Mothership {
 	/// <summary>

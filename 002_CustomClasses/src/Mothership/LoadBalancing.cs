@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.Cloud.Analytics;
 using LobbyServiceLayer.PlayerIO;
 using SocialServiceLayer;
 

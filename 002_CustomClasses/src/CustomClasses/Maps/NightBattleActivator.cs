@@ -2,7 +2,6 @@ using CustomClasses.ReplaySystem;
 using Console = Utility.Console;
 using Svelto.Context;
 using UnityEngine;
-using UnityEngine.Rendering;
 
 namespace CustomClasses.Maps
 {
