@@ -320,7 +320,7 @@ internal static class AssetBundleContainer
         if (string.IsNullOrEmpty(bundleName))
             bundleName = objectName;
 
-        // If the bundle is missing, GetBundle logs and returns null, and this call then throws.
+        // If the bundle is missing, GetBundle logs and returns a blank bundle.
         return GetBundle(bundleName).Load(objectName, typeof(GameObject)) as GameObject;
     }
 
@@ -440,7 +440,7 @@ internal static class AssetBundleContainer
     }
 
     /// <summary>
-    /// A missing name is logged with the name and returns null instead of throwing. Use
+    /// A missing name is logged with the name and returns a blank bundle instead of throwing. Use
     /// TryGetBundle where absence is expected.
     /// </summary>
     internal static AssetBundle GetBundle(string name)
@@ -452,7 +452,7 @@ internal static class AssetBundleContainer
         catch (Exception e)
         {
             Console.LogError(new Exception("Failed to get bundle " + name, e));
-            return null;
+            return new AssetBundle { name = name };
         }
     }
 

@@ -3,6 +3,8 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using CustomClasses;
+using CustomClasses.Mothership.CubeDescriptions;
+using CustomClasses.Mothership.CubeTags;
 using Services.Local;
 using Svelto.ServiceLayer;
 using Svelto.Tasks;
@@ -11,7 +13,7 @@ using UnityEngine.SceneManagement;
 
 /// <summary>
 /// After login: brings the game's asset bundles up to date (unpacking the compressed ones),
-/// loads them, and then opens the mothership.
+/// loads the local data and the bundles, and then opens the mothership.
 /// </summary>
 internal static class InitialiseAndLoadLevel
 {
@@ -34,6 +36,15 @@ internal static class InitialiseAndLoadLevel
 		SerialTaskCollection decompression = CompressedFileUnpacker.SetupBundleDecompressionTasks(bundles, loadingScreen);
 		if (decompression != null)
 			yield return decompression;
+
+		// The local data the mothership takes over: Config.xml and the cube tag and description files.
+		SetText(loadingScreen, StringCode.LOGIN_STEP_TEXT_2);
+		WebStorageRequestFactory requests = new WebStorageRequestFactory();
+		SerialTaskCollection localData = new SerialTaskCollection();
+		localData.Add(requests.Create<ILoadLocalConfigRequest>());
+		localData.Add(requests.Create<ILoadCubeTagDataRequest>());
+		localData.Add(requests.Create<ILoadCubeDescriptionDataRequest>());
+		yield return localData;
 
 		SetText(loadingScreen, StringCode.LOGIN_STEP_TEXT_3);
 		yield return null;

@@ -179,7 +179,7 @@ internal static class LobbyClientUnity
         }
 
         // The host and port are placeholders, since playback connects to no server.
-        lobby.EnterGame("localhost", 0, levelToEnter, nightBattle, isHalloweenBattle, radarSystemEnabled, spottingEnabled, isAprilFools, isRanked, replayMetadata.gamemode, tier);
+        lobby.EnterGame("localhost", 0, levelToEnter, nightBattle, isHalloweenBattle, radarSystemEnabled, spottingEnabled, isRanked, isAprilFools, replayMetadata.gamemode, tier);
     }
 
     public static void AddPlayer(LobbyServiceLayer.PlayerDataDependency newPlayer)

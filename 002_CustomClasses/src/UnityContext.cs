@@ -1,11 +1,12 @@
+using System.Collections;
 using Svelto.Context;
 using Svelto.IoC;
 using UnityEngine;
 
 /// <summary>
 /// Builds the scene's composition root in Awake and hands it every MonoBehaviour below this
-/// object, inactive ones included. The root is told the framework started in Start and stopped
-/// in OnDestroy.
+/// object, inactive ones included. The root is told the framework started once those behaviours
+/// have had their Start (they register with the root's classes there), and stopped in OnDestroy.
 /// </summary>
 class UnityContext<T> : Svelto.IoC.UnityContext where T : class, ICompositionRoot, IUnityContext, new()
 {
@@ -20,8 +21,10 @@ class UnityContext<T> : Svelto.IoC.UnityContext where T : class, ICompositionRoo
 			factory.Build(monoBehaviour);
 	}
 
-	void Start()
+	IEnumerator Start()
 	{
+		yield return null;
+
 		_applicationRoot.OnFrameworkInitialized();
 	}
 

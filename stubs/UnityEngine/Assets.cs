@@ -1,4 +1,4 @@
-// Stands in for the Unity engine API: asset bundles, resources and web requests (bundles hold no assets; only file:// addresses are reached).
+// Stands in for the Unity engine API: asset bundles, resources and web requests (bundle assets are blanks; only file:// addresses are reached).
 using System;
 using System.Collections;
 using System.IO;
@@ -21,7 +21,34 @@ namespace UnityEngine
 		public static AssetBundleCreateRequest CreateFromMemory(byte[] binary) => new AssetBundleCreateRequest { assetBundle = new AssetBundle() };
 
 		public Object Load(string name) => null;
-		public Object Load(string name, Type type) => null;
+		// Its assets are not here: an asked asset is a blank of the asked type (a prefab is a bare object outside the scene).
+		public Object Load(string name, Type type)
+		{
+			if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type) && !type.IsAbstract)
+			{
+				GameObject prefab = new GameObject(name) { placeholder = true };
+				EngineLoop.gameObjects.Remove(prefab);
+				if (type == typeof(GameObject))
+					return prefab;
+				prefab.SetActiveSilently(false);
+				Component component = prefab.GetComponent(type) ?? prefab.AddComponent(type);
+				prefab.SetActiveSilently(true);
+				return component;
+			}
+			Object blank;
+			if (type == typeof(Material))
+				blank = new Material(Shader.Find(name));
+			else if (type == typeof(Texture) || type == typeof(Texture2D))
+				blank = new Texture2D(2, 2);
+			else if (type == typeof(Cubemap))
+				blank = new Cubemap(2, TextureFormat.RGBA32, false);
+			else if (typeof(Object).IsAssignableFrom(type) && type.GetConstructor(Type.EmptyTypes) != null)
+				blank = (Object)Activator.CreateInstance(type);
+			else
+				return null;
+			blank.name = name;
+			return blank;
+		}
 		public Object[] LoadAll(Type type) => new Object[0];
 		public void Unload(bool unloadAllLoadedObjects) { }
 	}

@@ -23,7 +23,7 @@ namespace UnityEngine
 		public Collider collider => GetComponent<Collider>();
 		public ParticleSystem particleSystem => GetComponent<ParticleSystem>();
 
-		public Component GetComponent(Type type) => gameObject.components.Find(type.IsInstanceOfType);
+		public Component GetComponent(Type type) => gameObject.components.Find(type.IsInstanceOfType) ?? gameObject.StandIn(type);
 		public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
 		public Component[] GetComponents(Type type) => gameObject.components.FindAll(type.IsInstanceOfType).ToArray();
 		public T[] GetComponents<T>() => Array.ConvertAll(GetComponents(typeof(T)), c => (T)(object)c);
@@ -32,6 +32,8 @@ namespace UnityEngine
 		{
 			List<Component> found = new List<Component>();
 			CollectInChildren(transform, type, includeInactive, found);
+			if (found.Count == 0 && gameObject.StandIn(type) is Component standIn)
+				found.Add(standIn);
 			return found.ToArray();
 		}
 

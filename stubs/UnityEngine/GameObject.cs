@@ -1,6 +1,7 @@
 // Stands in for the Unity engine API: game objects and their components.
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 
 namespace UnityEngine
 {
@@ -9,6 +10,8 @@ namespace UnityEngine
 		internal readonly List<Component> components = new List<Component>();
 		bool m_Active = true;
 		internal bool keptOnLoad;
+		// A blank placeholder (an object whose prefab or art is missing) holds whatever script its users look for.
+		internal bool placeholder;
 
 		public GameObject() : this("New Game Object") { }
 
@@ -83,6 +86,53 @@ namespace UnityEngine
 		}
 
 		public Component GetComponent(Type type) => transform.GetComponent(type);
+
+		static int standInDepth;
+
+		// The script a placeholder is asked for: added blank, its scene references blank placeholders too.
+		internal Component StandIn(Type type)
+		{
+			if (!placeholder || type.IsAbstract || !typeof(Component).IsAssignableFrom(type) || typeof(Transform).IsAssignableFrom(type))
+				return null;
+			bool active = m_Active;
+			m_Active = false;
+			Component component = AddComponent(type);
+			standInDepth++;
+			try
+			{
+				for (Type t = type; t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component); t = t.BaseType)
+					foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+						if ((f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsDefined(typeof(NonSerializedAttribute)) && !f.IsInitOnly && f.GetValue(component) == null)
+							f.SetValue(component, BlankReference(f));
+			}
+			finally
+			{
+				standInDepth--;
+			}
+			m_Active = active;
+			if (component is Behaviour b && activeInHierarchy && EngineLoop.gameObjects.Contains(transform.root.gameObject))
+				EngineLoop.Awaken(b);
+			return component;
+		}
+
+		object BlankReference(FieldInfo f)
+		{
+			Type t = f.FieldType;
+			if (t.IsArray)
+				return Array.CreateInstance(t.GetElementType(), 0);
+			if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
+				return Activator.CreateInstance(t);
+			if (t != typeof(GameObject) && (!typeof(Component).IsAssignableFrom(t) || t.IsAbstract || standInDepth > 3))
+				return null;
+			bool inScene = EngineLoop.gameObjects.Contains(transform.root.gameObject);
+			GameObject child = new GameObject(f.Name) { placeholder = true };
+			child.transform.SetParentSilently(transform);
+			if (!inScene)
+				EngineLoop.gameObjects.Remove(child);
+			if (t == typeof(GameObject))
+				return child;
+			return typeof(Transform).IsAssignableFrom(t) ? child.transform : child.StandIn(t);
+		}
 		public T GetComponent<T>() => transform.GetComponent<T>();
 		public T[] GetComponents<T>() => transform.GetComponents<T>();
 		public T GetComponentInChildren<T>(bool includeInactive = false) => transform.GetComponentInChildren<T>(includeInactive);

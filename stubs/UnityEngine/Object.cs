@@ -151,6 +151,7 @@ namespace UnityEngine
 		{
 			GameObject go = new GameObject(source.name, (Transform)Activator.CreateInstance(source.transform.GetType(), true));
 			go.SetActiveSilently(source.activeSelf);
+			go.placeholder = source.placeholder;
 			go.tag = source.tag;
 			go.layer = source.layer;
 			map[source] = go;

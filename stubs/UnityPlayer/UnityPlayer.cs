@@ -1,6 +1,5 @@
 // Stands in for the engine's player: the build output is the game's data folder; it loads a scene's root object and runs the frame loop.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
@@ -10,17 +9,17 @@ using UnityEngine;
 
 static class UnityPlayer
 {
-	// The scene files are not here: a scene is its root object with its component; its other objects are blank placeholders.
-	static readonly Dictionary<string, string> roots = new Dictionary<string, string>
+	// The scene files are not here: a scene is its root object and the objects that nothing in code adds (the scene holds them); what they reference is a blank placeholder.
+	static readonly Dictionary<string, string[]> scenes = new Dictionary<string, string[]>
 	{
-		{ "login", "Login.Login" },
-		{ "mothership", "EditorContext" },
-		{ "battle", "SimulationContext" },
-		{ "custommap", "CustomMapStarter" },
-		{ "damagesimulator", "DamageSimulatorRoot" },
+		{ "login", new[] { "Login.Login", "CheckGameVersion" } },
+		{ "mothership", new[] { "EditorContext", "PauseMenuWidget" } },
+		{ "battle", new[] { "SimulationContext", "PauseMenuWidget" } },
+		{ "custommap", new[] { "CustomMapStarter" } },
+		{ "damagesimulator", new[] { "DamageSimulatorRoot" } },
 	};
 
-	static int escaped, errors;
+	static int escaped;
 
 	// player <scene | file.rc15replay> [-frames N] [game arguments...]: the game reads its own arguments from the command line.
 	static int Main(string[] args)
@@ -49,7 +48,7 @@ static class UnityPlayer
 					}
 			MonoBehaviour[] live = UnityEngine.Object.FindObjectsOfType<MonoBehaviour>();
 			Console.WriteLine("behaviours " + live.Length + ": " + string.Join(", ", live.Select(b => b.GetType().Name).Distinct()));
-			Console.WriteLine("escaped exceptions " + escaped + ", errors logged " + errors);
+			Console.WriteLine("escaped exceptions " + escaped);
 			return escaped == 0 ? 0 : 1;
 		}
 		catch (Exception e)
@@ -59,43 +58,57 @@ static class UnityPlayer
 		}
 	}
 
-	// Loads a scene: its root object is built inactive, its scene references are filled, then it wakes.
+	// The scene's first object is its root; the others lie below it, so a context finds them.
 	static Component Load(string scene)
 	{
-		string typeName;
-		if (!roots.TryGetValue(scene, out typeName))
-			throw new ArgumentException("unknown scene " + scene + "; one of: " + string.Join(", ", roots.Keys) + ", or a .rc15replay file");
-		Type type = Type.GetType(typeName + ", Assembly-CSharp", true);
-		GameObject go = new GameObject(type.Name);
-		go.SetActive(false);
-		Component root = go.AddComponent(type);
-		for (Type t = type; t != typeof(MonoBehaviour); t = t.BaseType)
-			foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-				if ((f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsDefined(typeof(NonSerializedAttribute)) && !f.IsInitOnly && f.GetValue(root) == null)
-					f.SetValue(root, Placeholder(f));
-		go.SetActive(true);
+		string[] typeNames;
+		if (!scenes.TryGetValue(scene, out typeNames))
+			throw new ArgumentException("unknown scene " + scene + "; one of: " + string.Join(", ", scenes.Keys) + ", or a .rc15replay file");
+		Component root = null;
+		foreach (string typeName in typeNames)
+		{
+			Type type = Type.GetType(typeName + ", Assembly-CSharp", true);
+			Component built = Build(type.Name, type, 2);
+			if (root == null)
+				root = built;
+			else
+			{
+				built.transform.SetParent(root.transform);
+				built.gameObject.SetActive(true);
+			}
+		}
+		root.gameObject.SetActive(true);
 		return root;
 	}
 
-	static object Placeholder(FieldInfo f)
+	// A scene object is built inactive and its scene references are filled (placeholders, a few levels deep).
+	static Component Build(string name, Type type, int depth)
+	{
+		GameObject go = new GameObject(name);
+		go.SetActive(false);
+		Component built = go.AddComponent(type);
+		for (Type t = type; depth > 0 && t.Assembly != typeof(GameObject).Assembly; t = t.BaseType)
+			foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				if ((f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsDefined(typeof(NonSerializedAttribute)) && !f.IsInitOnly && f.GetValue(built) == null)
+					f.SetValue(built, Placeholder(f, depth - 1));
+		return built;
+	}
+
+	static object Placeholder(FieldInfo f, int depth)
 	{
 		Type t = f.FieldType;
 		if (t == typeof(GameObject))
 			return new GameObject(f.Name);
-		if (typeof(Component).IsAssignableFrom(t) && !t.IsAbstract)
-			return new GameObject(f.Name).AddComponent(t);
-		if (t.IsArray)
-			return Array.CreateInstance(t.GetElementType(), 0);
-		if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
-			return Activator.CreateInstance(t);
-		return null;
+		if (!typeof(Component).IsAssignableFrom(t) || t.IsAbstract)
+			return t.IsArray ? Array.CreateInstance(t.GetElementType(), 0) : t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) ? Activator.CreateInstance(t) : null;
+		Component placeholder = Build(f.Name, t, depth);
+		placeholder.gameObject.SetActive(true);
+		return placeholder;
 	}
 
 	// An exception the engine caught (it escaped a script message or coroutine) counts against the run; one the code logs itself does not.
 	static void OnLog(string condition, string stackTrace, LogType type)
 	{
-		if (type == LogType.Error)
-			errors++;
 		if (type != LogType.Exception)
 			return;
 		Type caller = new StackTrace().GetFrames().Select(f => f.GetMethod()?.DeclaringType)

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Security.Cryptography;
 using CustomClasses;
@@ -6,9 +7,11 @@ using CustomClasses.Utils;
 using ICSharpCode.SharpZipLib.BZip2;
 using ICSharpCode.SharpZipLib.GZip;
 using Serialization;
+using UnityEngine;
 using Xunit;
 
 // Job 2: compressed asset bundles (.unity3d_c) unpacked after login.
+[Collection("EngineLoop")]
 public class CompressedFileTests : IDisposable
 {
 	readonly string dir = Directory.CreateTempSubdirectory("htests-bundle").FullName;
@@ -18,13 +21,13 @@ public class CompressedFileTests : IDisposable
 	static byte[] Data(int length)
 	{
 		var data = new byte[length];
-		new Random(15).NextBytes(data);
+		new System.Random(15).NextBytes(data);
 		return data;
 	}
 
-	string Pack(byte[] data, CompressionType type, string name = "a.unity3d", byte[] header = null)
+	string Pack(byte[] data, CompressionType type, string name = "a.unity3d", byte[] header = null, string path = null)
 	{
-		string path = Path.Combine(dir, "a.unity3d_c");
+		path = path ?? Path.Combine(dir, "a.unity3d_c");
 		using (var w = new BinaryWriter(File.Create(path)))
 		{
 			w.Write(header ?? CompressedFile.Header);
@@ -53,6 +56,28 @@ public class CompressedFileTests : IDisposable
 		Assert.Equal(data, File.ReadAllBytes(Path.Combine(outDir, "a.unity3d")));
 	}
 
+	// The unpacker skips a bundle whose hash equals the one stored in its compressed copy.
+	[Fact]
+	public void AfterLoginOnlyMissingOrChangedBundlesAreUnpacked()
+	{
+		string bundles = Directory.CreateDirectory(Path.Combine(dir, "assetbundles", "compressed")).Parent.FullName;
+		byte[] a = Data(1000), b = Data(2000), c = Data(3000);
+		Pack(a, CompressionType.GZip, "a.unity3d", path: bundles + "/compressed/a.unity3d_c");
+		Pack(b, CompressionType.BZip, "b.unity3d", path: bundles + "/compressed/b.unity3d_c");
+		Pack(c, CompressionType.GZip, "c.unity3d", path: bundles + "/compressed/c.unity3d_c");
+		File.WriteAllBytes(bundles + "/a.unity3d", a);
+		File.WriteAllBytes(bundles + "/c.unity3d", b);
+		var screen = new GameObject("loading").AddComponent<GenericLoadingScreen>();
+		screen.label = screen.gameObject.AddComponent<UILabel>();
+
+		Assert.Null(CompressedFileUnpacker.SetupBundleDecompressionTasks(new List<string> { bundles + "/a.unity3d" }, screen));
+		TaskRunner.Instance.Run(CompressedFileUnpacker.SetupBundleDecompressionTasks(new List<string> { bundles + "/a.unity3d", bundles + "/b.unity3d", bundles + "/c.unity3d" }, screen));
+		EngineLoop.RunFrames(5);
+
+		Assert.Equal(b, File.ReadAllBytes(bundles + "/b.unity3d"));
+		Assert.Equal(c, File.ReadAllBytes(bundles + "/c.unity3d"));
+	}
+
 	[Fact]
 	public void DecompressRejectsAForeignHeaderAndANameOutsideTheFolder()
 	{
@@ -65,22 +90,6 @@ public class CompressedFileTests : IDisposable
 		Assert.Throws<InvalidFileHeaderException>(() => CompressedFile.ExtractFileHashFromCompressedFile(Pack(Data(10), CompressionType.GZip, header: header), out _));
 		Assert.Empty(Directory.GetFiles(outDir));
 		Assert.False(File.Exists(Path.Combine(dir, "outside.unity3d")));
-	}
-
-	// The unpacker skips a bundle whose hash equals the one stored in its compressed copy.
-	[Fact]
-	public void StoredHashMatchesTheUnpackedBundle()
-	{
-		byte[] data = Data(1000);
-		string bundle = Path.Combine(dir, "a.unity3d");
-		File.WriteAllBytes(bundle, data);
-
-		byte[] stored = CompressedFile.ExtractFileHashFromCompressedFile(Pack(data, CompressionType.GZip), out HashType type);
-
-		Assert.Equal(HashType.SHA256, type);
-		Assert.True(HashUtil.AreHashesEqual(type.ComputeHash(bundle), stored));
-		data[0] ^= 1;
-		Assert.False(HashUtil.AreHashesEqual(type.ComputeHash(data), stored));
 	}
 
 	[Fact]

@@ -36,6 +36,7 @@ public class CustomLoggerTests
 		finally
 		{
 			Environment.SetEnvironmentVariable("UNITY_DATA_PATH", old);
+			Directory.Delete(root, true);
 		}
 	}
 }

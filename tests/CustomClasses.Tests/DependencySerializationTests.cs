@@ -57,4 +57,46 @@ public class DependencySerializationTests
 		Assert.Equal(defs[0].color, defs[0].particleColor);
 		Assert.NotEqual(defs[1].color, defs[1].particleColor);
 	}
+
+	// Job 7: the lobby's GameServerData (and a replay) carries each player as PlayerDataDependency bytes.
+	[Fact]
+	public void LobbyPlayersReadAlternativeRobotsOnlyFromVersion6300()
+	{
+		byte[] Player(bool alternatives)
+		{
+			var stream = new MemoryStream();
+			using (var w = new BinaryWriter(stream))
+			{
+				w.Write("Bob");
+				w.Write("Tank");
+				w.Write("Slot 1");
+				w.Write(new byte[] { 5, 6 });
+				w.Write(1.5f);
+				w.Write(new byte[] { 1, 255, 0, 3, 0, 2, 1 });
+				w.Write(2);
+				w.Write(new byte[] { 7, 8 });
+				if (alternatives)
+				{
+					w.Write((byte)1);
+					w.Write("Jet");
+					w.Write((byte)0);
+					w.Write(1);
+					w.Write((byte)9);
+				}
+			}
+			return stream.ToArray();
+		}
+
+		ReplayStatic.CompatibilityGameVersion = 6420;
+		var now = new LobbyServiceLayer.PlayerDataDependency(Player(true));
+		ReplayStatic.CompatibilityGameVersion = 6200;
+		var old = new LobbyServiceLayer.PlayerDataDependency(Player(false));
+		ReplayStatic.CompatibilityGameVersion = 6420;
+
+		Assert.Equal(("Bob", 5u, 1.5f, 1, 255, false, true), (now.playerName, now.tier, now.robotRank, now.teamId, now.platoonId, now.isBoss, now.isPremium));
+		Assert.Equal(new byte[] { 7, 8 }, now.robotData);
+		Assert.Equal(2, now.robotCount);
+		Assert.Equal("Jet", now.alternativeMachines[0].robotName);
+		Assert.Equal(1, old.robotCount);
+	}
 }

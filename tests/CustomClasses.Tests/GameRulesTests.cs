@@ -4,10 +4,9 @@ using PlayerIOClient;
 using Services.Web;
 using Xunit;
 
-// The game's code runs on one thread (Utility.Console shares one buffer, settings are static), so the tests do too.
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 // Small rules the jobs lean on: movement-part scaling (9), tech points replies (17), server strings (27), custom maps (3).
+// In the engine's collection: the game logs through Utility.Console, which is made for one thread.
+[Collection("EngineLoop")]
 public class GameRulesTests
 {
 	[Fact]

@@ -1,29 +1,50 @@
 using System.Collections.Generic;
 using CustomClasses;
+using CustomClasses.ReplaySystem;
+using NetworkEvents;
 using Simulation.Network;
 using Svelto.Context;
 using Svelto.IoC;
 using Xunit;
 
 // Job 8: a received network event runs its client command, which updates the battle systems.
+[Collection("EngineLoop")]
 public class NetworkEventDispatchTests
 {
+	class Recorder : IReplayRecorder
+	{
+		public readonly List<ReplayEvent> events = new List<ReplayEvent>();
+		public bool IsRecording => true;
+		public ReplayCameraData CameraData => null;
+		public IReplayMetadataRecorder MetadataRecorder => null;
+		public void RecordEvent(ReplayEvent ev, int overridePlayTick = -1) => events.Add(ev);
+		public void RecordRemotePlayerMotion(int playerId, MachineMotionDependency motion) { }
+		public void StopRecording() { }
+	}
+
+	// The battle arena's domination state (owner 255: no team dominates); unknown and broken events are dropped, the rest recorded for the replay.
 	[Fact]
-	public void DominationStateReachesTheListeners()
+	public void ReceivedEventsRunTheirCommandAndGoIntoTheReplay()
 	{
 		var container = new ContextContainer(new List<object>(), new BaseContainerHooks());
+		var recorder = new Recorder();
 		var manager = new DominationManager();
+		container.BindSelf<NetworkClientPool>();
+		container.Bind<IReplayRecorder>().AsInstance(recorder);
 		container.Bind<DominationManager>().AsInstance(manager);
+		container.Bind<INetworkEventManagerClient>().AsSingle<NetworkEventManagerClient>();
 		var states = new List<(DominationState, int)>();
 		manager.onDominationStateChanged += (state, team) => states.Add((state, team));
-		var command = new CommandFactory(container).Build<DominationStateChangeClientCommand>();
+		var events = container.Build<INetworkEventManagerClient>();
+		events.RegisterEvent<PlayerIdDependency>(NetworkEvent.DominationStateChange, new CommandFactory(container).Build<DominationStateChangeClientCommand>());
 
-		command.Inject(new PlayerIdDependency(new byte[] { 255 }));
-		command.Execute();
-		command.Inject(new PlayerIdDependency(new byte[] { 2 }));
-		command.Execute();
+		events.ReceiveEvent(NetworkEvent.DominationStateChange, 3, new byte[] { 255 });
+		events.ReceiveEvent(NetworkEvent.DominationStateChange, 3, new byte[] { 2 });
+		events.ReceiveEvent(NetworkEvent.DominationStateChange, 3, new byte[0]);
+		events.ReceiveEvent(NetworkEvent.WeaponFireMiss, 3, new byte[] { 1 });
 
 		Assert.Equal(new[] { (DominationState.Inactive, -1), (DominationState.Active, 2) }, states);
+		Assert.Equal(2, recorder.events.Count);
 	}
 
 	// Team deathmatch: team scores arrive as TeamScore events; an older message for a team is dropped.

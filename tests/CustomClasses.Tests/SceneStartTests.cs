@@ -26,7 +26,7 @@ public class SceneStartTests
 		}
 	}
 
-	[Fact(Skip = "root not built yet: src/Login/Login.cs")]
+	[Fact]
 	public void LoginSceneBuildsItsScreen()
 	{
 		string output = Start("login");
@@ -34,19 +34,19 @@ public class SceneStartTests
 		Assert.Contains("SplashScreenHandler", output);
 	}
 
-	[Fact(Skip = "root not built yet: src/EditorContext.cs, src/MainLevel.cs")]
+	[Fact]
 	public void MothershipSceneBuildsMainLevel()
 	{
 		Assert.Contains("context EditorContext: MainLevel built, container ContextContainer", Start("mothership"));
 	}
 
-	[Fact(Skip = "root not built yet: src/SimulationContext.cs, src/MainSimulation.cs")]
+	[Fact]
 	public void BattleSceneBuildsMainSimulation()
 	{
 		Assert.Contains("context SimulationContext: MainSimulation built, container ContextContainer", Start("battle"));
 	}
 
-	[Fact(Skip = "root not built yet: src/CustomMapStarter.cs")]
+	[Fact]
 	public void CustomMapSceneBuildsMainSimulation()
 	{
 		string output = Start("custommap");
@@ -54,7 +54,7 @@ public class SceneStartTests
 		Assert.Contains("context SimulationContext: MainSimulation built, container ContextContainer", output);
 	}
 
-	[Fact(Skip = "root not built yet: src/DamageSimulatorRoot.cs")]
+	[Fact]
 	public void DamageSimulatorSceneBuildsMainDamageSimulator()
 	{
 		string output = Start("damagesimulator");
@@ -62,7 +62,7 @@ public class SceneStartTests
 		Assert.Contains("context DamageSimulatorContext: MainDamageSimulator built, container ContextContainer", output);
 	}
 
-	[Fact(Skip = "root not built yet: src/EditorContext.cs, src/MainLevel.cs")]
+	[Fact]
 	public void ReplayArgumentIsReadByTheMothership()
 	{
 		string replay = Path.Combine(Path.GetTempPath(), "rc15-scene-test.rc15replay");

@@ -8,15 +8,19 @@ using Xunit;
 
 // Job 5: cube tags (selector order, rows, hiding) and cube descriptions, read from XML files under Assets/Data.
 [Collection("EngineLoop")]
-public class TagDataFileTests
+public class TagDataFileTests : IDisposable
 {
-	static void StartAssetsFolder()
+	readonly string root = Directory.CreateTempSubdirectory("htests-game").FullName;
+
+	public TagDataFileTests()
 	{
 		string old = Environment.GetEnvironmentVariable("UNITY_DATA_PATH");
-		Environment.SetEnvironmentVariable("UNITY_DATA_PATH", Directory.CreateTempSubdirectory("htests-game").FullName + "/Game_Data");
+		Environment.SetEnvironmentVariable("UNITY_DATA_PATH", root + "/Game_Data");
 		AssetsFolder.Start();
 		Environment.SetEnvironmentVariable("UNITY_DATA_PATH", old);
 	}
+
+	public void Dispose() => Directory.Delete(root, true);
 
 	static string Ids(params uint[] ids) => "<CubeIds>" + string.Concat(Array.ConvertAll(ids, id => $"<unsignedInt>{id}</unsignedInt>")) + "</CubeIds>";
 
@@ -40,7 +44,6 @@ public class TagDataFileTests
 	[Fact]
 	public void TagFilesOrderTheSelectorByPriorityAndHideListedCubes()
 	{
-		StartAssetsFolder();
 		CubeTagManager tags = LoadTags();
 
 		Assert.Equal(new CubeTypeID[] { new CubeTypeID(10), new CubeTypeID(11), new CubeTypeID(20) }, tags.GetCubeTypeIDsWithTagSorted("sort_"));
@@ -53,7 +56,6 @@ public class TagDataFileTests
 	[Fact]
 	public void ANewSortTagStartsANewRow()
 	{
-		StartAssetsFolder();
 		CubeTagManager tags = LoadTags();
 		tags.ClearCurrentFlagTag("sort_");
 
@@ -67,7 +69,6 @@ public class TagDataFileTests
 	[Fact]
 	public void HigherPriorityDescriptionFilesOverrideOnlyWhatTheyName()
 	{
-		StartAssetsFolder();
 		string dir = CubeDescriptionManager.DescriptionDataFolder;
 		File.WriteAllText(dir + "/high.xml", "<DescriptionDataFile><DisplayStats><CubeStat Name=\"A\" Value=\"9\" /><CubeStat Name=\"Line\" IsSeparator=\"true\" /></DisplayStats>"
 			+ "<Priority>5</Priority><Description>high</Description><DescriptionFontSize>20</DescriptionFontSize>" + Ids(10) + "</DescriptionDataFile>");

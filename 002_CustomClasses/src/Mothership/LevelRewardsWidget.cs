@@ -1,14 +1,16 @@
 using System;
 using System.Collections;
+using Svelto.IoC;
 using UnityEngine;
 
 namespace Mothership
 {
     /// <summary>
     /// The summary of the last battle's rewards: outcome, robot points and tech points earned and
-    /// what they were earned for. It opens and closes with its own animations.
+    /// what they were earned for. It opens and closes with its own animations, and hands itself to
+    /// the LevelRewardsController once injected.
     /// </summary>
-    public sealed class LevelRewardsWidget : MonoBehaviour
+    public sealed class LevelRewardsWidget : MonoBehaviour, IInitialize
     {
         public string openingAnimationName = "Level_Rewards_Open";
         public string closingAnimationName = "Level_Rewards_Close";
@@ -33,6 +35,14 @@ namespace Mothership
         public GameObject firstWinObject;
         public GameObject rankedObject;
         public GameObject[] teamBaseModeOnly = new GameObject[0];
+
+        [Inject(true)]
+        internal LevelRewardsController levelRewardsController { private get; set; }
+
+        public void OnDependenciesInjected()
+        {
+            levelRewardsController.levelRewardsWidget = this;
+        }
 
         public void SetValues(ResultType result, uint robotPoints, uint destroyedCubesCpu, uint healedCubesCpu, uint defendCpu, uint protectionCpu,
                               uint killCount, uint assistCount, uint healingAssistCount, uint scoutingCount, uint spottingCount, uint baseCaptureCount,

@@ -118,12 +118,13 @@ namespace Svelto.Context
 				return binding.instance;
 			}
 
+			// An optional dependency the root did not bind stays unset.
+			if (optional)
+				return null;
+
 			// Engine objects are never made with new: like interfaces, they must be bound.
 			if (contract.IsInterface || contract.IsAbstract || typeof(UnityEngine.Object).IsAssignableFrom(contract))
 			{
-				if (optional)
-					return null;
-
 				throw new InvalidOperationException("Svelto.IoC: no binding for " + contract);
 			}
 

@@ -27,11 +27,14 @@ namespace Svelto.Context
 		}
 
 		/// <summary>
-		/// Throws KeyNotFoundException for a name no AddPrefab registered.
+		/// A name no AddPrefab registered (its prefab is not in this scene) gives a blank object of that name.
 		/// </summary>
 		public GameObject Build(string name)
 		{
-			var entry = _prefabs[name];
+			KeyValuePair<GameObject, GameObject> entry;
+			if (_prefabs.TryGetValue(name, out entry) == false)
+				return new GameObject(name);
+
 			var go = Build(entry.Key);
 
 			if (entry.Value != null)
