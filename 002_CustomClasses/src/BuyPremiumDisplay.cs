@@ -1,31 +1,7 @@
-using Framework.ES;
-
 /// <summary>
 /// Screen entry for the premium purchase screen; it only tracks whether the screen is open.
 /// </summary>
-internal sealed class BuyPremiumDisplay : IComponent, IGUIDisplay
+internal sealed class BuyPremiumDisplay : ScreenEntryDisplay
 {
-    bool _active;
-
-    public GuiScreens screenType { get { return GuiScreens.BuyPremium; } }
-    public TopBarStyle topBarStyle { get { return TopBarStyle.FullScreenInterface; } }
-    public ShortCutMode shortCutMode { get { return ShortCutMode.OnlyGUINoSwitching; } }
-    public bool isScreenBlurred { get { return true; } }
-
-    public GUIShowResult Show()
-    {
-        _active = true;
-        return GUIShowResult.Showed;
-    }
-
-    public bool Hide()
-    {
-        _active = false;
-        return true;
-    }
-
-    public bool IsActive()
-    {
-        return _active;
-    }
+    public BuyPremiumDisplay() : base(GuiScreens.BuyPremium, ShortCutMode.OnlyGUINoSwitching) { }
 }

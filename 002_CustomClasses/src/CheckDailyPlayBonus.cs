@@ -1,20 +1,12 @@
 using PlayerIOClient;
-using Services.Web;
-using Svelto.ServiceLayer;
 using Services.Web.Internal;
 
 /// <summary>
 /// Reply: the award, then the new soft and hard currency balance.
 /// </summary>
-sealed class CheckDailyPlayBonus : BaseService, ICheckDailyPlayBonus
+sealed class CheckDailyPlayBonus : ResultRequest<DailyPlayBonusResult>, ICheckDailyPlayBonus
 {
     public CheckDailyPlayBonus() : base(StringCode.DAILY_PLAY_BONUS) { }
-
-    public IServiceRequest SetAnswer(IServiceAnswer<DailyPlayBonusResult> answer)
-    {
-        _answer = answer;
-        return this;
-    }
 
     protected override Message SetupMessage()
     {
@@ -29,11 +21,6 @@ sealed class CheckDailyPlayBonus : BaseService, ICheckDailyPlayBonus
 
         var result = new DailyPlayBonusResult(award, balance);
 
-        _onSuccessCallback = () =>
-        {
-            var answer = _answer as IServiceAnswer<DailyPlayBonusResult>;
-            if (answer != null && answer.succeed != null)
-                answer.succeed(result);
-        };
+        AnswerOnSuccess(result);
     }
 }

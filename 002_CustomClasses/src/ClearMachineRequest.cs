@@ -1,9 +1,7 @@
 using PlayerIOClient;
-using Services.Web;
-using Svelto.ServiceLayer;
 using Services.Web.Internal;
 
-sealed class ClearMachineRequest : BaseService, IClearMachineRequest
+sealed class ClearMachineRequest : NoResultRequest, IClearMachineRequest
 {
     uint _garageSlot;
 
@@ -12,12 +10,6 @@ sealed class ClearMachineRequest : BaseService, IClearMachineRequest
     public void Inject(uint dependency)
     {
         _garageSlot = dependency;
-    }
-
-    public IServiceRequest SetAnswer(IServiceAnswer answer)
-    {
-        _answer = answer;
-        return this;
     }
 
     protected override Message SetupMessage()
@@ -34,11 +26,6 @@ sealed class ClearMachineRequest : BaseService, IClearMachineRequest
             slot.machineModel = null;
         CacheDTO.garageDataResponse = null;
 
-        _onSuccessCallback = () =>
-        {
-            var answer = _answer as IServiceAnswer;
-            if (answer != null && answer.succeed != null)
-                answer.succeed();
-        };
+        _onSuccessCallback = Answer;
     }
 }

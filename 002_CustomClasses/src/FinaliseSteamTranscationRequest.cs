@@ -1,9 +1,8 @@
 using PlayerIOClient;
-using Services.Web;
 using Svelto.ServiceLayer;
 using Services.Web.Internal;
 
-sealed class FinaliseSteamTranscationRequest : BaseService, IFinaliseSteamTranscationRequest
+sealed class FinaliseSteamTranscationRequest : NoResultRequest, IFinaliseSteamTranscationRequest
 {
     ulong _orderId;
 
@@ -12,12 +11,6 @@ sealed class FinaliseSteamTranscationRequest : BaseService, IFinaliseSteamTransc
     public void Inject(ulong dependency)
     {
         _orderId = dependency;
-    }
-
-    public IServiceRequest SetAnswer(IServiceAnswer answer)
-    {
-        _answer = answer;
-        return this;
     }
 
     protected override Message SetupMessage()
@@ -32,11 +25,6 @@ sealed class FinaliseSteamTranscationRequest : BaseService, IFinaliseSteamTransc
         // The balance changed server side; the wallet is reloaded by the caller.
         CacheDTO.wallet = null;
 
-        _onSuccessCallback = () =>
-        {
-            var answer = _answer as IServiceAnswer;
-            if (answer != null && answer.succeed != null)
-                answer.succeed();
-        };
+        _onSuccessCallback = Answer;
     }
 }

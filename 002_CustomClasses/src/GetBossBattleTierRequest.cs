@@ -1,12 +1,10 @@
 using System.Collections.Generic;
 using PlayerIOClient;
-using Services.Web;
-using Svelto.ServiceLayer;
 
 /// <summary>
 /// Sends the player count then the names; the reply is the boss battle tier.
 /// </summary>
-sealed class GetBossBattleTierRequest : BaseService, IGetBossBattleTierRequest
+sealed class GetBossBattleTierRequest : ResultRequest<uint>, IGetBossBattleTierRequest
 {
     List<string> _playerNames;
 
@@ -15,12 +13,6 @@ sealed class GetBossBattleTierRequest : BaseService, IGetBossBattleTierRequest
     public void Inject(List<string> dependency)
     {
         _playerNames = dependency;
-    }
-
-    public IServiceRequest SetAnswer(IServiceAnswer<uint> answer)
-    {
-        _answer = answer;
-        return this;
     }
 
     protected override Message SetupMessage()
@@ -36,11 +28,6 @@ sealed class GetBossBattleTierRequest : BaseService, IGetBossBattleTierRequest
     {
         uint tier = mex.GetUInt(0);
 
-        _onSuccessCallback = () =>
-        {
-            var answer = _answer as IServiceAnswer<uint>;
-            if (answer != null && answer.succeed != null)
-                answer.succeed(tier);
-        };
+        AnswerOnSuccess(tier);
     }
 }

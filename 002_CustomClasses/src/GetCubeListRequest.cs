@@ -8,38 +8,18 @@ using Svelto.ServiceLayer;
 /// Loads the cube list through the web services operation once per session. Parameter 1 maps each
 /// cube id, as a hex string, to its stats; a missing stat takes its default.
 /// </summary>
-internal sealed class GetCubeListRequest : WebServicesStaticRequest, ILoadCubeListRequest
+internal sealed class GetCubeListRequest : CachedWebServicesStaticRequest<Dictionary<CubeTypeID, CubeListData>>, ILoadCubeListRequest
 {
-    public GetCubeListRequest() : base(StringCode.LOAD_CUBE_LIST, 0) { }
-
-    public IServiceRequest SetAnswer(IServiceAnswer<Dictionary<CubeTypeID, CubeListData>> answer)
-    {
-        _answer = answer;
-        return this;
-    }
+    public GetCubeListRequest() : base(StringCode.LOAD_CUBE_LIST) { }
 
     protected override byte OperationCode => (byte)ClientMasterOperations.GET_CUBE_LIST;
 
-    protected override OperationRequest BuildOpRequest()
-    {
-        OperationRequest request = new OperationRequest();
-        request.Parameters = new Dictionary<byte, object>();
-        request.OperationCode = OperationCode;
-        return request;
-    }
+    protected override bool isCached => CacheDTO.cubeList != null;
 
-    public override void Execute()
-    {
-        if (CacheDTO.cubeList == null)
-            base.Execute();
-        else
-            Answer();
-    }
-
-    protected override void ProcessResponse(OperationResponse response)
+    protected override void StoreInCache(Dictionary<string, Hashtable> data)
     {
         var cubeList = new Dictionary<CubeTypeID, CubeListData>();
-        foreach (KeyValuePair<string, Hashtable> pair in (Dictionary<string, Hashtable>)response.Parameters[1])
+        foreach (KeyValuePair<string, Hashtable> pair in data)
         {
             Hashtable v = pair.Value;
             cubeList.Add((CubeTypeID)Convert.ToUInt32(pair.Key, 16),
@@ -67,7 +47,6 @@ internal sealed class GetCubeListRequest : WebServicesStaticRequest, ILoadCubeLi
         }
 
         CacheDTO.cubeList = cubeList;
-        Answer();
     }
 
     static object Get(Hashtable values, string key, object fallback)
@@ -75,10 +54,8 @@ internal sealed class GetCubeListRequest : WebServicesStaticRequest, ILoadCubeLi
         return values.ContainsKey(key) ? values[key] : fallback;
     }
 
-    void Answer()
+    protected override Dictionary<CubeTypeID, CubeListData> CachedResult()
     {
-        var answer = _answer as IServiceAnswer<Dictionary<CubeTypeID, CubeListData>>;
-        if (answer != null && answer.succeed != null)
-            answer.succeed(CacheDTO.cubeList);
+        return CacheDTO.cubeList;
     }
 }

@@ -8,38 +8,18 @@ using Svelto.ServiceLayer;
 /// Loads the galaxy cash price points once per session. Parameter 1 maps each entry point to its
 /// price per currency code.
 /// </summary>
-internal sealed class GetGalaxyCashPricePointsRequest : WebServicesStaticRequest, ILoadGalaxyCashEntryPointRequest
+internal sealed class GetGalaxyCashPricePointsRequest : CachedWebServicesStaticRequest<GalaxyCashEntryPointTable>, ILoadGalaxyCashEntryPointRequest
 {
-    public GetGalaxyCashPricePointsRequest() : base(StringCode.LOAD_CASHPOINTS, 0) { }
-
-    public IServiceRequest SetAnswer(IServiceAnswer<GalaxyCashEntryPointTable> answer)
-    {
-        _answer = answer;
-        return this;
-    }
+    public GetGalaxyCashPricePointsRequest() : base(StringCode.LOAD_CASHPOINTS) { }
 
     protected override byte OperationCode => (byte)ClientMasterOperations.GET_GALAXY_CASH_PRICE_POINTS;
 
-    protected override OperationRequest BuildOpRequest()
-    {
-        OperationRequest request = new OperationRequest();
-        request.Parameters = new Dictionary<byte, object>();
-        request.OperationCode = OperationCode;
-        return request;
-    }
+    protected override bool isCached => CacheDTO.galaxyTable != null;
 
-    public override void Execute()
-    {
-        if (CacheDTO.galaxyTable == null)
-            base.Execute();
-        else
-            Answer();
-    }
-
-    protected override void ProcessResponse(OperationResponse response)
+    protected override void StoreInCache(Dictionary<string, Hashtable> data)
     {
         GalaxyCashEntryPointTable table = new GalaxyCashEntryPointTable();
-        foreach (KeyValuePair<string, Hashtable> pair in (Dictionary<string, Hashtable>)response.Parameters[1])
+        foreach (KeyValuePair<string, Hashtable> pair in data)
         {
             var prices = new Dictionary<string, string>();
             foreach (object currency in pair.Value.Keys)
@@ -49,13 +29,10 @@ internal sealed class GetGalaxyCashPricePointsRequest : WebServicesStaticRequest
         }
 
         CacheDTO.galaxyTable = table;
-        Answer();
     }
 
-    void Answer()
+    protected override GalaxyCashEntryPointTable CachedResult()
     {
-        var answer = _answer as IServiceAnswer<GalaxyCashEntryPointTable>;
-        if (answer != null && answer.succeed != null)
-            answer.succeed(new GalaxyCashEntryPointTable(CacheDTO.galaxyTable));
+        return new GalaxyCashEntryPointTable(CacheDTO.galaxyTable);
     }
 }

@@ -1,19 +1,11 @@
 using PlayerIOClient;
-using Services.Web;
-using Svelto.ServiceLayer;
 
 /// <summary>
 /// Reply: the challenge, megaboss and megabot cooldowns in seconds.
 /// </summary>
-sealed class GetLastBossBattleTimeRequest : BaseService, IGetLastBossBattleTimeRequest
+sealed class GetLastBossBattleTimeRequest : ResultRequest<LastBossBattleTimeDependency>, IGetLastBossBattleTimeRequest
 {
     public GetLastBossBattleTimeRequest() : base(StringCode.GET_LAST_BOSS_BATTLE_TIME_REQUEST) { }
-
-    public IServiceRequest SetAnswer(IServiceAnswer<LastBossBattleTimeDependency> answer)
-    {
-        _answer = answer;
-        return this;
-    }
 
     protected override Message SetupMessage()
     {
@@ -24,11 +16,6 @@ sealed class GetLastBossBattleTimeRequest : BaseService, IGetLastBossBattleTimeR
     {
         var cooldowns = new LastBossBattleTimeDependency(mex.GetFloat(0), mex.GetFloat(1), mex.GetFloat(2));
 
-        _onSuccessCallback = () =>
-        {
-            var answer = _answer as IServiceAnswer<LastBossBattleTimeDependency>;
-            if (answer != null && answer.succeed != null)
-                answer.succeed(cooldowns);
-        };
+        AnswerOnSuccess(cooldowns);
     }
 }

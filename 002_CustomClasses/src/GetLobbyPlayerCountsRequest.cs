@@ -1,20 +1,12 @@
 using System.Collections.Generic;
 using PlayerIOClient;
-using Services.Web;
-using Svelto.ServiceLayer;
 
 /// <summary>
 /// Reply: a count, then (lobby tier, players) pairs.
 /// </summary>
-sealed class GetLobbyPlayerCountsRequest : BaseService, IGetLobbyPlayerCountsRequest
+sealed class GetLobbyPlayerCountsRequest : ResultRequest<Dictionary<uint, uint>>, IGetLobbyPlayerCountsRequest
 {
     public GetLobbyPlayerCountsRequest() : base(StringCode.GET_ONLINE_PLAYER_COUNTS_FAILED) { }
-
-    public IServiceRequest SetAnswer(IServiceAnswer<Dictionary<uint, uint>> answer)
-    {
-        _answer = answer;
-        return this;
-    }
 
     protected override Message SetupMessage()
     {
@@ -29,11 +21,6 @@ sealed class GetLobbyPlayerCountsRequest : BaseService, IGetLobbyPlayerCountsReq
         for (int i = 0; i < count; i++)
             counts[mex.GetUInt(index++)] = mex.GetUInt(index++);
 
-        _onSuccessCallback = () =>
-        {
-            var answer = _answer as IServiceAnswer<Dictionary<uint, uint>>;
-            if (answer != null && answer.succeed != null)
-                answer.succeed(counts);
-        };
+        AnswerOnSuccess(counts);
     }
 }

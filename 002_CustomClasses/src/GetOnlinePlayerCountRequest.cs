@@ -1,20 +1,12 @@
 using System.Collections.Generic;
 using PlayerIOClient;
-using Services.Web;
-using Svelto.ServiceLayer;
 
 /// <summary>
 /// Reply: a count, then (name, players) pairs.
 /// </summary>
-sealed class GetOnlinePlayerCountRequest : BaseService, IGetOnlinePlayerCountsRequest
+sealed class GetOnlinePlayerCountRequest : ResultRequest<Dictionary<string, uint>>, IGetOnlinePlayerCountsRequest
 {
     public GetOnlinePlayerCountRequest() : base(StringCode.GET_ONLINE_PLAYER_COUNTS_FAILED) { }
-
-    public IServiceRequest SetAnswer(IServiceAnswer<Dictionary<string, uint>> answer)
-    {
-        _answer = answer;
-        return this;
-    }
 
     protected override Message SetupMessage()
     {
@@ -29,11 +21,6 @@ sealed class GetOnlinePlayerCountRequest : BaseService, IGetOnlinePlayerCountsRe
         for (int i = 0; i < count; i++)
             counts[mex.GetString(index++)] = mex.GetUInt(index++);
 
-        _onSuccessCallback = () =>
-        {
-            var answer = _answer as IServiceAnswer<Dictionary<string, uint>>;
-            if (answer != null && answer.succeed != null)
-                answer.succeed(counts);
-        };
+        AnswerOnSuccess(counts);
     }
 }

@@ -9,38 +9,18 @@ using Svelto.ServiceLayer;
 /// string, to the points needed for the next level and the CPU granted; levels are put in numeric
 /// order.
 /// </summary>
-internal sealed class GetPlayerLevelDataRequest : WebServicesStaticRequest, ILoadPlayerLevelDataRequest
+internal sealed class GetPlayerLevelDataRequest : CachedWebServicesStaticRequest<List<LevelUpData>>, ILoadPlayerLevelDataRequest
 {
-    public GetPlayerLevelDataRequest() : base(StringCode.LOAD_PLAYERLEVELDATA, 0) { }
-
-    public IServiceRequest SetAnswer(IServiceAnswer<List<LevelUpData>> answer)
-    {
-        _answer = answer;
-        return this;
-    }
+    public GetPlayerLevelDataRequest() : base(StringCode.LOAD_PLAYERLEVELDATA) { }
 
     protected override byte OperationCode => (byte)ClientMasterOperations.GET_PLAYER_LEVEL_DATA;
 
-    protected override OperationRequest BuildOpRequest()
-    {
-        OperationRequest request = new OperationRequest();
-        request.Parameters = new Dictionary<byte, object>();
-        request.OperationCode = OperationCode;
-        return request;
-    }
+    protected override bool isCached => CacheDTO.playerLevelData != null;
 
-    public override void Execute()
-    {
-        if (CacheDTO.playerLevelData == null)
-            base.Execute();
-        else
-            Answer();
-    }
-
-    protected override void ProcessResponse(OperationResponse response)
+    protected override void StoreInCache(Dictionary<string, Hashtable> data)
     {
         var levels = new SortedDictionary<int, LevelUpData>();
-        foreach (KeyValuePair<string, Hashtable> pair in (Dictionary<string, Hashtable>)response.Parameters[1])
+        foreach (KeyValuePair<string, Hashtable> pair in data)
         {
             uint points = pair.Value.ContainsKey("PointsRequired") ? Convert.ToUInt32(pair.Value["PointsRequired"]) : 0;
             uint cpu = pair.Value.ContainsKey("CPU") ? Convert.ToUInt32(pair.Value["CPU"]) : 0;
@@ -48,13 +28,10 @@ internal sealed class GetPlayerLevelDataRequest : WebServicesStaticRequest, ILoa
         }
 
         CacheDTO.playerLevelData = new List<LevelUpData>(levels.Values);
-        Answer();
     }
 
-    void Answer()
+    protected override List<LevelUpData> CachedResult()
     {
-        var answer = _answer as IServiceAnswer<List<LevelUpData>>;
-        if (answer != null && answer.succeed != null)
-            answer.succeed(new List<LevelUpData>(CacheDTO.playerLevelData));
+        return new List<LevelUpData>(CacheDTO.playerLevelData);
     }
 }

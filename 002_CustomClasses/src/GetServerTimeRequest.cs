@@ -1,18 +1,10 @@
 using System;
 using System.Globalization;
 using PlayerIOClient;
-using Services.Web;
-using Svelto.ServiceLayer;
 
-sealed class GetServerTimeRequest : BaseService, IRetrieveServerTimeRequest
+sealed class GetServerTimeRequest : ResultRequest<DateTime>, IRetrieveServerTimeRequest
 {
     public GetServerTimeRequest() : base(StringCode.RETRIEVE_SERVER_TIME_FAILED) { }
-
-    public IServiceRequest SetAnswer(IServiceAnswer<DateTime> answer)
-    {
-        _answer = answer;
-        return this;
-    }
 
     protected override Message SetupMessage()
     {
@@ -23,11 +15,6 @@ sealed class GetServerTimeRequest : BaseService, IRetrieveServerTimeRequest
     {
         DateTime serverTime = Convert.ToDateTime(mex.GetString(0), CultureInfo.InvariantCulture);
 
-        _onSuccessCallback = () =>
-        {
-            var answer = _answer as IServiceAnswer<DateTime>;
-            if (answer != null && answer.succeed != null)
-                answer.succeed(serverTime);
-        };
+        AnswerOnSuccess(serverTime);
     }
 }

@@ -1,9 +1,7 @@
 using System.Collections.Generic;
 using PlayerIOClient;
-using Services.Web;
-using Svelto.ServiceLayer;
 
-sealed class LeaderboardGetFriendScoresRequest : BaseService, ILeaderboardGetFriendScoresRequest
+sealed class LeaderboardGetFriendScoresRequest : ResultRequest<LeaderboardFriendScoresServiceAnswer>, ILeaderboardGetFriendScoresRequest
 {
     LeaderboardGetFriendScoresDependency _dependency;
 
@@ -12,12 +10,6 @@ sealed class LeaderboardGetFriendScoresRequest : BaseService, ILeaderboardGetFri
     public void Inject(LeaderboardGetFriendScoresDependency dependency)
     {
         _dependency = dependency;
-    }
-
-    public IServiceRequest SetAnswer(IServiceAnswer<LeaderboardFriendScoresServiceAnswer> answer)
-    {
-        _answer = answer;
-        return this;
     }
 
     protected override Message SetupMessage()
@@ -42,11 +34,6 @@ sealed class LeaderboardGetFriendScoresRequest : BaseService, ILeaderboardGetFri
         for (int i = 0; i < count; i++)
             result.playerScores.Add(mex.GetUInt(index++));
 
-        _onSuccessCallback = () =>
-        {
-            var answer = _answer as IServiceAnswer<LeaderboardFriendScoresServiceAnswer>;
-            if (answer != null && answer.succeed != null)
-                answer.succeed(result);
-        };
+        AnswerOnSuccess(result);
     }
 }

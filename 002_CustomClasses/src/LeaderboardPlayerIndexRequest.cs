@@ -1,9 +1,8 @@
 using System.Collections.Generic;
 using PlayerIOClient;
-using Services.Web;
 using Svelto.ServiceLayer;
 
-sealed class LeaderboardPlayerIndexRequest : BaseService, ILeaderboardPlayerIndexRequest
+sealed class LeaderboardPlayerIndexRequest : ResultRequest<LeaderboardPlayerIndexServiceAnswer>, ILeaderboardPlayerIndexRequest
 {
     uint _tier;
 
@@ -12,12 +11,6 @@ sealed class LeaderboardPlayerIndexRequest : BaseService, ILeaderboardPlayerInde
     public void Inject(uint dependency)
     {
         _tier = dependency;
-    }
-
-    public IServiceRequest SetAnswer(IServiceAnswer<LeaderboardPlayerIndexServiceAnswer> answer)
-    {
-        _answer = answer;
-        return this;
     }
 
     protected override Message SetupMessage()
@@ -47,11 +40,6 @@ sealed class LeaderboardPlayerIndexRequest : BaseService, ILeaderboardPlayerInde
             result.playerScores.Add(mex.GetUInt(index++));
         }
 
-        _onSuccessCallback = () =>
-        {
-            var answer = _answer as IServiceAnswer<LeaderboardPlayerIndexServiceAnswer>;
-            if (answer != null && answer.succeed != null)
-                answer.succeed(result);
-        };
+        AnswerOnSuccess(result);
     }
 }

@@ -1,16 +1,8 @@
 using PlayerIOClient;
-using Services.Web;
-using Svelto.ServiceLayer;
 
-sealed class LeaderboardRangeNamesRequest : BaseService, ILeaderboardRangeNamesRequest
+sealed class LeaderboardRangeNamesRequest : ResultRequest<string[]>, ILeaderboardRangeNamesRequest
 {
     public LeaderboardRangeNamesRequest() : base(StringCode.LEADERBOARD_GET_RANGE_NAMES) { }
-
-    public IServiceRequest SetAnswer(IServiceAnswer<string[]> answer)
-    {
-        _answer = answer;
-        return this;
-    }
 
     protected override Message SetupMessage()
     {
@@ -25,11 +17,6 @@ sealed class LeaderboardRangeNamesRequest : BaseService, ILeaderboardRangeNamesR
         for (int i = 0; i < count; i++)
             names[i] = mex.GetString(index++);
 
-        _onSuccessCallback = () =>
-        {
-            var answer = _answer as IServiceAnswer<string[]>;
-            if (answer != null && answer.succeed != null)
-                answer.succeed(names);
-        };
+        AnswerOnSuccess(names);
     }
 }

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using Framework.Tick;
 using Simulation;
@@ -40,18 +41,18 @@ internal sealed class LegController : IInitialize, ITickable, IPhysicallyTickabl
 
     public void Tick(float deltaTime)
     {
-        if (deltaTime <= 0f)
-            return;
-
-        foreach (int playerId in livePlayers.GetLivePlayersByTypeInt(TargetType.Player))
-        {
-            LegManager manager;
-            if (_legManagers.TryGetValue(machineContainer.GetCombinedKeyForActiveMachinePlayerOnly(playerId), out manager))
-                manager.Tick(deltaTime);
-        }
+        TickLivePlayers(deltaTime, (manager, dt) => manager.Tick(dt));
     }
 
     public void PhysicsTick(float deltaTime)
+    {
+        TickLivePlayers(deltaTime, (manager, dt) => manager.PhysicsTick(dt));
+    }
+
+    /// <summary>
+    /// Runs tick on the leg manager of each live player's active robot.
+    /// </summary>
+    void TickLivePlayers(float deltaTime, Action<LegManager, float> tick)
     {
         if (deltaTime <= 0f)
             return;
@@ -60,7 +61,7 @@ internal sealed class LegController : IInitialize, ITickable, IPhysicallyTickabl
         {
             LegManager manager;
             if (_legManagers.TryGetValue(machineContainer.GetCombinedKeyForActiveMachinePlayerOnly(playerId), out manager))
-                manager.PhysicsTick(deltaTime);
+                tick(manager, deltaTime);
         }
     }
 }

@@ -1,16 +1,8 @@
 using PlayerIOClient;
-using Services.Web;
-using Svelto.ServiceLayer;
 
-sealed class LoadCPUBonusRequest : BaseService, ILoadCPUBonusRequest
+sealed class LoadCPUBonusRequest : ResultRequest<uint>, ILoadCPUBonusRequest
 {
     public LoadCPUBonusRequest() : base(StringCode.LOAD_CPUBONUS) { }
-
-    public IServiceRequest SetAnswer(IServiceAnswer<uint> answer)
-    {
-        _answer = answer;
-        return this;
-    }
 
     protected override Message SetupMessage()
     {
@@ -21,11 +13,6 @@ sealed class LoadCPUBonusRequest : BaseService, ILoadCPUBonusRequest
     {
         uint bonus = mex.GetUInt(0);
 
-        _onSuccessCallback = () =>
-        {
-            var answer = _answer as IServiceAnswer<uint>;
-            if (answer != null && answer.succeed != null)
-                answer.succeed(bonus);
-        };
+        AnswerOnSuccess(bonus);
     }
 }

@@ -1,17 +1,9 @@
 using System.Collections.Generic;
 using PlayerIOClient;
-using Services.Web;
-using Svelto.ServiceLayer;
 
-sealed class LoadChatIgnoresRequest : BaseService, ILoadChatIgnoresRequest
+sealed class LoadChatIgnoresRequest : ResultRequest<List<string>>, ILoadChatIgnoresRequest
 {
     public LoadChatIgnoresRequest() : base(StringCode.LOAD_CHAT_IGNORES) { }
-
-    public IServiceRequest SetAnswer(IServiceAnswer<List<string>> answer)
-    {
-        _answer = answer;
-        return this;
-    }
 
     protected override Message SetupMessage()
     {
@@ -26,11 +18,6 @@ sealed class LoadChatIgnoresRequest : BaseService, ILoadChatIgnoresRequest
         for (int i = 0; i < count; i++)
             ignores.Add(mex.GetString(index++));
 
-        _onSuccessCallback = () =>
-        {
-            var answer = _answer as IServiceAnswer<List<string>>;
-            if (answer != null && answer.succeed != null)
-                answer.succeed(ignores);
-        };
+        AnswerOnSuccess(ignores);
     }
 }

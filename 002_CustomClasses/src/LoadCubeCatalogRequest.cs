@@ -1,43 +1,16 @@
-using System;
 using System.Collections.Generic;
 using PlayerIOClient;
-using Services.Web;
 using Services.Web.Internal;
-using Svelto.ServiceLayer;
-using Svelto.Tasks;
 
 /// <summary>
 /// Loads the cube price catalogue once per session. The reply is a count, then id, soft cost, hard
 /// cost, hidden and not-purchasable-with-galaxy-cash per cube.
 /// </summary>
-sealed class LoadCubeCatalogRequest : BaseService, ILoadCubeCatalogRequest
+sealed class LoadCubeCatalogRequest : CachedLoadRequest<LoadCubeCatalogResult>, ILoadCubeCatalogRequest
 {
-    Action<bool> _onComplete;
-
-    public bool isDone { get; private set; }
-    public float progress { get; private set; }
-
     public LoadCubeCatalogRequest() : base(StringCode.LOAD_CATALOG) { }
 
-    public IServiceRequest SetAnswer(IServiceAnswer<LoadCubeCatalogResult> answer)
-    {
-        _answer = answer;
-        return this;
-    }
-
-    public IAbstractTask OnComplete(Action<bool> action)
-    {
-        _onComplete += action;
-        return this;
-    }
-
-    public override void Execute()
-    {
-        if (CacheDTO.catalog == null)
-            base.Execute();
-        else
-            Answer();
-    }
+    protected override bool isCached => CacheDTO.catalog != null;
 
     protected override Message SetupMessage()
     {
@@ -65,15 +38,8 @@ sealed class LoadCubeCatalogRequest : BaseService, ILoadCubeCatalogRequest
         _onSuccessCallback = Answer;
     }
 
-    void Answer()
+    protected override LoadCubeCatalogResult CachedResult()
     {
-        var answer = _answer as IServiceAnswer<LoadCubeCatalogResult>;
-        if (answer != null && answer.succeed != null)
-            answer.succeed(new LoadCubeCatalogResult(new Dictionary<CubeTypeID, Balance>(CacheDTO.catalog)));
-
-        isDone = true;
-        progress = 1f;
-        if (_onComplete != null)
-            _onComplete(true);
+        return new LoadCubeCatalogResult(new Dictionary<CubeTypeID, Balance>(CacheDTO.catalog));
     }
 }

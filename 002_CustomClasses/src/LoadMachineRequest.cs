@@ -2,13 +2,12 @@ using CustomClasses;
 using PlayerIOClient;
 using Services.Web;
 using Services.Web.Internal;
-using Svelto.ServiceLayer;
 
 /// <summary>
 /// Loads the robot of one garage slot, from the cache when the slot already holds a model. The
 /// reply is the robot bytes then the compressed-format flag, as for LoadCurrentMachineRequest.
 /// </summary>
-sealed class LoadMachineRequest : BaseService, ILoadMachineRequest
+sealed class LoadMachineRequest : CachedRequest<LoadMachineResult>, ILoadMachineRequest
 {
     uint _garageSlot;
 
@@ -19,19 +18,13 @@ sealed class LoadMachineRequest : BaseService, ILoadMachineRequest
         _garageSlot = dependency.garageSlot;
     }
 
-    public IServiceRequest SetAnswer(IServiceAnswer<LoadMachineResult> answer)
+    protected override bool isCached
     {
-        _answer = answer;
-        return this;
-    }
-
-    public override void Execute()
-    {
-        GarageSlotData slot;
-        if (CacheDTO.garageSlots.TryGetValue(_garageSlot, out slot) && slot.machineModel != null)
-            Answer();
-        else
-            base.Execute();
+        get
+        {
+            GarageSlotData slot;
+            return CacheDTO.garageSlots.TryGetValue(_garageSlot, out slot) && slot.machineModel != null;
+        }
     }
 
     protected override Message SetupMessage()
@@ -59,15 +52,11 @@ sealed class LoadMachineRequest : BaseService, ILoadMachineRequest
     /// <summary>
     /// Hands out a copy so callers cannot change the cached model.
     /// </summary>
-    void Answer()
+    protected override LoadMachineResult CachedResult()
     {
-        var answer = _answer as IServiceAnswer<LoadMachineResult>;
-        if (answer != null && answer.succeed != null)
-        {
-            LoadMachineResult result = new LoadMachineResult();
-            result.garageSlot = _garageSlot;
-            result.model = new MachineModel(CacheDTO.garageSlots[_garageSlot].machineModel);
-            answer.succeed(result);
-        }
+        LoadMachineResult result = new LoadMachineResult();
+        result.garageSlot = _garageSlot;
+        result.model = new MachineModel(CacheDTO.garageSlots[_garageSlot].machineModel);
+        return result;
     }
 }

@@ -1,28 +1,14 @@
 using PlayerIOClient;
-using Services.Web;
 using Services.Web.Internal;
-using Svelto.ServiceLayer;
 
 /// <summary>
 /// Answers the megabot tier and the megaboss CPU, from the cache once loaded; each answer is a copy.
 /// </summary>
-sealed class LoadMegabotDataRequest : BaseService, ILoadMegabotDataRequest
+sealed class LoadMegabotDataRequest : CachedRequest<LoadMegabotDataDependency>, ILoadMegabotDataRequest
 {
     public LoadMegabotDataRequest() : base(StringCode.LOAD_MEGABOT_DATA) { }
 
-    public IServiceRequest SetAnswer(IServiceAnswer<LoadMegabotDataDependency> answer)
-    {
-        _answer = answer;
-        return this;
-    }
-
-    public override void Execute()
-    {
-        if (CacheDTO.megabotData == null)
-            base.Execute();
-        else
-            Answer();
-    }
+    protected override bool isCached => CacheDTO.megabotData != null;
 
     protected override Message SetupMessage()
     {
@@ -36,10 +22,8 @@ sealed class LoadMegabotDataRequest : BaseService, ILoadMegabotDataRequest
         _onSuccessCallback = Answer;
     }
 
-    void Answer()
+    protected override LoadMegabotDataDependency CachedResult()
     {
-        var answer = _answer as IServiceAnswer<LoadMegabotDataDependency>;
-        if (answer != null && answer.succeed != null)
-            answer.succeed(new LoadMegabotDataDependency(CacheDTO.megabotData));
+        return new LoadMegabotDataDependency(CacheDTO.megabotData);
     }
 }

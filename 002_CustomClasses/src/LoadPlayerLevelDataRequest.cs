@@ -1,30 +1,16 @@
 using System.Collections.Generic;
 using PlayerIOClient;
-using Services.Web;
 using Services.Web.Internal;
-using Svelto.ServiceLayer;
 
 /// <summary>
 /// Loads the level table once per session. The reply is a count, then the points needed for the
 /// next level and the CPU granted, per level from the first.
 /// </summary>
-sealed class LoadPlayerLevelDataRequest : BaseService, ILoadPlayerLevelDataRequest
+sealed class LoadPlayerLevelDataRequest : CachedRequest<List<LevelUpData>>, ILoadPlayerLevelDataRequest
 {
     public LoadPlayerLevelDataRequest() : base(StringCode.LOAD_PLAYERLEVELDATA) { }
 
-    public IServiceRequest SetAnswer(IServiceAnswer<List<LevelUpData>> answer)
-    {
-        _answer = answer;
-        return this;
-    }
-
-    public override void Execute()
-    {
-        if (CacheDTO.playerLevelData == null)
-            base.Execute();
-        else
-            Answer();
-    }
+    protected override bool isCached => CacheDTO.playerLevelData != null;
 
     protected override Message SetupMessage()
     {
@@ -44,10 +30,8 @@ sealed class LoadPlayerLevelDataRequest : BaseService, ILoadPlayerLevelDataReque
         _onSuccessCallback = Answer;
     }
 
-    void Answer()
+    protected override List<LevelUpData> CachedResult()
     {
-        var answer = _answer as IServiceAnswer<List<LevelUpData>>;
-        if (answer != null && answer.succeed != null)
-            answer.succeed(new List<LevelUpData>(CacheDTO.playerLevelData));
+        return new List<LevelUpData>(CacheDTO.playerLevelData);
     }
 }

@@ -1,16 +1,8 @@
 using PlayerIOClient;
-using Services.Web;
-using Svelto.ServiceLayer;
 
-sealed class LoadPlayerLevelRequest : BaseService, ILoadPlayerLevelRequest
+sealed class LoadPlayerLevelRequest : ResultRequest<uint[]>, ILoadPlayerLevelRequest
 {
     public LoadPlayerLevelRequest() : base(StringCode.LOAD_PLAYER_LEVEL) { }
-
-    public IServiceRequest SetAnswer(IServiceAnswer<uint[]> answer)
-    {
-        _answer = answer;
-        return this;
-    }
 
     protected override Message SetupMessage()
     {
@@ -24,11 +16,6 @@ sealed class LoadPlayerLevelRequest : BaseService, ILoadPlayerLevelRequest
     {
         uint[] level = new uint[] { mex.GetUInt(0) };
 
-        _onSuccessCallback = () =>
-        {
-            var answer = _answer as IServiceAnswer<uint[]>;
-            if (answer != null && answer.succeed != null)
-                answer.succeed(level);
-        };
+        AnswerOnSuccess(level);
     }
 }

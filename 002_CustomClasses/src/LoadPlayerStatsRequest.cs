@@ -1,20 +1,12 @@
 using System.Collections.Generic;
 using PlayerIOClient;
-using Services.Web;
-using Svelto.ServiceLayer;
 
 /// <summary>
 /// Reply: a count, then (stat name, value) pairs.
 /// </summary>
-sealed class LoadPlayerStatsRequest : BaseService, ILoadPlayerStatsRequest
+sealed class LoadPlayerStatsRequest : ResultRequest<Dictionary<string, uint>>, ILoadPlayerStatsRequest
 {
     public LoadPlayerStatsRequest() : base(StringCode.LOAD_PLAYER_STATS) { }
-
-    public IServiceRequest SetAnswer(IServiceAnswer<Dictionary<string, uint>> answer)
-    {
-        _answer = answer;
-        return this;
-    }
 
     protected override Message SetupMessage()
     {
@@ -29,11 +21,6 @@ sealed class LoadPlayerStatsRequest : BaseService, ILoadPlayerStatsRequest
         for (int i = 0; i < count; i++)
             stats[mex.GetString(index++)] = mex.GetUInt(index++);
 
-        _onSuccessCallback = () =>
-        {
-            var answer = _answer as IServiceAnswer<Dictionary<string, uint>>;
-            if (answer != null && answer.succeed != null)
-                answer.succeed(stats);
-        };
+        AnswerOnSuccess(stats);
     }
 }

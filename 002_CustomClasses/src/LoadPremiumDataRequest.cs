@@ -1,22 +1,14 @@
 using System;
 using PlayerIOClient;
-using Services.Web;
 using Services.Web.Internal;
-using Svelto.ServiceLayer;
 
 /// <summary>
 /// Answers the premium time left. The reply gives it in seconds; once cached, the time passed
 /// since loading is taken off.
 /// </summary>
-sealed class LoadPremiumDataRequest : BaseService, ILoadPremiumDataRequest
+sealed class LoadPremiumDataRequest : CachedRequest<TimeSpan>, ILoadPremiumDataRequest
 {
     public LoadPremiumDataRequest() : base(StringCode.LOAD_PREMIUM_DATA) { }
-
-    public IServiceRequest SetAnswer(IServiceAnswer<TimeSpan> answer)
-    {
-        _answer = answer;
-        return this;
-    }
 
     public void ClearCache()
     {
@@ -24,13 +16,7 @@ sealed class LoadPremiumDataRequest : BaseService, ILoadPremiumDataRequest
             CacheDTO.premiumData.premiumLoadTime = DateTime.MaxValue;
     }
 
-    public override void Execute()
-    {
-        if (CacheDTO.premiumData == null || CacheDTO.premiumData.premiumLoadTime == DateTime.MaxValue)
-            base.Execute();
-        else
-            Answer();
-    }
+    protected override bool isCached => CacheDTO.premiumData != null && CacheDTO.premiumData.premiumLoadTime != DateTime.MaxValue;
 
     protected override Message SetupMessage()
     {
@@ -48,13 +34,9 @@ sealed class LoadPremiumDataRequest : BaseService, ILoadPremiumDataRequest
         _onSuccessCallback = Answer;
     }
 
-    void Answer()
+    protected override TimeSpan CachedResult()
     {
-        var answer = _answer as IServiceAnswer<TimeSpan>;
-        if (answer != null && answer.succeed != null)
-        {
-            TimeSpan left = CacheDTO.premiumData.premiumTimeLeft - (DateTime.UtcNow - CacheDTO.premiumData.premiumLoadTime);
-            answer.succeed(left > TimeSpan.Zero ? left : TimeSpan.Zero);
-        }
+        TimeSpan left = CacheDTO.premiumData.premiumTimeLeft - (DateTime.UtcNow - CacheDTO.premiumData.premiumLoadTime);
+        return left > TimeSpan.Zero ? left : TimeSpan.Zero;
     }
 }

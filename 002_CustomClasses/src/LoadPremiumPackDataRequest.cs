@@ -1,30 +1,16 @@
 using System.Collections.Generic;
 using PlayerIOClient;
-using Services.Web;
 using Services.Web.Internal;
-using Svelto.ServiceLayer;
 
 /// <summary>
 /// Answers the premium packs on sale, from the cache once loaded. The reply is a count, then
 /// description, days, galaxy cash price and number for each pack.
 /// </summary>
-sealed class LoadPremiumPackDataRequest : BaseService, ILoadPremiumPackDataRequest
+sealed class LoadPremiumPackDataRequest : CachedRequest<PremiumInfoResponse>, ILoadPremiumPackDataRequest
 {
     public LoadPremiumPackDataRequest() : base(StringCode.LOAD_PREMIUM_PACK) { }
 
-    public IServiceRequest SetAnswer(IServiceAnswer<PremiumInfoResponse> answer)
-    {
-        _answer = answer;
-        return this;
-    }
-
-    public override void Execute()
-    {
-        if (CacheDTO.premiumData == null || CacheDTO.premiumData.premiumPackData == null)
-            base.Execute();
-        else
-            Answer();
-    }
+    protected override bool isCached => CacheDTO.premiumData != null && CacheDTO.premiumData.premiumPackData != null;
 
     protected override Message SetupMessage()
     {
@@ -53,14 +39,10 @@ sealed class LoadPremiumPackDataRequest : BaseService, ILoadPremiumPackDataReque
         _onSuccessCallback = Answer;
     }
 
-    void Answer()
+    protected override PremiumInfoResponse CachedResult()
     {
-        var answer = _answer as IServiceAnswer<PremiumInfoResponse>;
-        if (answer != null && answer.succeed != null)
-        {
-            PremiumInfoResponse response = new PremiumInfoResponse();
-            response.packs = new List<PremiumPackData>(CacheDTO.premiumData.premiumPackData);
-            answer.succeed(response);
-        }
+        PremiumInfoResponse response = new PremiumInfoResponse();
+        response.packs = new List<PremiumPackData>(CacheDTO.premiumData.premiumPackData);
+        return response;
     }
 }

@@ -1,30 +1,16 @@
 using System.Collections.Generic;
 using PlayerIOClient;
-using Services.Web;
 using Services.Web.Internal;
-using Svelto.ServiceLayer;
 
 /// <summary>
 /// Answers the robot shop list, from the cache once loaded. The reply is a count, then fifteen
 /// fields per item in RobotShopItem's constructor order.
 /// </summary>
-sealed class LoadRobotShopItemListRequest : BaseService, ILoadRobotShopItemListRequest
+sealed class LoadRobotShopItemListRequest : CachedRequest<LoadRobotShopItemListRequestResponse>, ILoadRobotShopItemListRequest
 {
     public LoadRobotShopItemListRequest() : base(StringCode.ROBOTSHOP_LOADITEMLIST) { }
 
-    public IServiceRequest SetAnswer(IServiceAnswer<LoadRobotShopItemListRequestResponse> answer)
-    {
-        _answer = answer;
-        return this;
-    }
-
-    public override void Execute()
-    {
-        if (CacheDTO.robotShopItemList.Count == 0)
-            base.Execute();
-        else
-            Answer();
-    }
+    protected override bool isCached => CacheDTO.robotShopItemList.Count != 0;
 
     protected override Message SetupMessage()
     {
@@ -60,14 +46,10 @@ sealed class LoadRobotShopItemListRequest : BaseService, ILoadRobotShopItemListR
         _onSuccessCallback = Answer;
     }
 
-    void Answer()
+    protected override LoadRobotShopItemListRequestResponse CachedResult()
     {
-        var answer = _answer as IServiceAnswer<LoadRobotShopItemListRequestResponse>;
-        if (answer != null && answer.succeed != null)
-        {
-            var response = new LoadRobotShopItemListRequestResponse();
-            response.robotShipItemList = new List<RobotShopItem>(CacheDTO.robotShopItemList);
-            answer.succeed(response);
-        }
+        var response = new LoadRobotShopItemListRequestResponse();
+        response.robotShipItemList = new List<RobotShopItem>(CacheDTO.robotShopItemList);
+        return response;
     }
 }

@@ -1,29 +1,15 @@
 using System.Collections.Generic;
 using PlayerIOClient;
-using Services.Web;
 using Services.Web.Internal;
-using Svelto.ServiceLayer;
 
 /// <summary>
 /// Loads the special item list once per session. The reply is a count, then one item id per item.
 /// </summary>
-sealed class LoadSpecialItemListRequest : BaseService, ILoadSpecialItemListRequest
+sealed class LoadSpecialItemListRequest : CachedRequest<Dictionary<uint, SpecialItemListData>>, ILoadSpecialItemListRequest
 {
     public LoadSpecialItemListRequest() : base(StringCode.LOAD_SPECIAL_ITEM_LIST) { }
 
-    public IServiceRequest SetAnswer(IServiceAnswer<Dictionary<uint, SpecialItemListData>> answer)
-    {
-        _answer = answer;
-        return this;
-    }
-
-    public override void Execute()
-    {
-        if (CacheDTO.specialItemList == null)
-            base.Execute();
-        else
-            Answer();
-    }
+    protected override bool isCached => CacheDTO.specialItemList != null;
 
     protected override Message SetupMessage()
     {
@@ -43,10 +29,8 @@ sealed class LoadSpecialItemListRequest : BaseService, ILoadSpecialItemListReque
         _onSuccessCallback = Answer;
     }
 
-    void Answer()
+    protected override Dictionary<uint, SpecialItemListData> CachedResult()
     {
-        var answer = _answer as IServiceAnswer<Dictionary<uint, SpecialItemListData>>;
-        if (answer != null && answer.succeed != null)
-            answer.succeed(new Dictionary<uint, SpecialItemListData>(CacheDTO.specialItemList));
+        return new Dictionary<uint, SpecialItemListData>(CacheDTO.specialItemList);
     }
 }

@@ -1,43 +1,16 @@
-using System;
 using System.Collections.Generic;
 using PlayerIOClient;
-using Services.Web;
 using Services.Web.Internal;
-using Svelto.ServiceLayer;
-using Svelto.Tasks;
 
 /// <summary>
 /// Loads the tech tree once per session. The reply is a count, then id, tech point cost, x, y,
 /// tech point tier and minimum player level per node; a node at (0,0) is a default node.
 /// </summary>
-sealed class LoadTechTreeLayoutRequest : BaseService, ILoadTechTreeLayoutRequest
+sealed class LoadTechTreeLayoutRequest : CachedLoadRequest<Dictionary<CubeTypeID, TechTreeNode>>, ILoadTechTreeLayoutRequest
 {
-    Action<bool> _onComplete;
-
-    public bool isDone { get; private set; }
-    public float progress { get; private set; }
-
     public LoadTechTreeLayoutRequest() : base(StringCode.LOAD_TECHTREE) { }
 
-    public IServiceRequest SetAnswer(IServiceAnswer<Dictionary<CubeTypeID, TechTreeNode>> answer)
-    {
-        _answer = answer;
-        return this;
-    }
-
-    public IAbstractTask OnComplete(Action<bool> action)
-    {
-        _onComplete += action;
-        return this;
-    }
-
-    public override void Execute()
-    {
-        if (CacheDTO.techTree == null)
-            base.Execute();
-        else
-            Answer();
-    }
+    protected override bool isCached => CacheDTO.techTree != null;
 
     protected override Message SetupMessage()
     {
@@ -77,15 +50,8 @@ sealed class LoadTechTreeLayoutRequest : BaseService, ILoadTechTreeLayoutRequest
         _onSuccessCallback = Answer;
     }
 
-    void Answer()
+    protected override Dictionary<CubeTypeID, TechTreeNode> CachedResult()
     {
-        var answer = _answer as IServiceAnswer<Dictionary<CubeTypeID, TechTreeNode>>;
-        if (answer != null && answer.succeed != null)
-            answer.succeed(new Dictionary<CubeTypeID, TechTreeNode>(CacheDTO.techTree));
-
-        isDone = true;
-        progress = 1f;
-        if (_onComplete != null)
-            _onComplete(true);
+        return new Dictionary<CubeTypeID, TechTreeNode>(CacheDTO.techTree);
     }
 }

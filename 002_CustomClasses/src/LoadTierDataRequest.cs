@@ -1,43 +1,16 @@
-using System;
 using System.Collections.Generic;
 using PlayerIOClient;
-using Services.Web;
 using Services.Web.Internal;
-using Svelto.ServiceLayer;
-using Svelto.Tasks;
 
 /// <summary>
 /// Loads the per-tier limits once per session. The reply is a count, then max robot ranking, max
 /// CPU, required CPU, display name and fusion shield HPS per tier, lowest tier first.
 /// </summary>
-sealed class LoadTierDataRequest : BaseService, ILoadTierDataRequest
+sealed class LoadTierDataRequest : CachedLoadRequest<LoadTierDataResponse>, ILoadTierDataRequest
 {
-    Action<bool> _onComplete;
-
-    public bool isDone { get; private set; }
-    public float progress { get; private set; }
-
     public LoadTierDataRequest() : base(StringCode.LOAD_TIER_DATA) { }
 
-    public IServiceRequest SetAnswer(IServiceAnswer<LoadTierDataResponse> answer)
-    {
-        _answer = answer;
-        return this;
-    }
-
-    public IAbstractTask OnComplete(Action<bool> action)
-    {
-        _onComplete += action;
-        return this;
-    }
-
-    public override void Execute()
-    {
-        if (CacheDTO.tierDataRating == null)
-            base.Execute();
-        else
-            Answer();
-    }
+    protected override bool isCached => CacheDTO.tierDataRating != null;
 
     protected override Message SetupMessage()
     {
@@ -71,18 +44,9 @@ sealed class LoadTierDataRequest : BaseService, ILoadTierDataRequest
         _onSuccessCallback = Answer;
     }
 
-    void Answer()
+    protected override LoadTierDataResponse CachedResult()
     {
-        var answer = _answer as IServiceAnswer<LoadTierDataResponse>;
-        if (answer != null && answer.succeed != null)
-        {
-            answer.succeed(new LoadTierDataResponse(CacheDTO.tierDataRating, CacheDTO.tierDataCPU, CacheDTO.tierDataMinCPU,
-                                                    CacheDTO.tierDataPretty, CacheDTO.tierDataFusionShieldHPS));
-        }
-
-        isDone = true;
-        progress = 1f;
-        if (_onComplete != null)
-            _onComplete(true);
+        return new LoadTierDataResponse(CacheDTO.tierDataRating, CacheDTO.tierDataCPU, CacheDTO.tierDataMinCPU,
+                                         CacheDTO.tierDataPretty, CacheDTO.tierDataFusionShieldHPS);
     }
 }

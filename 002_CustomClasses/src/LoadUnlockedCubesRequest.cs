@@ -1,48 +1,22 @@
-using System;
 using System.Collections.Generic;
 using PlayerIOClient;
-using Services.Web;
 using Services.Web.Internal;
-using Svelto.ServiceLayer;
 using Svelto.Tasks;
 
 /// <summary>
 /// Answers the unlocked cube ids, from the cache until ClearCache. Also a task, so the tech tree
 /// can wait for it among its loads.
 /// </summary>
-sealed class LoadUnlockedCubesRequest : BaseService, ILoadUnlockedCubesRequest, ITask
+sealed class LoadUnlockedCubesRequest : CachedLoadRequest<List<uint>>, ILoadUnlockedCubesRequest, ITask
 {
-    Action<bool> _onComplete;
-
-    public bool isDone { get; private set; }
-    public float progress { get; private set; }
-
     public LoadUnlockedCubesRequest() : base(StringCode.LOAD_UNLOCKED_CUBES) { }
-
-    public IServiceRequest SetAnswer(IServiceAnswer<List<uint>> answer)
-    {
-        _answer = answer;
-        return this;
-    }
-
-    public IAbstractTask OnComplete(Action<bool> action)
-    {
-        _onComplete += action;
-        return this;
-    }
 
     public void ClearCache()
     {
         CacheDTO.unlockedCubes = null;
     }
 
-    public override void Execute()
-    {
-        if (CacheDTO.unlockedCubes == null)
-            base.Execute();
-        else
-            Answer();
-    }
+    protected override bool isCached => CacheDTO.unlockedCubes != null;
 
     protected override Message SetupMessage()
     {
@@ -62,15 +36,8 @@ sealed class LoadUnlockedCubesRequest : BaseService, ILoadUnlockedCubesRequest, 
         _onSuccessCallback = Answer;
     }
 
-    void Answer()
+    protected override List<uint> CachedResult()
     {
-        var answer = _answer as IServiceAnswer<List<uint>>;
-        if (answer != null && answer.succeed != null)
-            answer.succeed(new List<uint>(CacheDTO.unlockedCubes));
-
-        isDone = true;
-        progress = 1f;
-        if (_onComplete != null)
-            _onComplete(true);
+        return new List<uint>(CacheDTO.unlockedCubes);
     }
 }

@@ -1,8 +1,6 @@
 using PlayerIOClient;
-using Services.Web;
-using Svelto.ServiceLayer;
 
-sealed class NotifyCurrentHealth : BaseService, INotifyCurrentHealth
+sealed class NotifyCurrentHealth : NoResultRequest, INotifyCurrentHealth
 {
     float _health;
 
@@ -11,12 +9,6 @@ sealed class NotifyCurrentHealth : BaseService, INotifyCurrentHealth
     public void Inject(float dependency)
     {
         _health = dependency;
-    }
-
-    public IServiceRequest SetAnswer(IServiceAnswer answer)
-    {
-        _answer = answer;
-        return this;
     }
 
     protected override Message SetupMessage()
@@ -28,11 +20,6 @@ sealed class NotifyCurrentHealth : BaseService, INotifyCurrentHealth
 
     protected override void ParseData(Message mex)
     {
-        _onSuccessCallback = () =>
-        {
-            var answer = _answer as IServiceAnswer;
-            if (answer != null && answer.succeed != null)
-                answer.succeed();
-        };
+        _onSuccessCallback = Answer;
     }
 }

@@ -1,8 +1,6 @@
 using PlayerIOClient;
-using Services.Web;
-using Svelto.ServiceLayer;
 
-sealed class RecordEnterGameRequest : BaseService, IRecordEnterGameRequest
+sealed class RecordEnterGameRequest : ResultRequest<bool>, IRecordEnterGameRequest
 {
     RecordEnterGameRequestDependency _dependency;
 
@@ -11,12 +9,6 @@ sealed class RecordEnterGameRequest : BaseService, IRecordEnterGameRequest
     public void Inject(RecordEnterGameRequestDependency dependency)
     {
         _dependency = dependency;
-    }
-
-    public IServiceRequest SetAnswer(IServiceAnswer<bool> answer)
-    {
-        _answer = answer;
-        return this;
     }
 
     protected override Message SetupMessage()
@@ -30,11 +22,6 @@ sealed class RecordEnterGameRequest : BaseService, IRecordEnterGameRequest
 
     protected override void ParseData(Message mex)
     {
-        _onSuccessCallback = () =>
-        {
-            var answer = _answer as IServiceAnswer<bool>;
-            if (answer != null && answer.succeed != null)
-                answer.succeed(true);
-        };
+        AnswerOnSuccess(true);
     }
 }

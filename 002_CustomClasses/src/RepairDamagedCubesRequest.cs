@@ -1,17 +1,9 @@
 using PlayerIOClient;
-using Services.Web;
-using Svelto.ServiceLayer;
 using Services.Web.Internal;
 
-sealed class RepairDamagedCubesRequest : BaseService, IRepairDamagedCubesRequest
+sealed class RepairDamagedCubesRequest : NoResultRequest, IRepairDamagedCubesRequest
 {
     public RepairDamagedCubesRequest() : base(StringCode.REPAIR_DAMAGED_CUBES) { }
-
-    public IServiceRequest SetAnswer(IServiceAnswer answer)
-    {
-        _answer = answer;
-        return this;
-    }
 
     protected override Message SetupMessage()
     {
@@ -22,11 +14,6 @@ sealed class RepairDamagedCubesRequest : BaseService, IRepairDamagedCubesRequest
     {
         CacheDTO.cubesWeRepair = null;
 
-        _onSuccessCallback = () =>
-        {
-            var answer = _answer as IServiceAnswer;
-            if (answer != null && answer.succeed != null)
-                answer.succeed();
-        };
+        _onSuccessCallback = Answer;
     }
 }

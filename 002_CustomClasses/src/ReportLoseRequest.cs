@@ -1,8 +1,6 @@
 using PlayerIOClient;
-using Services.Web;
-using Svelto.ServiceLayer;
 
-sealed class ReportLoseRequest : BaseService, IReportLoseRequest
+sealed class ReportLoseRequest : NoResultRequest, IReportLoseRequest
 {
     ReportLoseDependency _dependency;
 
@@ -11,12 +9,6 @@ sealed class ReportLoseRequest : BaseService, IReportLoseRequest
     public void Inject(ReportLoseDependency dependency)
     {
         _dependency = dependency;
-    }
-
-    public IServiceRequest SetAnswer(IServiceAnswer answer)
-    {
-        _answer = answer;
-        return this;
     }
 
     protected override Message SetupMessage()
@@ -28,11 +20,6 @@ sealed class ReportLoseRequest : BaseService, IReportLoseRequest
 
     protected override void ParseData(Message mex)
     {
-        _onSuccessCallback = () =>
-        {
-            var answer = _answer as IServiceAnswer;
-            if (answer != null && answer.succeed != null)
-                answer.succeed();
-        };
+        _onSuccessCallback = Answer;
     }
 }

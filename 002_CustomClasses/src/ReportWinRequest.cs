@@ -1,16 +1,8 @@
 using PlayerIOClient;
-using Services.Web;
-using Svelto.ServiceLayer;
 
-sealed class ReportWinRequest : BaseService, IReportWinRequest
+sealed class ReportWinRequest : ResultRequest<uint>, IReportWinRequest
 {
     public ReportWinRequest() : base(StringCode.REPORT_WIN) { }
-
-    public IServiceRequest SetAnswer(IServiceAnswer<uint> answer)
-    {
-        _answer = answer;
-        return this;
-    }
 
     protected override Message SetupMessage()
     {
@@ -21,11 +13,6 @@ sealed class ReportWinRequest : BaseService, IReportWinRequest
     {
         uint reward = mex.GetUInt(0);
 
-        _onSuccessCallback = () =>
-        {
-            var answer = _answer as IServiceAnswer<uint>;
-            if (answer != null && answer.succeed != null)
-                answer.succeed(reward);
-        };
+        AnswerOnSuccess(reward);
     }
 }

@@ -1,17 +1,9 @@
 using PlayerIOClient;
-using Services.Web;
-using Svelto.ServiceLayer;
 using Services.Web.Internal;
 
-sealed class ResetDemoAccount : BaseService, IResetDemoAccount
+sealed class ResetDemoAccount : NoResultRequest, IResetDemoAccount
 {
     public ResetDemoAccount() : base(StringCode.RESET_DEMO_ACCOUNT) { }
-
-    public IServiceRequest SetAnswer(IServiceAnswer answer)
-    {
-        _answer = answer;
-        return this;
-    }
 
     protected override Message SetupMessage()
     {
@@ -23,11 +15,6 @@ sealed class ResetDemoAccount : BaseService, IResetDemoAccount
         CacheDTO.garageDataResponse = null;
         CacheDTO.wallet = null;
 
-        _onSuccessCallback = () =>
-        {
-            var answer = _answer as IServiceAnswer;
-            if (answer != null && answer.succeed != null)
-                answer.succeed();
-        };
+        _onSuccessCallback = Answer;
     }
 }

@@ -1,10 +1,9 @@
 using System.Collections.Generic;
 using PlayerIOClient;
 using Services.Web;
-using Svelto.ServiceLayer;
 using Services.Web.Internal;
 
-sealed class SaveDamagedCubesRequest : BaseService, ISaveDamagedCubesRequest
+sealed class SaveDamagedCubesRequest : ResultRequest<bool>, ISaveDamagedCubesRequest
 {
     SaveDamagedCubesDependency _dependency;
 
@@ -13,12 +12,6 @@ sealed class SaveDamagedCubesRequest : BaseService, ISaveDamagedCubesRequest
     public void Inject(SaveDamagedCubesDependency dependency)
     {
         _dependency = dependency;
-    }
-
-    public IServiceRequest SetAnswer(IServiceAnswer<bool> answer)
-    {
-        _answer = answer;
-        return this;
     }
 
     protected override Message SetupMessage()
@@ -39,11 +32,6 @@ sealed class SaveDamagedCubesRequest : BaseService, ISaveDamagedCubesRequest
         // The mothership's repair animation reads these back through LoadDamagedCubesRequest.
         CacheDTO.cubesWeRepair = new Dictionary<uint, uint>(_dependency.cubesDamagedHealths);
 
-        _onSuccessCallback = () =>
-        {
-            var answer = _answer as IServiceAnswer<bool>;
-            if (answer != null && answer.succeed != null)
-                answer.succeed(true);
-        };
+        AnswerOnSuccess(true);
     }
 }

@@ -1,13 +1,11 @@
 using PlayerIOClient;
-using Services.Web;
-using Svelto.ServiceLayer;
 using CustomClasses;
 using Services.Web.Internal;
 
 /// <summary>
 /// Saves the robot in the current garage slot and keeps a copy in the cache.
 /// </summary>
-sealed class SaveMachineRequest : BaseService, ISaveMachineRequest
+sealed class SaveMachineRequest : NoResultRequest, ISaveMachineRequest
 {
     SaveMachineDependency _dependency;
 
@@ -16,12 +14,6 @@ sealed class SaveMachineRequest : BaseService, ISaveMachineRequest
     public void Inject(SaveMachineDependency dependency)
     {
         _dependency = dependency;
-    }
-
-    public IServiceRequest SetAnswer(IServiceAnswer answer)
-    {
-        _answer = answer;
-        return this;
     }
 
     protected override Message SetupMessage()
@@ -44,11 +36,6 @@ sealed class SaveMachineRequest : BaseService, ISaveMachineRequest
         // Cube counts shown in the garage change with the robot.
         CacheDTO.garageDataResponse = null;
 
-        _onSuccessCallback = () =>
-        {
-            var answer = _answer as IServiceAnswer;
-            if (answer != null && answer.succeed != null)
-                answer.succeed();
-        };
+        _onSuccessCallback = Answer;
     }
 }

@@ -19,7 +19,13 @@ namespace UnityEngine
 		public static void LogWarning(object message) => Write(LogType.Warning, message);
 		public static void LogError(object message) => Write(LogType.Error, message);
 		public static void LogAssertion(object message) => Write(LogType.Assert, message);
-		public static void LogException(Exception exception) => Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message, exception.StackTrace);
+		public static void LogException(Exception exception)
+		{
+			string trace = exception.InnerException == null ? exception.StackTrace : exception.GetType().Name + ": " + exception.Message + "\n" + exception.StackTrace;
+			for (Exception inner = exception.InnerException; inner != null; inner = inner.InnerException)
+				trace = inner.GetType().Name + ": " + inner.Message + "\n" + inner.StackTrace + "\nRethrow as " + trace;
+			Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message, trace);
+		}
 
 		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration = 0f, bool depthTest = true) { }
 		public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration = 0f, bool depthTest = true) { }

@@ -13,8 +13,9 @@ static class UnityPlayer
 	static readonly Dictionary<string, string[]> scenes = new Dictionary<string, string[]>
 	{
 		{ "login", new[] { "Login.Login", "CheckGameVersion" } },
-		{ "mothership", new[] { "EditorContext", "PauseMenuWidget" } },
-		{ "battle", new[] { "SimulationContext", "PauseMenuWidget" } },
+		{ "mothership", new[] { "EditorContext", "PauseMenuWidget", "Mothership.TechTree", "CubeSelector", "CubeDepot", "RobotShopView", "Mothership.GarageView", "HUDChatWidget", "Social",
+			"Mothership.LevelRewardsWidget", "HeroBonusesRewardsWidget", "Mothership.BattleCountdownScreen", "GalaxyCashATMView", "RankedBattleTimerView", "Mothership.EnterPlanetDialogue" } },
+		{ "battle", new[] { "SimulationContext", "PauseMenuWidget", "RobotDragData", "HUDChatWidget" } },
 		{ "custommap", new[] { "CustomMapStarter" } },
 		{ "damagesimulator", new[] { "DamageSimulatorRoot" } },
 	};
@@ -33,6 +34,8 @@ static class UnityPlayer
 		Application.logMessageReceived += OnLog;
 		try
 		{
+			if (scene != "login")
+				StartSession();
 			Component root = Load(scene);
 			EngineLoop.LevelLoaded += level => Load(level == CustomMaps.VanillaMaps[0] ? "mothership" : CustomMaps.IsCustomMap(level) ? "custommap" : "battle");
 			EngineLoop.RunFrames(frames);
@@ -55,6 +58,23 @@ static class UnityPlayer
 		{
 			Console.Error.WriteLine(e);
 			return 2;
+		}
+	}
+
+	// A later scene starts as the login and loading scenes leave the game: their local steps have run (data and assets folders, Config.xml,
+	// cube tag and description files); no server is reached.
+	static void StartSession()
+	{
+		Assembly game = Assembly.Load("Assembly-CSharp");
+		game.GetType("CustomClasses.PersistentDataFolder", true).GetMethod("Start", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).Invoke(null, null);
+		game.GetType("CustomClasses.AssetsFolder", true).GetMethod("Start", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).Invoke(null, null);
+		foreach (string name in new[] { "Services.Local.LoadLocalConfigRequest", "CustomClasses.Mothership.CubeTags.LoadCubeTagDataRequest", "CustomClasses.Mothership.CubeDescriptions.LoadCubeDescriptionDataRequest" })
+		{
+			Type request = game.GetType(name, true);
+			object load = Activator.CreateInstance(request, true);
+			request.GetMethod("Execute").Invoke(load, null);
+			for (int i = 0; i < 10 && !(bool)request.GetProperty("isDone").GetValue(load); i++)
+				EngineLoop.RunFrames(1);
 		}
 	}
 
@@ -81,10 +101,10 @@ static class UnityPlayer
 		return root;
 	}
 
-	// A scene object is built inactive and its scene references are filled (placeholders, a few levels deep).
+	// A scene object is built inactive and its scene references are filled (placeholders, a few levels deep); like a placeholder, it holds any script asked of it.
 	static Component Build(string name, Type type, int depth)
 	{
-		GameObject go = new GameObject(name);
+		GameObject go = new GameObject(name) { placeholder = true };
 		go.SetActive(false);
 		Component built = go.AddComponent(type);
 		for (Type t = type; depth > 0 && t.Assembly != typeof(GameObject).Assembly; t = t.BaseType)
@@ -94,15 +114,23 @@ static class UnityPlayer
 		return built;
 	}
 
+	// A dialog lies hidden in the scene until it is shown.
 	static object Placeholder(FieldInfo f, int depth)
 	{
 		Type t = f.FieldType;
+		bool shown = !f.Name.EndsWith("Dialog", StringComparison.OrdinalIgnoreCase);
 		if (t == typeof(GameObject))
-			return new GameObject(f.Name);
+		{
+			GameObject go = new GameObject(f.Name) { placeholder = true };
+			go.SetActive(shown);
+			return go;
+		}
+		if (t == typeof(AnimationCurve))
+			return new AnimationCurve();
 		if (!typeof(Component).IsAssignableFrom(t) || t.IsAbstract)
 			return t.IsArray ? Array.CreateInstance(t.GetElementType(), 0) : t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) ? Activator.CreateInstance(t) : null;
 		Component placeholder = Build(f.Name, t, depth);
-		placeholder.gameObject.SetActive(true);
+		placeholder.gameObject.SetActive(shown);
 		return placeholder;
 	}
 

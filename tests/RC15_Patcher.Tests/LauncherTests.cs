@@ -108,7 +108,7 @@ namespace RC15_Patcher.Tests
         {
             var url = Serve("Deflate", BuiltLauncher);
             var (_, output) = Run("-testing", "-compression", "Deflate", "-url", url, "-noselfupdate", "-launcherurl", url);
-            Assert.Matches(@"Game Hint \[\d+/\d+\]:\n\[\w+\] .+\.", output);
+            Assert.Matches(@"Game Hint \[\d+/\d+\]:\n\[\w+\] .+[.!?]", output);
             Assert.Contains("LAUNCH ARGUMENTS:\ntesting\n", output);
             Assert.Contains("compression\n - Deflate\n", output);
             Assert.Contains("Using url: " + url + ".", output);

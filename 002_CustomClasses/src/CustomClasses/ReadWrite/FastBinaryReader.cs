@@ -35,16 +35,12 @@ namespace CustomClasses.ReadWrite
 
         public short ReadInt16()
         {
-            short value = BinaryPrimitives.ReadInt16LittleEndian(_data.AsSpan(Offset));
-            Offset += 2;
-            return value;
+            return BinaryPrimitives.ReadInt16LittleEndian(Next(2));
         }
 
         public ushort ReadUInt16()
         {
-            ushort value = BinaryPrimitives.ReadUInt16LittleEndian(_data.AsSpan(Offset));
-            Offset += 2;
-            return value;
+            return BinaryPrimitives.ReadUInt16LittleEndian(Next(2));
         }
 
         public uint ReadUInt24()
@@ -61,30 +57,22 @@ namespace CustomClasses.ReadWrite
 
         public int ReadInt32()
         {
-            int value = BinaryPrimitives.ReadInt32LittleEndian(_data.AsSpan(Offset));
-            Offset += 4;
-            return value;
+            return BinaryPrimitives.ReadInt32LittleEndian(Next(4));
         }
 
         public uint ReadUInt32()
         {
-            uint value = BinaryPrimitives.ReadUInt32LittleEndian(_data.AsSpan(Offset));
-            Offset += 4;
-            return value;
+            return BinaryPrimitives.ReadUInt32LittleEndian(Next(4));
         }
 
         public float ReadSingle()
         {
-            float value = BinaryPrimitives.ReadSingleLittleEndian(_data.AsSpan(Offset));
-            Offset += 4;
-            return value;
+            return BinaryPrimitives.ReadSingleLittleEndian(Next(4));
         }
 
         public double ReadDouble()
         {
-            double value = BinaryPrimitives.ReadDoubleLittleEndian(_data.AsSpan(Offset));
-            Offset += 8;
-            return value;
+            return BinaryPrimitives.ReadDoubleLittleEndian(Next(8));
         }
 
         public byte[] ReadBytes(int count)
@@ -107,6 +95,16 @@ namespace CustomClasses.ReadWrite
 
         public void Dispose()
         {
+        }
+
+        /// <summary>
+        /// The next size bytes; Offset moves past them.
+        /// </summary>
+        ReadOnlySpan<byte> Next(int size)
+        {
+            ReadOnlySpan<byte> bytes = _data.AsSpan(Offset, size);
+            Offset += size;
+            return bytes;
         }
     }
 }

@@ -118,11 +118,10 @@ namespace Svelto.Context
 				return binding.instance;
 			}
 
-			// An optional dependency the root did not bind stays unset.
+			// An optional dependency is only what this context bound. Engine objects are never made with new: like interfaces, they must be bound.
 			if (optional)
 				return null;
 
-			// Engine objects are never made with new: like interfaces, they must be bound.
 			if (contract.IsInterface || contract.IsAbstract || typeof(UnityEngine.Object).IsAssignableFrom(contract))
 			{
 				throw new InvalidOperationException("Svelto.IoC: no binding for " + contract);
