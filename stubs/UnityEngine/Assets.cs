@@ -28,12 +28,7 @@ namespace UnityEngine
 			{
 				GameObject prefab = new GameObject(name) { placeholder = true };
 				EngineLoop.gameObjects.Remove(prefab);
-				if (type == typeof(GameObject))
-					return prefab;
-				prefab.SetActiveSilently(false);
-				Component component = prefab.GetComponent(type) ?? prefab.AddComponent(type);
-				prefab.SetActiveSilently(true);
-				return component;
+				return type == typeof(GameObject) ? prefab : (Object)prefab.GetComponent(type);
 			}
 			Object blank;
 			if (type == typeof(Material))

@@ -15,9 +15,9 @@ static class UnityPlayer
 		{ "login", new[] { "Login.Login", "CheckGameVersion" } },
 		{ "mothership", new[] { "EditorContext", "PauseMenuWidget", "Mothership.TechTree", "CubeSelector", "CubeDepot", "RobotShopView", "Mothership.GarageView", "HUDChatWidget", "Social",
 			"Mothership.LevelRewardsWidget", "HeroBonusesRewardsWidget", "Mothership.BattleCountdownScreen", "GalaxyCashATMView", "RankedBattleTimerView", "Mothership.EnterPlanetDialogue" } },
-		{ "battle", new[] { "SimulationContext", "PauseMenuWidget", "RobotDragData", "HUDChatWidget" } },
-		{ "custommap", new[] { "CustomMapStarter" } },
-		{ "damagesimulator", new[] { "DamageSimulatorRoot" } },
+		{ "battle", new[] { "SimulationContext", "PauseMenuWidget", "RobotDragData", "HUDChatWidget", "Client.DeadCubeEffectData", "MachineTeleportData" } },
+		{ "custommap", new[] { "CustomMapStarter", "PauseMenuWidget", "RobotDragData", "HUDChatWidget", "Client.DeadCubeEffectData", "MachineTeleportData" } },
+		{ "damagesimulator", new[] { "DamageSimulatorRoot", "PauseMenuWidget", "RobotDragData", "HUDChatWidget", "Client.DeadCubeEffectData", "MachineTeleportData" } },
 	};
 
 	static int escaped;

@@ -1,4 +1,4 @@
-// Stand-in for the Steamworks.NET SteamManager behaviour: it reports that Steam is not available.
+// Stands in for the Steamworks.NET SteamManager behaviour that a game copies into its own scripts: it reports that Steam is not available.
 using UnityEngine;
 
 public class SteamManager : MonoBehaviour
