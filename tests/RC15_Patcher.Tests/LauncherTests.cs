@@ -15,6 +15,8 @@ namespace RC15_Patcher.Tests
     {
         private static readonly string[] LauncherFiles = { "RC15_Patcher", "RC15_Patcher.dll", "RC15_Patcher.runtimeconfig.json", "RC15_Patcher.deps.json", "RC15_Compression_Handler.dll", "RestSharp.dll" };
         private static readonly string BuiltLauncher = Path.Combine(AppContext.BaseDirectory, "RC15_Patcher");
+        private static readonly string GameFolder = Path.GetFileName(GlobalConst.GameLocation);
+        private const string GameExe = "RobocraftClient.exe"; // the file that Program.Run starts
 
         private readonly string root = Directory.CreateTempSubdirectory("rc15-").FullName;
         private readonly string play;
@@ -24,7 +26,7 @@ namespace RC15_Patcher.Tests
         public LauncherTests()
         {
             play = Path.Combine(root, "play");
-            game = Path.Combine(play, "robocraft15");
+            game = Path.Combine(play, GameFolder);
             Directory.CreateDirectory(play);
             foreach (var file in LauncherFiles)
                 File.Copy(Path.Combine(AppContext.BaseDirectory, file), Path.Combine(play, file));
@@ -32,11 +34,11 @@ namespace RC15_Patcher.Tests
             // v1: the version the game folder holds; v2: the current one
             var a = new byte[3000];
             new Random(1).NextBytes(a);
-            Write("v1/RobocraftClient.exe", "#!/bin/sh\necho old game started\n");
+            Write("v1/" + GameExe, "#!/bin/sh\necho old game started\n");
             Write("v1/data/a.bin", a);
             Write("v1/data/gone.txt", "gone");
             a[100] ^= 0xFF;
-            Write("v2/RobocraftClient.exe", "#!/bin/sh\necho stand-in game started\n");
+            Write("v2/" + GameExe, "#!/bin/sh\necho stand-in game started\n");
             Write("v2/data/a.bin", a.Concat(new byte[] { 0, 1, 0 }).ToArray());
             Write("v2/data/b.bin", "current b");
             Write("v2/data/new.bin", "new");
@@ -62,11 +64,11 @@ namespace RC15_Patcher.Tests
         private void GameAtV1()
         {
             foreach (var file in Directory.GetFiles(Path.Combine(root, "v1"), "*", SearchOption.AllDirectories))
-                Write(Path.Combine("play/robocraft15", Path.GetRelativePath(Path.Combine(root, "v1"), file)), File.ReadAllBytes(file));
+                Write(Path.Combine("play", GameFolder, Path.GetRelativePath(Path.Combine(root, "v1"), file)), File.ReadAllBytes(file));
             if (!OperatingSystem.IsWindows())
-                File.SetUnixFileMode(Path.Combine(game, "RobocraftClient.exe"), (UnixFileMode)0b111_101_101);
-            Write("play/robocraft15/Config.xml", "mine");
-            Write("play/robocraft15/data/b.bin", "mine");
+                File.SetUnixFileMode(Path.Combine(game, GameExe), (UnixFileMode)0b111_101_101);
+            Write("play/" + GameFolder + "/Config.xml", "mine");
+            Write("play/" + GameFolder + "/data/b.bin", "mine");
         }
 
         private static int FreePort()
@@ -132,7 +134,7 @@ namespace RC15_Patcher.Tests
             GameAtV1();
             var url = Serve(compression, BuiltLauncher);
             var (_, output) = Run("-compression", compression, "-url", url, "-launcherurl", url);
-            foreach (var file in new[] { "RobocraftClient.exe", "data/a.bin", "data/b.bin", "data/new.bin" })
+            foreach (var file in new[] { GameExe, "data/a.bin", "data/b.bin", "data/new.bin" })
                 Assert.Equal(File.ReadAllBytes(Path.Combine(root, "v2", file)), File.ReadAllBytes(Path.Combine(game, file)));
             Assert.DoesNotContain("File /data/a.bin is incorrect", output);
             Assert.Contains("File /data/b.bin is incorrect and will be redownloaded.", output);
@@ -148,10 +150,10 @@ namespace RC15_Patcher.Tests
         public void ServerErrorsAreReported()
         {
             var url = Serve("Gzip", BuiltLauncher);
-            Write("play/robocraft15/RobocraftClient.exe", "unknown");
+            Write("play/" + GameFolder + "/" + GameExe, "unknown");
             Assert.Contains("Could not find an upgrade path.\nNo Upgrade Path", Run("-url", url, "-launcherurl", url).output);
-            File.Delete(Path.Combine(game, "RobocraftClient.exe"));
-            Write("play/robocraft15/Config.xml", "mine");
+            File.Delete(Path.Combine(game, GameExe));
+            Write("play/" + GameFolder + "/Config.xml", "mine");
             Assert.Contains("Invalid Source Files.\nInvalid Files", Run("-url", url, "-launcherurl", url).output);
             var output = Run("-url", $"http://127.0.0.1:{FreePort()}/", "-launcherurl", url).output;
             Assert.Contains("An unknown error occured connecting to the web server", output);
