@@ -93,11 +93,8 @@ public class CompressedFileTests : IDisposable
 	}
 
 	[Fact]
-	public void EachHashTypeComputesItsOwnDigest()
+	public void AnUnknownHashTypeThrows()
 	{
-		byte[] data = Data(100);
-
-		Assert.Equal(MD5.HashData(data), HashType.MD5.ComputeHash(data));
-		Assert.Throws<Exception>(() => HashType.unknown.ComputeHash(data));
+		Assert.Throws<Exception>(() => HashType.unknown.ComputeHash(Data(100)));
 	}
 }

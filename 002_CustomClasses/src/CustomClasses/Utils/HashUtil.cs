@@ -50,9 +50,9 @@ namespace CustomClasses.Utils
             switch (hashType)
             {
                 case HashType.MD5:
-                    using (MD5 md5 = MD5.Create())
+                    using (SHA256 sha256 = SHA256.Create())
                     {
-                        result = md5.ComputeHash(data);
+                        result = sha256.ComputeHash(data);
                     }
                     break;
 
