@@ -28,6 +28,17 @@ internal static class InitialiseAndLoadLevel
 		TaskRunner.Instance.Run(LoadGame(onFailed, skipLoadedBundles, loadingScreen));
 	}
 
+	// The local data the mothership takes over: Config.xml and the cube tag and description files.
+	internal static SerialTaskCollection LoadLocalData()
+	{
+		WebStorageRequestFactory requests = new WebStorageRequestFactory();
+		SerialTaskCollection localData = new SerialTaskCollection();
+		localData.Add(requests.Create<ILoadLocalConfigRequest>());
+		localData.Add(requests.Create<ILoadCubeTagDataRequest>());
+		localData.Add(requests.Create<ILoadCubeDescriptionDataRequest>());
+		return localData;
+	}
+
 	static IEnumerator LoadGame(Action<ServiceBehaviour> onFailed, bool skipLoadedBundles, GenericLoadingScreen loadingScreen)
 	{
 		SetText(loadingScreen, StringCode.LOGIN_STEP_TEXT_1);
@@ -37,14 +48,8 @@ internal static class InitialiseAndLoadLevel
 		if (decompression != null)
 			yield return decompression;
 
-		// The local data the mothership takes over: Config.xml and the cube tag and description files.
 		SetText(loadingScreen, StringCode.LOGIN_STEP_TEXT_2);
-		WebStorageRequestFactory requests = new WebStorageRequestFactory();
-		SerialTaskCollection localData = new SerialTaskCollection();
-		localData.Add(requests.Create<ILoadLocalConfigRequest>());
-		localData.Add(requests.Create<ILoadCubeTagDataRequest>());
-		localData.Add(requests.Create<ILoadCubeDescriptionDataRequest>());
-		yield return localData;
+		yield return LoadLocalData();
 
 		SetText(loadingScreen, StringCode.LOGIN_STEP_TEXT_3);
 		yield return null;

@@ -68,14 +68,13 @@ static class UnityPlayer
 		Assembly game = Assembly.Load("Assembly-CSharp");
 		game.GetType("CustomClasses.PersistentDataFolder", true).GetMethod("Start", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).Invoke(null, null);
 		game.GetType("CustomClasses.AssetsFolder", true).GetMethod("Start", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).Invoke(null, null);
-		foreach (string name in new[] { "Services.Local.LoadLocalConfigRequest", "CustomClasses.Mothership.CubeTags.LoadCubeTagDataRequest", "CustomClasses.Mothership.CubeDescriptions.LoadCubeDescriptionDataRequest" })
-		{
-			Type request = game.GetType(name, true);
-			object load = Activator.CreateInstance(request, true);
-			request.GetMethod("Execute").Invoke(load, null);
-			for (int i = 0; i < 10 && !(bool)request.GetProperty("isDone").GetValue(load); i++)
-				EngineLoop.RunFrames(1);
-		}
+		var localData = (Svelto.Tasks.SerialTaskCollection)game.GetType("InitialiseAndLoadLevel", true)
+			.GetMethod("LoadLocalData", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
+		bool loaded = false;
+		localData.onComplete += () => loaded = true;
+		TaskRunner.Instance.Run(localData);
+		for (int i = 0; i < 30 && !loaded; i++)
+			EngineLoop.RunFrames(1);
 	}
 
 	// The scene's first object is its root; the others lie below it, so a context finds them.
