@@ -1,5 +1,8 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
+using Svelto.IoC;
+using Svelto.ServiceLayer;
 using Svelto.Tasks;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -25,6 +28,9 @@ public sealed class WorldSwitching : IDispatchWorldSwitching
 	}
 
 	public float worldSwitchTime;
+
+	[Inject]
+	internal IServiceRequestFactory serviceFactory { private get; set; }
 
 	public ParallelTaskCollection OnWorldIsSwitching { get; private set; }
 	public SerialTaskCollection OnBeforeWorldIsSwitching { get; private set; }
@@ -149,6 +155,17 @@ public sealed class WorldSwitching : IDispatchWorldSwitching
 
 		yield return OnBeforeWorldIsSwitching;
 		yield return OnWorldIsSwitching;
+
+		// A planet reads the overclocker levels from the cache only (LoadOverclockerLevelDataFromCacheRequest), so it is
+		// brought up to date first; a failure shows the service error, whose retry completes the switch.
+		if (sceneName != MOTHERSHIP_SCENE)
+		{
+			IDownloadOverclockerLevelDataRequest download = serviceFactory.Create<IDownloadOverclockerLevelDataRequest>();
+			download.SetAnswer(new ServiceAnswer<Dictionary<uint, OverclockerLevelData>>(levels => { }, ErrorWindow.ShowStandardErrorWindow));
+			download.Execute();
+			while (!download.isDone)
+				yield return null;
+		}
 
 		float timeLeft = worldSwitchTime;
 		while ((timeLeft -= Time.deltaTime) > 0f)

@@ -3,7 +3,9 @@ using System.IO;
 using CustomClasses;
 using CustomClasses.ReplaySystem;
 using Svelto.Context;
+using Services.Web.Internal;
 using Svelto.IoC;
+using Svelto.ServiceLayer;
 using UnityEngine;
 using Xunit;
 
@@ -49,7 +51,11 @@ public class ReplayTests
 	public void PlaybackEntersTheRecordedBattleWithItsFlags()
 	{
 		var container = new ContextContainer(new List<object>(), new BaseContainerHooks());
-		container.Bind<WorldSwitching>().AsInstance(new WorldSwitching());
+		container.Bind<IServiceRequestFactory>().AsSingle<WebStorageRequestFactory>();
+		container.Bind<WorldSwitching>().AsSingle<WorldSwitching>();
+		// The overclocker levels were downloaded in this session, so the switch takes them from the cache.
+		CacheDTO.overclockerLevelData = new Dictionary<uint, OverclockerLevelData>();
+		CacheDTO.overclockerLevelDataExpire = System.DateTime.UtcNow.AddHours(1);
 		var lobby = new LobbyClientEditModeUnity { commandFactory = new CommandFactory(container) };
 		var replay = new Replay();
 		replay.GetMetadata().gamemode = GameModeType.TDM;
