@@ -8,6 +8,8 @@ using Xunit;
 // Each scene starts in its own player process (stubs/UnityPlayer), since the engine's state is per process.
 public class SceneStartTests
 {
+	const string Reason = "MainSimulation's construction reads the overclocker level cache, which the mothership's switch to a planet downloads from the web service for a signed-in player";
+
 	static string Start(params string[] args)
 	{
 		string player = typeof(SceneStartTests).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>().First(a => a.Key == "UnityPlayer").Value;
@@ -40,13 +42,13 @@ public class SceneStartTests
 		Assert.Contains("context EditorContext: MainLevel built, container ContextContainer", Start("mothership"));
 	}
 
-	[Fact(Skip = "MainSimulation's construction needs the overclocker level data that only the game server sends (LoadOverclockerLevelDataFromCacheRequest walks an empty cache)")]
+	[Fact(Skip = Reason)]
 	public void BattleSceneBuildsMainSimulation()
 	{
 		Assert.Contains("context SimulationContext: MainSimulation built, container ContextContainer", Start("battle"));
 	}
 
-	[Fact(Skip = "MainSimulation's construction needs the overclocker level data that only the game server sends (LoadOverclockerLevelDataFromCacheRequest walks an empty cache)")]
+	[Fact(Skip = Reason)]
 	public void CustomMapSceneBuildsMainSimulation()
 	{
 		string output = Start("custommap");
@@ -54,7 +56,7 @@ public class SceneStartTests
 		Assert.Contains("context SimulationContext: MainSimulation built, container ContextContainer", output);
 	}
 
-	[Fact(Skip = "MainSimulation's construction needs the overclocker level data that only the game server sends (LoadOverclockerLevelDataFromCacheRequest walks an empty cache)")]
+	[Fact(Skip = Reason)]
 	public void DamageSimulatorSceneBuildsMainDamageSimulator()
 	{
 		string output = Start("damagesimulator");
