@@ -14,6 +14,7 @@ public class ChatCommandTests
 	{
 		var container = new ContextContainer(new List<object>(), new BaseContainerHooks());
 		container.Bind<IDispatchWorldSwitching>().AsSingle<WorldSwitching>();
+		container.Bind<Svelto.ServiceLayer.IServiceRequestFactory>().AsSingle<WebStorageRequestFactory>();
 		// The chat's settings, filters, dialogues, ignore list and the replay manager need the servers and the GUI; they stay out.
 		container.Bind<IgnoreList>().AsInstance<IgnoreList>(null);
 		container.Bind<ChatSettings>().AsInstance<ChatSettings>(null);
