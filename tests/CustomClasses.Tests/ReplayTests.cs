@@ -9,7 +9,8 @@ using Svelto.ServiceLayer;
 using UnityEngine;
 using Xunit;
 
-// Jobs 13-14: a replay file starts with its metadata; playback reads it and enters the recorded battle.
+// Jobs 13-14: a replay file starts with its metadata; playback reads it and enters the recorded battle
+// (as every switch to a planet, once the overclocker levels are cached).
 [Collection("EngineLoop")]
 public class ReplayTests
 {
@@ -69,5 +70,21 @@ public class ReplayTests
 		Assert.True(WorldSwitching.IsRanked());
 		Assert.False(LobbyClientUnity.isAprilFools);
 		Assert.Equal(("localhost", 0, "RC_Planet_Mars_02"), (LobbyClientUnity.ipAddress, LobbyClientUnity.port, Application.loadedLevelName));
+	}
+
+	[Fact]
+	public void APlanetWaitsForTheOverclockerLevelsWhenNoneAreCached()
+	{
+		var container = new ContextContainer(new List<object>(), new BaseContainerHooks());
+		container.Bind<IServiceRequestFactory>().AsSingle<WebStorageRequestFactory>();
+		container.BindSelf<WorldSwitching>();
+		CacheDTO.overclockerLevelData = null;
+		WorldSwitching.SubmitSingleplayerMapName("RC_Planet_Mars_03");
+
+		TaskRunner.Instance.Run(container.Build<WorldSwitching>().SwitchToPlanetSinglePlayer(1));
+		EngineLoop.RunFrames(3);
+
+		// The download waits for a signed-in web-service client; the planet is not loaded without the levels.
+		Assert.NotEqual("RC_Planet_Mars_03", Application.loadedLevelName);
 	}
 }
