@@ -1,4 +1,4 @@
-// Stand-in for the Player.IO sign-in entry points; with no sign-in service every attempt fails.
+// Stand-in for the Player.IO sign-in entry points: a non-empty name and password sign in on this machine; no mail is sent.
 using System;
 using System.Collections.Generic;
 using System.Security.Cryptography;
@@ -8,21 +8,31 @@ namespace PlayerIOClient
 {
 	public static class PlayerIO
 	{
-		static PlayerIOError NoService()
+		// The prefix the sign-in service gives its simple users' ids.
+		const string SIMPLE_USER_PREFIX = "simple";
+
+		static void SignIn(string connectUserId, string secret, Callback<Client> successCallback, Callback<PlayerIOError> errorCallback)
 		{
-			return new PlayerIOError(ErrorCode.GeneralError, "No sign-in service is available");
+			if (string.IsNullOrEmpty(connectUserId) || string.IsNullOrEmpty(secret))
+			{
+				if (errorCallback != null)
+					errorCallback(new PlayerIOError(ErrorCode.InvalidPassword, "Invalid name or password"));
+			}
+			else if (successCallback != null)
+				successCallback(new Client(connectUserId));
 		}
 
 		public static void Authenticate(string gameId, string connectionId, Dictionary<string, string> authenticationArguments, string[] playerInsightSegments, Callback<Client> successCallback, Callback<PlayerIOError> errorCallback)
 		{
-			if (errorCallback != null)
-				errorCallback(NoService());
+			string username, password;
+			authenticationArguments.TryGetValue("username", out username);
+			authenticationArguments.TryGetValue("password", out password);
+			SignIn(string.IsNullOrEmpty(username) ? null : SIMPLE_USER_PREFIX + username, password, successCallback, errorCallback);
 		}
 
 		public static void Connect(string gameId, string connectionId, string userId, string auth, string partnerId, string[] playerInsightSegments, Callback<Client> successCallback, Callback<PlayerIOError> errorCallback)
 		{
-			if (errorCallback != null)
-				errorCallback(NoService());
+			SignIn(userId, auth, successCallback, errorCallback);
 		}
 
 		public static string CalcAuth(string userId, string sharedSecret)
@@ -36,7 +46,7 @@ namespace PlayerIOClient
 			public static void SimpleRecoverPassword(string gameId, string usernameOrEmail, Callback successCallback, Callback<PlayerIOError> errorCallback)
 			{
 				if (errorCallback != null)
-					errorCallback(NoService());
+					errorCallback(new PlayerIOError(ErrorCode.GeneralError, "No recovery e-mail can be sent: the sign-in service here has no mail"));
 			}
 		}
 	}

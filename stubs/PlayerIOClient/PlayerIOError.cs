@@ -9,6 +9,7 @@ namespace PlayerIOClient
 	public enum ErrorCode
 	{
 		GeneralError,
+		InvalidPassword,
 		UnknownRoom,
 		NotEnoughCoins
 	}

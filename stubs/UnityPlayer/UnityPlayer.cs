@@ -12,7 +12,7 @@ static class UnityPlayer
 	// The scene files are not here: a scene is its root object and the objects that nothing in code adds (the scene holds them); what they reference is a blank placeholder.
 	static readonly Dictionary<string, string[]> scenes = new Dictionary<string, string[]>
 	{
-		{ "login", new[] { "Login.Login", "CheckGameVersion" } },
+		{ "login", new[] { "Login.Login", "CheckGameVersion", "EasyAntiCheatClient" } },
 		{ "mothership", new[] { "EditorContext", "PauseMenuWidget", "Mothership.TechTree", "CubeSelector", "CubeDepot", "RobotShopView", "Mothership.GarageView", "HUDChatWidget", "Social",
 			"Mothership.LevelRewardsWidget", "HeroBonusesRewardsWidget", "Mothership.BattleCountdownScreen", "GalaxyCashATMView", "RankedBattleTimerView", "Mothership.EnterPlanetDialogue" } },
 		{ "battle", new[] { "SimulationContext", "PauseMenuWidget", "RobotDragData", "HUDChatWidget", "Client.DeadCubeEffectData", "MachineTeleportData" } },
@@ -34,6 +34,7 @@ static class UnityPlayer
 		Application.logMessageReceived += OnLog;
 		try
 		{
+			GameServers.GameServer.Start();
 			if (scene != "login")
 				StartSession();
 			Component root = Load(scene);

@@ -1,0 +1,58 @@
+// Stand-in for the game's servers, in process: the Player.IO rooms the client joins. Not the real server: it keeps what the player saves and answers the rest plainly.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using PlayerIOClient;
+
+namespace GameServers
+{
+	public sealed class GameServer : IRoomServer
+	{
+		// The room types served here, each made per room id.
+		static readonly Dictionary<string, Func<Room>> roomTypes = new Dictionary<string, Func<Room>>
+		{
+			{ "WebService", () => new WebServiceRoom() },
+			{ "PlayerRoom", () => new Room() },
+		};
+
+		readonly Dictionary<string, Room> _rooms = new Dictionary<string, Room>();
+
+		public Store Store { get; private set; }
+		public ServerData Data { get; private set; }
+
+		// The store folder: RC15_SERVER_STORE, else ServerStore in the engine's persistent-data folder.
+		public static GameServer Start()
+		{
+			string folder = Environment.GetEnvironmentVariable("RC15_SERVER_STORE");
+			if (string.IsNullOrEmpty(folder))
+				folder = Path.Combine(UnityEngine.Application.persistentDataPath, "ServerStore");
+			GameServer server = new GameServer
+			{
+				Store = new Store(folder),
+				Data = new ServerData(Path.Combine(AppContext.BaseDirectory, "ServerData.json"))
+			};
+			Multiplayer.Server = server;
+			return server;
+		}
+
+		public Connection Join(string connectUserId, string roomId, string roomType, bool create, Dictionary<string, string> roomData, Dictionary<string, string> joinData)
+		{
+			Room room;
+			if (!_rooms.TryGetValue(roomId, out room))
+			{
+				Func<Room> make;
+				if (!create || roomType == null || !roomTypes.TryGetValue(roomType, out make))
+					return null;
+				room = make();
+				room.Open(this, roomId, roomType, roomData);
+				_rooms[roomId] = room;
+			}
+			return room.Join(connectUserId, joinData);
+		}
+
+		public RoomInfo[] ListRooms(string roomType, Dictionary<string, string> searchCriteria)
+		{
+			return null;
+		}
+	}
+}

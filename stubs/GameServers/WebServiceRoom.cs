@@ -1,0 +1,58 @@
+// Stand-in for the game's "WebService" room: each command gets a reply of its own type, laid out as the client reads it, then the request's guid.
+// A command is served by the method of its name (WebServiceRoom.*.cs); it keeps what the player saves in the store and reads the rest from ServerData.json.
+using System;
+using System.Reflection;
+using System.Text.Json;
+using PlayerIOClient;
+
+namespace GameServers
+{
+	// A command the server refuses: the client gets a "ServiceError" with this reason.
+	public sealed class ServiceRefusal : Exception
+	{
+		public ServiceRefusal(string reason) : base(reason) { }
+	}
+
+	public sealed partial class WebServiceRoom : Room
+	{
+		RoomPlayer _player;
+		Message _request;
+
+		// The signed-in player's name and the store keys under it.
+		string User { get { return _player.Name; } }
+		Store Store { get { return Server.Store; } }
+
+		JsonElement Data(string name)
+		{
+			return Server.Data[name];
+		}
+
+		// The request's values, the guid that the client appends last left out.
+		Message Request { get { return _request; } }
+		uint RequestCount { get { return _request.Count - 1; } }
+
+		protected override void OnMessage(RoomPlayer player, Message message)
+		{
+			string guid = message.GetString(message.Count - 1);
+			MethodInfo command = GetType().GetMethod(message.Type, BindingFlags.Instance | BindingFlags.NonPublic, Type.EmptyTypes);
+			Message reply;
+			if (command == null)
+				reply = Message.Create("ServiceError", "The web service here does not serve " + message.Type);
+			else
+			{
+				_player = player;
+				_request = message;
+				try
+				{
+					reply = Message.Create(message.Type, (object[])command.Invoke(this, null));
+				}
+				catch (TargetInvocationException e) when (e.InnerException is ServiceRefusal)
+				{
+					reply = Message.Create("ServiceError", e.InnerException.Message);
+				}
+			}
+			reply.Add(guid);
+			player.Send(reply);
+		}
+	}
+}
