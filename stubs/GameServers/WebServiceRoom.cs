@@ -27,6 +27,27 @@ namespace GameServers
 			return Server.Data[name];
 		}
 
+		// The player's wallet in the store, soft currency (robits) then hard currency (galaxy cash); a new player's comes from the data file.
+		uint[] Wallet()
+		{
+			string wallet = Store.Get(User, "wallet");
+			if (wallet == null)
+				return new uint[] { Data("NewPlayerWallet")[0].GetUInt32(), Data("NewPlayerWallet")[1].GetUInt32() };
+			string[] amounts = wallet.Split(' ');
+			return new uint[] { uint.Parse(amounts[0]), uint.Parse(amounts[1]) };
+		}
+
+		// Takes the amount from the wallet's currency (0 soft, 1 hard) when it covers it; false, and nothing taken, when it doesn't.
+		bool Spend(int currency, uint amount)
+		{
+			uint[] wallet = Wallet();
+			if (wallet[currency] < amount)
+				return false;
+			wallet[currency] -= amount;
+			Store.Set(User, "wallet", wallet[0] + " " + wallet[1]);
+			return true;
+		}
+
 		// The request's values, the guid that the client appends last left out.
 		Message Request { get { return _request; } }
 		uint RequestCount { get { return _request.Count - 1; } }
