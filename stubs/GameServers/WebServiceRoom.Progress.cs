@@ -157,12 +157,6 @@ namespace GameServers
 			return new object[0];
 		}
 
-		object[] NotifyCurrentHealth()
-		{
-			Store.Set(User, "health", Request.GetFloat(0).ToString(System.Globalization.CultureInfo.InvariantCulture));
-			return new object[0];
-		}
-
 		// The last game's result (ResultType: 0 won, 1 lost) for LoadLastGameBonus; no reward.
 		object[] ReportWin()
 		{
