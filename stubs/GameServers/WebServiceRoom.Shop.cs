@@ -1,0 +1,299 @@
+// The cube, wallet, shop and code commands of the web-service stand-in: the player's cubes and bought robots in the store, the lists from the data file.
+// Keys and real-money purchases are never granted; in-game currency pays what the wallet covers.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text.Json;
+
+namespace GameServers
+{
+	partial class WebServiceRoom
+	{
+		// A value of the data file as the message carries it: bool and string as they are, numbers as double, which the number getters convert.
+		static object MessageValue(JsonElement value)
+		{
+			if (value.ValueKind == JsonValueKind.True || value.ValueKind == JsonValueKind.False)
+				return value.GetBoolean();
+			if (value.ValueKind == JsonValueKind.String)
+				return value.GetString();
+			return value.GetDouble();
+		}
+
+		// A list entry as its parser reads it: the count, then each item's values in the order written.
+		object[] CountedList(string name)
+		{
+			List<object> reply = new List<object> { Data(name).GetArrayLength() };
+			foreach (JsonElement item in Data(name).EnumerateArray())
+				foreach (JsonProperty value in item.EnumerateObject())
+					reply.Add(MessageValue(value.Value));
+			return reply.ToArray();
+		}
+
+		// The cubes the player owns, id and count; a new player's are the cube list's, each the data file's count.
+		Dictionary<uint, uint> Inventory()
+		{
+			Dictionary<uint, uint> inventory = new Dictionary<uint, uint>();
+			string stored = Store.Get(User, "inventory");
+			if (stored == null)
+				foreach (JsonElement cube in Data("LoadCubeItemList").EnumerateArray())
+					inventory[cube.GetProperty("id").GetUInt32()] = Data("NewPlayerCubeCount").GetUInt32();
+			else
+				foreach (string line in stored.Split('\n', StringSplitOptions.RemoveEmptyEntries))
+				{
+					string[] cube = line.Split(' ');
+					inventory[uint.Parse(cube[0])] = uint.Parse(cube[1]);
+				}
+			return inventory;
+		}
+
+		void SetInventory(Dictionary<uint, uint> inventory)
+		{
+			List<string> lines = new List<string>();
+			foreach (KeyValuePair<uint, uint> cube in inventory)
+				lines.Add(cube.Key + " " + cube.Value);
+			Store.Set(User, "inventory", string.Join("\n", lines));
+		}
+
+		// The unlocked cube ids; a new player's are the cube list's.
+		List<uint> UnlockedCubes()
+		{
+			List<uint> unlocked = new List<uint>();
+			string stored = Store.Get(User, "unlockedcubes");
+			if (stored == null)
+				foreach (JsonElement cube in Data("LoadCubeItemList").EnumerateArray())
+					unlocked.Add(cube.GetProperty("id").GetUInt32());
+			else
+				foreach (string id in stored.Split(' ', StringSplitOptions.RemoveEmptyEntries))
+					unlocked.Add(uint.Parse(id));
+			return unlocked;
+		}
+
+		JsonElement? CatalogEntry(uint cube)
+		{
+			foreach (JsonElement entry in Data("LoadCubeCatalog").EnumerateArray())
+				if (entry.GetProperty("id").GetUInt32() == cube)
+					return entry;
+			return null;
+		}
+
+		object[] LoadCubeItemList()
+		{
+			return CountedList("LoadCubeItemList");
+		}
+
+		object[] LoadCubeCatalog()
+		{
+			return CountedList("LoadCubeCatalog");
+		}
+
+		object[] RetrieveCubeInventory()
+		{
+			Dictionary<uint, uint> inventory = Inventory();
+			List<object> reply = new List<object> { inventory.Count };
+			foreach (KeyValuePair<uint, uint> cube in inventory)
+				reply.AddRange(new object[] { cube.Key, cube.Value });
+			return reply.ToArray();
+		}
+
+		object[] RetrieveUnlockedCubes()
+		{
+			List<uint> unlocked = UnlockedCubes();
+			List<object> reply = new List<object> { unlocked.Count };
+			foreach (uint cube in unlocked)
+				reply.Add(cube);
+			return reply.ToArray();
+		}
+
+		// Each requested cube's value packs the counts bought with soft currency (bits 0-9), with hard currency (10-19) and sold (20 up).
+		// A sale is worth the catalog's soft cost times the sell scale, 0 here: the sold cubes leave the inventory, nothing is credited.
+		object[] BuyCubes()
+		{
+			Dictionary<uint, uint> inventory = Inventory();
+			Dictionary<uint, uint> totals = new Dictionary<uint, uint>();
+			ulong soft = 0, hard = 0;
+			for (uint i = 0; i < Request.GetUInt(0); i++)
+			{
+				uint cube = Request.GetUInt(1 + 2 * i), amounts = Request.GetUInt(2 + 2 * i);
+				JsonElement? price = CatalogEntry(cube);
+				if (price == null)
+					throw new ServiceRefusal("No cube " + cube + " in the catalog");
+				uint owned;
+				inventory.TryGetValue(cube, out owned);
+				ulong total = (ulong)owned + (amounts & 0x3FF) + ((amounts >> 10) & 0x3FF);
+				if (total < amounts >> 20)
+					throw new ServiceRefusal("Not enough cubes to sell");
+				soft += (amounts & 0x3FF) * (ulong)price.Value.GetProperty("softCost").GetUInt32();
+				hard += ((amounts >> 10) & 0x3FF) * (ulong)price.Value.GetProperty("hardCost").GetUInt32();
+				totals[cube] = inventory[cube] = (uint)(total - (amounts >> 20));
+			}
+			uint[] wallet = Wallet();
+			if (soft > wallet[0] || hard > wallet[1])
+				throw new ServiceRefusal("Not enough currency for these cubes");
+			Spend(0, (uint)soft);
+			Spend(1, (uint)hard);
+			SetInventory(inventory);
+			wallet = Wallet();
+			List<object> reply = new List<object> { wallet[0], wallet[1], (uint)totals.Count };
+			foreach (KeyValuePair<uint, uint> cube in totals)
+				reply.AddRange(new object[] { cube.Key, cube.Value });
+			return reply.ToArray();
+		}
+
+		// The unlock is kept (first value 0); no tech points are kept here, so none are taken and the balance block is empty.
+		object[] UnlockCube()
+		{
+			List<uint> unlocked = UnlockedCubes();
+			if (!unlocked.Contains(Request.GetUInt(0)))
+				unlocked.Add(Request.GetUInt(0));
+			Store.Set(User, "unlockedcubes", string.Join(" ", unlocked));
+			return new object[] { 0, 0 };
+		}
+
+		object[] LoadWallet()
+		{
+			uint[] wallet = Wallet();
+			return new object[] { wallet[0], wallet[1] };
+		}
+
+		// No award here: 0, then the stored balance.
+		object[] DailyLogin()
+		{
+			uint[] wallet = Wallet();
+			return new object[] { 0u, wallet[0], wallet[1] };
+		}
+
+		// The price points may be shown; nothing here takes a payment.
+		object[] LoadGalaxyCash()
+		{
+			return CountedList("LoadGalaxyCash");
+		}
+
+		object[] BuyGCWithExternalMethod()
+		{
+			throw new ServiceRefusal("No payment service is available");
+		}
+
+		object[] FinaliseSteamTransaction()
+		{
+			throw new ServiceRefusal("No payment service is available");
+		}
+
+		object[] BuyPremiumPack()
+		{
+			throw new ServiceRefusal("No payment service is available");
+		}
+
+		// No packs on sale.
+		object[] LoadPremiumPackData()
+		{
+			return new object[] { 0 };
+		}
+
+		// No premium time left.
+		object[] GetPremiumInfo()
+		{
+			return new object[] { 0u };
+		}
+
+		object[] ApplySerialKey()
+		{
+			throw new ServiceRefusal("This serial key is not valid");
+		}
+
+		object[] ApplyPromoCode()
+		{
+			throw new ServiceRefusal("This promo code is not valid");
+		}
+
+		object[] RetrieveRobotShopList()
+		{
+			return CountedList("RetrieveRobotShopList");
+		}
+
+		// The robot at the list position, in the client's robot format: the cube count, then each cube's id, grid x, y, z and rotation.
+		byte[] ShopRobot(int position)
+		{
+			JsonElement cubes = Data("RetrieveRobotShopItemContent")[position];
+			MemoryStream robot = new MemoryStream();
+			BinaryWriter writer = new BinaryWriter(robot);
+			writer.Write(cubes.GetArrayLength());
+			foreach (JsonElement cube in cubes.EnumerateArray())
+			{
+				writer.Write(cube[0].GetUInt32());
+				for (int i = 1; i < 5; i++)
+					writer.Write(cube[i].GetByte());
+			}
+			return robot.ToArray();
+		}
+
+		object[] RetrieveRobotShopItemContent()
+		{
+			return new object[] { ShopRobot(Request.GetInt(0)) };
+		}
+
+		// Paid from the currency the item names (soft when priceIsRP); the robot's cubes join the inventory.
+		object[] PurchaseRobot()
+		{
+			JsonElement shop = Data("RetrieveRobotShopList");
+			int position = 0;
+			while (position < shop.GetArrayLength() && shop[position].GetProperty("index").GetUInt32() != Request.GetUInt(0))
+				position++;
+			if (position == shop.GetArrayLength())
+				throw new ServiceRefusal("No such robot in the shop");
+			JsonElement item = shop[position];
+			if (!Spend(item.GetProperty("priceIsRP").GetBoolean() ? 0 : 1, item.GetProperty("price").GetUInt32()))
+				throw new ServiceRefusal("Not enough currency for this robot");
+			Dictionary<uint, uint> cubes = new Dictionary<uint, uint>(), inventory = Inventory();
+			foreach (JsonElement cube in Data("RetrieveRobotShopItemContent")[position].EnumerateArray())
+			{
+				uint id = cube[0].GetUInt32(), count, owned;
+				cubes.TryGetValue(id, out count);
+				inventory.TryGetValue(id, out owned);
+				cubes[id] = count + 1;
+				inventory[id] = owned + 1;
+			}
+			SetInventory(inventory);
+			uint slot = KeepBoughtRobot(item.GetProperty("robotName").GetString(), ShopRobot(position));
+			uint[] wallet = Wallet();
+			List<object> reply = new List<object> { wallet[0], wallet[1], slot, 0u, (uint)cubes.Count };
+			foreach (KeyValuePair<uint, uint> cube in cubes)
+				reply.AddRange(new object[] { cube.Key, cube.Value });
+			return reply.ToArray();
+		}
+
+		// The bought robot's garage slot. The garage is not kept here: the robot is kept under "robotpurchases" (name and robot, a line each), its slot counted after one stock slot.
+		uint KeepBoughtRobot(string name, byte[] robot)
+		{
+			string purchases = Store.Get(User, "robotpurchases", string.Empty);
+			Store.Set(User, "robotpurchases", purchases + name + "\t" + Convert.ToBase64String(robot) + "\n");
+			return (uint)purchases.Split('\n', StringSplitOptions.RemoveEmptyEntries).Length + 1;
+		}
+
+		object[] LoadSpecialItemList()
+		{
+			return new object[] { 0 };
+		}
+
+		object[] LoadIncomeScalesSellData()
+		{
+			return new object[] { Data("LoadIncomeScalesSellData").GetDouble() };
+		}
+
+		// No premium bonus, no bonus to others, no limit.
+		object[] LoadIncomeScalesPremiumFactor()
+		{
+			return new object[] { 0, 0, 0 };
+		}
+
+		object[] LoadCPUBonus()
+		{
+			return new object[] { 0u };
+		}
+
+		// Nothing to reset here.
+		object[] ResetDemoAccount()
+		{
+			return new object[0];
+		}
+	}
+}
