@@ -10,11 +10,12 @@ using UnityEngine;
 static class UnityPlayer
 {
 	// The scene files are not here: a scene is its root object and the objects that nothing in code adds (the scene holds them); what they reference is a blank placeholder.
+	// A name after "-" lies hidden in the scene until the code shows it.
 	static readonly Dictionary<string, string[]> scenes = new Dictionary<string, string[]>
 	{
 		{ "login", new[] { "Login.Login", "CheckGameVersion", "EasyAntiCheatClient" } },
 		{ "mothership", new[] { "EditorContext", "PauseMenuWidget", "Mothership.TechTree", "CubeSelector", "CubeDepot", "RobotShopView", "Mothership.GarageView", "HUDChatWidget", "Social",
-			"Mothership.LevelRewardsWidget", "HeroBonusesRewardsWidget", "Mothership.BattleCountdownScreen", "GalaxyCashATMView", "RankedBattleTimerView", "Mothership.EnterPlanetDialogue" } },
+			"-Mothership.LevelRewardsWidget", "-HeroBonusesRewardsWidget", "Mothership.BattleCountdownScreen", "GalaxyCashATMView", "RankedBattleTimerView", "Mothership.EnterPlanetDialogue" } },
 		{ "battle", new[] { "SimulationContext", "PauseMenuWidget", "RobotDragData", "HUDChatWidget", "Client.DeadCubeEffectData", "MachineTeleportData" } },
 		{ "custommap", new[] { "CustomMapStarter", "PauseMenuWidget", "RobotDragData", "HUDChatWidget", "Client.DeadCubeEffectData", "MachineTeleportData" } },
 		{ "damagesimulator", new[] { "DamageSimulatorRoot", "PauseMenuWidget", "RobotDragData", "HUDChatWidget", "Client.DeadCubeEffectData", "MachineTeleportData" } },
@@ -87,14 +88,14 @@ static class UnityPlayer
 		Component root = null;
 		foreach (string typeName in typeNames)
 		{
-			Type type = Type.GetType(typeName + ", Assembly-CSharp", true);
+			Type type = Type.GetType(typeName.TrimStart('-') + ", Assembly-CSharp", true);
 			Component built = Build(type.Name, type, 2);
 			if (root == null)
 				root = built;
 			else
 			{
 				built.transform.SetParent(root.transform);
-				built.gameObject.SetActive(true);
+				built.gameObject.SetActive(!typeName.StartsWith("-"));
 			}
 		}
 		root.gameObject.SetActive(true);
