@@ -20,9 +20,18 @@ static class UnityPlayer
 		{ "damagesimulator", new[] { "DamageSimulatorRoot", "PauseMenuWidget", "RobotDragData", "HUDChatWidget", "Client.DeadCubeEffectData", "MachineTeleportData" } },
 	};
 
+	// The UI events that a scene wires to its root's methods (NGUI's event lists): object, component.list, method; an object that no field
+	// of the root references lies below the root.
+	static readonly Dictionary<string, string[]> wiring = new Dictionary<string, string[]>
+	{
+		{ "login", new[] { "LoginButton UIButton.onClick OnClickLoginButton", "ForgotPassword UIButton.onClick OnClickRecoverPassword",
+			"username UIInput.onSubmit OnSubmitUsername", "password UIInput.onSubmit OnSubmitPassword" } },
+	};
+
 	static int escaped;
 
-	// player <scene | file.rc15replay> [-frames N] [game arguments...]: the game reads its own arguments from the command line.
+	// player <scene | file.rc15replay> [-frames N] [-click <object>[@<frame>]]... [-type <input> <text>[@<frame>]]... [game arguments...]:
+	// the game reads its own arguments from the command line; a person's input runs at the end of its frame (default: half the run), in the order given.
 	static int Main(string[] args)
 	{
 		string scene = args.Length > 0 ? args[0] : "login";
@@ -39,7 +48,23 @@ static class UnityPlayer
 				StartSession();
 			Component root = Load(scene);
 			EngineLoop.LevelLoaded += level => Load(level == CustomMaps.VanillaMaps[0] ? "mothership" : CustomMaps.IsCustomMap(level) ? "custommap" : "battle");
-			EngineLoop.RunFrames(frames);
+			var inputs = new List<(int frame, string option, string target, string text)>();
+			for (int i = 0; i + 1 < args.Length; i++)
+				if (args[i] == "-click" || args[i] == "-type" && i + 2 < args.Length)
+				{
+					string option = args[i], target = args[++i], text = option == "-type" ? args[++i] : null;
+					inputs.Add((option == "-type" ? AtFrame(ref text, frames / 2) : AtFrame(ref target, frames / 2), option, target, text));
+				}
+			int ran = 0;
+			foreach (var input in inputs.OrderBy(input => input.frame))
+			{
+				EngineLoop.RunFrames(input.frame - ran);
+				ran = Math.Max(ran, input.frame);
+				if (!Press(input.option, input.target, input.text))
+					return 3;
+			}
+			EngineLoop.RunFrames(frames - ran);
+			frames = Math.Max(frames, ran);
 			Console.WriteLine("scene " + scene + ": root " + root.GetType().FullName + ", " + frames + " frames, level " + Application.loadedLevelName);
 			foreach (MonoBehaviour context in UnityEngine.Object.FindObjectsOfType<MonoBehaviour>())
 				for (Type t = context.GetType(); t != null; t = t.BaseType)
@@ -98,7 +123,59 @@ static class UnityPlayer
 			}
 		}
 		root.gameObject.SetActive(true);
+		string[] wires;
+		if (wiring.TryGetValue(scene, out wires))
+			foreach (string[] wire in wires.Select(w => w.Split(' ', '.')))
+			{
+				GameObject go = GameObject.Find(wire[0]);
+				if (go == null)
+				{
+					go = new GameObject(wire[0]);
+					go.transform.SetParent(root.transform);
+				}
+				Type uiType = Type.GetType(wire[1] + ", Assembly-CSharp", true);
+				Component ui = go.transform.GetComponents(uiType).FirstOrDefault() ?? go.AddComponent(uiType);
+				var handlers = (List<EventDelegate>)ui.GetType().GetField(wire[2]).GetValue(ui);
+				handlers.Add(new EventDelegate((EventDelegate.Callback)Delegate.CreateDelegate(typeof(EventDelegate.Callback), root, wire[3])));
+			}
 		return root;
+	}
+
+	// Takes a value's "@<frame>" suffix off; without one, the frame given.
+	static int AtFrame(ref string value, int frame)
+	{
+		int at = value.LastIndexOf('@');
+		if (at < 0 || !int.TryParse(value.Substring(at + 1), out int parsed))
+			return frame;
+		value = value.Substring(0, at);
+		return parsed;
+	}
+
+	// A click is what UICamera sends for a mouse click on the first active object of that name (or path a/b); typing fills an input and
+	// submits it, as Enter does.
+	static bool Press(string option, string target, string text)
+	{
+		GameObject go = GameObject.Find(target);
+		UIInput input = go?.GetComponents<UIInput>().FirstOrDefault();
+		if (go == null || option == "-type" && input == null)
+		{
+			IEnumerable<MonoBehaviour> takers = UnityEngine.Object.FindObjectsOfType<MonoBehaviour>()
+				.Where(b => option == "-type" ? b is UIInput : b.GetType().GetMethod("OnClick", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) != null);
+			Console.Error.WriteLine(option + " " + target + ": no active " + (option == "-type" ? "input" : "object") + " of that name at frame " + Time.frameCount
+				+ "; active ones taking it: " + string.Join(", ", takers.Select(b => b.name).Distinct()));
+			return false;
+		}
+		if (option == "-type")
+		{
+			input.isSelected = true;
+			input.value = text;
+			input.Submit();
+			return true;
+		}
+		UICamera.Notify(go, "OnPress", true);
+		UICamera.Notify(go, "OnPress", false);
+		UICamera.Notify(go, "OnClick", null);
+		return true;
 	}
 
 	// A scene object is built inactive and its scene references are filled (placeholders, a few levels deep); like a placeholder, it holds any script asked of it.
