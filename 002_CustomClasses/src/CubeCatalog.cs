@@ -1,14 +1,21 @@
 using System;
 using System.Collections.Generic;
+using Svelto.Context;
+using Svelto.IoC;
+using Svelto.ServiceLayer;
 using UnityEngine;
 
 /// <summary>
 /// Every cube type of the game by id, filled once from the cube list; code that needs it at
 /// start-up waits through RunWhenCubeCatalogReady.
 /// </summary>
-public sealed class CubeCatalog : ICubeCatalog
+public sealed class CubeCatalog : ICubeCatalog, IWaitForFrameworkInitialization
 {
 	const string CLONE_SUFFIX = "(Clone)";
+	const string CUBE_PREFAB_BUNDLE = "CubeTypeList";
+
+	[Inject(true)]
+	internal IServiceRequestFactory serviceFactory { private get; set; }
 
 	readonly Dictionary<CubeTypeID, CubeTypeData> _cubeTypes = new Dictionary<CubeTypeID, CubeTypeData>();
 	readonly List<Action> _onReady = new List<Action>();
@@ -35,6 +42,33 @@ public sealed class CubeCatalog : ICubeCatalog
 		for (int i = 0; i < _onReady.Count; i++)
 			_onReady[i]();
 		_onReady.Clear();
+	}
+
+	/// <summary>
+	/// The server's cube list names the types; one that no cube payload gave (InitCubeCatalog) gets
+	/// its prefab, named by its item code, from the cube bundle.
+	/// </summary>
+	public void OnFrameworkInitialized()
+	{
+		ILoadCubeListRequest request = serviceFactory.Create<ILoadCubeListRequest>();
+		request.SetAnswer(new ServiceAnswer<Dictionary<CubeTypeID, CubeListData>>(cubeList =>
+		{
+			var cubeTypes = new Dictionary<uint, CubeTypeData>();
+			AssetBundle bundle = AssetBundleContainer.GetBundle(CUBE_PREFAB_BUNDLE);
+			foreach (CubeTypeID id in cubeList.Keys)
+			{
+				CubeTypeData data = CubeTypeDataOf(id);
+				if (data == null)
+				{
+					string itemCode = id.ID.ToString("X");
+					data = new CubeTypeData { name = itemCode, itemCode = itemCode, itemCodeValue = id.ID, prefab = bundle.Load(itemCode, typeof(GameObject)) as GameObject };
+					data.cubeData.cubeType = id;
+				}
+				cubeTypes[id.ID] = data;
+			}
+			InitCubeCatalog(cubeTypes);
+		}, ErrorWindow.ShowStandardErrorWindow));
+		request.Execute();
 	}
 
 	/// <summary>
