@@ -16,7 +16,8 @@ namespace Simulation
                                                          Transform allColliders, Vector3 targetPosition, Vector3 spawnPoint, Quaternion rotation,
                                                          IMachineMap machineMap, TargetType targetType)
         {
-            GameObject board = machine.machineBoard;
+            // The board is the robot's root, made here: the preloader takes it from the entity.
+            GameObject board = machine.machineBoard ?? new GameObject("MachineBoard");
             GameObject rbObject = new GameObject("MachineRigidbody");
             rbObject.layer = board.layer;
 
