@@ -128,6 +128,7 @@ public class SveltoContainerTests
 	{
 		var container = NewContainer();
 		container.Bind<IService>().AsSingle<Service>();
+		container.BindSelf<Service>();
 
 		var client = container.Build<DerivedClient>();
 
@@ -151,12 +152,13 @@ public class SveltoContainerTests
 	}
 
 	[Fact]
-	public void UnboundInterfaceThrowsUnlessOptional()
+	public void UnboundMemberStaysEmptyAndUnboundInterfaceIsNotBuilt()
 	{
 		var container = NewContainer();
 
-		Assert.Throws<InvalidOperationException>(() => container.Build<NeedsMissing>());
+		Assert.Null(container.Build<NeedsMissing>().missing);
 		Assert.Null(container.Build<OptionalMissing>().missing);
+		Assert.Throws<InvalidOperationException>(() => container.Build<IDisposable>());
 	}
 
 	[Fact]

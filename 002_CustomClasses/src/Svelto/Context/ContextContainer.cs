@@ -52,9 +52,10 @@ namespace Svelto.Context
 			{
 				var field = member.Key as FieldInfo;
 				var contract = field != null ? field.FieldType : ((PropertyInfo)member.Key).PropertyType;
-				var dependency = Resolve(contract, member.Value.optional);
+				// A member gets only what this context bound; one it did not bind stays empty (not every scene binds every display).
+				var dependency = Resolve(contract, true);
 
-				if (dependency == null && member.Value.optional)
+				if (dependency == null)
 					continue;
 
 				if (field != null)
