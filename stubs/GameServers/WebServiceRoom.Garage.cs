@@ -199,10 +199,19 @@ namespace GameServers
 			return new object[0];
 		}
 
-		// The session, the six escalator values, money factor, retries, delay: all 0, and no computer robots.
+		// The practice battle's settings from the data file (the first value is read as the number of computer robots at once), then its
+		// computer robots, each build in the robot format.
 		object[] LoadSingleplayerData()
 		{
-			return new object[] { 0u, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0u, 0u, 0 };
+			JsonElement data = Data("LoadSingleplayerData");
+			List<object> reply = new List<object>();
+			foreach (JsonElement value in data.GetProperty("settings").EnumerateArray())
+				reply.Add(value.GetDouble());
+			reply.Add(data.GetProperty("robots").GetArrayLength());
+			foreach (JsonElement robot in data.GetProperty("robots").EnumerateArray())
+				foreach (JsonProperty value in robot.EnumerateObject())
+					reply.Add(value.Name == "robot" ? Convert.FromBase64String(value.Value.GetString()) : MessageValue(value.Value));
+			return reply.ToArray();
 		}
 
 		object[] SaveHotbarLayout()
