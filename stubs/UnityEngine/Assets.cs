@@ -26,7 +26,7 @@ namespace UnityEngine
 		{
 			if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type) && !type.IsAbstract)
 			{
-				GameObject prefab = new GameObject(name) { placeholder = true };
+				GameObject prefab = new GameObject(name, new RectTransform()) { placeholder = true };
 				EngineLoop.gameObjects.Remove(prefab);
 				return type == typeof(GameObject) ? prefab : (Object)prefab.GetComponent(type);
 			}

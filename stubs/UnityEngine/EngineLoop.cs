@@ -19,7 +19,8 @@ namespace UnityEngine
 		// the stand-in has no scene files, so whoever builds a level's objects listens here.
 		public static event Action<string> LevelLoaded;
 
-		// Runs whole frames: Start for new scripts, FixedUpdate, Update, coroutines, LateUpdate, end of frame, pending Destroy and level loads.
+		// Runs whole frames: Start for new scripts (again before Update and LateUpdate for scripts added meanwhile), FixedUpdate, Update, coroutines,
+		// LateUpdate, end of frame, pending Destroy and level loads.
 		public static void RunFrames(int count)
 		{
 			for (int i = 0; i < count; i++)
@@ -29,21 +30,16 @@ namespace UnityEngine
 		static void RunFrame()
 		{
 			Time.BeginFrame();
-			foreach (Behaviour b in waitingForStart.ToArray())
-			{
-				if (!b.isActiveAndEnabled)
-					continue;
-				waitingForStart.Remove(b);
-				b.started = true;
-				Call(b, "Start");
-			}
+			StartNewScripts();
 			if (Time.timeScale > 0f)
 			{
 				Broadcast("FixedUpdate");
 				ResumeCoroutines(w => w is WaitForFixedUpdate);
 			}
+			StartNewScripts();
 			Broadcast("Update");
 			ResumeCoroutines(w => !(w is WaitForFixedUpdate) && !(w is WaitForEndOfFrame));
+			StartNewScripts();
 			Broadcast("LateUpdate");
 			ResumeCoroutines(w => w is WaitForEndOfFrame);
 			foreach (KeyValuePair<Object, float> pending in destroyQueue.ToArray())
@@ -63,6 +59,19 @@ namespace UnityEngine
 				Application.loadedLevelName = level;
 				Time.LevelLoaded();
 				LevelLoaded?.Invoke(level);
+			}
+		}
+
+		// A script added during a step starts before the next step's messages, as in the engine.
+		static void StartNewScripts()
+		{
+			foreach (Behaviour b in waitingForStart.ToArray())
+			{
+				if (!b.isActiveAndEnabled)
+					continue;
+				waitingForStart.Remove(b);
+				b.started = true;
+				Call(b, "Start");
 			}
 		}
 

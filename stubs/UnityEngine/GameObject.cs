@@ -10,7 +10,7 @@ namespace UnityEngine
 		internal readonly List<Component> components = new List<Component>();
 		bool m_Active = true;
 		internal bool keptOnLoad;
-		// A blank placeholder (an object whose prefab or art is missing) holds whatever script its users look for.
+		// A blank placeholder (an object whose prefab or art is missing) holds whatever script its users look for; its transform is a rect, as a UI object's.
 		internal bool placeholder;
 
 		public GameObject() : this("New Game Object") { }
@@ -89,6 +89,9 @@ namespace UnityEngine
 
 		static int standInDepth;
 
+		// Told of each script stood in (the player hands it to the scene's root, as the root is handed the scripts an object holds).
+		internal static Action<Component> stoodIn;
+
 		// The script a placeholder is asked for: added blank, its scene references blank placeholders too.
 		internal Component StandIn(Type type)
 		{
@@ -112,6 +115,7 @@ namespace UnityEngine
 			m_Active = active;
 			if (component is Behaviour b && activeInHierarchy && EngineLoop.gameObjects.Contains(transform.root.gameObject))
 				EngineLoop.Awaken(b);
+			stoodIn?.Invoke(component);
 			return component;
 		}
 
@@ -120,12 +124,14 @@ namespace UnityEngine
 			Type t = f.FieldType;
 			if (t.IsArray)
 				return Array.CreateInstance(t.GetElementType(), 0);
-			if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
+			// A list, and a serializable class, is never empty in a scene or prefab.
+			if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)
+				|| t.IsClass && !t.IsAbstract && !typeof(Object).IsAssignableFrom(t) && t.IsDefined(typeof(SerializableAttribute), false) && t.GetConstructor(Type.EmptyTypes) != null)
 				return Activator.CreateInstance(t);
 			if (t != typeof(GameObject) && (!typeof(Component).IsAssignableFrom(t) || t.IsAbstract || standInDepth > 3))
 				return null;
 			bool inScene = EngineLoop.gameObjects.Contains(transform.root.gameObject);
-			GameObject child = new GameObject(f.Name) { placeholder = true };
+			GameObject child = new GameObject(f.Name, new RectTransform()) { placeholder = true };
 			child.transform.SetParentSilently(transform);
 			if (!inScene)
 				EngineLoop.gameObjects.Remove(child);
