@@ -10,15 +10,19 @@ using UnityEngine;
 static class UnityPlayer
 {
 	// The scene files are not here: a scene is its root object and the objects that nothing in code adds (the scene holds them); what they reference is a blank placeholder.
-	// A name after "-" lies hidden in the scene until the code shows it.
+	// A name after "-" lies hidden in the scene until the code shows it; one before "#MainCamera" is on the main camera; "a/b": b lies below a.
 	static readonly Dictionary<string, string[]> scenes = new Dictionary<string, string[]>
 	{
 		{ "login", new[] { "Login.Login", "CheckGameVersion", "EasyAntiCheatClient" } },
 		{ "mothership", new[] { "EditorContext", "PauseMenuWidget", "Mothership.TechTree", "CubeSelector", "CubeDepot", "RobotShopView", "Mothership.GarageView", "HUDChatWidget", "Social",
-			"-Mothership.LevelRewardsWidget", "-HeroBonusesRewardsWidget", "Mothership.BattleCountdownScreen", "GalaxyCashATMView", "RankedBattleTimerView", "Mothership.EnterPlanetDialogue" } },
-		{ "battle", new[] { "SimulationContext", "PauseMenuWidget", "RobotDragData", "HUDChatWidget", "Client.DeadCubeEffectData", "MachineTeleportData" } },
-		{ "custommap", new[] { "CustomMapStarter", "PauseMenuWidget", "RobotDragData", "HUDChatWidget", "Client.DeadCubeEffectData", "MachineTeleportData" } },
-		{ "damagesimulator", new[] { "DamageSimulatorRoot", "PauseMenuWidget", "RobotDragData", "HUDChatWidget", "Client.DeadCubeEffectData", "MachineTeleportData" } },
+			"-Mothership.LevelRewardsWidget", "-HeroBonusesRewardsWidget", "Mothership.BattleCountdownScreen", "GalaxyCashATMView", "RankedBattleTimerView", "Mothership.EnterPlanetDialogue",
+			"LoadingScreenSelector", "EnterPlanetSandboxButton" } },
+		{ "battle", new[] { "SimulationContext", "PauseMenuWidget", "RobotDragData", "HUDChatWidget", "Client.DeadCubeEffectData", "MachineTeleportData", "Simulation.CameraShake#MainCamera",
+			"SpawnPoints", "Simulation.AISpawner", "Simulation.PathController/Simulation.PathNode", "HintSystemData" } },
+		{ "custommap", new[] { "CustomMapStarter", "PauseMenuWidget", "RobotDragData", "HUDChatWidget", "Client.DeadCubeEffectData", "MachineTeleportData", "Simulation.CameraShake#MainCamera",
+			"SpawnPoints", "Simulation.AISpawner", "Simulation.PathController/Simulation.PathNode", "HintSystemData" } },
+		{ "damagesimulator", new[] { "DamageSimulatorRoot", "PauseMenuWidget", "RobotDragData", "HUDChatWidget", "Client.DeadCubeEffectData", "MachineTeleportData", "Simulation.CameraShake#MainCamera",
+			"SpawnPoints", "HintSystemData" } },
 	};
 
 	// The UI events that a scene wires to its root's methods (NGUI's event lists): object, component.list, method; an object that no field
@@ -27,6 +31,14 @@ static class UnityPlayer
 	{
 		{ "login", new[] { "LoginButton UIButton.onClick OnClickLoginButton", "ForgotPassword UIButton.onClick OnClickRecoverPassword",
 			"username UIInput.onSubmit OnSubmitUsername", "password UIInput.onSubmit OnSubmitPassword" } },
+	};
+
+	// What a scene object's list holds (type.field), by name: blank prefabs outside the scene, scene objects below their holder, or plain entries.
+	static readonly Dictionary<string, string[]> lists = new Dictionary<string, string[]>
+	{
+		{ "LoadingScreenSelector.loadingScreens", new[] { "FadeInLoadingDialog", "GenericLoadingDialog" } },
+		{ "SpawnPoints.spawningPoints", new[] { "SpawningPoint" } },
+		{ "AISpawner.AISpawnLeveled", new[] { "AISpawnLevel" } },
 	};
 
 	static int escaped;
@@ -42,13 +54,15 @@ static class UnityPlayer
 		int frames = at >= 0 && at + 1 < args.Length ? int.Parse(args[at + 1]) : 10;
 		Environment.SetEnvironmentVariable("UNITY_DATA_PATH", Path.GetDirectoryName(Path.GetDirectoryName(AppContext.BaseDirectory)));
 		Application.logMessageReceived += OnLog;
+		GameObject.stoodIn = HandToRoot;
 		try
 		{
 			GameServers.GameServer.Start();
 			if (scene != "login")
 				StartSession();
 			Component root = Load(scene);
-			EngineLoop.LevelLoaded += level => Load(level == CustomMaps.VanillaMaps[0] ? "mothership" : CustomMaps.IsCustomMap(level) ? "custommap" : "battle");
+			EngineLoop.LevelLoaded += level => Load(level == CustomMaps.VanillaMaps[0] ? "mothership" : level.StartsWith("DamageSimulator") ? "damagesimulator"
+				: CustomMaps.IsCustomMap(level) ? "custommap" : "battle");
 			var inputs = new List<(int frame, string option, string target, string text)>();
 			for (int i = 0; i + 1 < args.Length; i++)
 				if (args[i] == "-click" || args[i] == "-type" && i + 2 < args.Length)
@@ -113,8 +127,25 @@ static class UnityPlayer
 		Component root = null;
 		foreach (string typeName in typeNames)
 		{
-			Type type = Type.GetType(typeName.TrimStart('-') + ", Assembly-CSharp", true);
-			Component built = Build(type.Name, type, 2);
+			Component built = null, below = null;
+			foreach (string part in typeName.TrimStart('-').Split('/'))
+			{
+				string[] tagged = part.Split('#');
+				Type type = Type.GetType(tagged[0] + ", Assembly-CSharp", true);
+				Component next = Build(type.Name, type, 2);
+				if (tagged.Length > 1)
+				{
+					next.gameObject.tag = tagged[1];
+					next.gameObject.AddComponent<Camera>();
+				}
+				if (below != null)
+				{
+					next.transform.SetParent(below.transform);
+					next.gameObject.SetActive(true);
+				}
+				built = built ?? next;
+				below = next;
+			}
 			if (root == null)
 				root = built;
 			else
@@ -187,12 +218,42 @@ static class UnityPlayer
 		Component built = go.AddComponent(type);
 		for (Type t = type; depth > 0 && t.Assembly != typeof(GameObject).Assembly; t = t.BaseType)
 			foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-				if ((f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsDefined(typeof(NonSerializedAttribute)) && !f.IsInitOnly && f.GetValue(built) == null)
-					f.SetValue(built, Placeholder(f, depth - 1));
+				if ((f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsDefined(typeof(NonSerializedAttribute)) && !f.IsInitOnly)
+				{
+					if (lists.TryGetValue(t.Name + "." + f.Name, out string[] names))
+						f.SetValue(built, List(f.FieldType, names, built.transform, depth - 1));
+					else if (f.GetValue(built) == null)
+						f.SetValue(built, Placeholder(f, depth - 1));
+				}
 		return built;
 	}
 
-	// A dialog lies hidden in the scene until it is shown.
+	static object List(Type listType, string[] names, Transform holder, int depth)
+	{
+		Type element = listType.IsArray ? listType.GetElementType() : listType.GetGenericArguments()[0];
+		Array items = Array.CreateInstance(element, names.Length);
+		for (int i = 0; i < names.Length; i++)
+		{
+			if (element == typeof(GameObject))
+			{
+				GameObject prefab = new GameObject(names[i]) { placeholder = true };
+				EngineLoop.gameObjects.Remove(prefab);
+				items.SetValue(prefab, i);
+			}
+			else if (typeof(Component).IsAssignableFrom(element))
+			{
+				Component part = Build(names[i], element, depth);
+				part.transform.SetParent(holder);
+				part.gameObject.SetActive(true);
+				items.SetValue(part, i);
+			}
+			else
+				items.SetValue(Activator.CreateInstance(element), i);
+		}
+		return listType.IsArray ? items : Activator.CreateInstance(listType, items);
+	}
+
+	// A dialog lies hidden in the scene until it is shown; a serializable class is never empty in a scene.
 	static object Placeholder(FieldInfo f, int depth)
 	{
 		Type t = f.FieldType;
@@ -206,10 +267,27 @@ static class UnityPlayer
 		if (t == typeof(AnimationCurve))
 			return new AnimationCurve();
 		if (!typeof(Component).IsAssignableFrom(t) || t.IsAbstract)
-			return t.IsArray ? Array.CreateInstance(t.GetElementType(), 0) : t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) ? Activator.CreateInstance(t) : null;
+			return t.IsArray ? Array.CreateInstance(t.GetElementType(), 0) : t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)
+				|| t.IsClass && !t.IsAbstract && t.IsDefined(typeof(SerializableAttribute), false) && t.GetConstructor(Type.EmptyTypes) != null ? Activator.CreateInstance(t) : null;
 		Component placeholder = Build(f.Name, t, depth);
 		placeholder.gameObject.SetActive(shown);
 		return placeholder;
+	}
+
+	// A script stood in on an object whose scripts were handed to a root (a context's scene object, a prefab built through its factory: Svelto's
+	// destroy handler holds that root) is handed to that root too, as the object would have held it.
+	static void HandToRoot(Component script)
+	{
+		if (!(script is MonoBehaviour behaviour) || behaviour is IDontInject)
+			return;
+		for (Transform t = script.transform; t != null; t = t.parent)
+			foreach (Svelto.Context.Unity.Internal.GameObjectDestroyedHandlerNew handler in t.GetComponents<Svelto.Context.Unity.Internal.GameObjectDestroyedHandlerNew>())
+			{
+				var root = (Svelto.Context.IUnityContext)typeof(Svelto.Context.Unity.Internal.GameObjectDestroyedHandlerNew)
+					.GetField("_root", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(handler);
+				root.OnMonoBehaviourAdded(behaviour);
+				return;
+			}
 	}
 
 	// An exception the engine caught (it escaped a script message or coroutine) counts against the run; one the code logs itself does not.
