@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using PlayerIOClient;
 
 namespace GameServers
@@ -13,9 +14,16 @@ namespace GameServers
 		{
 			{ "WebService", () => new WebServiceRoom() },
 			{ "PlayerRoom", () => new Room() },
+			{ "ChatMothership", () => new ChatRoom() },
+			{ "ChatSimulation", () => new ChatRoom() },
+			{ "ChatPlatoon", () => new ChatRoom() },
+			{ "ChatPrivate", () => new ChatRoom() },
 		};
 
 		readonly Dictionary<string, Room> _rooms = new Dictionary<string, Room>();
+
+		// The rooms open here, for a lookup of the players across them.
+		public IEnumerable<Room> Rooms { get { return _rooms.Values; } }
 
 		public Store Store { get; private set; }
 		public ServerData Data { get; private set; }
@@ -50,9 +58,13 @@ namespace GameServers
 			return room.Join(connectUserId, joinData);
 		}
 
+		// The rooms of a type served here; a chat room counts its players.
 		public RoomInfo[] ListRooms(string roomType, Dictionary<string, string> searchCriteria)
 		{
-			return null;
+			if (roomType == null || !roomTypes.ContainsKey(roomType))
+				return null;
+			return _rooms.Values.Where(room => room.RoomType == roomType)
+				.Select(room => new RoomInfo { Id = room.Id, RoomType = roomType, OnlineUsers = room is ChatRoom chat ? chat.OnlineUsers : 0, RoomData = room.RoomData }).ToArray();
 		}
 	}
 }
