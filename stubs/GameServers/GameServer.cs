@@ -1,7 +1,8 @@
-// Stand-in for the game's servers, in process: the Player.IO rooms the client joins. Not the real server: it keeps what the player saves and answers the rest plainly.
+// Stand-in for the game's servers, in process: the Player.IO rooms the client joins and the social server its Photon peer connects to. Not the real server: it keeps what the player saves and answers the rest plainly.
 using System;
 using System.Collections.Generic;
 using System.IO;
+using ExitGames.Client.Photon;
 using PlayerIOClient;
 
 namespace GameServers
@@ -13,12 +14,14 @@ namespace GameServers
 		{
 			{ "WebService", () => new WebServiceRoom() },
 			{ "PlayerRoom", () => new Room() },
+			{ "SocialEvents", () => new SocialEventRoom() },
 		};
 
 		readonly Dictionary<string, Room> _rooms = new Dictionary<string, Room>();
 
 		public Store Store { get; private set; }
 		public ServerData Data { get; private set; }
+		public SocialServer Social { get; private set; }
 
 		// The store folder: RC15_SERVER_STORE, else ServerStore in the engine's persistent-data folder.
 		public static GameServer Start()
@@ -31,7 +34,9 @@ namespace GameServers
 				Store = new Store(folder),
 				Data = new ServerData(Path.Combine(AppContext.BaseDirectory, "ServerData.json"))
 			};
+			server.Social = new SocialServer(server.Store, folder);
 			Multiplayer.Server = server;
+			PhotonPeer.Server = server.Social;
 			return server;
 		}
 

@@ -1,10 +1,8 @@
-// Stands in for the social server's request (see SocialRequest).
-
 namespace SocialServiceLayer
 {
     class DeclineAllPlatoonInvitesRequest : SocialRequest<string[]>, IDeclineAllPlatoonInvitesRequest
     {
-        public DeclineAllPlatoonInvitesRequest() : base(SocialStringCode.DECLINE_PLATOON_INVITE_FAILED)
+        public DeclineAllPlatoonInvitesRequest() : base(SocialOperationCode.DeclineAllPlatoonInvites, SocialStringCode.DECLINE_PLATOON_INVITE_FAILED, PlatoonInvites)
         {
         }
     }

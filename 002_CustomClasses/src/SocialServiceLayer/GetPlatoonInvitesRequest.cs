@@ -1,13 +1,14 @@
-// Stands in for the social server's request (see SocialRequest).
-
 namespace SocialServiceLayer
 {
     class GetPlatoonInvitesRequest : SocialRequest<string[]>, IGetPlatoonInvitesRequest
     {
-        public GetPlatoonInvitesRequest() : base(SocialStringCode.GET_PLATOON_INVITES_FAILED)
+        public GetPlatoonInvitesRequest() : base(SocialOperationCode.GetPlatoonInvites, SocialStringCode.GET_PLATOON_INVITES_FAILED, PlatoonInvites)
         {
         }
 
+        /// <summary>
+        /// Nothing is kept between requests: each one asks the server.
+        /// </summary>
         public void ForceRefresh()
         {
         }

@@ -1,10 +1,8 @@
-// Stands in for the social server's request (see SocialRequest).
-
 namespace SocialServiceLayer
 {
     class LeavePlatoonRequest : SocialRequest<Platoon>, ILeavePlatoonRequest
     {
-        public LeavePlatoonRequest() : base(SocialStringCode.LEAVE_PLATOON_FAILED)
+        public LeavePlatoonRequest() : base(SocialOperationCode.LeavePlatoon, SocialStringCode.LEAVE_PLATOON_FAILED, PlatoonData)
         {
         }
     }
