@@ -184,7 +184,7 @@ internal sealed class FriendManager : IInitialize
 
 	void OnRequestFailed(ServiceBehaviour behaviour)
 	{
-		IsConnected = false;
+		IsConnected = ((SocialServiceBehaviour)behaviour).ReasonCode != SocialReasonCode.NO_CONNECTION;
 		if (_layout != null)
 			_layout.ShowError(behaviour.errorBody);
 	}

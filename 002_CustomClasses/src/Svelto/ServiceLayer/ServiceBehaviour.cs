@@ -38,7 +38,12 @@ namespace Svelto.ServiceLayer
             _autoAttempts = autoAttempts;
         }
 
-        public string errorTitle
+        protected Enum errorCode
+        {
+            get { return _errorCode; }
+        }
+
+        public virtual string errorTitle
         {
             get { return StringTableBase<StringTable>.Instance.GetTitle(_errorCode); }
         }
@@ -47,7 +52,7 @@ namespace Svelto.ServiceLayer
         /// The body of the error code, its [REASON] token filled with the server's reason when
         /// there is one, else with the text of reasonID.
         /// </summary>
-        public string errorBody
+        public virtual string errorBody
         {
             get
             {
