@@ -12,12 +12,18 @@ public class SceneStartTests
 
 	static string Start(params string[] args)
 	{
+		return Run(Path.Combine(Path.GetTempPath(), "rc15-scene-tests"), args.Concat(new[] { "-frames", "10" }).ToArray());
+	}
+
+	// The player keeps its files, the server stand-in's store among them, in the given persistent-data folder.
+	internal static string Run(string persistentData, params string[] args)
+	{
 		string player = typeof(SceneStartTests).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>().First(a => a.Key == "UnityPlayer").Value;
 		var info = new ProcessStartInfo(Environment.GetEnvironmentVariable("DOTNET_HOST_PATH") ?? "dotnet") { RedirectStandardOutput = true, RedirectStandardError = true };
 		info.ArgumentList.Add(player);
-		foreach (string arg in args.Concat(new[] { "-frames", "10" }))
+		foreach (string arg in args)
 			info.ArgumentList.Add(arg);
-		info.Environment["UNITY_PERSISTENT_DATA_PATH"] = Path.Combine(Path.GetTempPath(), "rc15-scene-tests");
+		info.Environment["UNITY_PERSISTENT_DATA_PATH"] = persistentData;
 		using (Process process = Process.Start(info))
 		{
 			var errors = process.StandardError.ReadToEndAsync();
