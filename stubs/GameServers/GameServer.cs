@@ -13,23 +13,27 @@ namespace GameServers
 		{
 			{ "WebService", () => new WebServiceRoom() },
 			{ "PlayerRoom", () => new Room() },
+			{ LobbyRoom.ROOM_TYPE, () => new LobbyRoom() },
 		};
 
 		readonly Dictionary<string, Room> _rooms = new Dictionary<string, Room>();
 
 		public Store Store { get; private set; }
 		public ServerData Data { get; private set; }
+		public ushort BattlePort { get; private set; }
 
-		// The store folder: RC15_SERVER_STORE, else ServerStore in the engine's persistent-data folder.
+		// The store folder: RC15_SERVER_STORE, else ServerStore in the engine's persistent-data folder. The battle server's port: RC15_BATTLE_PORT, else 4296.
 		public static GameServer Start()
 		{
+			string port = Environment.GetEnvironmentVariable("RC15_BATTLE_PORT");
 			string folder = Environment.GetEnvironmentVariable("RC15_SERVER_STORE");
 			if (string.IsNullOrEmpty(folder))
 				folder = Path.Combine(UnityEngine.Application.persistentDataPath, "ServerStore");
 			GameServer server = new GameServer
 			{
 				Store = new Store(folder),
-				Data = new ServerData(Path.Combine(AppContext.BaseDirectory, "ServerData.json"))
+				Data = new ServerData(Path.Combine(AppContext.BaseDirectory, "ServerData.json")),
+				BattlePort = string.IsNullOrEmpty(port) ? (ushort)4296 : ushort.Parse(port)
 			};
 			Multiplayer.Server = server;
 			return server;
@@ -38,21 +42,37 @@ namespace GameServers
 		public Connection Join(string connectUserId, string roomId, string roomType, bool create, Dictionary<string, string> roomData, Dictionary<string, string> joinData)
 		{
 			Room room;
-			if (!_rooms.TryGetValue(roomId, out room))
-			{
-				Func<Room> make;
-				if (!create || roomType == null || !roomTypes.TryGetValue(roomType, out make))
-					return null;
-				room = make();
-				room.Open(this, roomId, roomType, roomData);
-				_rooms[roomId] = room;
-			}
+			if (!_rooms.TryGetValue(roomId, out room) && (!create || (room = Open(roomId, roomType, roomData)) == null))
+				return null;
 			return room.Join(connectUserId, joinData);
 		}
 
+		Room Open(string roomId, string roomType, Dictionary<string, string> roomData)
+		{
+			Func<Room> make;
+			if (roomType == null || !roomTypes.TryGetValue(roomType, out make))
+				return null;
+			Room room = make();
+			room.Open(this, roomId, roomType, roomData);
+			_rooms[roomId] = room;
+			return room;
+		}
+
+		// The lobbies, opened when first listed; no other room type is listed.
 		public RoomInfo[] ListRooms(string roomType, Dictionary<string, string> searchCriteria)
 		{
-			return null;
+			if (roomType != LobbyRoom.ROOM_TYPE)
+				return null;
+			List<RoomInfo> rooms = new List<RoomInfo>();
+			foreach (KeyValuePair<string, Dictionary<string, string>> lobby in LobbyRoom.Lobbies(Data))
+			{
+				Room room;
+				if (!_rooms.TryGetValue(lobby.Key, out room))
+					room = Open(lobby.Key, roomType, lobby.Value);
+				int players = ((LobbyRoom)room).PlayerCount;
+				rooms.Add(new RoomInfo { Id = room.Id, RoomType = roomType, OnlineUsers = players, RoomData = new Dictionary<string, string>(room.RoomData) { { "playerCount", players.ToString() } } });
+			}
+			return rooms.ToArray();
 		}
 	}
 }

@@ -1,0 +1,115 @@
+// Stand-in for the game's matchmaking lobby ("TierScalingLobby2" rooms): one room a game mode and lobby tier. A player who registers is sent at once to the
+// battle server stand-in with his current garage robot, alone: the lobby waits for no one and fills no team.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Text.Json;
+using PlayerIOClient;
+
+namespace GameServers
+{
+	public sealed class LobbyRoom : Room
+	{
+		public const string ROOM_TYPE = "TierScalingLobby2";
+
+		// The lobbies' modes: a Normal lobby takes the battle arena modes, a ClassicMode one the classic, boss and mega boss modes.
+		static readonly GameModeType[] modes = { GameModeType.Normal, GameModeType.ClassicMode, GameModeType.MatchMode };
+
+		// The lobby ids, "Lobby_<lobby tier>_<mode>", for the lobby tiers of the load balancing data.
+		internal static IEnumerable<KeyValuePair<string, Dictionary<string, string>>> Lobbies(ServerData data)
+		{
+			SortedSet<uint> lobbyTiers = new SortedSet<uint>();
+			foreach (JsonElement lobbies in data["LoadLoadBalancingData"].GetProperty("TierLobbies").EnumerateArray())
+				foreach (JsonElement lobby in lobbies.EnumerateArray())
+					lobbyTiers.Add(lobby.GetUInt32());
+			foreach (uint lobbyTier in lobbyTiers)
+				foreach (GameModeType mode in modes)
+					yield return new KeyValuePair<string, Dictionary<string, string>>("Lobby_" + lobbyTier + "_" + mode, new Dictionary<string, string>
+					{
+						{ "gameModeType", mode.ToString() },
+						{ "lobbyTier", lobbyTier.ToString() },
+						{ "creationDate", DateTime.Now.ToString(new CultureInfo("en-US", false)) },
+					});
+		}
+
+		internal int PlayerCount { get { return Players.Count; } }
+
+		uint LobbyTier { get { return uint.Parse(RoomData["lobbyTier"]); } }
+
+		protected override void OnMessage(RoomPlayer player, Message message)
+		{
+			switch (message.Type)
+			{
+				// No ranked periods; every mode open from tier 1, no cool-downs.
+				case "GetLobbyValues":
+					player.Send("UpdateRankedBattle", 0, 0, 0f);
+					player.Send("UpdateBossBattle", 1u, 0, 0, 0, 1u);
+					player.Send("RoomCreationTime", RoomData["creationDate"]);
+					break;
+				// First in a queue of one, no wait.
+				case "RegisterInGame":
+					player.Send("Registered");
+					player.Send("PersonalLobbyData", 1, 1, 0, LobbyTier, 0);
+					player.Send(GameServerData(player, (GameModeType)message.GetUInt(0)));
+					break;
+				case "DeregisterFromGame":
+					player.Send("Deregistered");
+					break;
+			}
+		}
+
+		// The battle: a stock map, the battle server's address, the player on team 0, no robot switcher, no flags (not ranked, day, no radar, no spotting),
+		// the mode asked for, the lobby tier, and the data file's stock robot as the team base and fusion tower models where the mode has them.
+		Message GameServerData(RoomPlayer player, GameModeType mode)
+		{
+			byte[] model = GameModeUtil.IsBattleArenaStyle(mode) ? Server.Data["NewPlayerGarage"].GetProperty("robot").GetBytesFromBase64() : new byte[0];
+			return Message.Create("GameServerData", CustomMaps.VanillaMaps[1], "127.0.0.1", (int)Server.BattlePort, 1, PlayerData(player), false, 0u, (uint)mode, LobbyTier, model, model);
+		}
+
+		// The player's entry as PlayerDataDependency reads it: his current garage slot's robot, the lobby tier, rank 0, team 0, no platoon, no weapon or class,
+		// not a boss, not premium, no alternative robots.
+		byte[] PlayerData(RoomPlayer player)
+		{
+			string name;
+			byte[] robot;
+			CurrentRobot(player.Name, out name, out robot);
+			using (MemoryStream stream = new MemoryStream())
+			using (BinaryWriter writer = new BinaryWriter(stream))
+			{
+				writer.Write(player.Name);
+				writer.Write(name);
+				writer.Write(name);
+				writer.Write((byte)LobbyTier);
+				writer.Write((byte)LobbyTier);
+				writer.Write(0f);
+				writer.Write((byte)0);
+				writer.Write((byte)255);
+				writer.Write((byte)WeaponCategory.NotAWeapon);
+				writer.Write((byte)0);
+				writer.Write((byte)0);
+				writer.Write((byte)0);
+				writer.Write((byte)0);
+				writer.Write(robot.Length);
+				writer.Write(robot);
+				writer.Write((byte)0);
+				writer.Flush();
+				return stream.ToArray();
+			}
+		}
+
+		// The robot of the player's current garage slot as the web-service room keeps it (the data file's stock robot before his first save).
+		void CurrentRobot(string user, out string name, out byte[] robot)
+		{
+			string garage = Server.Store.Get(user, "garage");
+			JsonElement slot = Server.Data["NewPlayerGarage"];
+			if (garage != null)
+			{
+				JsonElement stored = JsonDocument.Parse(garage).RootElement;
+				slot = stored.GetProperty("Slots")[stored.GetProperty("Current").GetInt32()];
+			}
+			name = slot.GetProperty(garage != null ? "Name" : "name").GetString();
+			robot = slot.GetProperty(garage != null ? "Robot" : "robot").GetBytesFromBase64();
+		}
+	}
+}
