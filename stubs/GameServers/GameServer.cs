@@ -21,8 +21,9 @@ namespace GameServers
 		public Store Store { get; private set; }
 		public ServerData Data { get; private set; }
 		public ushort BattlePort { get; private set; }
+		public BattleServer Battle { get; private set; }
 
-		// The store folder: RC15_SERVER_STORE, else ServerStore in the engine's persistent-data folder. The battle server's port: RC15_BATTLE_PORT, else 4296.
+		// The store folder: RC15_SERVER_STORE, else ServerStore in the engine's persistent-data folder. The battle server listens on RC15_BATTLE_PORT, else 4296.
 		public static GameServer Start()
 		{
 			string port = Environment.GetEnvironmentVariable("RC15_BATTLE_PORT");
@@ -33,8 +34,10 @@ namespace GameServers
 			{
 				Store = new Store(folder),
 				Data = new ServerData(Path.Combine(AppContext.BaseDirectory, "ServerData.json")),
-				BattlePort = string.IsNullOrEmpty(port) ? (ushort)4296 : ushort.Parse(port)
+				BattlePort = string.IsNullOrEmpty(port) ? (ushort)4296 : ushort.Parse(port),
+				Battle = new BattleServer()
 			};
+			server.Battle.Start(server.BattlePort, BattleServer.MAX_PLAYERS);
 			Multiplayer.Server = server;
 			return server;
 		}

@@ -53,6 +53,14 @@ namespace Riptide
 			return Read(length);
 		}
 
+		// A fresh message of the same bytes, read from the start: what the other end receives.
+		internal Message Copy()
+		{
+			Message copy = Create(SendMode, Id);
+			copy._bytes.AddRange(_bytes);
+			return copy;
+		}
+
 		byte[] Read(int count)
 		{
 			byte[] result = _bytes.GetRange(_readPos, count).ToArray();
@@ -63,13 +71,15 @@ namespace Riptide
 
 	public class MessageReceivedEventArgs : EventArgs
 	{
-		public Message Message { get; private set; }
+		public Connection FromConnection { get; private set; }
 		public ushort MessageId { get; private set; }
+		public Message Message { get; private set; }
 
-		public MessageReceivedEventArgs(Message message, ushort messageId)
+		public MessageReceivedEventArgs(Connection fromConnection, ushort messageId, Message message)
 		{
-			Message = message;
+			FromConnection = fromConnection;
 			MessageId = messageId;
+			Message = message;
 		}
 	}
 }
