@@ -59,12 +59,12 @@ namespace GameServers
 			}
 		}
 
-		// The battle: a stock map, the battle server's address, the player on team 0, no robot switcher, no flags (not ranked, day, no radar, no spotting),
+		// The battle: a stock map, the battle server's address, the player on team 0, no robot switcher, the flag word of the client's defaults (not ranked, day, radar and spotting on),
 		// the mode asked for, the lobby tier, and the data file's stock robot as the team base and fusion tower models where the mode has them.
 		Message GameServerData(RoomPlayer player, GameModeType mode)
 		{
 			byte[] model = GameModeUtil.IsBattleArenaStyle(mode) ? Server.Data["NewPlayerGarage"].GetProperty("robot").GetBytesFromBase64() : new byte[0];
-			return Message.Create("GameServerData", CustomMaps.VanillaMaps[1], "127.0.0.1", (int)Server.BattlePort, 1, PlayerData(player), false, 0u, (uint)mode, LobbyTier, model, model);
+			return Message.Create("GameServerData", CustomMaps.VanillaMaps[1], "127.0.0.1", (int)Server.BattlePort, 1, PlayerData(player), false, 12u, (uint)mode, LobbyTier, model, model);
 		}
 
 		// The player's entry as PlayerDataDependency reads it: his current garage slot's robot, the lobby tier, rank 0, team 0, no platoon, no weapon or class,
