@@ -1,7 +1,8 @@
-// Stand-in for the game's servers, in process: the Player.IO rooms the client joins. Not the real server: it keeps what the player saves and answers the rest plainly.
+// Stand-in for the game's servers, in process: the Player.IO rooms the client joins and the social server its Photon peer connects to. Not the real server: it keeps what the player saves and answers the rest plainly.
 using System;
 using System.Collections.Generic;
 using System.IO;
+using ExitGames.Client.Photon;
 using PlayerIOClient;
 
 namespace GameServers
@@ -14,6 +15,7 @@ namespace GameServers
 			{ "WebService", () => new WebServiceRoom() },
 			{ "PlayerRoom", () => new Room() },
 			{ LobbyRoom.ROOM_TYPE, () => new LobbyRoom() },
+			{ "SocialEvents", () => new SocialEventRoom() },
 		};
 
 		readonly Dictionary<string, Room> _rooms = new Dictionary<string, Room>();
@@ -22,6 +24,7 @@ namespace GameServers
 		public ServerData Data { get; private set; }
 		public ushort BattlePort { get; private set; }
 		public BattleServer Battle { get; private set; }
+		public SocialServer Social { get; private set; }
 
 		// The store folder: RC15_SERVER_STORE, else ServerStore in the engine's persistent-data folder. The battle server listens on RC15_BATTLE_PORT, else 4296.
 		public static GameServer Start()
@@ -38,7 +41,9 @@ namespace GameServers
 				Battle = new BattleServer()
 			};
 			server.Battle.Start(server.BattlePort, BattleServer.MAX_PLAYERS);
+			server.Social = new SocialServer(server.Store, folder);
 			Multiplayer.Server = server;
+			PhotonPeer.Server = server.Social;
 			return server;
 		}
 
