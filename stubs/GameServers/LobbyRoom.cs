@@ -41,10 +41,9 @@ namespace GameServers
 		{
 			switch (message.Type)
 			{
-				// No ranked periods; every mode open from tier 1, no cool-downs.
+				// No ranked periods.
 				case "GetLobbyValues":
 					player.Send("UpdateRankedBattle", 0, 0, 0f);
-					player.Send("UpdateBossBattle", 1u, 0, 0, 0, 1u);
 					player.Send("RoomCreationTime", RoomData["creationDate"]);
 					break;
 				// First in a queue of one, no wait.
