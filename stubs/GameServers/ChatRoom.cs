@@ -12,8 +12,6 @@ namespace GameServers
 		const string IGNORES_KEY = "chatIgnores";
 		const string SIMPLE_USER_PREFIX = "simple";
 
-		internal int PlayerCount { get { return Players.Count; } }
-
 		// AckWarn and RefreshPlayer need no answer: no warnings or ranks are kept here.
 		protected override void OnMessage(RoomPlayer player, Message message)
 		{

@@ -77,9 +77,8 @@ namespace GameServers
 		// The lobbies, opened when first listed, and the chat rooms open of a chat type with their players' counts; no other room type is listed.
 		public RoomInfo[] ListRooms(string roomType, Dictionary<string, string> searchCriteria)
 		{
-			Func<Room> make;
-			if (roomType != null && roomTypes.TryGetValue(roomType, out make) && make() is ChatRoom)
-				return _rooms.Values.OfType<ChatRoom>().Where(room => room.RoomType == roomType)
+			if (roomType != null && roomType.StartsWith("Chat"))
+				return _rooms.Values.Where(room => room.RoomType == roomType)
 					.Select(room => new RoomInfo { Id = room.Id, RoomType = roomType, OnlineUsers = room.PlayerCount, RoomData = room.RoomData }).ToArray();
 			if (roomType != LobbyRoom.ROOM_TYPE)
 				return null;
@@ -89,7 +88,7 @@ namespace GameServers
 				Room room;
 				if (!_rooms.TryGetValue(lobby.Key, out room))
 					room = Open(lobby.Key, roomType, lobby.Value);
-				int players = ((LobbyRoom)room).PlayerCount;
+				int players = room.PlayerCount;
 				rooms.Add(new RoomInfo { Id = room.Id, RoomType = roomType, OnlineUsers = players, RoomData = new Dictionary<string, string>(room.RoomData) { { "playerCount", players.ToString() } } });
 			}
 			return rooms.ToArray();

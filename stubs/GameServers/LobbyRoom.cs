@@ -33,8 +33,6 @@ namespace GameServers
 					});
 		}
 
-		internal int PlayerCount { get { return Players.Count; } }
-
 		uint LobbyTier { get { return uint.Parse(RoomData["lobbyTier"]); } }
 
 		protected override void OnMessage(RoomPlayer player, Message message)

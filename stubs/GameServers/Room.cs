@@ -38,6 +38,7 @@ namespace GameServers
 		public string RoomType { get; private set; }
 		public Dictionary<string, string> RoomData { get; private set; }
 		protected GameServer Server { get; private set; }
+		internal int PlayerCount { get { return Players.Count; } }
 
 		internal void Open(GameServer server, string id, string roomType, Dictionary<string, string> roomData)
 		{
