@@ -6,18 +6,6 @@ namespace GameServers
 {
 	partial class WebServiceRoom
 	{
-		// A data entry's values in order, nested rows flattened; numbers go as double, which the message's number getters convert.
-		static void AddValues(List<object> reply, JsonElement value)
-		{
-			if (value.ValueKind == JsonValueKind.Array)
-				foreach (JsonElement item in value.EnumerateArray())
-					AddValues(reply, item);
-			else if (value.ValueKind == JsonValueKind.String)
-				reply.Add(value.GetString());
-			else
-				reply.Add(value.GetDouble());
-		}
-
 		object[] Values(string name)
 		{
 			List<object> reply = new List<object>();

@@ -9,26 +9,6 @@ namespace GameServers
 {
 	partial class WebServiceRoom
 	{
-		// A value of the data file as the message carries it: bool and string as they are, numbers as double, which the number getters convert.
-		static object MessageValue(JsonElement value)
-		{
-			if (value.ValueKind == JsonValueKind.True || value.ValueKind == JsonValueKind.False)
-				return value.GetBoolean();
-			if (value.ValueKind == JsonValueKind.String)
-				return value.GetString();
-			return value.GetDouble();
-		}
-
-		// A list entry as its parser reads it: the count, then each item's values in the order written.
-		object[] CountedList(string name)
-		{
-			List<object> reply = new List<object> { Data(name).GetArrayLength() };
-			foreach (JsonElement item in Data(name).EnumerateArray())
-				foreach (JsonProperty value in item.EnumerateObject())
-					reply.Add(MessageValue(value.Value));
-			return reply.ToArray();
-		}
-
 		// The cubes the player owns, id and count; a new player's are the cube list's, each the data file's count.
 		Dictionary<uint, uint> Inventory()
 		{
@@ -64,12 +44,12 @@ namespace GameServers
 
 		object[] LoadCubeItemList()
 		{
-			return CountedList("LoadCubeItemList");
+			return Table("LoadCubeItemList");
 		}
 
 		object[] LoadCubeCatalog()
 		{
-			return CountedList("LoadCubeCatalog");
+			return Table("LoadCubeCatalog");
 		}
 
 		object[] RetrieveCubeInventory()
@@ -132,7 +112,7 @@ namespace GameServers
 		// The price points may be shown; nothing here takes a payment.
 		object[] LoadGalaxyCash()
 		{
-			return CountedList("LoadGalaxyCash");
+			return Table("LoadGalaxyCash");
 		}
 
 		object[] BuyGCWithExternalMethod()
@@ -174,7 +154,7 @@ namespace GameServers
 
 		object[] RetrieveRobotShopList()
 		{
-			return CountedList("RetrieveRobotShopList");
+			return Table("RetrieveRobotShopList");
 		}
 
 		// The robot at the list position, in the client's robot format: the cube count, then each cube's id, grid x, y, z and rotation.

@@ -1,6 +1,7 @@
 // Stand-in for the game's "WebService" room: each command gets a reply of its own type, laid out as the client reads it, then the request's guid.
 // A command is served by the method of its name (WebServiceRoom.*.cs); it keeps what the player saves in the store and reads the rest from ServerData.json.
 using System;
+using System.Collections.Generic;
 using System.Reflection;
 using System.Text.Json;
 using PlayerIOClient;
@@ -25,6 +26,23 @@ namespace GameServers
 		JsonElement Data(string name)
 		{
 			return Server.Data[name];
+		}
+
+		// A data entry's values in order, rows and their named fields flattened: bool and string as they are, numbers as double, which the message's number getters convert.
+		static void AddValues(List<object> reply, JsonElement value)
+		{
+			if (value.ValueKind == JsonValueKind.Array)
+				foreach (JsonElement item in value.EnumerateArray())
+					AddValues(reply, item);
+			else if (value.ValueKind == JsonValueKind.Object)
+				foreach (JsonProperty field in value.EnumerateObject())
+					AddValues(reply, field.Value);
+			else if (value.ValueKind == JsonValueKind.True || value.ValueKind == JsonValueKind.False)
+				reply.Add(value.GetBoolean());
+			else if (value.ValueKind == JsonValueKind.String)
+				reply.Add(value.GetString());
+			else
+				reply.Add(value.GetDouble());
 		}
 
 		// The player's wallet in the store, soft currency (robits) then hard currency (galaxy cash); a new player's comes from the data file.
