@@ -205,12 +205,14 @@ namespace GameServers
 		{
 			JsonElement data = Data("LoadSingleplayerData");
 			List<object> reply = new List<object>();
-			foreach (JsonElement value in data.GetProperty("settings").EnumerateArray())
-				reply.Add(value.GetDouble());
+			AddValues(reply, data.GetProperty("settings"));
 			reply.Add(data.GetProperty("robots").GetArrayLength());
 			foreach (JsonElement robot in data.GetProperty("robots").EnumerateArray())
 				foreach (JsonProperty value in robot.EnumerateObject())
-					reply.Add(value.Name == "robot" ? Convert.FromBase64String(value.Value.GetString()) : MessageValue(value.Value));
+					if (value.Name == "robot")
+						reply.Add(Convert.FromBase64String(value.Value.GetString()));
+					else
+						AddValues(reply, value.Value);
 			return reply.ToArray();
 		}
 
