@@ -36,7 +36,7 @@ static class UnityPlayer
 	// What a scene object's list holds (type.field), by name: blank prefabs outside the scene, scene objects below their holder, or plain entries.
 	static readonly Dictionary<string, string[]> lists = new Dictionary<string, string[]>
 	{
-		{ "LoadingScreenSelector.loadingScreens", new[] { "FadeInLoadingDialog", "GenericLoadingDialog" } },
+		{ "LoadingScreenSelector.loadingScreens", new[] { "FadeInLoadingDialog", "GenericLoadingDialog", "ErrorDialog" } },
 		{ "SpawnPoints.spawningPoints", new[] { "SpawningPoint" } },
 		{ "AISpawner.AISpawnLeveled", new[] { "AISpawnLevel" } },
 	};
