@@ -10,7 +10,8 @@ namespace UnityEngine
 		internal readonly List<Component> components = new List<Component>();
 		bool m_Active = true;
 		internal bool keptOnLoad;
-		// A blank placeholder (an object whose prefab or art is missing) holds whatever script its users look for; its transform is a rect, as a UI object's.
+		// A blank placeholder (an object whose prefab or art is missing) holds whatever script its users look for; a blank asset and a blank's
+		// references have a rect transform, as UI objects do.
 		internal bool placeholder;
 
 		public GameObject() : this("New Game Object") { }

@@ -33,12 +33,11 @@ static class UnityPlayer
 			"username UIInput.onSubmit OnSubmitUsername", "password UIInput.onSubmit OnSubmitPassword" } },
 	};
 
-	// What a scene object's list holds (type.field), by name: blank prefabs outside the scene, scene objects below their holder, or plain entries.
+	// What a scene object's list holds (type.field), by name: blank prefabs outside the scene, or scene objects below their holder.
 	static readonly Dictionary<string, string[]> lists = new Dictionary<string, string[]>
 	{
 		{ "LoadingScreenSelector.loadingScreens", new[] { "FadeInLoadingDialog", "GenericLoadingDialog", "ErrorDialog" } },
 		{ "SpawnPoints.spawningPoints", new[] { "SpawningPoint" } },
-		{ "AISpawner.AISpawnLeveled", new[] { "AISpawnLevel" } },
 	};
 
 	static int escaped;
@@ -240,15 +239,13 @@ static class UnityPlayer
 				EngineLoop.gameObjects.Remove(prefab);
 				items.SetValue(prefab, i);
 			}
-			else if (typeof(Component).IsAssignableFrom(element))
+			else
 			{
 				Component part = Build(names[i], element, depth);
 				part.transform.SetParent(holder);
 				part.gameObject.SetActive(true);
 				items.SetValue(part, i);
 			}
-			else
-				items.SetValue(Activator.CreateInstance(element), i);
 		}
 		return listType.IsArray ? items : Activator.CreateInstance(listType, items);
 	}
