@@ -35,8 +35,8 @@ namespace GameServers
 		// Store keys, a line an entry: "friends" the invite status and the name; "platoonInvites" the inviters; "platoon" the platoon's id, then its members, the leader first (the same copy for each member).
 		const string FRIENDS = "friends", PLATOON_INVITES = "platoonInvites", PLATOON = "platoon";
 
-		// Nothing sends a platoon's tier or lobby here: every platoon has the plainest ones.
-		const uint PLATOON_TIER = 0;
+		// Nothing sends a platoon's tier or lobby here: every platoon has the plainest ones (the load balancing data's tiers count from 1).
+		const uint PLATOON_TIER = 1;
 
 		sealed class Refusal : Exception
 		{

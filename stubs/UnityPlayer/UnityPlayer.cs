@@ -15,24 +15,34 @@ static class UnityPlayer
 	{
 		{ "login", new[] { "Login.Login", "CheckGameVersion", "EasyAntiCheatClient" } },
 		{ "mothership", new[] { "EditorContext", "PauseMenuWidget", "Mothership.TechTree", "CubeSelector", "CubeDepot", "RobotShopView", "Mothership.GarageView", "HUDChatWidget", "Social",
-			"-Mothership.LevelRewardsWidget", "-HeroBonusesRewardsWidget", "Mothership.BattleCountdownScreen", "GalaxyCashATMView", "EnterCodeScreen", "RankedBattleTimerView", "Mothership.EnterPlanetDialogue" } },
+			"Social/FriendLayout", "Social/PlatoonLayout", "PlatoonInvitePopup", "-Mothership.LevelRewardsWidget", "-HeroBonusesRewardsWidget", "Mothership.BattleCountdownScreen", "GalaxyCashATMView", "EnterCodeScreen", "RankedBattleTimerView", "Mothership.EnterPlanetDialogue" } },
 		{ "battle", new[] { "SimulationContext", "PauseMenuWidget", "RobotDragData", "HUDChatWidget", "Client.DeadCubeEffectData", "MachineTeleportData" } },
 		{ "custommap", new[] { "CustomMapStarter", "PauseMenuWidget", "RobotDragData", "HUDChatWidget", "Client.DeadCubeEffectData", "MachineTeleportData" } },
 		{ "damagesimulator", new[] { "DamageSimulatorRoot", "PauseMenuWidget", "RobotDragData", "HUDChatWidget", "Client.DeadCubeEffectData", "MachineTeleportData" } },
 	};
 
-	// The UI events that a scene wires to its root's methods (NGUI's event lists): object, component.list, method; an object that no field
-	// of the root references lies below the root.
+	// The scene's settings of its objects' fields: object, component.field, value. An object that nothing in code adds is made below the root, or below
+	// the object its path (a/b) names. The value of an NGUI event list is the method it calls: the root's, or Object.Method of that object's script
+	// (Object.SetActive shows the object); of a reference, the scene object of that name; else the name of an enum value.
 	static readonly Dictionary<string, string[]> wiring = new Dictionary<string, string[]>
 	{
 		{ "login", new[] { "LoginButton UIButton.onClick OnClickLoginButton", "ForgotPassword UIButton.onClick OnClickRecoverPassword",
 			"username UIInput.onSubmit OnSubmitUsername", "password UIInput.onSubmit OnSubmitPassword" } },
+		{ "mothership", new[] { "SocialButton UIButton.onClick Social.Show", "platoonButton UIButton.onClick PlatoonLayout.SetActive",
+			"FriendLayout/InviteFriend Mothership.UIGenericButtonBroadcaster.buttonType InviteUser", "FriendLayout/InviteFriend Mothership.UIGenericButtonBroadcaster.listener FriendLayout",
+			"_platoonOwnerPanel/InviteToPlatoon Mothership.UIGenericButtonBroadcaster.buttonType InviteToPlatoon", "_platoonOwnerPanel/InviteToPlatoon Mothership.UIGenericButtonBroadcaster.listener PlatoonLayout",
+			"_platoonMemberPanel/LeavePlatoon Mothership.UIGenericButtonBroadcaster.buttonType LeavePlatoon", "_platoonMemberPanel/LeavePlatoon Mothership.UIGenericButtonBroadcaster.listener PlatoonLayout",
+			"PlatoonInvitePopup/AcceptPlatoonInvite Mothership.UIGenericButtonBroadcaster.buttonType AcceptPlatoonInvite",
+			"PlatoonInvitePopup/AcceptPlatoonInvite Mothership.UIGenericButtonBroadcaster.listener PlatoonInvitePopup",
+			"_friendPlayerList FriendPlayerList.rowTemplate _friendPlayerList/Friend", "_platoonPlayerList PlatoonPlayerList.rowTemplate _platoonPlayerList/Member",
+			"_friendNotFoundPanel PanelFlasher.label _friendNotFoundPanel/Text" } },
 	};
 
 	static int escaped;
 
-	// player <scene | file.rc15replay> [-frames N] [-click <object>[@<frame>]]... [-type <input> <text>[@<frame>]]... [game arguments...]:
-	// the game reads its own arguments from the command line; a person's input runs at the end of its frame (default: half the run), in the order given.
+	// player <scene | file.rc15replay> [-frames N] [-click <object>[@<frame>]]... [-type <input> <text>[@<frame>]]... [-print <object>[@<frame>]]... [game arguments...]:
+	// the game reads its own arguments from the command line; a person's input runs at the end of its frame (default: half the run), in the order given;
+	// -print writes the text of the labels shown at or below an object.
 	static int Main(string[] args)
 	{
 		string scene = args.Length > 0 ? args[0] : "login";
@@ -51,7 +61,7 @@ static class UnityPlayer
 			EngineLoop.LevelLoaded += level => Load(level == CustomMaps.VanillaMaps[0] ? "mothership" : CustomMaps.IsCustomMap(level) ? "custommap" : "battle");
 			var inputs = new List<(int frame, string option, string target, string text)>();
 			for (int i = 0; i + 1 < args.Length; i++)
-				if (args[i] == "-click" || args[i] == "-type" && i + 2 < args.Length)
+				if (args[i] == "-click" || args[i] == "-print" || args[i] == "-type" && i + 2 < args.Length)
 				{
 					string option = args[i], target = args[++i], text = option == "-type" ? args[++i] : null;
 					inputs.Add((option == "-type" ? AtFrame(ref text, frames / 2) : AtFrame(ref target, frames / 2), option, target, text));
@@ -113,33 +123,66 @@ static class UnityPlayer
 		Component root = null;
 		foreach (string typeName in typeNames)
 		{
-			Type type = Type.GetType(typeName.TrimStart('-') + ", Assembly-CSharp", true);
+			int slash = typeName.LastIndexOf('/');
+			Type type = Type.GetType(typeName.Substring(slash + 1).TrimStart('-') + ", Assembly-CSharp", true);
 			Component built = Build(type.Name, type, 2);
 			if (root == null)
 				root = built;
 			else
 			{
-				built.transform.SetParent(root.transform);
+				built.transform.SetParent(slash < 0 ? root.transform : root.transform.Find(typeName.Substring(0, slash).TrimStart('-')));
 				built.gameObject.SetActive(!typeName.StartsWith("-"));
 			}
 		}
-		root.gameObject.SetActive(true);
 		string[] wires;
 		if (wiring.TryGetValue(scene, out wires))
-			foreach (string[] wire in wires.Select(w => w.Split(' ', '.')))
+			foreach (string[] wire in wires.Select(w => w.Split(' ')))
 			{
-				GameObject go = GameObject.Find(wire[0]);
-				if (go == null)
-				{
-					go = new GameObject(wire[0]);
-					go.transform.SetParent(root.transform);
-				}
-				Type uiType = Type.GetType(wire[1] + ", Assembly-CSharp", true);
+				GameObject go = SceneObject(wire[0], root);
+				int dot = wire[1].LastIndexOf('.');
+				Type uiType = Type.GetType(wire[1].Substring(0, dot) + ", Assembly-CSharp", true);
 				Component ui = go.transform.GetComponents(uiType).FirstOrDefault() ?? go.AddComponent(uiType);
-				var handlers = (List<EventDelegate>)ui.GetType().GetField(wire[2]).GetValue(ui);
-				handlers.Add(new EventDelegate((EventDelegate.Callback)Delegate.CreateDelegate(typeof(EventDelegate.Callback), root, wire[3])));
+				FieldInfo field = uiType.GetField(wire[1].Substring(dot + 1));
+				if (field.FieldType == typeof(List<EventDelegate>))
+					((List<EventDelegate>)field.GetValue(ui)).Add(Call(wire[2], root));
+				else if (typeof(Component).IsAssignableFrom(field.FieldType))
+				{
+					GameObject value = SceneObject(wire[2], root);
+					field.SetValue(ui, value.transform.GetComponents(field.FieldType).FirstOrDefault() ?? value.AddComponent(field.FieldType));
+				}
+				else
+					field.SetValue(ui, Enum.Parse(field.FieldType, wire[2]));
 			}
+		root.gameObject.SetActive(true);
 		return root;
+	}
+
+	// A scene object by name or path: the root's own, hidden ones included, then the other active ones; made when the scene has none.
+	static GameObject SceneObject(string path, Component root)
+	{
+		string[] names = path.Split('/');
+		Transform found = root.GetComponentsInChildren<Transform>(true).FirstOrDefault(t => t.name == names[0]) ?? GameObject.Find(names[0])?.transform;
+		if (names.Length > 1)
+			found = found?.Find(string.Join("/", names.Skip(1)));
+		if (found != null)
+			return found.gameObject;
+		GameObject made = new GameObject(names[names.Length - 1]);
+		made.transform.SetParent(names.Length > 1 ? SceneObject(string.Join("/", names.Take(names.Length - 1)), root).transform : root.transform);
+		return made;
+	}
+
+	static EventDelegate Call(string target, Component root)
+	{
+		int dot = target.LastIndexOf('.');
+		string method = target.Substring(dot + 1);
+		if (method == "SetActive")
+		{
+			GameObject shown = SceneObject(target.Substring(0, dot), root);
+			return new EventDelegate(() => shown.SetActive(true));
+		}
+		Component script = dot < 0 ? root : SceneObject(target.Substring(0, dot), root).GetComponents<MonoBehaviour>()
+			.First(b => b.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) != null);
+		return new EventDelegate((EventDelegate.Callback)Delegate.CreateDelegate(typeof(EventDelegate.Callback), script, method));
 	}
 
 	// Takes a value's "@<frame>" suffix off; without one, the frame given.
@@ -152,11 +195,13 @@ static class UnityPlayer
 		return parsed;
 	}
 
-	// A click is what UICamera sends for a mouse click on the first active object of that name (or path a/b); typing fills an input and
-	// submits it, as Enter does.
+	static GameObject selected;
+
+	// A click is what UICamera sends for a mouse click on the first active object of that name (or path a/b), else on the first label showing
+	// that text; the pressed object takes the selection. Typing fills an input and submits it, as Enter does.
 	static bool Press(string option, string target, string text)
 	{
-		GameObject go = GameObject.Find(target);
+		GameObject go = GameObject.Find(target) ?? (option == "-click" ? UnityEngine.Object.FindObjectsOfType<UILabel>().FirstOrDefault(l => l.text == target)?.gameObject : null);
 		UIInput input = go?.GetComponents<UIInput>().FirstOrDefault();
 		if (go == null || option == "-type" && input == null)
 		{
@@ -173,7 +218,19 @@ static class UnityPlayer
 			input.Submit();
 			return true;
 		}
+		if (option == "-print")
+		{
+			foreach (UILabel label in go.GetComponentsInChildren<UILabel>().Where(l => l.text.Length > 0))
+				Console.WriteLine("label " + label.name + ": " + label.text);
+			return true;
+		}
 		UICamera.Notify(go, "OnPress", true);
+		if (selected != go)
+		{
+			UICamera.Notify(selected, "OnSelect", false);
+			selected = go;
+			UICamera.Notify(go, "OnSelect", true);
+		}
 		UICamera.Notify(go, "OnPress", false);
 		UICamera.Notify(go, "OnClick", null);
 		return true;
