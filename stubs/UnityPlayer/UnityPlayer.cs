@@ -42,11 +42,13 @@ static class UnityPlayer
 			"_friendNotFoundPanel PanelFlasher.label _friendNotFoundPanel/Text" } },
 	};
 
-	// What a scene object's list holds (type.field), by name: blank prefabs outside the scene, or scene objects below their holder.
+	// What a scene object's list holds (type.field), by name: blank prefabs outside the scene, scene objects below their holder, or plain entries
+	// (one AI spawn level: the spawner's levels when the practice battle's robots don't come from the server).
 	static readonly Dictionary<string, string[]> lists = new Dictionary<string, string[]>
 	{
 		{ "LoadingScreenSelector.loadingScreens", new[] { "FadeInLoadingDialog", "GenericLoadingDialog", "ErrorDialog" } },
 		{ "SpawnPoints.spawningPoints", new[] { "SpawningPoint" } },
+		{ "AISpawner.AISpawnLeveled", new[] { "AISpawnLevel" } },
 	};
 
 	static int escaped;
@@ -285,13 +287,15 @@ static class UnityPlayer
 				EngineLoop.gameObjects.Remove(prefab);
 				items.SetValue(prefab, i);
 			}
-			else
+			else if (typeof(Component).IsAssignableFrom(element))
 			{
 				Component part = Build(names[i], element, depth);
 				part.transform.SetParent(holder);
 				part.gameObject.SetActive(true);
 				items.SetValue(part, i);
 			}
+			else
+				items.SetValue(Activator.CreateInstance(element), i);
 		}
 		return listType.IsArray ? items : Activator.CreateInstance(listType, items);
 	}
