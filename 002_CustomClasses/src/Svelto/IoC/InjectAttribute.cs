@@ -3,8 +3,8 @@ using System;
 namespace Svelto.IoC
 {
 	/// <summary>
-	/// Marks a field or property the container fills. An optional one the container cannot
-	/// resolve is left as it is instead of failing the injection.
+	/// Marks a field or property the container fills with what its context bound; one the context
+	/// did not bind is left as it is, optional or not.
 	/// </summary>
 	[AttributeUsage(AttributeTargets.Field | AttributeTargets.Property)]
 	public class InjectAttribute : Attribute
