@@ -22,6 +22,14 @@ public abstract class LobbyPlayerListView : MonoBehaviour
 	[Inject(true)]
 	internal ProfanityFilter profanityFilter { get; set; }
 
+	/// <summary>
+	/// The battle's loading screen is this object: the multiplayer GUI flow reads it when the battle's context is built.
+	/// </summary>
+	void Awake()
+	{
+		Simulation.InitialMultiplayerSimulationGUIFlow.loadingScreen = gameObject;
+	}
+
 	internal abstract void AddPlayer(LobbyServiceLayer.PlayerDataDependency player, int premiumBonusAmount, int visiblePlatoonId);
 
 	protected virtual void UpdatePremiumSummaryPanel(bool amIPremium)

@@ -5,7 +5,9 @@ using UnityEngine;
 /// <summary>
 /// Runs the game's tickables from the engine's frame loop: priority then normal tickables in
 /// Update, physical ones in FixedUpdate and late ones in LateUpdate, each with that step's delta
-/// time. The one instance lives on the ticker's object and is reached through Instance.
+/// time. The one instance lives on the ticker's object and is reached through Instance; once
+/// destroyed it compares equal to null, but scripts torn down with the same scene still reach it to
+/// deregister.
 /// </summary>
 public sealed class TickBehaviour : MonoBehaviour, ITicker
 {
@@ -19,12 +21,6 @@ public sealed class TickBehaviour : MonoBehaviour, ITicker
     void Awake()
     {
         Instance = this;
-    }
-
-    void OnDestroy()
-    {
-        if (Instance == this)
-            Instance = null;
     }
 
     public void Add(ITickable tickable) { _tickables.Add(tickable); }

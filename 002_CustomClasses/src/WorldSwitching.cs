@@ -167,6 +167,10 @@ public sealed class WorldSwitching : IDispatchWorldSwitching
 				yield return null;
 		}
 
+		// The mothership takes the local data over each time it is built (its managers clear what they take).
+		if (sceneName == MOTHERSHIP_SCENE)
+			yield return InitialiseAndLoadLevel.LoadLocalData();
+
 		float timeLeft = worldSwitchTime;
 		while ((timeLeft -= Time.deltaTime) > 0f)
 			yield return null;

@@ -39,9 +39,10 @@ namespace GameServers
 		{
 			switch (message.Type)
 			{
-				// No ranked periods.
+				// No ranked periods; every mode open from tier 1, no cool-downs.
 				case "GetLobbyValues":
 					player.Send("UpdateRankedBattle", 0, 0, 0f);
+					player.Send("UpdateBossBattle", 1u, 0, 0, 0, 1u);
 					player.Send("RoomCreationTime", RoomData["creationDate"]);
 					break;
 				// First in a queue of one, no wait.

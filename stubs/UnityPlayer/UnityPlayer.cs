@@ -10,15 +10,18 @@ using UnityEngine;
 static class UnityPlayer
 {
 	// The scene files are not here: a scene is its root object and the objects that nothing in code adds (the scene holds them); what they reference is a blank placeholder.
-	// A name after "-" lies hidden in the scene until the code shows it; one before "#MainCamera" is on the main camera.
+	// A name after "-" lies hidden in the scene until the code shows it; one before "#MainCamera" is on the main camera; one after "/" lies beside the root
+	// and wakes before it.
 	static readonly Dictionary<string, string[]> scenes = new Dictionary<string, string[]>
 	{
 		{ "login", new[] { "Login.Login", "CheckGameVersion", "EasyAntiCheatClient" } },
 		{ "mothership", new[] { "EditorContext", "PauseMenuWidget", "Mothership.TechTree", "CubeSelector", "CubeDepot", "RobotShopView", "Mothership.GarageView", "HUDChatWidget", "Social",
 			"Social/FriendLayout", "Social/PlatoonLayout", "PlatoonInvitePopup", "-Mothership.LevelRewardsWidget", "-HeroBonusesRewardsWidget", "Mothership.BattleCountdownScreen", "GalaxyCashATMView", "EnterCodeScreen", "RankedBattleTimerView", "Mothership.EnterPlanetDialogue",
-			"LoadingScreenSelector", "EnterPlanetSandboxButton" } },
+			"LoadingScreenSelector", "EnterPlanetSandboxButton", "EnterPlanetDialogue/Mothership.BattleOnlineButton", "HintSystemData" } },
 		{ "battle", new[] { "SimulationContext", "PauseMenuWidget", "RobotDragData", "HUDChatWidget", "Client.DeadCubeEffectData", "MachineTeleportData", "Simulation.CameraShake#MainCamera",
 			"SpawnPoints", "Simulation.AISpawner", "Simulation.PathController", "PathController/Simulation.PathNode", "HintSystemData" } },
+		{ "multiplayer", new[] { "SimulationContext", "PauseMenuWidget", "RobotDragData", "HUDChatWidget", "Client.DeadCubeEffectData", "MachineTeleportData", "Simulation.CameraShake#MainCamera",
+			"SpawnPoints", "HintSystemData", "/LobbyPlayerListViewSimulation" } },
 		{ "custommap", new[] { "CustomMapStarter", "PauseMenuWidget", "RobotDragData", "HUDChatWidget", "Client.DeadCubeEffectData", "MachineTeleportData", "Simulation.CameraShake#MainCamera",
 			"SpawnPoints", "Simulation.AISpawner", "Simulation.PathController", "PathController/Simulation.PathNode", "HintSystemData" } },
 		{ "damagesimulator", new[] { "DamageSimulatorRoot", "PauseMenuWidget", "RobotDragData", "HUDChatWidget", "Client.DeadCubeEffectData", "MachineTeleportData", "Simulation.CameraShake#MainCamera",
@@ -27,7 +30,7 @@ static class UnityPlayer
 
 	// The scene's settings of its objects' fields: object, component.field, value. An object that nothing in code adds is made below the root, or below
 	// the object its path (a/b) names. The value of an NGUI event list is the method it calls: the root's, or Object.Method of that object's script
-	// (Object.SetActive shows the object); of a reference, the scene object of that name; else the name of an enum value.
+	// (Object.SetActive shows the object); of a reference, the scene object of that name; of a string, the text; else the name of an enum value.
 	static readonly Dictionary<string, string[]> wiring = new Dictionary<string, string[]>
 	{
 		{ "login", new[] { "LoginButton UIButton.onClick OnClickLoginButton", "ForgotPassword UIButton.onClick OnClickRecoverPassword",
@@ -39,7 +42,9 @@ static class UnityPlayer
 			"PlatoonInvitePopup/AcceptPlatoonInvite Mothership.UIGenericButtonBroadcaster.buttonType AcceptPlatoonInvite",
 			"PlatoonInvitePopup/AcceptPlatoonInvite Mothership.UIGenericButtonBroadcaster.listener PlatoonInvitePopup",
 			"_friendPlayerList FriendPlayerList.rowTemplate _friendPlayerList/Friend", "_platoonPlayerList PlatoonPlayerList.rowTemplate _platoonPlayerList/Member",
-			"_friendNotFoundPanel PanelFlasher.label _friendNotFoundPanel/Text" } },
+			"_friendNotFoundPanel PanelFlasher.label _friendNotFoundPanel/Text", "EnterPlanetDialogue Mothership.EnterPlanetDialogue.battleOnlineButton BattleOnlineButton",
+			"EnterPlanetDialogue Mothership.EnterPlanetDialogue.cooldownTimeSymbol {TIME}", "EnterPlanetDialogue Mothership.EnterPlanetDialogue.cooldownUnitSymbol {UNIT}",
+			"EnterPlanetDialogue Mothership.EnterPlanetDialogue.originalText Next in {TIME} {UNIT}" } },
 	};
 
 	// What a scene object's list holds (type.field), by name: blank prefabs outside the scene, scene objects below their holder, or plain entries
@@ -49,7 +54,19 @@ static class UnityPlayer
 		{ "LoadingScreenSelector.loadingScreens", new[] { "FadeInLoadingDialog", "GenericLoadingDialog", "ErrorDialog" } },
 		{ "SpawnPoints.spawningPoints", new[] { "SpawningPoint" } },
 		{ "AISpawner.AISpawnLeveled", new[] { "AISpawnLevel" } },
+		{ "BattleCountdownScreen.robotsOnline", Rows("RobotsOnline") },
+		{ "BattleCountdownScreen.challengersOnline", Rows("ChallengersOnline") },
+		{ "BattleCountdownScreen.megabotsOnline", Rows("MegabotsOnline") },
+		{ "BattleCountdownScreen.serversOnline", Rows("ServersOnline") },
+		{ "BattleCountdownScreen.battlesToday", Rows("BattlesToday") },
+		{ "BattleScoreScreenRow.sideButtons", new[] { "InviteFriend", "StartFriendChat" } },
 	};
+
+	// A table of the scene's rows: one entry a tier.
+	static string[] Rows(string name)
+	{
+		return Enumerable.Range(0, 10).Select(i => name + i).ToArray();
+	}
 
 	static int escaped;
 
@@ -69,11 +86,12 @@ static class UnityPlayer
 		try
 		{
 			GameServers.GameServer.Start();
+			BlankAtlas();
 			if (scene != "login")
 				StartSession();
 			Component root = Load(scene);
 			EngineLoop.LevelLoaded += level => Load(level == CustomMaps.VanillaMaps[0] ? "mothership" : level.StartsWith("DamageSimulator") ? "damagesimulator"
-				: CustomMaps.IsCustomMap(level) ? "custommap" : "battle");
+				: CustomMaps.IsCustomMap(level) ? "custommap" : WorldSwitching.IsMultiplayer() ? "multiplayer" : "battle");
 			var inputs = new List<(int frame, string option, string target, string text)>();
 			for (int i = 0; i + 1 < args.Length; i++)
 				if (args[i] == "-click" || args[i] == "-print" || args[i] == "-type" && i + 2 < args.Length)
@@ -113,6 +131,15 @@ static class UnityPlayer
 		}
 	}
 
+	// The bundle files are not here: the UI atlas that loading the DynamicUI bundle hands the game is a blank, as every asset of a missing bundle.
+	static void BlankAtlas()
+	{
+		GameObject atlas = new GameObject("UIAtlas") { placeholder = true };
+		EngineLoop.gameObjects.Remove(atlas);
+		Type.GetType("CustomClasses.UI.UIAtlasUtility, Assembly-CSharp", true).GetMethod("SetUIAtlas", BindingFlags.Static | BindingFlags.NonPublic)
+			.Invoke(null, new object[] { atlas.AddComponent<UIAtlas>() });
+	}
+
 	// A later scene starts as the login and loading scenes leave the game: their local steps have run (data and assets folders, Config.xml,
 	// cube tag and description files); no server is reached.
 	static void StartSession()
@@ -149,6 +176,8 @@ static class UnityPlayer
 			}
 			if (root == null)
 				root = built;
+			else if (slash == 0)
+				built.gameObject.SetActive(true);
 			else
 			{
 				built.transform.SetParent(slash < 0 ? root.transform : root.transform.Find(typeName.Substring(0, slash).TrimStart('-')));
@@ -157,7 +186,7 @@ static class UnityPlayer
 		}
 		string[] wires;
 		if (wiring.TryGetValue(scene, out wires))
-			foreach (string[] wire in wires.Select(w => w.Split(' ')))
+			foreach (string[] wire in wires.Select(w => w.Split(new[] { ' ' }, 3)))
 			{
 				GameObject go = SceneObject(wire[0], root);
 				int dot = wire[1].LastIndexOf('.');
@@ -172,7 +201,7 @@ static class UnityPlayer
 					field.SetValue(ui, value.transform.GetComponents(field.FieldType).FirstOrDefault() ?? value.AddComponent(field.FieldType));
 				}
 				else
-					field.SetValue(ui, Enum.Parse(field.FieldType, wire[2]));
+					field.SetValue(ui, field.FieldType == typeof(string) ? wire[2] : Enum.Parse(field.FieldType, wire[2]));
 			}
 		root.gameObject.SetActive(true);
 		return root;
@@ -300,7 +329,7 @@ static class UnityPlayer
 		return listType.IsArray ? items : Activator.CreateInstance(listType, items);
 	}
 
-	// A dialog lies hidden in the scene until it is shown; a serializable class is never empty in a scene.
+	// A dialog lies hidden in the scene until it is shown; a serializable class is never empty in a scene, nor a string.
 	static object Placeholder(FieldInfo f, int depth)
 	{
 		Type t = f.FieldType;
@@ -313,6 +342,8 @@ static class UnityPlayer
 		}
 		if (t == typeof(AnimationCurve))
 			return new AnimationCurve();
+		if (t == typeof(string))
+			return string.Empty;
 		if (!typeof(Component).IsAssignableFrom(t) || t.IsAbstract)
 			return t.IsArray ? Array.CreateInstance(t.GetElementType(), 0) : t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)
 				|| t.IsClass && !t.IsAbstract && t.IsDefined(typeof(SerializableAttribute), false) && t.GetConstructor(Type.EmptyTypes) != null ? Activator.CreateInstance(t) : null;
@@ -325,6 +356,7 @@ static class UnityPlayer
 	// destroy handler holds that root) is handed to that root too, as the object would have held it.
 	static void HandToRoot(Component script)
 	{
+		Fill(script);
 		if (!(script is MonoBehaviour behaviour) || behaviour is IDontInject)
 			return;
 		for (Transform t = script.transform; t != null; t = t.parent)
@@ -335,6 +367,18 @@ static class UnityPlayer
 				root.OnMonoBehaviourAdded(behaviour);
 				return;
 			}
+	}
+
+	// A stood-in script is a blank prefab's: its lists hold what the scene data gives them (as a scene object's), a reference to an abstract
+	// graphic a blank image.
+	static void Fill(Component script)
+	{
+		for (Type t = script.GetType(); t.Assembly != typeof(GameObject).Assembly; t = t.BaseType)
+			foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				if (lists.TryGetValue(t.Name + "." + f.Name, out string[] names))
+					f.SetValue(script, List(f.FieldType, names, script.transform, 1));
+				else if (f.FieldType.IsAbstract && typeof(UnityEngine.UI.Graphic).IsAssignableFrom(f.FieldType) && f.GetValue(script) == null)
+					f.SetValue(script, Build(f.Name, typeof(UnityEngine.UI.Image), 0));
 	}
 
 	// An exception the engine caught (it escaped a script message or coroutine) counts against the run; one the code logs itself does not.

@@ -188,9 +188,9 @@ namespace Simulation
 
         bool CanConnectToGameServer(LobbyPlayerListView loadingView)
         {
-            // Team bases gate the connection only in Circle of Death. Every mode needs all
-            // machines built and the loading view open.
-            if (_allMachinesBuilt && ((WorldSwitching.GetGameModeType() != GameModeType.CircleOfDeath) || _allTeamBasesBuilt))
+            // Team bases and towers gate the connection in the modes that preload them (the server's
+            // spawn events read them). Every mode needs all machines built and the loading view open.
+            if (_allMachinesBuilt && (!GameModeUtil.IsBattleArenaStyle(WorldSwitching.GetGameModeType()) || _allTeamBasesBuilt))
             {
                 return loadingView.IsOpen();
             }
