@@ -1,5 +1,6 @@
-// Stands in for the Unity engine API: input devices, the screen and the machine (no device is read: nothing is pressed).
+// Stands in for the Unity engine API: input devices, the screen and the machine (the player presses keys and buttons by name; no mouse is read).
 using System;
+using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -23,18 +24,23 @@ namespace UnityEngine
 
 	public static class Input
 	{
+		static readonly Dictionary<string, int> pressed = new Dictionary<string, int>();
+
 		public static Vector3 mousePosition => Vector3.zero;
 		public static Vector2 mouseScrollDelta => Vector2.zero;
-		public static bool anyKeyDown => false;
+		public static bool anyKeyDown => pressed.ContainsValue(Time.frameCount);
 
-		public static bool GetKey(KeyCode key) => false;
-		public static bool GetKeyDown(KeyCode key) => false;
+		// A key (its KeyCode name) or a button (its name) is down for the next frame and up again in the one after.
+		public static void Press(string name) => pressed[name] = Time.frameCount + 1;
+
+		public static bool GetKey(KeyCode key) => GetButton(key.ToString());
+		public static bool GetKeyDown(KeyCode key) => GetButtonDown(key.ToString());
 		public static bool GetMouseButton(int button) => false;
 		public static bool GetMouseButtonDown(int button) => false;
 		public static bool GetMouseButtonUp(int button) => false;
-		public static bool GetButton(string buttonName) => false;
-		public static bool GetButtonDown(string buttonName) => false;
-		public static bool GetButtonUp(string buttonName) => false;
+		public static bool GetButton(string buttonName) => pressed.TryGetValue(buttonName, out int frame) && frame == Time.frameCount;
+		public static bool GetButtonDown(string buttonName) => GetButton(buttonName);
+		public static bool GetButtonUp(string buttonName) => pressed.TryGetValue(buttonName, out int frame) && frame + 1 == Time.frameCount;
 		public static float GetAxis(string axisName) => 0f;
 	}
 

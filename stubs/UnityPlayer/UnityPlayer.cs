@@ -31,7 +31,7 @@ static class UnityPlayer
 
 	static int escaped;
 
-	// player <scene | file.rc15replay> [-frames N] [-click <object>[@<frame>]]... [-type <input> <text>[@<frame>]]... [game arguments...]:
+	// player <scene | file.rc15replay> [-frames N] [-click <object>[@<frame>]]... [-type <input> <text>[@<frame>]]... [-key <key or button>[@<frame>]]... [game arguments...]:
 	// the game reads its own arguments from the command line; a person's input runs at the end of its frame (default: half the run), in the order given.
 	static int Main(string[] args)
 	{
@@ -51,7 +51,7 @@ static class UnityPlayer
 			EngineLoop.LevelLoaded += level => Load(level == CustomMaps.VanillaMaps[0] ? "mothership" : CustomMaps.IsCustomMap(level) ? "custommap" : "battle");
 			var inputs = new List<(int frame, string option, string target, string text)>();
 			for (int i = 0; i + 1 < args.Length; i++)
-				if (args[i] == "-click" || args[i] == "-type" && i + 2 < args.Length)
+				if (args[i] == "-click" || args[i] == "-key" || args[i] == "-type" && i + 2 < args.Length)
 				{
 					string option = args[i], target = args[++i], text = option == "-type" ? args[++i] : null;
 					inputs.Add((option == "-type" ? AtFrame(ref text, frames / 2) : AtFrame(ref target, frames / 2), option, target, text));
@@ -153,9 +153,14 @@ static class UnityPlayer
 	}
 
 	// A click is what UICamera sends for a mouse click on the first active object of that name (or path a/b); typing fills an input and
-	// submits it, as Enter does.
+	// submits it, as Enter does; a key is pressed for one frame.
 	static bool Press(string option, string target, string text)
 	{
+		if (option == "-key")
+		{
+			Input.Press(target);
+			return true;
+		}
 		GameObject go = GameObject.Find(target);
 		UIInput input = go?.GetComponents<UIInput>().FirstOrDefault();
 		if (go == null || option == "-type" && input == null)
