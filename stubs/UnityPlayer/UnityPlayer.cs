@@ -15,7 +15,7 @@ static class UnityPlayer
 	{
 		{ "login", new[] { "Login.Login", "CheckGameVersion", "EasyAntiCheatClient" } },
 		{ "mothership", new[] { "EditorContext", "PauseMenuWidget", "Mothership.TechTree", "CubeSelector", "CubeDepot", "RobotShopView", "Mothership.GarageView", "HUDChatWidget", "Social",
-			"-Mothership.LevelRewardsWidget", "-HeroBonusesRewardsWidget", "Mothership.BattleCountdownScreen", "GalaxyCashATMView", "EnterCodeScreen", "RankedBattleTimerView", "Mothership.EnterPlanetDialogue", "Mothership.GridSizeData" } },
+			"-Mothership.LevelRewardsWidget", "-HeroBonusesRewardsWidget", "Mothership.BattleCountdownScreen", "GalaxyCashATMView", "EnterCodeScreen", "RankedBattleTimerView", "Mothership.EnterPlanetDialogue", "Mothership.GridSizeData", "HintSystemData" } },
 		{ "battle", new[] { "SimulationContext", "PauseMenuWidget", "RobotDragData", "HUDChatWidget", "Client.DeadCubeEffectData", "MachineTeleportData" } },
 		{ "custommap", new[] { "CustomMapStarter", "PauseMenuWidget", "RobotDragData", "HUDChatWidget", "Client.DeadCubeEffectData", "MachineTeleportData" } },
 		{ "damagesimulator", new[] { "DamageSimulatorRoot", "PauseMenuWidget", "RobotDragData", "HUDChatWidget", "Client.DeadCubeEffectData", "MachineTeleportData" } },
@@ -184,7 +184,8 @@ static class UnityPlayer
 		return true;
 	}
 
-	// A scene object is built inactive and its scene references are filled (placeholders, a few levels deep); like a placeholder, it holds any script asked of it.
+	// A scene object is built inactive and its scene references are filled (placeholders, a few levels deep, an unset text empty as the engine's
+	// serializer leaves it); like a placeholder, it holds any script asked of it.
 	static Component Build(string name, Type type, int depth)
 	{
 		GameObject go = new GameObject(name) { placeholder = true };
@@ -208,6 +209,8 @@ static class UnityPlayer
 			go.SetActive(shown);
 			return go;
 		}
+		if (t == typeof(string))
+			return string.Empty;
 		if (t == typeof(AnimationCurve))
 			return new AnimationCurve();
 		if (!typeof(Component).IsAssignableFrom(t) || t.IsAbstract)
