@@ -8,8 +8,6 @@ using Xunit;
 // Each scene starts in its own player process (stubs/UnityPlayer), since the engine's state is per process.
 public class SceneStartTests
 {
-	const string Reason = "MainSimulation's construction reads the overclocker level cache, which the mothership's switch to a planet downloads from the web service for a signed-in player";
-
 	static string Start(params string[] args)
 	{
 		return Run(Path.Combine(Path.GetTempPath(), "rc15-scene-tests"), args.Concat(new[] { "-frames", "10" }).ToArray());
@@ -48,35 +46,45 @@ public class SceneStartTests
 		Assert.Contains("context EditorContext: MainLevel built, container ContextContainer", Start("mothership"));
 	}
 
-	[Fact(Skip = Reason)]
-	public void BattleSceneBuildsMainSimulation()
+	// A planet is entered from the mothership after a sign-in, which brings the overclocker level cache up to date.
+	static string FromTheLogin(params string[] args)
 	{
-		Assert.Contains("context SimulationContext: MainSimulation built, container ContextContainer", Start("battle"));
+		string folder = Path.Combine(Path.GetTempPath(), "rc15-scene-" + Guid.NewGuid().ToString("N"));
+		return Run(folder, new[] { "login", "-name", "alice", "-pw", "secret", "-frames", "500" }.Concat(args).ToArray());
 	}
 
-	[Fact(Skip = Reason)]
+	[Fact]
+	public void PracticeBattleBuildsMainSimulationAndSpawnsTheAI()
+	{
+		string output = FromTheLogin("-autosp");
+		Assert.Contains("level RC_Planet_Mars_01", output);
+		Assert.Contains("context SimulationContext: MainSimulation built, container ContextContainer", output);
+		Assert.Contains("Spawning AI Bot 1", output);
+		Assert.Contains("escaped exceptions 0", output);
+	}
+
+	[Fact]
 	public void CustomMapSceneBuildsMainSimulation()
 	{
-		string output = Start("custommap");
-		Assert.Contains("root CustomMapStarter", output);
+		string output = FromTheLogin("-autosp", "-spmap", "MyMap");
+		Assert.Contains("level MyMap", output);
 		Assert.Contains("context SimulationContext: MainSimulation built, container ContextContainer", output);
 	}
 
-	[Fact(Skip = Reason)]
+	[Fact]
 	public void DamageSimulatorSceneBuildsMainDamageSimulator()
 	{
-		string output = Start("damagesimulator");
-		Assert.Contains("root DamageSimulatorRoot", output);
+		string output = FromTheLogin("-autosp", "-spmap", "DamageSimulator");
 		Assert.Contains("context DamageSimulatorContext: MainDamageSimulator built, container ContextContainer", output);
 	}
 
-	[Fact(Skip = "the mothership reads the replay argument once the garage is ready, which waits for a signed-in web-service client")]
-	public void ReplayArgumentIsReadByTheMothership()
+	[Fact]
+	public void TheMothershipReadsTheReplayArgumentAndRefusesAFileWithoutTheHeader()
 	{
 		string replay = Path.Combine(Path.GetTempPath(), "rc15-scene-test.rc15replay");
 		File.WriteAllBytes(replay, new byte[] { 1, 2, 3 });
-		string output = Start(replay);
-		Assert.Contains("context EditorContext: MainLevel built, container ContextContainer", output);
+		string output = FromTheLogin(replay);
 		Assert.Contains("Found command line replay: " + replay, output);
+		Assert.Contains("The file is not a valid replay file or is corrupted", output);
 	}
 }
