@@ -49,6 +49,7 @@ static class UnityPlayer
 		{ "LoadingScreenSelector.loadingScreens", new[] { "FadeInLoadingDialog", "GenericLoadingDialog", "ErrorDialog" } },
 		{ "SpawnPoints.spawningPoints", new[] { "SpawningPoint" } },
 		{ "AISpawner.AISpawnLeveled", new[] { "AISpawnLevel" } },
+		{ "ChatWidget.serverText", new[] { "ChatLine0", "ChatLine1", "ChatLine2", "ChatLine3", "ChatLine4", "ChatLine5" } },
 	};
 
 	static int escaped;
