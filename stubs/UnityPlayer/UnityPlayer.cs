@@ -10,29 +10,54 @@ using UnityEngine;
 static class UnityPlayer
 {
 	// The scene files are not here: a scene is its root object and the objects that nothing in code adds (the scene holds them); what they reference is a blank placeholder.
-	// A name after "-" lies hidden in the scene until the code shows it.
+	// A name after "-" lies hidden in the scene until the code shows it; one before "#MainCamera" is on the main camera.
 	static readonly Dictionary<string, string[]> scenes = new Dictionary<string, string[]>
 	{
 		{ "login", new[] { "Login.Login", "CheckGameVersion", "EasyAntiCheatClient" } },
 		{ "mothership", new[] { "EditorContext", "PauseMenuWidget", "Mothership.TechTree", "CubeSelector", "CubeDepot", "RobotShopView", "Mothership.GarageView", "HUDChatWidget", "Social",
-			"-Mothership.LevelRewardsWidget", "-HeroBonusesRewardsWidget", "Mothership.BattleCountdownScreen", "GalaxyCashATMView", "EnterCodeScreen", "RankedBattleTimerView", "Mothership.EnterPlanetDialogue", "Mothership.GridSizeData", "HintSystemData" } },
-		{ "battle", new[] { "SimulationContext", "PauseMenuWidget", "RobotDragData", "HUDChatWidget", "Client.DeadCubeEffectData", "MachineTeleportData" } },
-		{ "custommap", new[] { "CustomMapStarter", "PauseMenuWidget", "RobotDragData", "HUDChatWidget", "Client.DeadCubeEffectData", "MachineTeleportData" } },
-		{ "damagesimulator", new[] { "DamageSimulatorRoot", "PauseMenuWidget", "RobotDragData", "HUDChatWidget", "Client.DeadCubeEffectData", "MachineTeleportData" } },
+			"Social/FriendLayout", "Social/PlatoonLayout", "PlatoonInvitePopup", "-Mothership.LevelRewardsWidget", "-HeroBonusesRewardsWidget", "Mothership.BattleCountdownScreen", "GalaxyCashATMView", "EnterCodeScreen", "RankedBattleTimerView", "Mothership.EnterPlanetDialogue",
+			"LoadingScreenSelector", "EnterPlanetSandboxButton", "Mothership.GridSizeData", "HintSystemData" } },
+		{ "battle", new[] { "SimulationContext", "PauseMenuWidget", "RobotDragData", "HUDChatWidget", "Client.DeadCubeEffectData", "MachineTeleportData", "Simulation.CameraShake#MainCamera",
+			"SpawnPoints", "Simulation.AISpawner", "Simulation.PathController", "PathController/Simulation.PathNode", "HintSystemData" } },
+		{ "custommap", new[] { "CustomMapStarter", "PauseMenuWidget", "RobotDragData", "HUDChatWidget", "Client.DeadCubeEffectData", "MachineTeleportData", "Simulation.CameraShake#MainCamera",
+			"SpawnPoints", "Simulation.AISpawner", "Simulation.PathController", "PathController/Simulation.PathNode", "HintSystemData" } },
+		{ "damagesimulator", new[] { "DamageSimulatorRoot", "PauseMenuWidget", "RobotDragData", "HUDChatWidget", "Client.DeadCubeEffectData", "MachineTeleportData", "Simulation.CameraShake#MainCamera",
+			"SpawnPoints", "HintSystemData" } },
 	};
 
-	// The UI events that a scene wires to its root's methods (NGUI's event lists): object, component.list, method; an object that no field
-	// of the root references lies below the root.
+	// The scene's settings of its objects' fields: object, component.field, value. An object that nothing in code adds is made below the root, or below
+	// the object its path (a/b) names. The value of an NGUI event list is the method it calls: the root's, or Object.Method of that object's script
+	// (Object.SetActive shows the object); of a reference, the scene object of that name; else the name of an enum value.
 	static readonly Dictionary<string, string[]> wiring = new Dictionary<string, string[]>
 	{
 		{ "login", new[] { "LoginButton UIButton.onClick OnClickLoginButton", "ForgotPassword UIButton.onClick OnClickRecoverPassword",
 			"username UIInput.onSubmit OnSubmitUsername", "password UIInput.onSubmit OnSubmitPassword" } },
+		{ "mothership", new[] { "SocialButton UIButton.onClick Social.Show", "platoonButton UIButton.onClick PlatoonLayout.SetActive",
+			"FriendLayout/InviteFriend Mothership.UIGenericButtonBroadcaster.buttonType InviteUser", "FriendLayout/InviteFriend Mothership.UIGenericButtonBroadcaster.listener FriendLayout",
+			"_platoonOwnerPanel/InviteToPlatoon Mothership.UIGenericButtonBroadcaster.buttonType InviteToPlatoon", "_platoonOwnerPanel/InviteToPlatoon Mothership.UIGenericButtonBroadcaster.listener PlatoonLayout",
+			"_platoonMemberPanel/LeavePlatoon Mothership.UIGenericButtonBroadcaster.buttonType LeavePlatoon", "_platoonMemberPanel/LeavePlatoon Mothership.UIGenericButtonBroadcaster.listener PlatoonLayout",
+			"PlatoonInvitePopup/AcceptPlatoonInvite Mothership.UIGenericButtonBroadcaster.buttonType AcceptPlatoonInvite",
+			"PlatoonInvitePopup/AcceptPlatoonInvite Mothership.UIGenericButtonBroadcaster.listener PlatoonInvitePopup",
+			"_friendPlayerList FriendPlayerList.rowTemplate _friendPlayerList/Friend", "_platoonPlayerList PlatoonPlayerList.rowTemplate _platoonPlayerList/Member",
+			"_friendNotFoundPanel PanelFlasher.label _friendNotFoundPanel/Text" } },
+	};
+
+	// What a scene object's list holds (type.field), by name: blank prefabs outside the scene, scene objects below their holder, or plain entries
+	// (one AI spawn level: the spawner's levels when the practice battle's robots don't come from the server).
+	static readonly Dictionary<string, string[]> lists = new Dictionary<string, string[]>
+	{
+		{ "LoadingScreenSelector.loadingScreens", new[] { "FadeInLoadingDialog", "GenericLoadingDialog", "ErrorDialog" } },
+		{ "SpawnPoints.spawningPoints", new[] { "SpawningPoint" } },
+		{ "AISpawner.AISpawnLeveled", new[] { "AISpawnLevel" } },
+		{ "ChatWidget.serverText", new[] { "ChatLine0", "ChatLine1", "ChatLine2", "ChatLine3", "ChatLine4", "ChatLine5" } },
 	};
 
 	static int escaped;
 
-	// player <scene | file.rc15replay> [-frames N] [-click <object>[@<frame>]]... [-type <input> <text>[@<frame>]]... [-key <key or button>[@<frame>]]... [game arguments...]:
-	// the game reads its own arguments from the command line; a person's input runs at the end of its frame (default: half the run), in the order given.
+	// player <scene | file.rc15replay> [-frames N] [-click <object>[@<frame>]]... [-type <input> <text>[@<frame>]]... [-print <object>[@<frame>]]... [-key <key or button>[@<frame>]]...
+	// [game arguments...]:
+	// the game reads its own arguments from the command line; a person's input runs at the end of its frame (default: half the run), in the order given;
+	// -print writes the text of the labels shown at or below an object.
 	static int Main(string[] args)
 	{
 		string scene = args.Length > 0 ? args[0] : "login";
@@ -42,16 +67,18 @@ static class UnityPlayer
 		int frames = at >= 0 && at + 1 < args.Length ? int.Parse(args[at + 1]) : 10;
 		Environment.SetEnvironmentVariable("UNITY_DATA_PATH", Path.GetDirectoryName(Path.GetDirectoryName(AppContext.BaseDirectory)));
 		Application.logMessageReceived += OnLog;
+		GameObject.stoodIn = HandToRoot;
 		try
 		{
 			GameServers.GameServer.Start();
 			if (scene != "login")
 				StartSession();
 			Component root = Load(scene);
-			EngineLoop.LevelLoaded += level => Load(level == CustomMaps.VanillaMaps[0] ? "mothership" : CustomMaps.IsCustomMap(level) ? "custommap" : "battle");
+			EngineLoop.LevelLoaded += level => Load(level == CustomMaps.VanillaMaps[0] ? "mothership" : level.StartsWith("DamageSimulator") ? "damagesimulator"
+				: CustomMaps.IsCustomMap(level) ? "custommap" : "battle");
 			var inputs = new List<(int frame, string option, string target, string text)>();
 			for (int i = 0; i + 1 < args.Length; i++)
-				if (args[i] == "-click" || args[i] == "-key" || args[i] == "-type" && i + 2 < args.Length)
+				if (args[i] == "-click" || args[i] == "-print" || args[i] == "-key" || args[i] == "-type" && i + 2 < args.Length)
 				{
 					string option = args[i], target = args[++i], text = option == "-type" ? args[++i] : null;
 					inputs.Add((option == "-type" ? AtFrame(ref text, frames / 2) : AtFrame(ref target, frames / 2), option, target, text));
@@ -113,33 +140,72 @@ static class UnityPlayer
 		Component root = null;
 		foreach (string typeName in typeNames)
 		{
-			Type type = Type.GetType(typeName.TrimStart('-') + ", Assembly-CSharp", true);
+			int slash = typeName.LastIndexOf('/');
+			string[] tagged = typeName.Substring(slash + 1).TrimStart('-').Split('#');
+			Type type = Type.GetType(tagged[0] + ", Assembly-CSharp", true);
 			Component built = Build(type.Name, type, 2);
+			if (tagged.Length > 1)
+			{
+				built.gameObject.tag = tagged[1];
+				built.gameObject.AddComponent<Camera>();
+			}
 			if (root == null)
 				root = built;
 			else
 			{
-				built.transform.SetParent(root.transform);
+				built.transform.SetParent(slash < 0 ? root.transform : root.transform.Find(typeName.Substring(0, slash).TrimStart('-')));
 				built.gameObject.SetActive(!typeName.StartsWith("-"));
 			}
 		}
-		root.gameObject.SetActive(true);
 		string[] wires;
 		if (wiring.TryGetValue(scene, out wires))
-			foreach (string[] wire in wires.Select(w => w.Split(' ', '.')))
+			foreach (string[] wire in wires.Select(w => w.Split(' ')))
 			{
-				GameObject go = GameObject.Find(wire[0]);
-				if (go == null)
-				{
-					go = new GameObject(wire[0]);
-					go.transform.SetParent(root.transform);
-				}
-				Type uiType = Type.GetType(wire[1] + ", Assembly-CSharp", true);
+				GameObject go = SceneObject(wire[0], root);
+				int dot = wire[1].LastIndexOf('.');
+				Type uiType = Type.GetType(wire[1].Substring(0, dot) + ", Assembly-CSharp", true);
 				Component ui = go.transform.GetComponents(uiType).FirstOrDefault() ?? go.AddComponent(uiType);
-				var handlers = (List<EventDelegate>)ui.GetType().GetField(wire[2]).GetValue(ui);
-				handlers.Add(new EventDelegate((EventDelegate.Callback)Delegate.CreateDelegate(typeof(EventDelegate.Callback), root, wire[3])));
+				FieldInfo field = uiType.GetField(wire[1].Substring(dot + 1));
+				if (field.FieldType == typeof(List<EventDelegate>))
+					((List<EventDelegate>)field.GetValue(ui)).Add(Call(wire[2], root));
+				else if (typeof(Component).IsAssignableFrom(field.FieldType))
+				{
+					GameObject value = SceneObject(wire[2], root);
+					field.SetValue(ui, value.transform.GetComponents(field.FieldType).FirstOrDefault() ?? value.AddComponent(field.FieldType));
+				}
+				else
+					field.SetValue(ui, Enum.Parse(field.FieldType, wire[2]));
 			}
+		root.gameObject.SetActive(true);
 		return root;
+	}
+
+	// A scene object by name or path: the root's own, hidden ones included, then the other active ones; made when the scene has none.
+	static GameObject SceneObject(string path, Component root)
+	{
+		string[] names = path.Split('/');
+		Transform found = root.GetComponentsInChildren<Transform>(true).FirstOrDefault(t => t.name == names[0]) ?? GameObject.Find(names[0])?.transform;
+		if (names.Length > 1)
+			found = found?.Find(string.Join("/", names.Skip(1)));
+		if (found != null)
+			return found.gameObject;
+		GameObject made = new GameObject(names[names.Length - 1]);
+		made.transform.SetParent(names.Length > 1 ? SceneObject(string.Join("/", names.Take(names.Length - 1)), root).transform : root.transform);
+		return made;
+	}
+
+	static EventDelegate Call(string target, Component root)
+	{
+		int dot = target.LastIndexOf('.');
+		string method = target.Substring(dot + 1);
+		if (method == "SetActive")
+		{
+			GameObject shown = SceneObject(target.Substring(0, dot), root);
+			return new EventDelegate(() => shown.SetActive(true));
+		}
+		Component script = dot < 0 ? root : SceneObject(target.Substring(0, dot), root).GetComponents<MonoBehaviour>()
+			.First(b => b.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) != null);
+		return new EventDelegate((EventDelegate.Callback)Delegate.CreateDelegate(typeof(EventDelegate.Callback), script, method));
 	}
 
 	// Takes a value's "@<frame>" suffix off; without one, the frame given.
@@ -152,8 +218,10 @@ static class UnityPlayer
 		return parsed;
 	}
 
-	// A click is what UICamera sends for a mouse click on the first active object of that name (or path a/b); typing fills an input and
-	// submits it, as Enter does; a key is pressed for one frame.
+	static GameObject selected;
+
+	// A click is what UICamera sends for a mouse click on the first active object of that name (or path a/b), else on the first label showing
+	// that text; the pressed object takes the selection. Typing fills an input and submits it, as Enter does. A key is pressed for one frame.
 	static bool Press(string option, string target, string text)
 	{
 		if (option == "-key")
@@ -161,7 +229,7 @@ static class UnityPlayer
 			Input.Press(target);
 			return true;
 		}
-		GameObject go = GameObject.Find(target);
+		GameObject go = GameObject.Find(target) ?? (option == "-click" ? UnityEngine.Object.FindObjectsOfType<UILabel>().FirstOrDefault(l => l.text == target)?.gameObject : null);
 		UIInput input = go?.GetComponents<UIInput>().FirstOrDefault();
 		if (go == null || option == "-type" && input == null)
 		{
@@ -178,7 +246,19 @@ static class UnityPlayer
 			input.Submit();
 			return true;
 		}
+		if (option == "-print")
+		{
+			foreach (UILabel label in go.GetComponentsInChildren<UILabel>().Where(l => l.text.Length > 0))
+				Console.WriteLine("label " + label.name + ": " + label.text);
+			return true;
+		}
 		UICamera.Notify(go, "OnPress", true);
+		if (selected != go)
+		{
+			UICamera.Notify(selected, "OnSelect", false);
+			selected = go;
+			UICamera.Notify(go, "OnSelect", true);
+		}
 		UICamera.Notify(go, "OnPress", false);
 		UICamera.Notify(go, "OnClick", null);
 		return true;
@@ -193,12 +273,42 @@ static class UnityPlayer
 		Component built = go.AddComponent(type);
 		for (Type t = type; depth > 0 && t.Assembly != typeof(GameObject).Assembly; t = t.BaseType)
 			foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-				if ((f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsDefined(typeof(NonSerializedAttribute)) && !f.IsInitOnly && f.GetValue(built) == null)
-					f.SetValue(built, Placeholder(f, depth - 1));
+				if ((f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsDefined(typeof(NonSerializedAttribute)) && !f.IsInitOnly)
+				{
+					if (lists.TryGetValue(t.Name + "." + f.Name, out string[] names))
+						f.SetValue(built, List(f.FieldType, names, built.transform, depth - 1));
+					else if (f.GetValue(built) == null)
+						f.SetValue(built, Placeholder(f, depth - 1));
+				}
 		return built;
 	}
 
-	// A dialog lies hidden in the scene until it is shown.
+	static object List(Type listType, string[] names, Transform holder, int depth)
+	{
+		Type element = listType.IsArray ? listType.GetElementType() : listType.GetGenericArguments()[0];
+		Array items = Array.CreateInstance(element, names.Length);
+		for (int i = 0; i < names.Length; i++)
+		{
+			if (element == typeof(GameObject))
+			{
+				GameObject prefab = new GameObject(names[i]) { placeholder = true };
+				EngineLoop.gameObjects.Remove(prefab);
+				items.SetValue(prefab, i);
+			}
+			else if (typeof(Component).IsAssignableFrom(element))
+			{
+				Component part = Build(names[i], element, depth);
+				part.transform.SetParent(holder);
+				part.gameObject.SetActive(true);
+				items.SetValue(part, i);
+			}
+			else
+				items.SetValue(Activator.CreateInstance(element), i);
+		}
+		return listType.IsArray ? items : Activator.CreateInstance(listType, items);
+	}
+
+	// A dialog lies hidden in the scene until it is shown; a serializable class is never empty in a scene.
 	static object Placeholder(FieldInfo f, int depth)
 	{
 		Type t = f.FieldType;
@@ -214,10 +324,27 @@ static class UnityPlayer
 		if (t == typeof(AnimationCurve))
 			return new AnimationCurve();
 		if (!typeof(Component).IsAssignableFrom(t) || t.IsAbstract)
-			return t.IsArray ? Array.CreateInstance(t.GetElementType(), 0) : t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) ? Activator.CreateInstance(t) : null;
+			return t.IsArray ? Array.CreateInstance(t.GetElementType(), 0) : t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)
+				|| t.IsClass && !t.IsAbstract && t.IsDefined(typeof(SerializableAttribute), false) && t.GetConstructor(Type.EmptyTypes) != null ? Activator.CreateInstance(t) : null;
 		Component placeholder = Build(f.Name, t, depth);
 		placeholder.gameObject.SetActive(shown);
 		return placeholder;
+	}
+
+	// A script stood in on an object whose scripts were handed to a root (a context's scene object, a prefab built through its factory: Svelto's
+	// destroy handler holds that root) is handed to that root too, as the object would have held it.
+	static void HandToRoot(Component script)
+	{
+		if (!(script is MonoBehaviour behaviour) || behaviour is IDontInject)
+			return;
+		for (Transform t = script.transform; t != null; t = t.parent)
+			foreach (Svelto.Context.Unity.Internal.GameObjectDestroyedHandlerNew handler in t.GetComponents<Svelto.Context.Unity.Internal.GameObjectDestroyedHandlerNew>())
+			{
+				var root = (Svelto.Context.IUnityContext)typeof(Svelto.Context.Unity.Internal.GameObjectDestroyedHandlerNew)
+					.GetField("_root", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(handler);
+				root.OnMonoBehaviourAdded(behaviour);
+				return;
+			}
 	}
 
 	// An exception the engine caught (it escaped a script message or coroutine) counts against the run; one the code logs itself does not.
