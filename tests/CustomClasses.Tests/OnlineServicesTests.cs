@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Text.Json;
 using Xunit;
 
 // Jobs 1 and 18 against the server stand-ins: each run is a player process started at the login scene, with a store of its own.
@@ -20,6 +22,23 @@ public class OnlineServicesTests
 		Assert.Contains("[ReplayManager] Command line replay not found", output);
 		Assert.Contains("Connecting to lobby", output);
 		Assert.Contains("escaped exceptions 0", output);
+	}
+
+	// The nudged robot is saved when practice starts (the code saves before every switch to a planet); the store keeps each player's garage apart.
+	[Fact]
+	public void ARobotChangedInTheGarageIsSavedForItsPlayerAlone()
+	{
+		string folder = NewPlayerFolder();
+		SceneStartTests.Run(folder, "login", "-name", "alice", "-pw", "secret", "-frames", "800",
+			"-key", "NudgeRight@600", "-key", "SwitchWorld@650", "-key", "SwitchWorldToBots@700");
+		SceneStartTests.Run(folder, "login", "-name", "bob", "-pw", "secret", "-frames", "300");
+
+		// The stored robot: a cube count, then per cube its type and x, y, z, rotation; the stock robot's cubes lie one cell further left.
+		using JsonDocument garage = JsonDocument.Parse(File.ReadAllText(Path.Combine(folder, "ServerStore", "alice", "garage")));
+		byte[] robot = garage.RootElement.GetProperty("Slots")[0].GetProperty("Robot").GetBytesFromBase64();
+		var cells = Enumerable.Range(0, BitConverter.ToInt32(robot, 0)).Select(i => (robot[8 + 8 * i], robot[9 + 8 * i], robot[10 + 8 * i])).OrderBy(c => c).ToArray();
+		Assert.Equal(new (byte, byte, byte)[] { (16, 0, 16), (17, 0, 16), (17, 1, 16), (18, 0, 16) }, cells);
+		Assert.False(File.Exists(Path.Combine(folder, "ServerStore", "bob", "garage")));
 	}
 
 	[Fact]
