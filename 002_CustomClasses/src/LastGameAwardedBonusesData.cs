@@ -55,7 +55,8 @@ public class LastGameAwardedBonusesData
     public uint killChainBonus;
     public uint winBonus;
     public bool updateGC;
-    public uint newRp;
+    // The reply carries no balance: the robot points are the wallet loaded just before it.
+    public uint newRp = Services.Web.Internal.CacheDTO.wallet == null ? 0 : Services.Web.Internal.CacheDTO.wallet[0];
     public uint newGalaxyCash;
     public uint playerLevel;
     public uint playerTotalLevelPoints;

@@ -16,7 +16,7 @@ static class UnityPlayer
 		{ "login", new[] { "Login.Login", "CheckGameVersion", "EasyAntiCheatClient" } },
 		{ "mothership", new[] { "EditorContext", "PauseMenuWidget", "Mothership.TechTree", "CubeSelector", "CubeDepot", "RobotShopView", "Mothership.GarageView", "HUDChatWidget", "Social",
 			"Social/FriendLayout", "Social/PlatoonLayout", "PlatoonInvitePopup", "-Mothership.LevelRewardsWidget", "-HeroBonusesRewardsWidget", "Mothership.BattleCountdownScreen", "GalaxyCashATMView", "EnterCodeScreen", "RankedBattleTimerView", "Mothership.EnterPlanetDialogue",
-			"LoadingScreenSelector", "EnterPlanetSandboxButton" } },
+			"LoadingScreenSelector", "EnterPlanetSandboxButton", "WalletWidget", "Mothership.MothershipPropActivator" } },
 		{ "battle", new[] { "SimulationContext", "PauseMenuWidget", "RobotDragData", "HUDChatWidget", "Client.DeadCubeEffectData", "MachineTeleportData", "Simulation.CameraShake#MainCamera",
 			"SpawnPoints", "Simulation.AISpawner", "Simulation.PathController", "PathController/Simulation.PathNode", "HintSystemData" } },
 		{ "custommap", new[] { "CustomMapStarter", "PauseMenuWidget", "RobotDragData", "HUDChatWidget", "Client.DeadCubeEffectData", "MachineTeleportData", "Simulation.CameraShake#MainCamera",
@@ -39,7 +39,14 @@ static class UnityPlayer
 			"PlatoonInvitePopup/AcceptPlatoonInvite Mothership.UIGenericButtonBroadcaster.buttonType AcceptPlatoonInvite",
 			"PlatoonInvitePopup/AcceptPlatoonInvite Mothership.UIGenericButtonBroadcaster.listener PlatoonInvitePopup",
 			"_friendPlayerList FriendPlayerList.rowTemplate _friendPlayerList/Friend", "_platoonPlayerList PlatoonPlayerList.rowTemplate _platoonPlayerList/Member",
-			"_friendNotFoundPanel PanelFlasher.label _friendNotFoundPanel/Text" } },
+			"_friendNotFoundPanel PanelFlasher.label _friendNotFoundPanel/Text",
+			"buyNewGarageSlotObject/BuyWithRP Mothership.UIGenericButtonBroadcaster.buttonType CONFIRM_USE_ROBOPOINTS", "buyNewGarageSlotObject/BuyWithRP Mothership.UIGenericButtonBroadcaster.listener GarageView",
+			"buyNewGarageSlotObject/BuyWithGC Mothership.UIGenericButtonBroadcaster.buttonType CONFIRM_PURCHASE_GARAGE_SLOT_DIALOG", "buyNewGarageSlotObject/BuyWithGC Mothership.UIGenericButtonBroadcaster.listener GarageView",
+			"GarageView Mothership.GarageView.confirmDialog GarageView/ConfirmDialog", "GarageView/ConfirmDialog/Buy Mothership.UIGenericButtonBroadcaster.buttonType PURCHASE_GARAGE_SLOT_DIALOG",
+			"GarageView/ConfirmDialog/Buy Mothership.UIGenericButtonBroadcaster.listener GarageView", "GarageView Mothership.GarageView.notEnoughMoneyDialog GarageView/NotEnoughMoneyDialog",
+			"GarageView/NotEnoughMoneyDialog/Close Mothership.UIGenericButtonBroadcaster.buttonType CLOSE_PURCHASE_GARAGE_SLOT_DIALOG", "GarageView/NotEnoughMoneyDialog/Close Mothership.UIGenericButtonBroadcaster.listener GarageView",
+			"GalaxyCashLabel UIButton.onClick GalaxyCashATMView.StartPurchase", "paymentPanel/PayPal Mothership.UIGenericButtonBroadcaster.buttonType BuyGCPayPal",
+			"paymentPanel/PayPal Mothership.UIGenericButtonBroadcaster.listener GalaxyCashATMView" } },
 	};
 
 	// What a scene object's list holds (type.field), by name: blank prefabs outside the scene, scene objects below their holder, or plain entries
@@ -49,6 +56,7 @@ static class UnityPlayer
 		{ "LoadingScreenSelector.loadingScreens", new[] { "FadeInLoadingDialog", "GenericLoadingDialog", "ErrorDialog" } },
 		{ "SpawnPoints.spawningPoints", new[] { "SpawningPoint" } },
 		{ "AISpawner.AISpawnLeveled", new[] { "AISpawnLevel" } },
+		{ "GalaxyCashATMView.labels", new[] { "GalaxyCashLabel" } },
 		{ "ChatWidget.serverText", new[] { "ChatLine0", "ChatLine1", "ChatLine2", "ChatLine3", "ChatLine4", "ChatLine5" } },
 	};
 
@@ -179,7 +187,7 @@ static class UnityPlayer
 		return root;
 	}
 
-	// A scene object by name or path: the root's own, hidden ones included, then the other active ones; made when the scene has none.
+	// A scene object by name or path: the root's own, hidden ones included, then the other active ones; made when the scene has none (a dialog hidden).
 	static GameObject SceneObject(string path, Component root)
 	{
 		string[] names = path.Split('/');
@@ -189,6 +197,7 @@ static class UnityPlayer
 		if (found != null)
 			return found.gameObject;
 		GameObject made = new GameObject(names[names.Length - 1]);
+		made.SetActive(!made.name.EndsWith("Dialog", StringComparison.OrdinalIgnoreCase));
 		made.transform.SetParent(names.Length > 1 ? SceneObject(string.Join("/", names.Take(names.Length - 1)), root).transform : root.transform);
 		return made;
 	}
