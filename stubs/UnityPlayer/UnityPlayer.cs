@@ -16,7 +16,7 @@ static class UnityPlayer
 		{ "login", new[] { "Login.Login", "CheckGameVersion", "EasyAntiCheatClient" } },
 		{ "mothership", new[] { "EditorContext", "PauseMenuWidget", "Mothership.TechTree", "CubeSelector", "CubeDepot", "RobotShopView", "Mothership.GarageView", "HUDChatWidget", "Social",
 			"Social/FriendLayout", "Social/PlatoonLayout", "PlatoonInvitePopup", "-Mothership.LevelRewardsWidget", "-HeroBonusesRewardsWidget", "Mothership.BattleCountdownScreen", "GalaxyCashATMView", "EnterCodeScreen", "RankedBattleTimerView", "Mothership.EnterPlanetDialogue",
-			"LoadingScreenSelector", "EnterPlanetSandboxButton", "WalletWidget", "Mothership.MothershipPropActivator" } },
+			"LoadingScreenSelector", "EnterPlanetSandboxButton", "Mothership.GridSizeData", "HintSystemData", "WalletWidget", "Mothership.MothershipPropActivator" } },
 		{ "battle", new[] { "SimulationContext", "PauseMenuWidget", "RobotDragData", "HUDChatWidget", "Client.DeadCubeEffectData", "MachineTeleportData", "Simulation.CameraShake#MainCamera",
 			"SpawnPoints", "Simulation.AISpawner", "Simulation.PathController", "PathController/Simulation.PathNode", "HintSystemData" } },
 		{ "custommap", new[] { "CustomMapStarter", "PauseMenuWidget", "RobotDragData", "HUDChatWidget", "Client.DeadCubeEffectData", "MachineTeleportData", "Simulation.CameraShake#MainCamera",
@@ -62,7 +62,8 @@ static class UnityPlayer
 
 	static int escaped;
 
-	// player <scene | file.rc15replay> [-frames N] [-click <object>[@<frame>]]... [-type <input> <text>[@<frame>]]... [-print <object>[@<frame>]]... [game arguments...]:
+	// player <scene | file.rc15replay> [-frames N] [-click <object>[@<frame>]]... [-type <input> <text>[@<frame>]]... [-print <object>[@<frame>]]... [-key <key or button>[@<frame>]]...
+	// [game arguments...]:
 	// the game reads its own arguments from the command line; a person's input runs at the end of its frame (default: half the run), in the order given;
 	// -print writes the text of the labels shown at or below an object.
 	static int Main(string[] args)
@@ -85,7 +86,7 @@ static class UnityPlayer
 				: CustomMaps.IsCustomMap(level) ? "custommap" : "battle");
 			var inputs = new List<(int frame, string option, string target, string text)>();
 			for (int i = 0; i + 1 < args.Length; i++)
-				if (args[i] == "-click" || args[i] == "-print" || args[i] == "-type" && i + 2 < args.Length)
+				if (args[i] == "-click" || args[i] == "-print" || args[i] == "-key" || args[i] == "-type" && i + 2 < args.Length)
 				{
 					string option = args[i], target = args[++i], text = option == "-type" ? args[++i] : null;
 					inputs.Add((option == "-type" ? AtFrame(ref text, frames / 2) : AtFrame(ref target, frames / 2), option, target, text));
@@ -229,9 +230,14 @@ static class UnityPlayer
 	static GameObject selected;
 
 	// A click is what UICamera sends for a mouse click on the first active object of that name (or path a/b), else on the first label showing
-	// that text; the pressed object takes the selection. Typing fills an input and submits it, as Enter does.
+	// that text; the pressed object takes the selection. Typing fills an input and submits it, as Enter does. A key is pressed for one frame.
 	static bool Press(string option, string target, string text)
 	{
+		if (option == "-key")
+		{
+			Input.Press(target);
+			return true;
+		}
 		GameObject go = GameObject.Find(target) ?? (option == "-click" ? UnityEngine.Object.FindObjectsOfType<UILabel>().FirstOrDefault(l => l.text == target)?.gameObject : null);
 		UIInput input = go?.GetComponents<UIInput>().FirstOrDefault();
 		if (go == null || option == "-type" && input == null)
@@ -267,7 +273,8 @@ static class UnityPlayer
 		return true;
 	}
 
-	// A scene object is built inactive and its scene references are filled (placeholders, a few levels deep); like a placeholder, it holds any script asked of it.
+	// A scene object is built inactive and its scene references are filled (placeholders, a few levels deep, an unset text empty as the engine's
+	// serializer leaves it); like a placeholder, it holds any script asked of it.
 	static Component Build(string name, Type type, int depth)
 	{
 		GameObject go = new GameObject(name) { placeholder = true };
@@ -321,6 +328,8 @@ static class UnityPlayer
 			go.SetActive(shown);
 			return go;
 		}
+		if (t == typeof(string))
+			return string.Empty;
 		if (t == typeof(AnimationCurve))
 			return new AnimationCurve();
 		if (!typeof(Component).IsAssignableFrom(t) || t.IsAbstract)
