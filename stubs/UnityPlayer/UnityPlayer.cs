@@ -17,7 +17,8 @@ static class UnityPlayer
 		{ "login", new[] { "Login.Login", "CheckGameVersion", "EasyAntiCheatClient" } },
 		{ "mothership", new[] { "EditorContext", "PauseMenuWidget", "Mothership.TechTree", "CubeSelector", "CubeDepot", "RobotShopView", "Mothership.GarageView", "HUDChatWidget", "Social",
 			"Social/FriendLayout", "Social/PlatoonLayout", "PlatoonInvitePopup", "-Mothership.LevelRewardsWidget", "-HeroBonusesRewardsWidget", "Mothership.BattleCountdownScreen", "GalaxyCashATMView", "EnterCodeScreen", "RankedBattleTimerView", "Mothership.EnterPlanetDialogue",
-			"LoadingScreenSelector", "EnterPlanetSandboxButton", "Mothership.GridSizeData", "HintSystemData", "EnterPlanetDialogue/Mothership.BattleOnlineButton" } },
+			"LoadingScreenSelector", "EnterPlanetSandboxButton", "Mothership.GridSizeData", "HintSystemData", "WalletWidget", "Mothership.MothershipPropActivator",
+			"EnterPlanetDialogue/Mothership.BattleOnlineButton" } },
 		{ "battle", new[] { "SimulationContext", "PauseMenuWidget", "RobotDragData", "HUDChatWidget", "Client.DeadCubeEffectData", "MachineTeleportData", "Simulation.CameraShake#MainCamera",
 			"SpawnPoints", "Simulation.AISpawner", "Simulation.PathController", "PathController/Simulation.PathNode", "HintSystemData" } },
 		{ "multiplayer", new[] { "SimulationContext", "PauseMenuWidget", "RobotDragData", "HUDChatWidget", "Client.DeadCubeEffectData", "MachineTeleportData", "Simulation.CameraShake#MainCamera",
@@ -42,7 +43,15 @@ static class UnityPlayer
 			"PlatoonInvitePopup/AcceptPlatoonInvite Mothership.UIGenericButtonBroadcaster.buttonType AcceptPlatoonInvite",
 			"PlatoonInvitePopup/AcceptPlatoonInvite Mothership.UIGenericButtonBroadcaster.listener PlatoonInvitePopup",
 			"_friendPlayerList FriendPlayerList.rowTemplate _friendPlayerList/Friend", "_platoonPlayerList PlatoonPlayerList.rowTemplate _platoonPlayerList/Member",
-			"_friendNotFoundPanel PanelFlasher.label _friendNotFoundPanel/Text", "EnterPlanetDialogue Mothership.EnterPlanetDialogue.battleOnlineButton BattleOnlineButton",
+			"_friendNotFoundPanel PanelFlasher.label _friendNotFoundPanel/Text",
+			"buyNewGarageSlotObject/BuyWithRP Mothership.UIGenericButtonBroadcaster.buttonType CONFIRM_USE_ROBOPOINTS", "buyNewGarageSlotObject/BuyWithRP Mothership.UIGenericButtonBroadcaster.listener GarageView",
+			"buyNewGarageSlotObject/BuyWithGC Mothership.UIGenericButtonBroadcaster.buttonType CONFIRM_PURCHASE_GARAGE_SLOT_DIALOG", "buyNewGarageSlotObject/BuyWithGC Mothership.UIGenericButtonBroadcaster.listener GarageView",
+			"GarageView Mothership.GarageView.confirmDialog GarageView/ConfirmDialog", "GarageView/ConfirmDialog/Buy Mothership.UIGenericButtonBroadcaster.buttonType PURCHASE_GARAGE_SLOT_DIALOG",
+			"GarageView/ConfirmDialog/Buy Mothership.UIGenericButtonBroadcaster.listener GarageView", "GarageView Mothership.GarageView.notEnoughMoneyDialog GarageView/NotEnoughMoneyDialog",
+			"GarageView/NotEnoughMoneyDialog/Close Mothership.UIGenericButtonBroadcaster.buttonType CLOSE_PURCHASE_GARAGE_SLOT_DIALOG", "GarageView/NotEnoughMoneyDialog/Close Mothership.UIGenericButtonBroadcaster.listener GarageView",
+			"GalaxyCashLabel UIButton.onClick GalaxyCashATMView.StartPurchase", "paymentPanel/PayPal Mothership.UIGenericButtonBroadcaster.buttonType BuyGCPayPal",
+			"paymentPanel/PayPal Mothership.UIGenericButtonBroadcaster.listener GalaxyCashATMView",
+			"EnterPlanetDialogue Mothership.EnterPlanetDialogue.battleOnlineButton BattleOnlineButton",
 			"EnterPlanetDialogue Mothership.EnterPlanetDialogue.cooldownTimeSymbol {TIME}", "EnterPlanetDialogue Mothership.EnterPlanetDialogue.cooldownUnitSymbol {UNIT}",
 			"EnterPlanetDialogue Mothership.EnterPlanetDialogue.originalText Next in {TIME} {UNIT}" } },
 	};
@@ -54,6 +63,7 @@ static class UnityPlayer
 		{ "LoadingScreenSelector.loadingScreens", new[] { "FadeInLoadingDialog", "GenericLoadingDialog", "ErrorDialog" } },
 		{ "SpawnPoints.spawningPoints", new[] { "SpawningPoint" } },
 		{ "AISpawner.AISpawnLeveled", new[] { "AISpawnLevel" } },
+		{ "GalaxyCashATMView.labels", new[] { "GalaxyCashLabel" } },
 		{ "ChatWidget.serverText", new[] { "ChatLine0", "ChatLine1", "ChatLine2", "ChatLine3", "ChatLine4", "ChatLine5" } },
 		{ "BattleCountdownScreen.robotsOnline", Rows("RobotsOnline") },
 		{ "BattleCountdownScreen.challengersOnline", Rows("ChallengersOnline") },
@@ -209,7 +219,7 @@ static class UnityPlayer
 		return root;
 	}
 
-	// A scene object by name or path: the root's own, hidden ones included, then the other active ones; made when the scene has none.
+	// A scene object by name or path: the root's own, hidden ones included, then the other active ones; made when the scene has none (a dialog hidden).
 	static GameObject SceneObject(string path, Component root)
 	{
 		string[] names = path.Split('/');
@@ -219,6 +229,7 @@ static class UnityPlayer
 		if (found != null)
 			return found.gameObject;
 		GameObject made = new GameObject(names[names.Length - 1]);
+		made.SetActive(!made.name.EndsWith("Dialog", StringComparison.OrdinalIgnoreCase));
 		made.transform.SetParent(names.Length > 1 ? SceneObject(string.Join("/", names.Take(names.Length - 1)), root).transform : root.transform);
 		return made;
 	}
@@ -337,7 +348,7 @@ static class UnityPlayer
 		return listType.IsArray ? items : Activator.CreateInstance(listType, items);
 	}
 
-	// A dialog lies hidden in the scene until it is shown; a serializable class is never empty in a scene, nor a string.
+	// A dialog lies hidden in the scene until it is shown; a serializable class is never empty in a scene.
 	static object Placeholder(FieldInfo f, int depth)
 	{
 		Type t = f.FieldType;
@@ -352,8 +363,6 @@ static class UnityPlayer
 			return string.Empty;
 		if (t == typeof(AnimationCurve))
 			return new AnimationCurve();
-		if (t == typeof(string))
-			return string.Empty;
 		if (!typeof(Component).IsAssignableFrom(t) || t.IsAbstract)
 			return t.IsArray ? Array.CreateInstance(t.GetElementType(), 0) : t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)
 				|| t.IsClass && !t.IsAbstract && t.IsDefined(typeof(SerializableAttribute), false) && t.GetConstructor(Type.EmptyTypes) != null ? Activator.CreateInstance(t) : null;
