@@ -41,6 +41,34 @@ public class OnlineServicesTests
 		Assert.False(File.Exists(Path.Combine(folder, "ServerStore", "bob", "garage")));
 	}
 
+	// A garage bay costs 50 000 robot points of the new player's 100 000: two are bought, the third and one for galaxy cash (none held)
+	// open the code's not-enough-money dialog, whose Close button is only there when it is shown.
+	[Fact]
+	public void InGameCurrencyPaysWhatTheStoredWalletCoversAndNoMore()
+	{
+		string folder = NewPlayerFolder();
+		const string buyWithRP = "buyNewGarageSlotObject(Clone)/BuyWithRP";
+		string output = SceneStartTests.Run(folder, "login", "-name", "alice", "-pw", "secret", "-frames", "420", "-key", "ToggleGarage@150",
+			"-click", buyWithRP + "@210", "-click", "ConfirmDialog/Buy@230", "-print", "rpTotalLabel@290", "-click", buyWithRP + "@300", "-click", "ConfirmDialog/Buy@310",
+			"-click", buyWithRP + "@340", "-click", "NotEnoughMoneyDialog/Close@350",
+			"-click", "buyNewGarageSlotObject(Clone)/BuyWithGC@360", "-click", "NotEnoughMoneyDialog/Close@370", "-print", "rpTotalLabel@400");
+		Assert.Contains("label rpTotalLabel: 50 000", output);
+		Assert.Contains("label rpTotalLabel: 0", output);
+		Assert.Equal("0 0", File.ReadAllText(Path.Combine(folder, "ServerStore", "alice", "wallet")));
+	}
+
+	[Fact]
+	public void AGalaxyCashPurchaseStaysUnpaid()
+	{
+		string folder = NewPlayerFolder();
+		string output = SceneStartTests.Run(folder, "login", "-name", "alice", "-pw", "secret", "-frames", "24000", "-key", "ToggleGalaxyCashShop@150",
+			"-click", "GalaxyCashLabel@200", "-click", "PayPal@210", "-print", "gcTotalLabel@23990");
+		Assert.Contains("Payments are not available", output);
+		Assert.Contains("Payment process timed out, transacton failed.", output);
+		Assert.Contains("label gcTotalLabel: 0", output);
+		Assert.False(File.Exists(Path.Combine(folder, "ServerStore", "alice", "wallet")));
+	}
+
 	[Fact]
 	public void AnEmptyPasswordStaysOnTheLoginScreen()
 	{
