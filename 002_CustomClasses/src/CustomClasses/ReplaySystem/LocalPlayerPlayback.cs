@@ -78,9 +78,8 @@ namespace CustomClasses.ReplaySystem
                     key++;
                 }
                 while (!this.frameDict.TryGetValue(key, out localPlayerFrame3) && key < this._endingPlayerFrameTick);
-                // Needs _lastNonInterpFrame to be set; until an exact frame has been hit, nothing
-                // is interpolated.
-                if (localPlayerFrame3 != null)
+                // Until an exact frame has been hit, nothing is interpolated.
+                if (localPlayerFrame3 != null && this._lastNonInterpFrame != null)
                 {
                     // Example: last exact frame at 8, current tick 9, next at 12, half a tick
                     // elapsed: num3=4, num4=0.75, t=1-0.75+0.5*0.25=0.375.

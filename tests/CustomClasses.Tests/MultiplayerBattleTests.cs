@@ -1,0 +1,61 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Xunit;
+
+// Jobs 7, 8 and 12 against the lobby and battle-server stand-ins: a battle entered from the mothership, recorded, and played back.
+public class MultiplayerBattleTests
+{
+	readonly string _folder = Path.Combine(Path.GetTempPath(), "rc15-mp-" + Guid.NewGuid().ToString("N"));
+	// The replay's file name holds the player's name: a name of this test's own.
+	readonly string _name = "mp" + Guid.NewGuid().ToString("N").Substring(0, 8);
+
+	string SignIn(params string[] args)
+	{
+		return SceneStartTests.Run(_folder, new[] { "login", "-name", _name, "-pw", "secret" }.Concat(args).ToArray());
+	}
+
+	[Fact]
+	public void ABattleFromTheLobbyIsRecordedAndPlayedBack()
+	{
+		Environment.SetEnvironmentVariable("RC15_BATTLE_SECONDS", "10");
+		string battle = SignIn("-frames", "1500", "-key", "SwitchWorld@250", "-click", "BattleOnlineButton@260", "-key", "Escape@1200");
+		Assert.Contains("Received Registered Message", battle);
+		Assert.Contains("GameState: Simulation. IsMultiplayer: True", battle);
+		Assert.Contains("[NetworkManagerRiptide] Connected to game server", battle);
+		Assert.Contains("Registering own machine 0", battle);
+		Assert.Contains("Opened on game end", battle);
+		Assert.Contains("level RC_Mothership", battle);
+
+		string player = typeof(SceneStartTests).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>().First(a => a.Key == "UnityPlayer").Value;
+		string replays = Path.Combine(Path.GetDirectoryName(player), "..", "..", "Replays");
+		string replay = Directory.GetFiles(replays, "*_" + _name + "_*.rc15replay").Single();
+		try
+		{
+			string playback = SignIn("-frames", "1300", "-key", "Escape@1100", replay);
+			Assert.Contains("Starting replay playback", playback);
+			Assert.Contains("[ReplayPlayer] OnPlaybackEnded", playback);
+			Assert.Contains("level RC_Mothership", playback);
+
+			playback = SignIn("-frames", "1500", "-type", "editText", "/play " + Path.GetFileNameWithoutExtension(replay) + "@300", "-key", "Escape@1300");
+			Assert.Contains("Try playing replay from command: ", playback);
+			Assert.Contains("[ReplayPlayer] OnPlaybackEnded", playback);
+		}
+		finally
+		{
+			File.Delete(replay);
+		}
+	}
+
+	// A robot with no pilot seat (an empty slot) is stopped by the mothership's battle check before the lobby hears of it.
+	[Fact]
+	public void AnEmptyRobotNeverReachesTheLobby()
+	{
+		Directory.CreateDirectory(Path.Combine(_folder, "ServerStore", _name));
+		File.WriteAllText(Path.Combine(_folder, "ServerStore", _name, "garage"), "{\"Current\":0,\"Slots\":[{\"Name\":\"Empty\",\"Robot\":\"AAAAAA==\",\"Compressed\":false}]}");
+		string output = SignIn("-frames", "600", "-key", "SwitchWorld@250", "-click", "BattleOnlineButton@260");
+		Assert.DoesNotContain("Sending Register Message", output);
+		Assert.Contains("level RC_Mothership", output);
+	}
+}
