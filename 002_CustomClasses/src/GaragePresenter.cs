@@ -26,7 +26,19 @@ internal sealed class GaragePresenter : IInitialize
     internal GUIInputController guiInputController { private get; set; }
 
     public event Action OnInitialMachineBuilt = delegate { };
-    public event Action OnGarageLoaded = delegate { };
+    /// <summary>
+    /// A listener added once the garage has loaded is told at once, as a later one would be.
+    /// </summary>
+    public event Action OnGarageLoaded
+    {
+        add
+        {
+            _onGarageLoaded += value;
+            if (isReady && !_loadingGarageData)
+                value();
+        }
+        remove { _onGarageLoaded -= value; }
+    }
     public event Action OnGarageSlotDataUpdated = delegate { };
     public event Action<uint> OnGarageSlotChange = delegate { };
 
@@ -72,6 +84,7 @@ internal sealed class GaragePresenter : IInitialize
     bool _loadingGarageData;
     Action _runWhenGarageLoaded;
     Action<string> _onCurrentNameChanged = delegate { };
+    Action _onGarageLoaded = delegate { };
 
     public void OnDependenciesInjected()
     {
@@ -96,7 +109,7 @@ internal sealed class GaragePresenter : IInitialize
             currentGarageSlot = response.currentGarageSlot;
             isReady = true;
 
-            OnGarageLoaded();
+            _onGarageLoaded();
             if (onLoaded != null)
                 onLoaded(response);
 
@@ -211,6 +224,8 @@ internal sealed class GaragePresenter : IInitialize
     public void AddCurrentGarageNameChangedListener(Action<string> listener)
     {
         _onCurrentNameChanged += listener;
+        if (isReady && !_loadingGarageData)
+            listener(CurrentSlot().name);
     }
 
     public void RemoveCurrentGarageNameChangedListener(Action<string> listener)

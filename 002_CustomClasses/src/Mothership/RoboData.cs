@@ -91,13 +91,6 @@ namespace Mothership
             garage.OnInitialMachineBuilt += OnInitialMachineBuilt;
             garage.OnGarageLoaded += InitCurrentGarageSlot;
             garage.OnGarageSlotChange += HandleOnGarageSlotChange;
-            // Built after the garage loaded (the switch to a planet builds it), it takes the
-            // current slot and name from the garage.
-            garage.RunWhenGarageLoaded(() =>
-            {
-                InitCurrentGarageSlot();
-                garage.UpdateCurrentName();
-            });
         }
 
         private void OnInitialMachineBuilt()
