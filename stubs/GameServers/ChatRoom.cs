@@ -10,7 +10,6 @@ namespace GameServers
 	{
 		// The ignored players, one a line, as the chat's ignore list holds them: the sign-in prefix, then the name.
 		const string IGNORES_KEY = "chatIgnores";
-		const string SIMPLE_USER_PREFIX = "simple";
 
 		// AckWarn and RefreshPlayer need no answer: no warnings or ranks are kept here.
 		protected override void OnMessage(RoomPlayer player, Message message)
@@ -52,11 +51,11 @@ namespace GameServers
 
 		void Ignore(string user, string ignored, bool ignore)
 		{
-			List<string> ignores = Server.Store.Get(user, IGNORES_KEY, string.Empty).Split('\n', StringSplitOptions.RemoveEmptyEntries).ToList();
-			ignores.Remove(SIMPLE_USER_PREFIX + ignored);
+			List<string> ignores = Server.Store.GetLines(user, IGNORES_KEY);
+			ignores.Remove(RoomPlayer.SIMPLE_USER_PREFIX + ignored);
 			if (ignore)
-				ignores.Add(SIMPLE_USER_PREFIX + ignored);
-			Server.Store.Set(user, IGNORES_KEY, string.Join("\n", ignores));
+				ignores.Add(RoomPlayer.SIMPLE_USER_PREFIX + ignored);
+			Server.Store.SetLines(user, IGNORES_KEY, ignores);
 		}
 	}
 }

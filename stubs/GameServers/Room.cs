@@ -7,7 +7,7 @@ namespace GameServers
 	public class RoomPlayer
 	{
 		// The sign-in service's prefix of a simple user's id; the player's name follows it.
-		const string SIMPLE_USER_PREFIX = "simple";
+		internal const string SIMPLE_USER_PREFIX = "simple";
 
 		internal Connection Connection;
 

@@ -56,16 +56,14 @@ namespace GameServers
 		}
 
 		readonly Store _store;
-		readonly string _folder;
 		readonly List<Peer> _peers = new List<Peer>();
 
 		// The social event rooms' players (SocialEventRoom).
 		internal readonly List<RoomPlayer> EventRooms = new List<RoomPlayer>();
 
-		public SocialServer(Store store, string folder)
+		public SocialServer(Store store)
 		{
 			_store = store;
-			_folder = folder;
 		}
 
 		public Action<OperationRequest> Connect(string applicationName, PhotonPeer client)
@@ -82,7 +80,7 @@ namespace GameServers
 			peer.User = (string)request.Parameters[USER_NAME];
 			// A user's friend list is kept from their first request on, so that others find them here.
 			if (!_store.Has(peer.User, FRIENDS))
-				SetLines(peer.User, FRIENDS, new string[0]);
+				_store.SetLines(peer.User, FRIENDS, new string[0]);
 			object other;
 			request.Parameters.TryGetValue(USER_NAME_2, out other);
 			OperationResponse response = new OperationResponse { OperationCode = request.OperationCode, Parameters = new Dictionary<byte, object>() };
@@ -108,16 +106,16 @@ namespace GameServers
 				InviteFriend(user, other);
 				goto case Operation.RequestFriendList;
 			case Operation.RequestFriendList:
-				reply[FRIEND_LIST] = Lines(user, FRIENDS).Select(FriendBytes).ToArray();
+				reply[FRIEND_LIST] = _store.GetLines(user, FRIENDS).Select(FriendBytes).ToArray();
 				return;
 			case Operation.InviteToPlatoon:
 				Known(other);
-				SetLines(other, PLATOON_INVITES, Lines(other, PLATOON_INVITES).Where(inviter => inviter != user).Append(user));
+				_store.SetLines(other, PLATOON_INVITES, _store.GetLines(other, PLATOON_INVITES).Where(inviter => inviter != user).Append(user));
 				goto case Operation.GetPlatoonData;
 			case Operation.AcceptPlatoonInvite:
 				Decline(user, other);
 				Leave(user);
-				List<string> platoon = Lines(other, PLATOON);
+				List<string> platoon = _store.GetLines(other, PLATOON);
 				SetPlatoon((platoon.Count == 0 ? new List<string> { Guid.NewGuid().ToString("N"), other } : platoon).Append(user).ToList());
 				goto case Operation.GetPlatoonData;
 			case Operation.LeavePlatoon:
@@ -133,10 +131,10 @@ namespace GameServers
 				Decline(user, other);
 				goto case Operation.GetPlatoonInvites;
 			case Operation.DeclineAllPlatoonInvites:
-				SetLines(user, PLATOON_INVITES, new string[0]);
+				_store.SetLines(user, PLATOON_INVITES, new string[0]);
 				goto case Operation.GetPlatoonInvites;
 			case Operation.GetPlatoonInvites:
-				reply[USER_LIST] = Lines(user, PLATOON_INVITES).ToArray();
+				reply[USER_LIST] = _store.GetLines(user, PLATOON_INVITES).ToArray();
 				return;
 			default:
 				throw new Refusal(UNEXPECTED_ERROR, "The social service here does not serve operation " + operation);
@@ -146,7 +144,7 @@ namespace GameServers
 		// A name is known here when its player signed in on this machine: the store has a folder for them.
 		void Known(string name)
 		{
-			if (string.IsNullOrEmpty(name) || Path.GetFileName(name) != name || name.Trim('.').Length == 0 || !Directory.Exists(Path.Combine(_folder, name)))
+			if (string.IsNullOrEmpty(name) || Path.GetFileName(name) != name || name.Trim('.').Length == 0 || !_store.HasUser(name))
 				throw new Refusal(USER_DOES_NOT_EXIST, "User does not exist");
 		}
 
@@ -154,7 +152,7 @@ namespace GameServers
 		void InviteFriend(string user, string other)
 		{
 			Known(other);
-			string mine = Lines(user, FRIENDS).FirstOrDefault(line => line.Substring(2) == other);
+			string mine = _store.GetLines(user, FRIENDS).FirstOrDefault(line => line.Substring(2) == other);
 			if (mine == null)
 			{
 				SetFriend(user, other, INVITE_SENT);
@@ -169,7 +167,7 @@ namespace GameServers
 
 		void SetFriend(string user, string friend, byte status)
 		{
-			SetLines(user, FRIENDS, Lines(user, FRIENDS).Where(line => line.Substring(2) != friend).Append(status + " " + friend));
+			_store.SetLines(user, FRIENDS, _store.GetLines(user, FRIENDS).Where(line => line.Substring(2) != friend).Append(status + " " + friend));
 		}
 
 		// The client's friend format (Friend.Deserialize): the invite status, whether the friend is online here, the name.
@@ -181,21 +179,21 @@ namespace GameServers
 
 		void Decline(string user, string inviter)
 		{
-			SetLines(user, PLATOON_INVITES, Lines(user, PLATOON_INVITES).Where(name => name != inviter));
+			_store.SetLines(user, PLATOON_INVITES, _store.GetLines(user, PLATOON_INVITES).Where(name => name != inviter));
 		}
 
 		// A platoon of one is no platoon.
 		void Leave(string user)
 		{
-			List<string> platoon = Lines(user, PLATOON);
+			List<string> platoon = _store.GetLines(user, PLATOON);
 			if (platoon.Count == 0)
 				return;
 			platoon.Remove(user);
-			SetLines(user, PLATOON, new string[0]);
+			_store.SetLines(user, PLATOON, new string[0]);
 			if (platoon.Count > 2)
 				SetPlatoon(platoon);
 			else
-				SetLines(platoon[1], PLATOON, new string[0]);
+				_store.SetLines(platoon[1], PLATOON, new string[0]);
 		}
 
 		// Each member keeps the platoon; those signed in here get the platoon event.
@@ -203,7 +201,7 @@ namespace GameServers
 		{
 			foreach (string member in platoon.Skip(1))
 			{
-				SetLines(member, PLATOON, platoon);
+				_store.SetLines(member, PLATOON, platoon);
 				foreach (Peer peer in _peers.Where(peer => peer.User == member))
 					peer.Client.SendEvent(new EventData { Code = PLATOON_TIER_CHANGED, Parameters = new Dictionary<byte, object> { { TIER, PLATOON_TIER } } });
 				foreach (RoomPlayer player in EventRooms.Where(player => player.Name == member))
@@ -213,7 +211,7 @@ namespace GameServers
 
 		void Platoon(string user, Dictionary<byte, object> reply)
 		{
-			List<string> platoon = Lines(user, PLATOON);
+			List<string> platoon = _store.GetLines(user, PLATOON);
 			if (platoon.Count == 0)
 				return;
 			string[] members = platoon.Skip(1).ToArray();
@@ -223,16 +221,6 @@ namespace GameServers
 			reply[IDEAL_LOBBY] = string.Empty;
 			reply[USER_LIST] = members;
 			reply[STATUS_LIST] = new byte[members.Length];
-		}
-
-		List<string> Lines(string user, string key)
-		{
-			return _store.Get(user, key, string.Empty).Split('\n', StringSplitOptions.RemoveEmptyEntries).ToList();
-		}
-
-		void SetLines(string user, string key, IEnumerable<string> lines)
-		{
-			_store.Set(user, key, string.Join("\n", lines));
 		}
 	}
 

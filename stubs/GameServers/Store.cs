@@ -1,6 +1,8 @@
 // Stand-in for the game servers' database: what each player saves, a file a key in the player's folder.
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 
 namespace GameServers
 {
@@ -16,6 +18,12 @@ namespace GameServers
 		string PathOf(string user, string key)
 		{
 			return Path.Combine(_folder, user, key);
+		}
+
+		// A user is known here once something of theirs was kept.
+		public bool HasUser(string user)
+		{
+			return Directory.Exists(Path.Combine(_folder, user));
 		}
 
 		public bool Has(string user, string key)
@@ -34,6 +42,17 @@ namespace GameServers
 			string path = PathOf(user, key);
 			Directory.CreateDirectory(Path.GetDirectoryName(path));
 			File.WriteAllText(path, value);
+		}
+
+		// A value of one entry a line.
+		public List<string> GetLines(string user, string key)
+		{
+			return Get(user, key, string.Empty).Split('\n', StringSplitOptions.RemoveEmptyEntries).ToList();
+		}
+
+		public void SetLines(string user, string key, IEnumerable<string> lines)
+		{
+			Set(user, key, string.Join("\n", lines));
 		}
 
 		public byte[] GetBytes(string user, string key)

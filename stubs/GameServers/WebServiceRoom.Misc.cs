@@ -40,10 +40,7 @@ namespace GameServers
 
 		object[] LeaderboardGetRangeNames()
 		{
-			List<object> reply = new List<object> { Data("LeaderboardGetRangeNames").GetArrayLength() };
-			foreach (JsonElement name in Data("LeaderboardGetRangeNames").EnumerateArray())
-				reply.Add(name.GetString());
-			return reply.ToArray();
+			return Table("LeaderboardGetRangeNames");
 		}
 
 		// The asked tier, the player first in a range of his own.
@@ -93,10 +90,9 @@ namespace GameServers
 		// The ignored players' ids, one a line, as the chat's ignore list holds them.
 		object[] LoadChatIgnores()
 		{
-			string ignores = Store.Get(User, "chatIgnores", string.Empty);
-			List<object> reply = new List<object> { 0 };
-			reply.AddRange(ignores.Split('\n', StringSplitOptions.RemoveEmptyEntries));
-			reply[0] = reply.Count - 1;
+			List<string> ignores = Store.GetLines(User, "chatIgnores");
+			List<object> reply = new List<object> { ignores.Count };
+			reply.AddRange(ignores);
 			return reply.ToArray();
 		}
 
