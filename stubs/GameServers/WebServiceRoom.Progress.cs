@@ -28,14 +28,6 @@ namespace GameServers
 			return stored == null ? Data("NewPlayerTechPoints").Deserialize<Dictionary<uint, uint>>() : JsonSerializer.Deserialize<Dictionary<uint, uint>>(stored);
 		}
 
-		// The reply's tech-point block: the count, then tier and points.
-		static List<object> TechPointValues(Dictionary<uint, uint> points)
-		{
-			List<object> reply = new List<object> { points.Count };
-			foreach (KeyValuePair<uint, uint> tier in points)
-				reply.AddRange(new object[] { tier.Key, tier.Value });
-			return reply;
-		}
 
 		object[] LoadTierData()
 		{
@@ -79,7 +71,7 @@ namespace GameServers
 
 		object[] RetrieveTechPoints()
 		{
-			List<object> reply = TechPointValues(TechPoints());
+			List<object> reply = Pairs(TechPoints());
 			reply.Add(Data("UberTechPointCost").GetUInt32());
 			return reply.ToArray();
 		}
@@ -105,7 +97,7 @@ namespace GameServers
 			points.TryGetValue(0, out uber);
 			points[0] = uber + exchanged;
 			Store.Set(User, "techpoints", JsonSerializer.Serialize(points));
-			List<object> reply = TechPointValues(points);
+			List<object> reply = Pairs(points);
 			reply.AddRange(new object[] { Wallet()[1], cost, exchanged });
 			return reply.ToArray();
 		}
@@ -134,7 +126,7 @@ namespace GameServers
 			points[Request.GetUInt(1)] = held - cost;
 			Store.Set(User, "unlockedcubes", (Store.Get(User, "unlockedcubes", string.Empty) + " " + Request.GetUInt(0)).Trim());
 			Store.Set(User, "techpoints", JsonSerializer.Serialize(points));
-			List<object> reply = TechPointValues(points);
+			List<object> reply = Pairs(points);
 			reply.Insert(0, 0);
 			return reply.ToArray();
 		}
@@ -169,7 +161,7 @@ namespace GameServers
 		{
 			int result = int.Parse(Store.Get(User, "lastresult", "1"));
 			List<object> reply = new List<object> { result, 0u, result == 0, 0u, 0u, 0u, 0u, 0u, 0u, 0u, 0u, 0u, 0u, 0f, 0u, false, 0u, 0u, 0u };
-			reply.AddRange(TechPointValues(TechPoints()));
+			reply.AddRange(Pairs(TechPoints()));
 			reply.AddRange(new object[] { 0, 0, 0u, 0u });
 			return reply.ToArray();
 		}

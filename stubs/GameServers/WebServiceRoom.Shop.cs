@@ -1,6 +1,5 @@
 // The cube, wallet, shop and code commands of the web-service stand-in: the player's cubes and bought robots in the store, the lists from the data file.
 // Keys and real-money purchases are never granted; in-game currency pays what the wallet covers.
-using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Text.Json;
@@ -12,26 +11,18 @@ namespace GameServers
 		// The cubes the player owns, id and count; a new player's are the cube list's, each the data file's count.
 		Dictionary<uint, uint> Inventory()
 		{
-			Dictionary<uint, uint> inventory = new Dictionary<uint, uint>();
 			string stored = Store.Get(User, "inventory");
-			if (stored == null)
-				foreach (JsonElement cube in Data("LoadCubeItemList").EnumerateArray())
-					inventory[cube.GetProperty("id").GetUInt32()] = Data("NewPlayerCubeCount").GetUInt32();
-			else
-				foreach (string line in stored.Split('\n', StringSplitOptions.RemoveEmptyEntries))
-				{
-					string[] cube = line.Split(' ');
-					inventory[uint.Parse(cube[0])] = uint.Parse(cube[1]);
-				}
+			if (stored != null)
+				return JsonSerializer.Deserialize<Dictionary<uint, uint>>(stored);
+			Dictionary<uint, uint> inventory = new Dictionary<uint, uint>();
+			foreach (JsonElement cube in Data("LoadCubeItemList").EnumerateArray())
+				inventory[cube.GetProperty("id").GetUInt32()] = Data("NewPlayerCubeCount").GetUInt32();
 			return inventory;
 		}
 
 		void SetInventory(Dictionary<uint, uint> inventory)
 		{
-			List<string> lines = new List<string>();
-			foreach (KeyValuePair<uint, uint> cube in inventory)
-				lines.Add(cube.Key + " " + cube.Value);
-			Store.Set(User, "inventory", string.Join("\n", lines));
+			Store.Set(User, "inventory", JsonSerializer.Serialize(inventory));
 		}
 
 		JsonElement? CatalogEntry(uint cube)
@@ -54,11 +45,7 @@ namespace GameServers
 
 		object[] RetrieveCubeInventory()
 		{
-			Dictionary<uint, uint> inventory = Inventory();
-			List<object> reply = new List<object> { inventory.Count };
-			foreach (KeyValuePair<uint, uint> cube in inventory)
-				reply.AddRange(new object[] { cube.Key, cube.Value });
-			return reply.ToArray();
+			return Pairs(Inventory()).ToArray();
 		}
 
 		// Each requested cube's value packs the counts bought with soft currency (bits 0-9), with hard currency (10-19) and sold (20 up).
@@ -90,9 +77,8 @@ namespace GameServers
 			Spend(1, (uint)hard);
 			SetInventory(inventory);
 			wallet = Wallet();
-			List<object> reply = new List<object> { wallet[0], wallet[1], (uint)totals.Count };
-			foreach (KeyValuePair<uint, uint> cube in totals)
-				reply.AddRange(new object[] { cube.Key, cube.Value });
+			List<object> reply = new List<object> { wallet[0], wallet[1] };
+			reply.AddRange(Pairs(totals));
 			return reply.ToArray();
 		}
 
@@ -202,9 +188,8 @@ namespace GameServers
 			SetInventory(inventory);
 			uint slot = KeepBoughtRobot(item.GetProperty("robotName").GetString(), ShopRobot(position));
 			uint[] wallet = Wallet();
-			List<object> reply = new List<object> { wallet[0], wallet[1], slot, 0u, (uint)cubes.Count };
-			foreach (KeyValuePair<uint, uint> cube in cubes)
-				reply.AddRange(new object[] { cube.Key, cube.Value });
+			List<object> reply = new List<object> { wallet[0], wallet[1], slot, 0u };
+			reply.AddRange(Pairs(cubes));
 			return reply.ToArray();
 		}
 

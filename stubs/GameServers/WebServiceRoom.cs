@@ -28,6 +28,15 @@ namespace GameServers
 			return Server.Data[name];
 		}
 
+		// A block of the reply as the client reads tech points and cube counts: the count, then each key and value.
+		static List<object> Pairs(Dictionary<uint, uint> pairs)
+		{
+			List<object> reply = new List<object> { pairs.Count };
+			foreach (KeyValuePair<uint, uint> pair in pairs)
+				reply.AddRange(new object[] { pair.Key, pair.Value });
+			return reply;
+		}
+
 		// A data entry's values in order, rows and their named fields flattened: bool and string as they are, numbers as double, which the message's number getters convert.
 		static void AddValues(List<object> reply, JsonElement value)
 		{
