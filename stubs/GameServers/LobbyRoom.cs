@@ -69,15 +69,13 @@ namespace GameServers
 		// not a boss, not premium, no alternative robots.
 		byte[] PlayerData(RoomPlayer player)
 		{
-			string name;
-			byte[] robot;
-			CurrentRobot(player.Name, out name, out robot);
+			GarageSlot slot = Garage.Load(Server, player.Name).CurrentSlot;
 			using (MemoryStream stream = new MemoryStream())
 			using (BinaryWriter writer = new BinaryWriter(stream))
 			{
 				writer.Write(player.Name);
-				writer.Write(name);
-				writer.Write(name);
+				writer.Write(slot.Name);
+				writer.Write(slot.Name);
 				writer.Write((byte)LobbyTier);
 				writer.Write((byte)LobbyTier);
 				writer.Write(0f);
@@ -88,26 +86,12 @@ namespace GameServers
 				writer.Write((byte)0);
 				writer.Write((byte)0);
 				writer.Write((byte)0);
-				writer.Write(robot.Length);
-				writer.Write(robot);
+				writer.Write(slot.Robot.Length);
+				writer.Write(slot.Robot);
 				writer.Write((byte)0);
 				writer.Flush();
 				return stream.ToArray();
 			}
-		}
-
-		// The robot of the player's current garage slot as the web-service room keeps it (the data file's stock robot before his first save).
-		void CurrentRobot(string user, out string name, out byte[] robot)
-		{
-			string garage = Server.Store.Get(user, "garage");
-			JsonElement slot = Server.Data["NewPlayerGarage"];
-			if (garage != null)
-			{
-				JsonElement stored = JsonDocument.Parse(garage).RootElement;
-				slot = stored.GetProperty("Slots")[stored.GetProperty("Current").GetInt32()];
-			}
-			name = slot.GetProperty(garage != null ? "Name" : "name").GetString();
-			robot = slot.GetProperty(garage != null ? "Robot" : "robot").GetBytesFromBase64();
 		}
 	}
 }

@@ -7,31 +7,12 @@ namespace GameServers
 {
 	partial class WebServiceRoom
 	{
-		// A slot's robot is kept as the client sent it, with the flag of the format it was written in.
-		sealed class GarageSlot
-		{
-			public string Name { get; set; }
-			public byte[] Robot { get; set; }
-			public bool Compressed { get; set; }
-		}
-
-		sealed class Garage
-		{
-			public uint Current { get; set; }
-			public List<GarageSlot> Slots { get; set; }
-		}
-
 		// A robot of no cubes.
 		static readonly byte[] NoRobot = new byte[4];
 
 		Garage LoadGarage()
 		{
-			string garage = Store.Get(User, "garage");
-			if (garage != null)
-				return JsonSerializer.Deserialize<Garage>(garage);
-			JsonElement stock = Data("NewPlayerGarage");
-			GarageSlot slot = new GarageSlot { Name = stock.GetProperty("name").GetString(), Robot = stock.GetProperty("robot").GetBytesFromBase64() };
-			return new Garage { Current = 0, Slots = new List<GarageSlot> { slot } };
+			return Garage.Load(Server, User);
 		}
 
 		void SaveGarage(Garage garage)
@@ -70,8 +51,7 @@ namespace GameServers
 		object[] LoadCurrentRobot()
 		{
 			Garage garage = LoadGarage();
-			GarageSlot slot = garage.Slots[(int)garage.Current];
-			return new object[] { garage.Current, slot.Robot, slot.Compressed };
+			return new object[] { garage.Current, garage.CurrentSlot.Robot, garage.CurrentSlot.Compressed };
 		}
 
 		object[] LoadRobot()
