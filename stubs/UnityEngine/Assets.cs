@@ -26,8 +26,7 @@ namespace UnityEngine
 		{
 			if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type) && !type.IsAbstract)
 			{
-				GameObject prefab = new GameObject(name, new RectTransform()) { placeholder = true };
-				EngineLoop.gameObjects.Remove(prefab);
+				GameObject prefab = GameObject.BlankPrefab(name);
 				return type == typeof(GameObject) ? prefab : (Object)prefab.GetComponent(type);
 			}
 			Object blank;

@@ -14,6 +14,14 @@ namespace UnityEngine
 		// references have a rect transform, as UI objects do.
 		internal bool placeholder;
 
+		// A missing prefab: a blank placeholder outside the scene.
+		internal static GameObject BlankPrefab(string name)
+		{
+			GameObject prefab = new GameObject(name, new RectTransform()) { placeholder = true };
+			EngineLoop.gameObjects.Remove(prefab);
+			return prefab;
+		}
+
 		public GameObject() : this("New Game Object") { }
 
 		public GameObject(string name) : this(name, new Transform()) { }

@@ -146,8 +146,7 @@ static class UnityPlayer
 	// The bundle files are not here: the UI atlas that loading the DynamicUI bundle hands the game is a blank, as every asset of a missing bundle.
 	static void BlankAtlas()
 	{
-		GameObject atlas = new GameObject("UIAtlas") { placeholder = true };
-		EngineLoop.gameObjects.Remove(atlas);
+		GameObject atlas = GameObject.BlankPrefab("UIAtlas");
 		Type.GetType("CustomClasses.UI.UIAtlasUtility, Assembly-CSharp", true).GetMethod("SetUIAtlas", BindingFlags.Static | BindingFlags.NonPublic)
 			.Invoke(null, new object[] { atlas.AddComponent<UIAtlas>() });
 	}
@@ -330,11 +329,7 @@ static class UnityPlayer
 		for (int i = 0; i < names.Length; i++)
 		{
 			if (element == typeof(GameObject))
-			{
-				GameObject prefab = new GameObject(names[i]) { placeholder = true };
-				EngineLoop.gameObjects.Remove(prefab);
-				items.SetValue(prefab, i);
-			}
+				items.SetValue(GameObject.BlankPrefab(names[i]), i);
 			else if (typeof(Component).IsAssignableFrom(element))
 			{
 				Component part = Build(names[i], element, depth);
