@@ -1,7 +1,9 @@
-// Stands in for the Unity engine API: asset bundles, resources and web requests (bundle assets are blanks; only file:// addresses are reached).
+// Stands in for the Unity engine API: asset bundles, resources and web requests (bundle and resource assets are blanks; only file:// addresses are reached).
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -17,13 +19,27 @@ namespace UnityEngine
 
 	public class AssetBundle : Object
 	{
-		public static AssetBundle CreateFromFile(string path) => File.Exists(path) ? new AssetBundle { name = Path.GetFileName(path) } : null;
+		// A bundle file of the player's data is a blank placeholder: a line an asset, its name and type (e.g. "ConsoleSplashScreenA Material").
+		Dictionary<string, string> assets;
+
+		public static AssetBundle CreateFromFile(string path)
+		{
+			if (!File.Exists(path))
+				return null;
+			var bundle = new AssetBundle { name = Path.GetFileName(path), assets = new Dictionary<string, string>() };
+			foreach (string[] asset in File.ReadAllLines(path).Select(line => line.Split(' ')).Where(asset => asset.Length == 2))
+				bundle.assets[asset[0]] = asset[1];
+			return bundle;
+		}
 		public static AssetBundleCreateRequest CreateFromMemory(byte[] binary) => new AssetBundleCreateRequest { assetBundle = new AssetBundle() };
 
-		public Object Load(string name) => null;
-		// Its assets are not here: an asked asset is a blank of the asked type (a prefab is a bare object outside the scene).
+		public Object Load(string name) => assets != null && assets.TryGetValue(name, out string type) ? Load(name, typeof(Object).Assembly.GetType("UnityEngine." + type)) : null;
+		// Its assets are not here: an asked asset is a blank of the asked type (a prefab is a bare object outside the scene); a bundle file holds
+		// only the assets it lists.
 		public Object Load(string name, Type type)
 		{
+			if (assets != null && !assets.ContainsKey(name))
+				return null;
 			if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type) && !type.IsAbstract)
 			{
 				GameObject prefab = GameObject.BlankPrefab(name);
@@ -49,7 +65,10 @@ namespace UnityEngine
 
 	public static class Resources
 	{
-		public static Object Load(string path) => null;
+		static AssetBundle resources;
+
+		// The player's data holds its resources as a blank bundle file does (resources.assets in the data folder).
+		public static Object Load(string path) => (resources ??= AssetBundle.CreateFromFile(Path.Combine(Application.dataPath, "resources.assets")))?.Load(path);
 	}
 
 	// Finishes at once: a file:// address is read from disk, any other gets an error.

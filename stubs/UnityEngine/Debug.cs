@@ -1,4 +1,4 @@
-// Stands in for the Unity engine API: logging, the application and its paths.
+// Stands in for the Unity engine API: logging, the application and its paths (a screen capture is a blank image).
 using System;
 using System.IO;
 
@@ -79,7 +79,8 @@ namespace UnityEngine
 		}
 
 		public static void OpenURL(string url) { }
-		public static void CaptureScreenshot(string filename, int superSize = 0) { }
+		// Nothing is drawn: the capture is a blank image of the screen's size.
+		public static void CaptureScreenshot(string filename, int superSize = 0) => File.WriteAllBytes(filename, new Texture2D(Screen.width * Math.Max(superSize, 1), Screen.height * Math.Max(superSize, 1)).EncodeToPNG());
 
 		public static void Quit()
 		{

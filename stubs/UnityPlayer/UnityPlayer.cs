@@ -10,15 +10,15 @@ using UnityEngine;
 static class UnityPlayer
 {
 	// The scene files are not here: a scene is its root object and the objects that nothing in code adds (the scene holds them); what they reference is a blank placeholder.
-	// A name after "-" lies hidden in the scene until the code shows it; one before "#MainCamera" is on the main camera; one after "/" lies beside the root
-	// and wakes before it.
+	// A name after "-" lies hidden in the scene until the code shows it; one before "#MainCamera" is on the main camera (a bare one: UnityEngine.Camera);
+	// one after "/" lies beside the root and wakes before it.
 	static readonly Dictionary<string, string[]> scenes = new Dictionary<string, string[]>
 	{
 		{ "login", new[] { "Login.Login", "CheckGameVersion", "EasyAntiCheatClient" } },
 		{ "mothership", new[] { "EditorContext", "PauseMenuWidget", "Mothership.TechTree", "CubeSelector", "CubeDepot", "RobotShopView", "Mothership.GarageView", "HUDChatWidget", "Social",
 			"Social/FriendLayout", "Social/PlatoonLayout", "PlatoonInvitePopup", "-Mothership.LevelRewardsWidget", "-HeroBonusesRewardsWidget", "Mothership.BattleCountdownScreen", "GalaxyCashATMView", "EnterCodeScreen", "RankedBattleTimerView", "Mothership.EnterPlanetDialogue",
 			"LoadingScreenSelector", "EnterPlanetSandboxButton", "Mothership.GridSizeData", "HintSystemData", "WalletWidget", "Mothership.MothershipPropActivator",
-			"EnterPlanetDialogue/Mothership.BattleOnlineButton" } },
+			"EnterPlanetDialogue/Mothership.BattleOnlineButton", "UnityEngine.Camera#MainCamera" } },
 		{ "battle", new[] { "SimulationContext", "PauseMenuWidget", "RobotDragData", "HUDChatWidget", "Client.DeadCubeEffectData", "MachineTeleportData", "Simulation.CameraShake#MainCamera",
 			"SpawnPoints", "Simulation.AISpawner", "Simulation.PathController", "PathController/Simulation.PathNode", "HintSystemData" } },
 		{ "multiplayer", new[] { "SimulationContext", "PauseMenuWidget", "RobotDragData", "HUDChatWidget", "Client.DeadCubeEffectData", "MachineTeleportData", "Simulation.CameraShake#MainCamera",
@@ -178,12 +178,13 @@ static class UnityPlayer
 		{
 			int slash = typeName.LastIndexOf('/');
 			string[] tagged = typeName.Substring(slash + 1).TrimStart('-').Split('#');
-			Type type = Type.GetType(tagged[0] + ", Assembly-CSharp", true);
+			Type type = Type.GetType(tagged[0] + ", Assembly-CSharp") ?? typeof(Camera).Assembly.GetType(tagged[0], true);
 			Component built = Build(type.Name, type, 2);
 			if (tagged.Length > 1)
 			{
 				built.gameObject.tag = tagged[1];
-				built.gameObject.AddComponent<Camera>();
+				if (!(built is Camera))
+					built.gameObject.AddComponent<Camera>();
 			}
 			if (root == null)
 				root = built;

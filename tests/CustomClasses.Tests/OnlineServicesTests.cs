@@ -14,14 +14,29 @@ public class OnlineServicesTests
 		return folder;
 	}
 
+	// The mothership's setup runs to its end (the drop-ship bundle and the resources are the player's blanks); the robot shop is opened and left.
 	[Fact]
 	public void SignInRunsTheMothershipStartUpFlowToTheLobby()
 	{
-		string output = SceneStartTests.Run(NewPlayerFolder(), "login", "-name", "alice", "-pw", "secret", "-frames", "400");
+		string output = SceneStartTests.Run(NewPlayerFolder(), "login", "-name", "alice", "-pw", "secret", "-frames", "400",
+			"-key", "ToggleRobotShop@300", "-key", "ToggleCubeDepot@350");
 		Assert.Contains("context EditorContext: MainLevel built, container ContextContainer", output);
 		Assert.Contains("[ReplayManager] Command line replay not found", output);
 		Assert.Contains("Connecting to lobby", output);
+		Assert.DoesNotContain("Crash during MainLevel initialization", output);
+		Assert.DoesNotContain("Login Flow Error", output);
 		Assert.Contains("escaped exceptions 0", output);
+	}
+
+	// The auto-save's own timer saves a nudged robot with no switch to a planet; the next run loads it and nudges it once more.
+	[Fact]
+	public void TheAutoSaveKeepsANudgedRobotForTheNextRun()
+	{
+		string folder = NewPlayerFolder();
+		SceneStartTests.Run(folder, "login", "-name", "alice", "-pw", "secret", "-frames", "450", "-key", "NudgeUp@300");
+		SceneStartTests.Run(folder, "login", "-name", "alice", "-pw", "secret", "-frames", "450", "-key", "NudgeUp@300");
+
+		Assert.Equal(new (byte, byte, byte)[] { (15, 2, 16), (16, 2, 16), (16, 3, 16), (17, 2, 16) }, StoredCells(folder, "alice"));
 	}
 
 	// The nudged robot is saved when practice starts (the code saves before every switch to a planet); the store keeps each player's garage apart.
@@ -33,12 +48,17 @@ public class OnlineServicesTests
 			"-key", "NudgeRight@600", "-key", "SwitchWorld@650", "-key", "SwitchWorldToBots@700");
 		SceneStartTests.Run(folder, "login", "-name", "bob", "-pw", "secret", "-frames", "300");
 
-		// The stored robot: a cube count, then per cube its type and x, y, z, rotation; the stock robot's cubes lie one cell further left.
-		using JsonDocument garage = JsonDocument.Parse(File.ReadAllText(Path.Combine(folder, "ServerStore", "alice", "garage")));
+		// The stock robot's cubes lie one cell further left.
+		Assert.Equal(new (byte, byte, byte)[] { (16, 0, 16), (17, 0, 16), (17, 1, 16), (18, 0, 16) }, StoredCells(folder, "alice"));
+		Assert.Equal(new (byte, byte, byte)[] { (15, 0, 16), (16, 0, 16), (16, 1, 16), (17, 0, 16) }, StoredCells(folder, "bob"));
+	}
+
+	// The stored robot's cells: a cube count, then per cube its type and x, y, z, rotation.
+	static (byte, byte, byte)[] StoredCells(string folder, string player)
+	{
+		using JsonDocument garage = JsonDocument.Parse(File.ReadAllText(Path.Combine(folder, "ServerStore", player, "garage")));
 		byte[] robot = garage.RootElement.GetProperty("Slots")[0].GetProperty("Robot").GetBytesFromBase64();
-		var cells = Enumerable.Range(0, BitConverter.ToInt32(robot, 0)).Select(i => (robot[8 + 8 * i], robot[9 + 8 * i], robot[10 + 8 * i])).OrderBy(c => c).ToArray();
-		Assert.Equal(new (byte, byte, byte)[] { (16, 0, 16), (17, 0, 16), (17, 1, 16), (18, 0, 16) }, cells);
-		Assert.False(File.Exists(Path.Combine(folder, "ServerStore", "bob", "garage")));
+		return Enumerable.Range(0, BitConverter.ToInt32(robot, 0)).Select(i => (robot[8 + 8 * i], robot[9 + 8 * i], robot[10 + 8 * i])).OrderBy(c => c).ToArray();
 	}
 
 	// A garage bay costs 50 000 robot points of the new player's 100 000: two are bought, the third and one for galaxy cash (none held)

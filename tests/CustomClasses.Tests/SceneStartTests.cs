@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using Xunit;
 
 // Each scene starts in its own player process (stubs/UnityPlayer), since the engine's state is per process.
@@ -76,6 +77,19 @@ public class SceneStartTests
 	{
 		string output = FromTheLogin("-autosp", "-spmap", "DamageSimulator");
 		Assert.Contains("context DamageSimulatorContext: MainDamageSimulator built, container ContextContainer", output);
+	}
+
+	// The engine stand-in's capture is a blank image, written under Screenshots/ beside the data folder.
+	[Fact]
+	public void TheScreenshotKeyWritesAnImageBesideTheDataFolder()
+	{
+		string output = FromTheLogin("-key", "TakeScreenshot@300");
+		string name = Regex.Match(output, @"capturing (\S+)").Groups[1].Value;
+		string player = typeof(SceneStartTests).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>().First(a => a.Key == "UnityPlayer").Value;
+		string file = Path.Combine(Path.GetDirectoryName(player), "..", "..", "Screenshots", name);
+		byte[] png = File.ReadAllBytes(file);
+		File.Delete(file);
+		Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, png.Take(4).ToArray());
 	}
 
 	[Fact]
