@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using Svelto.Command;
 using Svelto.IoC;
 using Svelto.ServiceLayer;
 using Svelto.Tasks;
@@ -31,6 +32,9 @@ public sealed class WorldSwitching : IDispatchWorldSwitching
 
 	[Inject]
 	internal IServiceRequestFactory serviceFactory { private get; set; }
+
+	[Inject]
+	internal ICommandFactory commandFactory { private get; set; }
 
 	public ParallelTaskCollection OnWorldIsSwitching { get; private set; }
 	public SerialTaskCollection OnBeforeWorldIsSwitching { get; private set; }
@@ -124,10 +128,14 @@ public sealed class WorldSwitching : IDispatchWorldSwitching
 		return SwitchWorld(SingleplayerMap());
 	}
 
+	/// <summary>
+	/// The sandbox plays the player's own robot on the practice planet: the practice command saves, registers him as
+	/// the local player (whose tier the planet takes) and switches.
+	/// </summary>
 	public IEnumerator SwitchToPlanetSandbox()
 	{
-		SetPlanetSettings(false, false, GameModeType.Normal, LobbyClientUnity.GetMyTier());
-		return SwitchWorld(SingleplayerMap());
+		commandFactory.Build<Mothership.SwitchToSinglePlayerPlanetCommand>(this).Execute();
+		yield break;
 	}
 
 	static void SetPlanetSettings(bool multiplayer, bool ranked, GameModeType gameModeType, uint tier)

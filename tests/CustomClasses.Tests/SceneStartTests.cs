@@ -64,6 +64,15 @@ public class SceneStartTests
 	}
 
 	[Fact]
+	public void SandboxSpawnsThePlayersOwnRobot()
+	{
+		string output = FromTheLogin("-click", "EnterPlanetSandboxButton@300");
+		Assert.Contains("context SimulationContext: MainSimulation built, container ContextContainer", output);
+		Assert.Contains("Registering own machine 0", output);
+		Assert.Contains("escaped exceptions 0", output);
+	}
+
+	[Fact]
 	public void CustomMapSceneBuildsMainSimulation()
 	{
 		string output = FromTheLogin("-autosp", "-spmap", "MyMap");
