@@ -58,4 +58,62 @@ public class MultiplayerBattleTests
 		Assert.DoesNotContain("Sending Register Message", output);
 		Assert.Contains("level RC_Mothership", output);
 	}
+
+	// The boss battle's lobby is picked by the boss-battle tier, which the search waits for.
+	[Fact]
+	public void ABossBattleIsEnteredEndedAndLeft()
+	{
+		Environment.SetEnvironmentVariable("RC15_BATTLE_SECONDS", "10");
+		try
+		{
+			string output = SignIn("-frames", "1500", "-key", "SwitchWorld@250", "-key", "SwitchWorldToChallenge@260", "-key", "Escape@1200");
+			Assert.Contains("desired mode: Boss", output);
+			Assert.Contains("Registering own machine 0", output);
+			Assert.Contains("Opened on game end", output);
+			Assert.Contains("level RC_Mothership", output);
+		}
+		finally
+		{
+			DeleteReplays();
+		}
+	}
+
+	// The mega-boss is open to a robot of the megabot data's tier (11: over 2500 CPU here) only.
+	[Fact]
+	public void TheMegaBossIsRefusedWithTheStockRobotAndEnteredWithAMegabot()
+	{
+		string[] megaBoss = { "-frames", "800", "-key", "SwitchWorld@250", "-key", "SwitchWorldToMegaBoss@260" };
+		string output = SignIn(megaBoss);
+		Assert.DoesNotContain("desired mode: MegaBoss", output);
+		Assert.DoesNotContain("Sending Register Message", output);
+
+		// A pilot seat and 2500 cubes of one CPU each, in a block, and the cubes to own them.
+		var robot = new MemoryStream();
+		var writer = new BinaryWriter(robot);
+		writer.Write(2501);
+		for (int i = 0; i < 2501; i++)
+		{
+			writer.Write(i == 0 ? 1588002817u : 2295832800u);
+			writer.Write(new byte[] { (byte)(9 + i % 14), (byte)(i / 196), (byte)(9 + i / 14 % 14), 0 });
+		}
+		File.WriteAllText(Path.Combine(_folder, "ServerStore", _name, "garage"), "{\"Current\":0,\"Slots\":[{\"Name\":\"Mega\",\"Robot\":\"" + Convert.ToBase64String(robot.ToArray()) + "\",\"Compressed\":false}]}");
+		File.WriteAllText(Path.Combine(_folder, "ServerStore", _name, "inventory"), "{\"2295832800\":2500,\"1588002817\":1}");
+		try
+		{
+			output = SignIn(megaBoss);
+			Assert.Contains("desired mode: MegaBoss", output);
+			Assert.Contains("Registering own machine 0", output);
+		}
+		finally
+		{
+			DeleteReplays();
+		}
+	}
+
+	void DeleteReplays()
+	{
+		string player = typeof(SceneStartTests).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>().First(a => a.Key == "UnityPlayer").Value;
+		foreach (string replay in Directory.GetFiles(Path.Combine(Path.GetDirectoryName(player), "..", "..", "Replays"), "*_" + _name + "_*.rc15replay"))
+			File.Delete(replay);
+	}
 }

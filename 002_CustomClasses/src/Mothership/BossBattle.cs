@@ -58,6 +58,9 @@ namespace Mothership
         /// </summary>
         public void GetBossBattleTier()
         {
+            // Counts the updates in flight from the call on, since the lobby search waits for none
+            // to be pending. Each answer, cached, loaded or failed, decrements it.
+            _bossBattleUpdatesPending++;
             GetPlatoonData(platoon =>
             {
                 if (platoon.isInPlatoon)
@@ -106,9 +109,6 @@ namespace Mothership
         {
             GetPlatoonData(platoon =>
             {
-                // Counts requests in flight. Each answer, success or failure, decrements it.
-                _bossBattleUpdatesPending++;
-
                 // The local user's id comes first, followed by the other platoon members.
                 List<string> names = new List<string>() { PlayerIOUtility.Instance.client.ConnectUserId };
                 if (platoon.isInPlatoon)
