@@ -21,11 +21,14 @@ internal sealed class MachineBuilder : IMachineBuilder
 	public event Action<InstantiatedCube> OnDeleteCube = delegate { };
 
 	/// <summary>
-	/// Places a cube fired by the cube launcher, on an empty cell next to a cube of the robot (any
-	/// cell for the first cube) and if the launcher permits it. Null when nothing was placed.
+	/// Places a cube fired by the cube launcher, on an empty cell of the grid that the caster aims at,
+	/// next to a cube of the robot (any cell for the first cube) and if the launcher permits it. Null
+	/// when nothing was placed.
 	/// </summary>
 	public GameObject TryPlaceCube(Byte3 gridPos, Byte3 adjacentGridPos, CubeFace cubeUpDirection, CubeTypeID cubeId, int cubeRotationAmount, CubeCaster cubeCaster)
 	{
+		if (!cubeCaster.canPlace)
+			return null;
 		if (machineMap.GetCellAt(gridPos) != null)
 			return null;
 		if (machineMap.GetAllInstantiatedCubes().Count > 0 && machineMap.GetCellAt(adjacentGridPos) == null)

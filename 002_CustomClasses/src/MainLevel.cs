@@ -309,6 +309,7 @@ internal sealed class MainLevel : SystemRoot, IUnityContext, IEntitySystemContex
     this.AddTickable(this.container.Build<ControlsDisplay>());
     this.AddTickable(this.container.Build<CustomClasses.Mothership.PaintMode>());
     this.AddTickable(this.container.Build<CustomClasses.Mothership.CubePaintTool>());
+    this.AddTickable(this.container.Build<CubeCaster>());
     // Built but not ticked. Building it creates the singleton so it exists before anything needs
     // it.
     this.container.Build<CustomClasses.Mothership.PaintModeGhostCube>();

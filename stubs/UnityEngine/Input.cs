@@ -41,7 +41,8 @@ namespace UnityEngine
 		public static bool GetButton(string buttonName) => pressed.TryGetValue(buttonName, out int frame) && frame == Time.frameCount;
 		public static bool GetButtonDown(string buttonName) => GetButton(buttonName);
 		public static bool GetButtonUp(string buttonName) => pressed.TryGetValue(buttonName, out int frame) && frame + 1 == Time.frameCount;
-		public static float GetAxis(string axisName) => 0f;
+		// An axis given as a button (e.g. "Fire 1") is full while it is held.
+		public static float GetAxis(string axisName) => GetButton(axisName) ? 1f : 0f;
 	}
 
 	public struct Resolution

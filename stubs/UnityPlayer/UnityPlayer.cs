@@ -18,7 +18,8 @@ static class UnityPlayer
 		{ "mothership", new[] { "EditorContext", "PauseMenuWidget", "Mothership.TechTree", "CubeSelector", "CubeDepot", "RobotShopView", "Mothership.GarageView", "HUDChatWidget", "Social",
 			"Social/FriendLayout", "Social/PlatoonLayout", "PlatoonInvitePopup", "-Mothership.LevelRewardsWidget", "-HeroBonusesRewardsWidget", "Mothership.BattleCountdownScreen", "GalaxyCashATMView", "EnterCodeScreen", "RankedBattleTimerView", "Mothership.EnterPlanetDialogue",
 			"LoadingScreenSelector", "EnterPlanetSandboxButton", "Mothership.GridSizeData", "HintSystemData", "WalletWidget", "Mothership.MothershipPropActivator",
-			"EnterPlanetDialogue/Mothership.BattleOnlineButton" } },
+			"EnterPlanetDialogue/Mothership.BattleOnlineButton",
+			"CubeSelector/CubeSelectorLayout", "Mothership.CubeLauncher#MainCamera", "InitialSelectedCube" } },
 		{ "battle", new[] { "SimulationContext", "PauseMenuWidget", "RobotDragData", "HUDChatWidget", "Client.DeadCubeEffectData", "MachineTeleportData", "Simulation.CameraShake#MainCamera",
 			"SpawnPoints", "Simulation.AISpawner", "Simulation.PathController", "PathController/Simulation.PathNode", "HintSystemData" } },
 		{ "multiplayer", new[] { "SimulationContext", "PauseMenuWidget", "RobotDragData", "HUDChatWidget", "Client.DeadCubeEffectData", "MachineTeleportData", "Simulation.CameraShake#MainCamera",
@@ -29,9 +30,13 @@ static class UnityPlayer
 			"SpawnPoints", "HintSystemData" } },
 	};
 
+	// Where a scene object stands, facing +z: the editor's avatar (its camera) before the robot's bay, aimed at the front of the garage robot's
+	// lowest cubes (a cell is 0.2 wide; the stock robot fills x 15 to 17 at z 16).
+	static readonly Dictionary<string, Vector3> places = new Dictionary<string, Vector3> { { "CubeLauncher", new Vector3(3.1f, 0.1f, 1f) } };
+
 	// The scene's settings of its objects' fields: object, component.field, value. An object that nothing in code adds is made below the root, or below
 	// the object its path (a/b) names. The value of an NGUI event list is the method it calls: the root's, or Object.Method of that object's script
-	// (Object.SetActive shows the object); of a reference, the scene object of that name; of a string, the text; else the name of an enum value.
+	// (Object.SetActive shows the object); of a reference (a script or an object), the scene object of that name; of a string, the text; else the name of an enum value.
 	static readonly Dictionary<string, string[]> wiring = new Dictionary<string, string[]>
 	{
 		{ "login", new[] { "LoginButton UIButton.onClick OnClickLoginButton", "ForgotPassword UIButton.onClick OnClickRecoverPassword",
@@ -53,7 +58,8 @@ static class UnityPlayer
 			"paymentPanel/PayPal Mothership.UIGenericButtonBroadcaster.listener GalaxyCashATMView",
 			"EnterPlanetDialogue Mothership.EnterPlanetDialogue.battleOnlineButton BattleOnlineButton",
 			"EnterPlanetDialogue Mothership.EnterPlanetDialogue.cooldownTimeSymbol {TIME}", "EnterPlanetDialogue Mothership.EnterPlanetDialogue.cooldownUnitSymbol {UNIT}",
-			"EnterPlanetDialogue Mothership.EnterPlanetDialogue.originalText Next in {TIME} {UNIT}" } },
+			"EnterPlanetDialogue Mothership.EnterPlanetDialogue.originalText Next in {TIME} {UNIT}",
+			"CubeSelectorLayout CubeSelectorLayout.panel CubeSelectorLayout/panel" } },
 	};
 
 	// What a scene object's list holds (type.field), by name: blank prefabs outside the scene, scene objects below their holder, or plain entries
@@ -194,6 +200,8 @@ static class UnityPlayer
 				built.transform.SetParent(slash < 0 ? root.transform : root.transform.Find(typeName.Substring(0, slash).TrimStart('-')));
 				built.gameObject.SetActive(!typeName.StartsWith("-"));
 			}
+			if (places.TryGetValue(built.name, out Vector3 place))
+				built.transform.position = place;
 		}
 		string[] wires;
 		if (wiring.TryGetValue(scene, out wires))
@@ -210,6 +218,12 @@ static class UnityPlayer
 				{
 					GameObject value = SceneObject(wire[2], root);
 					field.SetValue(ui, value.transform.GetComponents(field.FieldType).FirstOrDefault() ?? value.AddComponent(field.FieldType));
+				}
+				else if (field.FieldType == typeof(GameObject))
+				{
+					GameObject value = SceneObject(wire[2], root);
+					value.placeholder = true;
+					field.SetValue(ui, value);
 				}
 				else
 					field.SetValue(ui, field.FieldType == typeof(string) ? wire[2] : Enum.Parse(field.FieldType, wire[2]));

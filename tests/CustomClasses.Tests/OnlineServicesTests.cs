@@ -41,6 +41,45 @@ public class OnlineServicesTests
 		Assert.False(File.Exists(Path.Combine(folder, "ServerStore", "bob", "garage")));
 	}
 
+	// The stored robot's cubes, each its type and x, y, z, in order.
+	static (uint, byte, byte, byte)[] SavedCubes(string folder)
+	{
+		using JsonDocument garage = JsonDocument.Parse(File.ReadAllText(Path.Combine(folder, "ServerStore", "alice", "garage")));
+		byte[] robot = garage.RootElement.GetProperty("Slots")[0].GetProperty("Robot").GetBytesFromBase64();
+		return Enumerable.Range(0, BitConverter.ToInt32(robot, 0)).Select(i => (BitConverter.ToUInt32(robot, 4 + 8 * i), robot[8 + 8 * i], robot[9 + 8 * i], robot[10 + 8 * i])).OrderBy(c => c).ToArray();
+	}
+
+	// The avatar's camera aims at the front of the stock robot's cube at (15, 0, 16): the cube chosen in the selector goes onto that face, the next
+	// onto the new cube; the selector's count of that cube falls with each, and the robot saved by the switch to a planet keeps them for the next run.
+	[Fact]
+	public void ACubeChosenInTheSelectorIsFiredOntoTheAimedFaceAndSaved()
+	{
+		string folder = NewPlayerFolder();
+		string output = SceneStartTests.Run(folder, "login", "-name", "alice", "-pw", "secret", "-frames", "800", "-key", "ToggleCubeSelect@300",
+			"-print", "85083D67@310", "-click", "85083D67/buttonRoot@320", "-key", "Fire 1@400", "-key", "Fire 1@420", "-key", "ToggleCubeSelect@440",
+			"-print", "85083D67@450", "-key", "ToggleCubeSelect@460", "-key", "SwitchWorld@650", "-key", "SwitchWorldToBots@700");
+		Assert.Contains("label numberOwnesLabel: 1 000", output);
+		Assert.Contains("label numberOwnesLabel: 998", output);
+		Assert.Contains("escaped exceptions 0", output);
+		Assert.Equal(new[] { (0x85083D67u, (byte)15, (byte)0, (byte)14), (0x85083D67u, (byte)15, (byte)0, (byte)15) }, SavedCubes(folder).Where(c => c.Item1 == 0x85083D67u));
+		Assert.Contains("label numberOwnesLabel: 998", SceneStartTests.Run(folder, "login", "-name", "alice", "-pw", "secret", "-frames", "400",
+			"-key", "ToggleCubeSelect@300", "-print", "85083D67@310"));
+	}
+
+	// The last cube of a type is placed; the next shot is refused by the launcher's permission (none left), so the robot keeps one of them.
+	[Fact]
+	public void ACubeWithNoneLeftIsNotPlaced()
+	{
+		string folder = NewPlayerFolder();
+		Directory.CreateDirectory(Path.Combine(folder, "ServerStore", "alice"));
+		File.WriteAllText(Path.Combine(folder, "ServerStore", "alice", "inventory"), "{\"2295832800\":1000,\"2231909735\":1,\"1588002817\":1000}");
+		string output = SceneStartTests.Run(folder, "login", "-name", "alice", "-pw", "secret", "-frames", "800", "-key", "ToggleCubeSelect@300",
+			"-click", "85083D67/buttonRoot@320", "-key", "Fire 1@400", "-key", "Fire 1@420", "-key", "ToggleCubeSelect@440", "-print", "85083D67@450",
+			"-key", "ToggleCubeSelect@460", "-key", "SwitchWorld@650", "-key", "SwitchWorldToBots@700");
+		Assert.Contains("label numberOwnesLabel: 0", output);
+		Assert.Single(SavedCubes(folder), c => c.Item1 == 0x85083D67u);
+	}
+
 	// A garage bay costs 50 000 robot points of the new player's 100 000: two are bought, the third and one for galaxy cash (none held)
 	// open the code's not-enough-money dialog, whose Close button is only there when it is shown.
 	[Fact]

@@ -13,7 +13,7 @@ namespace Mothership
     {
         public float launchTweenTime = 0.15f;
 
-        [Inject(true)] internal MachineBuilder machineBuilder { get; set; }
+        [Inject(true)] internal IMachineBuilder machineBuilder { get; set; }
         [Inject(true)] internal GhostCubeController _ghostCube { get; set; }
         [Inject(true)] internal MirrorMode mirrorMode { get; set; }
 
