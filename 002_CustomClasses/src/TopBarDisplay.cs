@@ -3,14 +3,16 @@ using Framework.ES;
 
 /// <summary>
 /// Screen entry for the top bar. Each screen sets its style; OffScreen hides the bar and any other
-/// style shows it, and listeners hear when it appears or goes.
+/// style shows it, and listeners hear when it appears or goes. The bar counts as an active screen
+/// only while it is opened as one.
 /// </summary>
 internal sealed class TopBarDisplay : IComponent, IGUIDisplay
 {
     public event Action OnShowTopBar = delegate { };
     public event Action OnHideTopBar = delegate { };
 
-    bool _active = true;
+    bool _shown = true;
+    bool _open;
 
     public GuiScreens screenType { get { return GuiScreens.TopBar; } }
     public TopBarStyle topBarStyle { get; private set; }
@@ -20,34 +22,36 @@ internal sealed class TopBarDisplay : IComponent, IGUIDisplay
     public void SetDisplayStyle(TopBarStyle style)
     {
         topBarStyle = style;
-        if (style == TopBarStyle.OffScreen)
-            Hide();
-        else
-            Show();
+        SetShown(style != TopBarStyle.OffScreen);
     }
 
     public GUIShowResult Show()
     {
-        if (!_active)
-        {
-            _active = true;
-            OnShowTopBar();
-        }
+        _open = true;
+        SetShown(true);
         return GUIShowResult.Showed;
     }
 
     public bool Hide()
     {
-        if (_active)
-        {
-            _active = false;
-            OnHideTopBar();
-        }
+        _open = false;
+        SetShown(false);
         return true;
     }
 
     public bool IsActive()
     {
-        return _active;
+        return _open;
+    }
+
+    void SetShown(bool shown)
+    {
+        if (shown == _shown)
+            return;
+        _shown = shown;
+        if (shown)
+            OnShowTopBar();
+        else
+            OnHideTopBar();
     }
 }

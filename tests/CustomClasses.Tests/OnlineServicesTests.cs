@@ -80,6 +80,20 @@ public class OnlineServicesTests
 		Assert.Single(SavedCubes(folder), c => c.Item1 == 0x85083D67u);
 	}
 
+	// With mirror mode on, one shot at (15, 0, 15) also places its twin across the grid's centre column 16; undo takes the last cube placed back
+	// off. The stock robot's cubes are of the initially selected type.
+	[Theory]
+	[InlineData("MirrorMode", new byte[] { 15, 15, 16, 17, 17 })]
+	[InlineData("UndoAction", new byte[] { 15, 15, 16, 17 })]
+	public void MirrorModeAndUndoChangeWhatAShotPlaces(string key, byte[] columns)
+	{
+		string folder = NewPlayerFolder();
+		string[] shots = key == "MirrorMode" ? new[] { "-key", "MirrorMode@380", "-key", "Fire 1@400" } : new[] { "-key", "Fire 1@400", "-key", "Fire 1@420", "-key", "UndoAction@440" };
+		SceneStartTests.Run(folder, new[] { "login", "-name", "alice", "-pw", "secret", "-frames", "800", "-key", "SwitchWorld@650", "-key", "SwitchWorldToBots@700" }.Concat(shots).ToArray());
+		Assert.Equal(columns, SavedCubes(folder).Where(c => c.Item1 == 0x88D7A0E0u).Select(c => c.Item2).ToArray());
+		Assert.DoesNotContain(SavedCubes(folder), c => c.Item4 == 14);
+	}
+
 	// A garage bay costs 50 000 robot points of the new player's 100 000: two are bought, the third and one for galaxy cash (none held)
 	// open the code's not-enough-money dialog, whose Close button is only there when it is shown.
 	[Fact]
