@@ -94,6 +94,18 @@ public class OnlineServicesTests
 		Assert.DoesNotContain(SavedCubes(folder), c => c.Item4 == 14);
 	}
 
+	// In paint mode the shot places nothing: the aimed cube takes the colour of the selected one (the player's cube tags: the same shape in white
+	// and red), and the robot is saved so.
+	[Fact]
+	public void PaintModeRecoloursTheAimedCube()
+	{
+		string folder = NewPlayerFolder();
+		SceneStartTests.Run(folder, "login", "-name", "alice", "-pw", "secret", "-frames", "800", "-key", "ToggleCubeSelect@300", "-click", "85083D67/buttonRoot@320",
+			"-key", "TogglePaintMode@380", "-key", "Fire 1@400", "-key", "SwitchWorld@650", "-key", "SwitchWorldToBots@700");
+		Assert.Equal(new[] { (0x85083D67u, (byte)15, (byte)0, (byte)16) }, SavedCubes(folder).Where(c => c.Item1 == 0x85083D67u));
+		Assert.Equal(4, SavedCubes(folder).Length);
+	}
+
 	// A garage bay costs 50 000 robot points of the new player's 100 000: two are bought, the third and one for galaxy cash (none held)
 	// open the code's not-enough-money dialog, whose Close button is only there when it is shown.
 	[Fact]

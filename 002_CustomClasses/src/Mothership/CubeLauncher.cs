@@ -7,7 +7,8 @@ namespace Mothership
 {
     /// <summary>
     /// The editor avatar's cube gun: firing places the selected cube where the ghost cube shows it
-    /// and, with mirror mode on, its mirror image too. A placed cube grows in from nothing.
+    /// and, with mirror mode on, its mirror image too. A placed cube grows in from nothing. In paint
+    /// mode the gun paints (CubePaintTool) and places nothing.
     /// </summary>
     public class CubeLauncher : MonoBehaviour, IHandleCharacterInput
     {
@@ -16,13 +17,14 @@ namespace Mothership
         [Inject(true)] internal IMachineBuilder machineBuilder { get; set; }
         [Inject(true)] internal GhostCubeController _ghostCube { get; set; }
         [Inject(true)] internal MirrorMode mirrorMode { get; set; }
+        [Inject(true)] internal CustomClasses.Mothership.PaintMode paintMode { get; set; }
 
         bool _fireHeld;
 
         public void HandleCharacterInput(InputCharacterData data)
         {
             bool fire = data[CharacterInputAxis.FIRE_1] > 0f;
-            if (enabled && fire && !_fireHeld)
+            if (enabled && fire && !_fireHeld && !paintMode.PaintModeEnabled)
                 ActuallyFireCubeLauncher();
             _fireHeld = fire;
         }
