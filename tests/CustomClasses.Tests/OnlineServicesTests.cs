@@ -50,16 +50,18 @@ public class OnlineServicesTests
 	}
 
 	// The avatar's camera aims at the front of the stock robot's cube at (15, 0, 16): the cube chosen in the selector goes onto that face, the next
-	// onto the new cube; the selector's count of that cube falls with each, and the robot saved by the switch to a planet keeps them for the next run.
+	// onto the new cube; the selector's count of that cube falls with each, the CPU gauge rises, and the robot saved by the switch to a planet keeps them for the next run.
 	[Fact]
 	public void ACubeChosenInTheSelectorIsFiredOntoTheAimedFaceAndSaved()
 	{
 		string folder = NewPlayerFolder();
-		string output = SceneStartTests.Run(folder, "login", "-name", "alice", "-pw", "secret", "-frames", "800", "-key", "ToggleCubeSelect@300",
+		string output = SceneStartTests.Run(folder, "login", "-name", "alice", "-pw", "secret", "-frames", "800", "-print", "cpuPowerLabel@290", "-key", "ToggleCubeSelect@300",
 			"-print", "85083D67@310", "-click", "85083D67/buttonRoot@320", "-key", "Fire 1@400", "-key", "Fire 1@420", "-key", "ToggleCubeSelect@440",
-			"-print", "85083D67@450", "-key", "ToggleCubeSelect@460", "-key", "SwitchWorld@650", "-key", "SwitchWorldToBots@700");
+			"-print", "85083D67@450", "-key", "ToggleCubeSelect@460", "-print", "cpuPowerLabel@470", "-key", "SwitchWorld@650", "-key", "SwitchWorldToBots@700");
 		Assert.Contains("label numberOwnesLabel: 1 000", output);
 		Assert.Contains("label numberOwnesLabel: 998", output);
+		Assert.Contains("label cpuPowerLabel: 4/2 000 pFLOPS", output);
+		Assert.Contains("label cpuPowerLabel: 6/2 000 pFLOPS", output);
 		Assert.Contains("escaped exceptions 0", output);
 		Assert.Equal(new[] { (0x85083D67u, (byte)15, (byte)0, (byte)14), (0x85083D67u, (byte)15, (byte)0, (byte)15) }, SavedCubes(folder).Where(c => c.Item1 == 0x85083D67u));
 		Assert.Contains("label numberOwnesLabel: 998", SceneStartTests.Run(folder, "login", "-name", "alice", "-pw", "secret", "-frames", "400",
