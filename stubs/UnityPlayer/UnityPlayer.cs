@@ -36,7 +36,7 @@ static class UnityPlayer
 
 	// The scene's settings of its objects' fields: object, component.field, value. An object that nothing in code adds is made below the root, or below
 	// the object its path (a/b) names. The value of an NGUI event list is the method it calls: the root's, or Object.Method of that object's script
-	// (Object.SetActive shows the object); of a reference (a script or an object), the scene object of that name; of a string, the text; else the name of an enum value.
+	// (Object.SetActive shows the object); of a reference, the scene object of that name; of a string, the text; else the name of an enum value.
 	static readonly Dictionary<string, string[]> wiring = new Dictionary<string, string[]>
 	{
 		{ "login", new[] { "LoginButton UIButton.onClick OnClickLoginButton", "ForgotPassword UIButton.onClick OnClickRecoverPassword",
@@ -219,6 +219,7 @@ static class UnityPlayer
 					GameObject value = SceneObject(wire[2], root);
 					field.SetValue(ui, value.transform.GetComponents(field.FieldType).FirstOrDefault() ?? value.AddComponent(field.FieldType));
 				}
+				// A referenced object is a blank part of its holder: it holds the scripts asked of it.
 				else if (field.FieldType == typeof(GameObject))
 				{
 					GameObject value = SceneObject(wire[2], root);
