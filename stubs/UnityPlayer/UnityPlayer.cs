@@ -10,15 +10,16 @@ using UnityEngine;
 static class UnityPlayer
 {
 	// The scene files are not here: a scene is its root object and the objects that nothing in code adds (the scene holds them); what they reference is a blank placeholder.
-	// A name after "-" lies hidden in the scene until the code shows it; one before "#MainCamera" is on the main camera (a bare one: UnityEngine.Camera);
-	// one after "/" lies beside the root and wakes before it.
+	// A name after "-" lies hidden in the scene until the code shows it; one before "#MainCamera" is on the main camera; one after "/" lies beside the root
+	// and wakes before it.
 	static readonly Dictionary<string, string[]> scenes = new Dictionary<string, string[]>
 	{
 		{ "login", new[] { "Login.Login", "CheckGameVersion", "EasyAntiCheatClient" } },
 		{ "mothership", new[] { "EditorContext", "PauseMenuWidget", "Mothership.TechTree", "CubeSelector", "CubeDepot", "RobotShopView", "Mothership.GarageView", "HUDChatWidget", "Social",
 			"Social/FriendLayout", "Social/PlatoonLayout", "PlatoonInvitePopup", "-Mothership.LevelRewardsWidget", "-HeroBonusesRewardsWidget", "Mothership.BattleCountdownScreen", "GalaxyCashATMView", "EnterCodeScreen", "RankedBattleTimerView", "Mothership.EnterPlanetDialogue",
 			"LoadingScreenSelector", "EnterPlanetSandboxButton", "Mothership.GridSizeData", "HintSystemData", "WalletWidget", "Mothership.MothershipPropActivator",
-			"EnterPlanetDialogue/Mothership.BattleOnlineButton", "UnityEngine.Camera#MainCamera" } },
+			"EnterPlanetDialogue/Mothership.BattleOnlineButton",
+			"CubeSelector/CubeSelectorLayout", "Mothership.CubeLauncher#MainCamera", "InitialSelectedCube", "Mothership.HUDCPUPowerGauge" } },
 		{ "battle", new[] { "SimulationContext", "PauseMenuWidget", "RobotDragData", "HUDChatWidget", "Client.DeadCubeEffectData", "MachineTeleportData", "Simulation.CameraShake#MainCamera",
 			"SpawnPoints", "Simulation.AISpawner", "Simulation.PathController", "PathController/Simulation.PathNode", "HintSystemData" } },
 		{ "multiplayer", new[] { "SimulationContext", "PauseMenuWidget", "RobotDragData", "HUDChatWidget", "Client.DeadCubeEffectData", "MachineTeleportData", "Simulation.CameraShake#MainCamera",
@@ -28,6 +29,10 @@ static class UnityPlayer
 		{ "damagesimulator", new[] { "DamageSimulatorRoot", "PauseMenuWidget", "RobotDragData", "HUDChatWidget", "Client.DeadCubeEffectData", "MachineTeleportData", "Simulation.CameraShake#MainCamera",
 			"SpawnPoints", "HintSystemData" } },
 	};
+
+	// Where a scene object stands, facing +z: the editor's avatar (its camera) before the robot's bay, aimed at the front of the garage robot's
+	// lowest cubes (a cell is 0.2 wide; the stock robot fills x 15 to 17 at z 16).
+	static readonly Dictionary<string, Vector3> places = new Dictionary<string, Vector3> { { "CubeLauncher", new Vector3(3.1f, 0.1f, 1f) } };
 
 	// The scene's settings of its objects' fields: object, component.field, value. An object that nothing in code adds is made below the root, or below
 	// the object its path (a/b) names. The value of an NGUI event list is the method it calls: the root's, or Object.Method of that object's script
@@ -53,7 +58,8 @@ static class UnityPlayer
 			"paymentPanel/PayPal Mothership.UIGenericButtonBroadcaster.listener GalaxyCashATMView",
 			"EnterPlanetDialogue Mothership.EnterPlanetDialogue.battleOnlineButton BattleOnlineButton",
 			"EnterPlanetDialogue Mothership.EnterPlanetDialogue.cooldownTimeSymbol {TIME}", "EnterPlanetDialogue Mothership.EnterPlanetDialogue.cooldownUnitSymbol {UNIT}",
-			"EnterPlanetDialogue Mothership.EnterPlanetDialogue.originalText Next in {TIME} {UNIT}" } },
+			"EnterPlanetDialogue Mothership.EnterPlanetDialogue.originalText Next in {TIME} {UNIT}",
+			"CubeSelectorLayout CubeSelectorLayout.panel CubeSelectorLayout/panel" } },
 	};
 
 	// What a scene object's list holds (type.field), by name: blank prefabs outside the scene, scene objects below their holder, or plain entries
@@ -178,13 +184,12 @@ static class UnityPlayer
 		{
 			int slash = typeName.LastIndexOf('/');
 			string[] tagged = typeName.Substring(slash + 1).TrimStart('-').Split('#');
-			Type type = Type.GetType(tagged[0] + ", Assembly-CSharp") ?? typeof(Camera).Assembly.GetType(tagged[0], true);
+			Type type = Type.GetType(tagged[0] + ", Assembly-CSharp", true);
 			Component built = Build(type.Name, type, 2);
 			if (tagged.Length > 1)
 			{
 				built.gameObject.tag = tagged[1];
-				if (!(built is Camera))
-					built.gameObject.AddComponent<Camera>();
+				built.gameObject.AddComponent<Camera>();
 			}
 			if (root == null)
 				root = built;
@@ -195,6 +200,8 @@ static class UnityPlayer
 				built.transform.SetParent(slash < 0 ? root.transform : root.transform.Find(typeName.Substring(0, slash).TrimStart('-')));
 				built.gameObject.SetActive(!typeName.StartsWith("-"));
 			}
+			if (places.TryGetValue(built.name, out Vector3 place))
+				built.transform.position = place;
 		}
 		string[] wires;
 		if (wiring.TryGetValue(scene, out wires))
@@ -211,6 +218,13 @@ static class UnityPlayer
 				{
 					GameObject value = SceneObject(wire[2], root);
 					field.SetValue(ui, value.transform.GetComponents(field.FieldType).FirstOrDefault() ?? value.AddComponent(field.FieldType));
+				}
+				// A referenced object is a blank part of its holder: it holds the scripts asked of it.
+				else if (field.FieldType == typeof(GameObject))
+				{
+					GameObject value = SceneObject(wire[2], root);
+					value.placeholder = true;
+					field.SetValue(ui, value);
 				}
 				else
 					field.SetValue(ui, field.FieldType == typeof(string) ? wire[2] : Enum.Parse(field.FieldType, wire[2]));

@@ -61,6 +61,73 @@ public class OnlineServicesTests
 		return Enumerable.Range(0, BitConverter.ToInt32(robot, 0)).Select(i => (robot[8 + 8 * i], robot[9 + 8 * i], robot[10 + 8 * i])).OrderBy(c => c).ToArray();
 	}
 
+	// The stored robot's cubes, each its type and x, y, z, in order.
+	static (uint, byte, byte, byte)[] SavedCubes(string folder)
+	{
+		using JsonDocument garage = JsonDocument.Parse(File.ReadAllText(Path.Combine(folder, "ServerStore", "alice", "garage")));
+		byte[] robot = garage.RootElement.GetProperty("Slots")[0].GetProperty("Robot").GetBytesFromBase64();
+		return Enumerable.Range(0, BitConverter.ToInt32(robot, 0)).Select(i => (BitConverter.ToUInt32(robot, 4 + 8 * i), robot[8 + 8 * i], robot[9 + 8 * i], robot[10 + 8 * i])).OrderBy(c => c).ToArray();
+	}
+
+	// The avatar's camera aims at the front of the stock robot's cube at (15, 0, 16): the cube chosen in the selector goes onto that face, the next
+	// onto the new cube; the selector's count of that cube falls with each, the CPU gauge rises, and the robot saved by the switch to a planet keeps them for the next run.
+	[Fact]
+	public void ACubeChosenInTheSelectorIsFiredOntoTheAimedFaceAndSaved()
+	{
+		string folder = NewPlayerFolder();
+		string output = SceneStartTests.Run(folder, "login", "-name", "alice", "-pw", "secret", "-frames", "800", "-print", "cpuPowerLabel@290", "-key", "ToggleCubeSelect@300",
+			"-print", "85083D67@310", "-click", "85083D67/buttonRoot@320", "-key", "Fire 1@400", "-key", "Fire 1@420", "-key", "ToggleCubeSelect@440",
+			"-print", "85083D67@450", "-key", "ToggleCubeSelect@460", "-print", "cpuPowerLabel@470", "-key", "SwitchWorld@650", "-key", "SwitchWorldToBots@700");
+		Assert.Contains("label numberOwnesLabel: 1 000", output);
+		Assert.Contains("label numberOwnesLabel: 998", output);
+		Assert.Contains("label cpuPowerLabel: 4/2 000 pFLOPS", output);
+		Assert.Contains("label cpuPowerLabel: 6/2 000 pFLOPS", output);
+		Assert.Contains("escaped exceptions 0", output);
+		Assert.Equal(new[] { (0x85083D67u, (byte)15, (byte)0, (byte)14), (0x85083D67u, (byte)15, (byte)0, (byte)15) }, SavedCubes(folder).Where(c => c.Item1 == 0x85083D67u));
+		Assert.Contains("label numberOwnesLabel: 998", SceneStartTests.Run(folder, "login", "-name", "alice", "-pw", "secret", "-frames", "400",
+			"-key", "ToggleCubeSelect@300", "-print", "85083D67@310"));
+	}
+
+	// The last cube of a type is placed; the next shot is refused by the launcher's permission (none left), so the robot keeps one of them.
+	[Fact]
+	public void ACubeWithNoneLeftIsNotPlaced()
+	{
+		string folder = NewPlayerFolder();
+		Directory.CreateDirectory(Path.Combine(folder, "ServerStore", "alice"));
+		File.WriteAllText(Path.Combine(folder, "ServerStore", "alice", "inventory"), "{\"2295832800\":1000,\"2231909735\":1,\"1588002817\":1000}");
+		string output = SceneStartTests.Run(folder, "login", "-name", "alice", "-pw", "secret", "-frames", "800", "-key", "ToggleCubeSelect@300",
+			"-click", "85083D67/buttonRoot@320", "-key", "Fire 1@400", "-key", "Fire 1@420", "-key", "ToggleCubeSelect@440", "-print", "85083D67@450",
+			"-key", "ToggleCubeSelect@460", "-key", "SwitchWorld@650", "-key", "SwitchWorldToBots@700");
+		Assert.Contains("label numberOwnesLabel: 0", output);
+		Assert.Single(SavedCubes(folder), c => c.Item1 == 0x85083D67u);
+	}
+
+	// With mirror mode on, one shot at (15, 0, 15) also places its twin across the grid's centre column 16; undo takes the last cube placed back
+	// off. The stock robot's cubes are of the initially selected type.
+	[Theory]
+	[InlineData("MirrorMode", new byte[] { 15, 15, 16, 17, 17 })]
+	[InlineData("UndoAction", new byte[] { 15, 15, 16, 17 })]
+	public void MirrorModeAndUndoChangeWhatAShotPlaces(string key, byte[] columns)
+	{
+		string folder = NewPlayerFolder();
+		string[] shots = key == "MirrorMode" ? new[] { "-key", "MirrorMode@380", "-key", "Fire 1@400" } : new[] { "-key", "Fire 1@400", "-key", "Fire 1@420", "-key", "UndoAction@440" };
+		SceneStartTests.Run(folder, new[] { "login", "-name", "alice", "-pw", "secret", "-frames", "800", "-key", "SwitchWorld@650", "-key", "SwitchWorldToBots@700" }.Concat(shots).ToArray());
+		Assert.Equal(columns, SavedCubes(folder).Where(c => c.Item1 == 0x88D7A0E0u).Select(c => c.Item2).ToArray());
+		Assert.DoesNotContain(SavedCubes(folder), c => c.Item4 == 14);
+	}
+
+	// In paint mode the shot places nothing: the aimed cube takes the colour of the selected one (the player's cube tags: the same shape in white
+	// and red), and the robot is saved so.
+	[Fact]
+	public void PaintModeRecoloursTheAimedCube()
+	{
+		string folder = NewPlayerFolder();
+		SceneStartTests.Run(folder, "login", "-name", "alice", "-pw", "secret", "-frames", "800", "-key", "ToggleCubeSelect@300", "-click", "85083D67/buttonRoot@320",
+			"-key", "TogglePaintMode@380", "-key", "Fire 1@400", "-key", "SwitchWorld@650", "-key", "SwitchWorldToBots@700");
+		Assert.Equal(new[] { (0x85083D67u, (byte)15, (byte)0, (byte)16) }, SavedCubes(folder).Where(c => c.Item1 == 0x85083D67u));
+		Assert.Equal(4, SavedCubes(folder).Length);
+	}
+
 	// A garage bay costs 50 000 robot points of the new player's 100 000: two are bought, the third and one for galaxy cash (none held)
 	// open the code's not-enough-money dialog, whose Close button is only there when it is shown.
 	[Fact]
