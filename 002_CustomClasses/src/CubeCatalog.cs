@@ -20,6 +20,7 @@ public sealed class CubeCatalog : ICubeCatalog, IWaitForFrameworkInitialization
 	readonly Dictionary<CubeTypeID, CubeTypeData> _cubeTypes = new Dictionary<CubeTypeID, CubeTypeData>();
 	readonly List<Action> _onReady = new List<Action>();
 	bool _isReady;
+	Dictionary<CubeTypeID, CubeListData> _cubeList = new Dictionary<CubeTypeID, CubeListData>();
 
 	public List<CubeTypeID> cubeKeys { get; private set; }
 
@@ -53,6 +54,7 @@ public sealed class CubeCatalog : ICubeCatalog, IWaitForFrameworkInitialization
 		ILoadCubeListRequest request = serviceFactory.Create<ILoadCubeListRequest>();
 		request.SetAnswer(new ServiceAnswer<Dictionary<CubeTypeID, CubeListData>>(cubeList =>
 		{
+			_cubeList = cubeList;
 			var cubeTypes = new Dictionary<uint, CubeTypeData>();
 			AssetBundle bundle = AssetBundleContainer.GetBundle(CUBE_PREFAB_BUNDLE);
 			foreach (CubeTypeID id in cubeList.Keys)
@@ -114,19 +116,21 @@ public sealed class CubeCatalog : ICubeCatalog, IWaitForFrameworkInitialization
 	}
 
 	/// <summary>
-	/// The catalog records no unlock requirements, so no cube is unlocked by the catalog alone.
+	/// As the server's cube list says; false for a type it doesn't hold.
 	/// </summary>
 	public bool IsCubeAlwaysUnlocked(CubeTypeID type)
 	{
-		return false;
+		CubeListData data;
+		return _cubeList.TryGetValue(type, out data) && data.alwaysUnlocked;
 	}
 
 	/// <summary>
-	/// Id 0: the catalog records no cube that a type needs first.
+	/// The cube that the server's cube list says unlocks this one; id 0 for none.
 	/// </summary>
 	public CubeTypeID GetUnlockingCube(CubeTypeID type)
 	{
-		return new CubeTypeID(0);
+		CubeListData data;
+		return new CubeTypeID(_cubeList.TryGetValue(type, out data) ? data.unlockingCube : 0);
 	}
 
 	public void RunWhenCubeCatalogReady(Action onReady)

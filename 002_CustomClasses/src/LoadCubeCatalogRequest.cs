@@ -4,7 +4,7 @@ using Services.Web.Internal;
 
 /// <summary>
 /// Loads the cube price catalogue once per session. The reply is a count, then id, soft cost, hard
-/// cost, hidden and not-purchasable-with-galaxy-cash per cube.
+/// cost, hidden and not-purchasable-with-galaxy-cash per cube; every cube can be sold.
 /// </summary>
 sealed class LoadCubeCatalogRequest : CachedLoadRequest<LoadCubeCatalogResult>, ILoadCubeCatalogRequest
 {
@@ -30,7 +30,7 @@ sealed class LoadCubeCatalogRequest : CachedLoadRequest<LoadCubeCatalogResult>, 
             bool hidden = mex.GetBoolean(index++);
             bool nonPurchasableWithGC = mex.GetBoolean(index++);
 
-            catalog.Add((CubeTypeID)id, new Balance(softCost, hardCost, hidden, nonPurchasableWithGC, false));
+            catalog.Add((CubeTypeID)id, new Balance(softCost, hardCost, hidden, nonPurchasableWithGC, true));
         }
 
         CacheDTO.catalog = catalog;

@@ -10,7 +10,7 @@ public sealed class UICubeCategoryButton : MonoBehaviour
 
     public void OnClick()
     {
-        new SignalChain(transform).Send(cubeCategory);
+        new BubbleSignal<IChainListener>(transform).TargetedDispatch(cubeCategory);
     }
 
     public void Show(bool show)

@@ -49,12 +49,12 @@ namespace GameServers
 		}
 
 		// Each requested cube's value packs the counts bought with soft currency (bits 0-9), with hard currency (10-19) and sold (20 up).
-		// A sale is worth the catalog's soft cost times the sell scale, 0 here: the sold cubes leave the inventory, nothing is credited.
+		// A sale is worth the catalog's soft cost times the sell scale, rounded up as the depot shows it; it pays toward the cubes bought.
 		object[] BuyCubes()
 		{
 			Dictionary<uint, uint> inventory = Inventory();
 			Dictionary<uint, uint> totals = new Dictionary<uint, uint>();
-			ulong soft = 0, hard = 0;
+			ulong soft = 0, hard = 0, sold = 0;
 			for (uint i = 0; i < Request.GetUInt(0); i++)
 			{
 				uint cube = Request.GetUInt(1 + 2 * i), amounts = Request.GetUInt(2 + 2 * i);
@@ -68,13 +68,13 @@ namespace GameServers
 					throw new ServiceRefusal("Not enough cubes to sell");
 				soft += (amounts & 0x3FF) * (ulong)price.Value.GetProperty("softCost").GetUInt32();
 				hard += ((amounts >> 10) & 0x3FF) * (ulong)price.Value.GetProperty("hardCost").GetUInt32();
+				sold += (amounts >> 20) * (ulong)System.Math.Ceiling(price.Value.GetProperty("softCost").GetUInt32() * Data("LoadIncomeScalesSellData").GetDouble());
 				totals[cube] = inventory[cube] = (uint)(total - (amounts >> 20));
 			}
 			uint[] wallet = Wallet();
-			if (soft > wallet[0] || hard > wallet[1])
+			if (soft > wallet[0] + sold || hard > wallet[1])
 				throw new ServiceRefusal("Not enough currency for these cubes");
-			Spend(0, (uint)soft);
-			Spend(1, (uint)hard);
+			Store.Set(User, "wallet", (wallet[0] + sold - soft) + " " + (wallet[1] - hard));
 			SetInventory(inventory);
 			wallet = Wallet();
 			List<object> reply = new List<object> { wallet[0], wallet[1] };

@@ -16,6 +16,7 @@ static class UnityPlayer
 	{
 		{ "login", new[] { "Login.Login", "CheckGameVersion", "EasyAntiCheatClient" } },
 		{ "mothership", new[] { "EditorContext", "PauseMenuWidget", "Mothership.TechTree", "CubeSelector", "CubeDepot", "RobotShopView", "Mothership.GarageView", "HUDChatWidget", "Social",
+			"TechTree/Mothership.TechTreeLayout", "CubeDepot/CubeDepotLayout", "CubeDepot/CubeDepotLayout/UIPanel", "-CubeDepot/CubeDepotLayout/DepotCubeButton", "CubeDepot/CustomClasses.UI.DepotCartListener", "CubeDepot/CustomClasses.UI.DepotCartView",
 			"Social/FriendLayout", "Social/PlatoonLayout", "PlatoonInvitePopup", "-Mothership.LevelRewardsWidget", "-HeroBonusesRewardsWidget", "Mothership.BattleCountdownScreen", "GalaxyCashATMView", "EnterCodeScreen", "RankedBattleTimerView", "Mothership.EnterPlanetDialogue",
 			"LoadingScreenSelector", "EnterPlanetSandboxButton", "Mothership.GridSizeData", "HintSystemData", "WalletWidget", "Mothership.MothershipPropActivator",
 			"EnterPlanetDialogue/Mothership.BattleOnlineButton" } },
@@ -37,6 +38,14 @@ static class UnityPlayer
 		{ "login", new[] { "LoginButton UIButton.onClick OnClickLoginButton", "ForgotPassword UIButton.onClick OnClickRecoverPassword",
 			"username UIInput.onSubmit OnSubmitUsername", "password UIInput.onSubmit OnSubmitPassword" } },
 		{ "mothership", new[] { "SocialButton UIButton.onClick Social.Show", "platoonButton UIButton.onClick PlatoonLayout.SetActive",
+			"CubeDepotLayout CubeDepotLayout.cubeWidget DepotCubeButton", "CubeDepotLayout CubeDepotLayout.panel CubeDepotLayout/UIPanel", "CubeDepotLayout CubeDepotLayout.toggleButtonGroup CubeDepotLayout/Categories",
+			"Categories/NoCategory UICubeCategoryButton.cubeCategory None", "Categories/NoCategory UIToggleButtonBroadcaster.toggleObject NoCategory/Toggled",
+			"DepotCubeButton DepotCubeButton.nameLabel DepotCubeButton/Name", "DepotCubeButton DepotCubeButton.numberOwnesLabel DepotCubeButton/Owned",
+			"DepotCubeButton DepotCubeButton.softCurrencyLabel DepotCubeButton/RobotPoints", "DepotCubeButton DepotCubeButton.hardCurrencyLabel DepotCubeButton/GalaxyCash",
+			"DepotCubeButton DepotCubeButton.rpButton DepotCubeButton/BuyWithRP", "DepotCubeButton DepotCubeButton.gcButton DepotCubeButton/BuyWithGC", "DepotCubeButton DepotCubeButton.sellButton DepotCubeButton/Sell",
+			"DepotCubeButton/BuyWithRP CustomClasses.UI.DepotCartButton.currencyType SC", "DepotCubeButton/BuyWithGC CustomClasses.UI.DepotCartButton.currencyType HC", "DepotCubeButton/Sell CustomClasses.UI.DepotCartButton.currencyType SellSC",
+			"DepotCartView/Buy UIButton.onClick DepotCartView.Buy", "DepotCartView CustomClasses.UI.DepotCartView.robotPointsCostLabel DepotCartView/CartRobotPoints",
+			"DepotCartView CustomClasses.UI.DepotCartView.galaxyCashCostLabel DepotCartView/CartGalaxyCash", "DepotCartView CustomClasses.UI.DepotCartView.sellPayLabel DepotCartView/CartSell",
 			"FriendLayout/InviteFriend Mothership.UIGenericButtonBroadcaster.buttonType InviteUser", "FriendLayout/InviteFriend Mothership.UIGenericButtonBroadcaster.listener FriendLayout",
 			"_platoonOwnerPanel/InviteToPlatoon Mothership.UIGenericButtonBroadcaster.buttonType InviteToPlatoon", "_platoonOwnerPanel/InviteToPlatoon Mothership.UIGenericButtonBroadcaster.listener PlatoonLayout",
 			"_platoonMemberPanel/LeavePlatoon Mothership.UIGenericButtonBroadcaster.buttonType LeavePlatoon", "_platoonMemberPanel/LeavePlatoon Mothership.UIGenericButtonBroadcaster.listener PlatoonLayout",
@@ -206,6 +215,8 @@ static class UnityPlayer
 				FieldInfo field = uiType.GetField(wire[1].Substring(dot + 1));
 				if (field.FieldType == typeof(List<EventDelegate>))
 					((List<EventDelegate>)field.GetValue(ui)).Add(Call(wire[2], root));
+				else if (field.FieldType == typeof(GameObject))
+					field.SetValue(ui, SceneObject(wire[2], root));
 				else if (typeof(Component).IsAssignableFrom(field.FieldType))
 				{
 					GameObject value = SceneObject(wire[2], root);

@@ -69,6 +69,49 @@ public class OnlineServicesTests
 		Assert.False(File.Exists(Path.Combine(folder, "ServerStore", "alice", "wallet")));
 	}
 
+	// The depot lists the cubes the server's cube list unlocks (their category is the blank cube bundle's, None); 88D7A0E0 costs 50 robot points
+	// or 1 galaxy cash, 5EA70001 500 or 5, a sale pays half the robot points (the stand-in's sell scale).
+	static string InTheDepot(string folder, params string[] clicks)
+	{
+		return SceneStartTests.Run(folder, new[] { "login", "-name", "alice", "-pw", "secret", "-frames", "400", "-key", "ToggleCubeDepot@200", "-click", "NoCategory@210" }
+			.Concat(clicks.SelectMany(click => new[] { "-click", click + "@220" })).Concat(new[] { "-print", "DepotCartView@240", "-click", "DepotCartView/Buy@250", "-print", "CubeDepot@390", "-print", "rpTotalLabel@390" }).ToArray());
+	}
+
+	[Fact]
+	public void CubesBoughtInTheDepotArePaidFromTheStoredWalletAndACartItDoesNotCoverIsNotSent()
+	{
+		string folder = NewPlayerFolder(), store = Path.Combine(folder, "ServerStore", "alice");
+		string output = InTheDepot(folder, "88D7A0E0/BuyWithRP", "5EA70001/BuyWithRP");
+		Assert.Contains("label Name: 88D7A0E0", output);
+		Assert.Contains("label rpTotalLabel: 99 450", output);
+		Assert.Equal("99450 0", File.ReadAllText(Path.Combine(store, "wallet")));
+		using (JsonDocument inventory = JsonDocument.Parse(File.ReadAllText(Path.Combine(store, "inventory"))))
+		{
+			Assert.Equal(1001, inventory.RootElement.GetProperty("2295832800").GetInt32());
+			Assert.Equal(1001, inventory.RootElement.GetProperty("1588002817").GetInt32());
+		}
+		string inventoryBefore = File.ReadAllText(Path.Combine(store, "inventory"));
+		output = InTheDepot(folder, Enumerable.Repeat("5EA70001/BuyWithRP", 199).ToArray());
+		Assert.Contains("label CartRobotPoints: 99 500", output);
+		Assert.Contains("label rpTotalLabel: 99 450", output);
+		Assert.DoesNotContain("Unable to process this Cube Depot purchase", output);
+		Assert.DoesNotContain("Unable to process this Cube Depot purchase", InTheDepot(folder, "88D7A0E0/BuyWithGC"));
+		Assert.Equal("99450 0", File.ReadAllText(Path.Combine(store, "wallet")));
+		Assert.Equal(inventoryBefore, File.ReadAllText(Path.Combine(store, "inventory")));
+	}
+
+	[Fact]
+	public void CubesSoldInTheDepotLeaveTheStoredInventoryForTheirSellPrice()
+	{
+		string folder = NewPlayerFolder(), store = Path.Combine(folder, "ServerStore", "alice");
+		string output = InTheDepot(folder, "88D7A0E0/Sell", "88D7A0E0/Sell");
+		Assert.Contains("label CartSell: 50", output);
+		Assert.Contains("label rpTotalLabel: 100 050", output);
+		Assert.Equal("100050 0", File.ReadAllText(Path.Combine(store, "wallet")));
+		using JsonDocument inventory = JsonDocument.Parse(File.ReadAllText(Path.Combine(store, "inventory")));
+		Assert.Equal(998, inventory.RootElement.GetProperty("2295832800").GetInt32());
+	}
+
 	[Fact]
 	public void AnEmptyPasswordStaysOnTheLoginScreen()
 	{
