@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Svelto.Context;
 using Svelto.IoC;
 using Svelto.ServiceLayer;
 using UnityEngine;
@@ -9,7 +8,7 @@ using UnityEngine;
 /// Every cube type of the game by id, filled once from the cube list; code that needs it at
 /// start-up waits through RunWhenCubeCatalogReady.
 /// </summary>
-public sealed class CubeCatalog : ICubeCatalog, IWaitForFrameworkInitialization
+public sealed class CubeCatalog : ICubeCatalog, IInitialize
 {
 	const string CLONE_SUFFIX = "(Clone)";
 	const string CUBE_PREFAB_BUNDLE = "CubeTypeList";
@@ -47,9 +46,10 @@ public sealed class CubeCatalog : ICubeCatalog, IWaitForFrameworkInitialization
 
 	/// <summary>
 	/// The server's cube list names the types; one that no cube payload gave (InitCubeCatalog) gets
-	/// its prefab, named by its item code, from the cube bundle.
+	/// its prefab, named by its item code, from the cube bundle. It is asked for as soon as the catalog is built,
+	/// so that the data of its users (the tech tree's) find it ready.
 	/// </summary>
-	public void OnFrameworkInitialized()
+	public void OnDependenciesInjected()
 	{
 		ILoadCubeListRequest request = serviceFactory.Create<ILoadCubeListRequest>();
 		request.SetAnswer(new ServiceAnswer<Dictionary<CubeTypeID, CubeListData>>(cubeList =>

@@ -16,7 +16,8 @@ static class UnityPlayer
 	{
 		{ "login", new[] { "Login.Login", "CheckGameVersion", "EasyAntiCheatClient" } },
 		{ "mothership", new[] { "EditorContext", "PauseMenuWidget", "Mothership.TechTree", "CubeSelector", "CubeDepot", "RobotShopView", "Mothership.GarageView", "HUDChatWidget", "Social",
-			"TechTree/Mothership.TechTreeLayout", "CubeDepot/CubeDepotLayout", "CubeDepot/CubeDepotLayout/UIPanel", "-CubeDepot/CubeDepotLayout/DepotCubeButton", "CubeDepot/CustomClasses.UI.DepotCartListener", "CubeDepot/CustomClasses.UI.DepotCartView",
+			"TechTree/Mothership.TechTreeLayout", "-TechTree/TechTreeLayout/Mothership.TechTreeCubeButton", "-TechTree/UnlockTechTreeNodeDialog", "TechTree/UITechTreeHintPopup",
+			"CubeDepot/CubeDepotLayout", "CubeDepot/CubeDepotLayout/UIPanel", "-CubeDepot/CubeDepotLayout/DepotCubeButton", "CubeDepot/CustomClasses.UI.DepotCartListener", "CubeDepot/CustomClasses.UI.DepotCartView",
 			"Social/FriendLayout", "Social/PlatoonLayout", "PlatoonInvitePopup", "-Mothership.LevelRewardsWidget", "-HeroBonusesRewardsWidget", "Mothership.BattleCountdownScreen", "GalaxyCashATMView", "EnterCodeScreen", "RankedBattleTimerView", "Mothership.EnterPlanetDialogue",
 			"LoadingScreenSelector", "EnterPlanetSandboxButton", "Mothership.GridSizeData", "HintSystemData", "WalletWidget", "Mothership.MothershipPropActivator",
 			"EnterPlanetDialogue/Mothership.BattleOnlineButton" } },
@@ -44,6 +45,20 @@ static class UnityPlayer
 			"DepotCubeButton DepotCubeButton.softCurrencyLabel DepotCubeButton/RobotPoints", "DepotCubeButton DepotCubeButton.hardCurrencyLabel DepotCubeButton/GalaxyCash",
 			"DepotCubeButton DepotCubeButton.rpButton DepotCubeButton/BuyWithRP", "DepotCubeButton DepotCubeButton.gcButton DepotCubeButton/BuyWithGC", "DepotCubeButton DepotCubeButton.sellButton DepotCubeButton/Sell",
 			"DepotCubeButton/BuyWithRP CustomClasses.UI.DepotCartButton.currencyType SC", "DepotCubeButton/BuyWithGC CustomClasses.UI.DepotCartButton.currencyType HC", "DepotCubeButton/Sell CustomClasses.UI.DepotCartButton.currencyType SellSC",
+			"TechTreeLayout Mothership.TechTreeLayout.cubeWidget TechTreeCubeButton", "TechTreeCubeButton UnlockTTNodeListener.layoutPanelListener TechTreeLayout",
+			"TechTreeCubeButton Mothership.TechTreeCubeButton.unlockableState TechTreeLayout/UnlockableTemplate", "TechTreeCubeButton Mothership.TechTreeCubeButton.lockedState TechTreeLayout/LockedTemplate",
+			"TechTreeCubeButton Mothership.TechTreeCubeButton.nonPremiumState TechTreeLayout/LockedTemplate", "TechTreeCubeButton Mothership.TechTreeCubeButton.playerLevelLockedState TechTreeLayout/LockedTemplate",
+			"TechTreeCubeButton Mothership.TechTreeCubeButton.purchasedState TechTreeLayout/PurchasedTemplate", "UnlockableTemplate Mothership.UIGenericButtonBroadcaster.buttonType UnlockTechTreeNode",
+			"UnlockableTemplate Mothership.TechTreeItemState.nameLabel UnlockableTemplate/Name", "UnlockableTemplate Mothership.TechTreeItemState.cubeSprite UnlockableTemplate/Sprite",
+			"UnlockableTemplate Mothership.TechTreeItemState.buttonLabel UnlockableTemplate/Cost", "LockedTemplate Mothership.TechTreeItemState.nameLabel LockedTemplate/Name",
+			"LockedTemplate Mothership.TechTreeItemState.cubeSprite LockedTemplate/Sprite", "PurchasedTemplate Mothership.TechTreeItemState.nameLabel PurchasedTemplate/Name",
+			"PurchasedTemplate Mothership.TechTreeItemState.cubeSprite PurchasedTemplate/Sprite",
+			"UnlockTechTreeNodeDialog UnlockTechTreeNodeDialog.unlockWithTierTpButton UnlockTechTreeNodeDialog/UnlockWithTierTp", "UnlockWithTierTp Mothership.UIGenericButtonBroadcaster.buttonType UnlockTier",
+			"UnlockTechTreeNodeDialog UnlockTechTreeNodeDialog.unlockWithUberButton UnlockTechTreeNodeDialog/UnlockWithUber", "UnlockWithUber Mothership.UIGenericButtonBroadcaster.buttonType UnlockUber",
+			"UnlockTechTreeNodeDialog UnlockTechTreeNodeDialog.unlockCancelButton UnlockTechTreeNodeDialog/Cancel", "UnlockTechTreeNodeDialog/Cancel Mothership.UIGenericButtonBroadcaster.buttonType CancelUnlock",
+			"UnlockWithTierTp Mothership.UIGenericButtonBroadcaster.listener UnlockTechTreeNodeDialog", "UnlockWithUber Mothership.UIGenericButtonBroadcaster.listener UnlockTechTreeNodeDialog",
+			"UnlockTechTreeNodeDialog/Cancel Mothership.UIGenericButtonBroadcaster.listener UnlockTechTreeNodeDialog",
+			"UnlockTechTreeNodeDialog UnlockTechTreeNodeDialog.insufficientTokensMessage UnlockTechTreeNodeDialog/InsufficientTokens",
 			"DepotCartView/Buy UIButton.onClick DepotCartView.Buy", "DepotCartView CustomClasses.UI.DepotCartView.robotPointsCostLabel DepotCartView/CartRobotPoints",
 			"DepotCartView CustomClasses.UI.DepotCartView.galaxyCashCostLabel DepotCartView/CartGalaxyCash", "DepotCartView CustomClasses.UI.DepotCartView.sellPayLabel DepotCartView/CartSell",
 			"FriendLayout/InviteFriend Mothership.UIGenericButtonBroadcaster.buttonType InviteUser", "FriendLayout/InviteFriend Mothership.UIGenericButtonBroadcaster.listener FriendLayout",
@@ -229,7 +244,7 @@ static class UnityPlayer
 		return root;
 	}
 
-	// A scene object by name or path: the root's own, hidden ones included, then the other active ones; made when the scene has none (a dialog hidden).
+	// A scene object by name or path: the root's own, hidden ones included, then the other active ones; made when the scene has none (a dialog or a template hidden).
 	static GameObject SceneObject(string path, Component root)
 	{
 		string[] names = path.Split('/');
@@ -239,7 +254,7 @@ static class UnityPlayer
 		if (found != null)
 			return found.gameObject;
 		GameObject made = new GameObject(names[names.Length - 1]);
-		made.SetActive(!made.name.EndsWith("Dialog", StringComparison.OrdinalIgnoreCase));
+		made.SetActive(!made.name.EndsWith("Dialog", StringComparison.OrdinalIgnoreCase) && !made.name.EndsWith("Template"));
 		made.transform.SetParent(names.Length > 1 ? SceneObject(string.Join("/", names.Take(names.Length - 1)), root).transform : root.transform);
 		return made;
 	}

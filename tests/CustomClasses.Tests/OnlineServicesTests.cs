@@ -112,6 +112,22 @@ public class OnlineServicesTests
 		Assert.Equal(998, inventory.RootElement.GetProperty("2295832800").GetInt32());
 	}
 
+	// The stand-in's tree: 85083D67 costs 10 of a new player's 100 tier-1 tech points, E9B04FD9 1000; both lie beside the start.
+	[Fact]
+	public void ATechTreeNodeIsUnlockedWithTechPointsAndOneTheyDoNotCoverIsRefused()
+	{
+		string folder = NewPlayerFolder(), store = Path.Combine(folder, "ServerStore", "alice");
+		SceneStartTests.Run(folder, "login", "-name", "alice", "-pw", "secret", "-frames", "400", "-key", "ToggleTechTree@200",
+			"-click", "85083D67/UnlockableTemplate(Clone)@230", "-click", "UnlockWithTierTp@250",
+			"-click", "E9B04FD9/UnlockableTemplate(Clone)@260", "-print", "UnlockTechTreeNodeDialog/InsufficientTokens@270", "-click", "UnlockTechTreeNodeDialog/Cancel@280");
+		Assert.Equal("{\"0\":0,\"1\":90}", File.ReadAllText(Path.Combine(store, "techpoints")));
+		Assert.Equal("2231909735", File.ReadAllText(Path.Combine(store, "unlockedcubes")));
+		string output = SceneStartTests.Run(folder, "login", "-name", "alice", "-pw", "secret", "-frames", "400", "-key", "ToggleTechTree@200",
+			"-print", "85083D67/PurchasedTemplate(Clone)@300", "-print", "E9B04FD9/UnlockableTemplate(Clone)@300");
+		Assert.Contains("label Name: 85083D67", output);
+		Assert.Contains("label Cost: 1 000", output);
+	}
+
 	[Fact]
 	public void AnEmptyPasswordStaysOnTheLoginScreen()
 	{

@@ -16,9 +16,11 @@ namespace Svelto.Context.Unity.Internal
 			_root = root;
 		}
 
+		// A copy made with its object (a template instantiated) was never handed to a context: it tells nobody.
 		void OnDestroy()
 		{
-			_root.OnMonoBehaviourRemoved(_behaviour);
+			if (_root != null)
+				_root.OnMonoBehaviourRemoved(_behaviour);
 		}
 	}
 }
