@@ -2,7 +2,7 @@ using Svelto.Communication.SignalChain;
 using UnityEngine;
 
 /// <summary>
-/// A button that sends its value up the signal chain when clicked.
+/// A button that sends its value up to the nearest chain listener when clicked.
 /// </summary>
 public sealed class UIButtonBroadcasterUInt : MonoBehaviour
 {
@@ -10,6 +10,6 @@ public sealed class UIButtonBroadcasterUInt : MonoBehaviour
 
     public void OnClick()
     {
-        new SignalChain(transform).Send(sendValue);
+        new BubbleSignal<IChainListener>(transform).TargetedDispatch(sendValue);
     }
 }

@@ -128,6 +128,22 @@ public class OnlineServicesTests
 		Assert.Contains("label Cost: 1 000", output);
 	}
 
+	// The stand-in's shop: Starter is free, Runner costs 500 galaxy cash (a new player has none). The purchase is stored; leaving the shop
+	// afterwards still fails where the mothership has no main camera (MothershipPropActivator), which the code logs.
+	[Fact]
+	public void ARobotBoughtInTheShopGoesToANewGarageSlotAndOneTheWalletDoesNotCoverIsRefused()
+	{
+		string folder = NewPlayerFolder(), store = Path.Combine(folder, "ServerStore", "alice");
+		string output = SceneStartTests.Run(folder, "login", "-name", "alice", "-pw", "secret", "-frames", "400", "-key", "ToggleRobotShop@200",
+			"-print", "RobotShopView@220", "-click", "Runner@230", "-click", "BuyRobot@240", "-click", "RobotShopView/NotEnoughMoneyDialog/Close@250",
+			"-click", "Starter@260", "-click", "BuyRobot@270", "-key", "Return@280");
+		Assert.Contains("label Name: Runner", output);
+		Assert.Contains("The robot in your garage will be replaced", output);
+		using JsonDocument garage = JsonDocument.Parse(File.ReadAllText(Path.Combine(store, "garage")));
+		Assert.Equal(new[] { "Robot", "Starter" }, garage.RootElement.GetProperty("Slots").EnumerateArray().Select(slot => slot.GetProperty("Name").GetString()));
+		Assert.Equal("100000 0", File.ReadAllText(Path.Combine(store, "wallet")));
+	}
+
 	[Fact]
 	public void AnEmptyPasswordStaysOnTheLoginScreen()
 	{
