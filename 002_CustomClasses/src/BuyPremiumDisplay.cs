@@ -1,7 +1,31 @@
+using Framework.ES;
+
 /// <summary>
-/// Screen entry for the premium purchase screen; it only tracks whether the screen is open.
+/// Screen entry for the premium purchase screen; its view hands itself over when the scene starts.
 /// </summary>
-internal sealed class BuyPremiumDisplay : ScreenEntryDisplay
+internal sealed class BuyPremiumDisplay : IComponent, IGUIDisplay
 {
-    public BuyPremiumDisplay() : base(GuiScreens.BuyPremium, ShortCutMode.OnlyGUINoSwitching) { }
+    public BuyPremiumView view;
+
+    public GuiScreens screenType { get { return GuiScreens.BuyPremium; } }
+    public TopBarStyle topBarStyle { get { return TopBarStyle.FullScreenInterface; } }
+    public ShortCutMode shortCutMode { get { return ShortCutMode.OnlyGUINoSwitching; } }
+    public bool isScreenBlurred { get { return true; } }
+
+    public GUIShowResult Show()
+    {
+        view.Show();
+        return GUIShowResult.Showed;
+    }
+
+    public bool Hide()
+    {
+        view.Hide();
+        return true;
+    }
+
+    public bool IsActive()
+    {
+        return view.gameObject.activeSelf;
+    }
 }

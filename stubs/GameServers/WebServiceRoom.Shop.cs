@@ -116,10 +116,10 @@ namespace GameServers
 			throw new ServiceRefusal("No payment service is available");
 		}
 
-		// No packs on sale.
+		// The packs on sale: a description, the days, the galaxy-cash price and the pack's number.
 		object[] LoadPremiumPackData()
 		{
-			return new object[] { 0 };
+			return Table("LoadPremiumPackData");
 		}
 
 		// No premium time left.

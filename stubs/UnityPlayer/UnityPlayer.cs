@@ -16,7 +16,7 @@ static class UnityPlayer
 	{
 		{ "login", new[] { "Login.Login", "CheckGameVersion", "EasyAntiCheatClient" } },
 		{ "mothership", new[] { "EditorContext", "PauseMenuWidget", "Mothership.TechTree", "CubeSelector", "CubeDepot", "RobotShopView", "Mothership.GarageView", "HUDChatWidget", "Social",
-			"TechTree/Mothership.TechTreeLayout", "-TechTree/TechTreeLayout/Mothership.TechTreeCubeButton", "-TechTree/UnlockTechTreeNodeDialog", "TechTree/UITechTreeHintPopup", "RobotShopView/RobotShopItemView",
+			"TechTree/Mothership.TechTreeLayout", "-TechTree/TechTreeLayout/Mothership.TechTreeCubeButton", "-TechTree/UnlockTechTreeNodeDialog", "TechTree/UITechTreeHintPopup", "RobotShopView/RobotShopItemView", "BuyPremiumView", "BuyPremiumView/UIButtonBroadcasterUInt",
 			"CubeDepot/CubeDepotLayout", "CubeDepot/CubeDepotLayout/UIPanel", "-CubeDepot/CubeDepotLayout/DepotCubeButton", "CubeDepot/CustomClasses.UI.DepotCartListener", "CubeDepot/CustomClasses.UI.DepotCartView",
 			"Social/FriendLayout", "Social/PlatoonLayout", "PlatoonInvitePopup", "-Mothership.LevelRewardsWidget", "-HeroBonusesRewardsWidget", "Mothership.BattleCountdownScreen", "GalaxyCashATMView", "EnterCodeScreen", "RankedBattleTimerView", "Mothership.EnterPlanetDialogue",
 			"LoadingScreenSelector", "EnterPlanetSandboxButton", "Mothership.GridSizeData", "HintSystemData", "WalletWidget", "Mothership.MothershipPropActivator",
@@ -65,6 +65,7 @@ static class UnityPlayer
 			"RobotShopView/ConfirmDialog/Buy Mothership.UIGenericButtonBroadcaster.buttonType Confirm", "RobotShopView/ConfirmDialog/Buy Mothership.UIGenericButtonBroadcaster.listener RobotShopView",
 			"RobotShopView RobotShopView.notEnoughMoneyDialog RobotShopView/NotEnoughMoneyDialog", "RobotShopView/NotEnoughMoneyDialog/Close Mothership.UIGenericButtonBroadcaster.buttonType Cancel",
 			"RobotShopView/NotEnoughMoneyDialog/Close Mothership.UIGenericButtonBroadcaster.listener RobotShopView",
+			"BuyPremiumView BuyPremiumView.packTemplate BuyPremiumView/UIButtonBroadcasterUInt",
 			"DepotCartView/Buy UIButton.onClick DepotCartView.Buy", "DepotCartView CustomClasses.UI.DepotCartView.robotPointsCostLabel DepotCartView/CartRobotPoints",
 			"DepotCartView CustomClasses.UI.DepotCartView.galaxyCashCostLabel DepotCartView/CartGalaxyCash", "DepotCartView CustomClasses.UI.DepotCartView.sellPayLabel DepotCartView/CartSell",
 			"FriendLayout/InviteFriend Mothership.UIGenericButtonBroadcaster.buttonType InviteUser", "FriendLayout/InviteFriend Mothership.UIGenericButtonBroadcaster.listener FriendLayout",
@@ -399,7 +400,7 @@ static class UnityPlayer
 	}
 
 	// A script stood in on an object whose scripts were handed to a root (a context's scene object, a prefab built through its factory: Svelto's
-	// destroy handler holds that root) is handed to that root too, as the object would have held it.
+	// destroy handler holds that root; one copied with its object holds none) is handed to that root too, as the object would have held it.
 	static void HandToRoot(Component script)
 	{
 		Fill(script);
@@ -410,6 +411,8 @@ static class UnityPlayer
 			{
 				var root = (Svelto.Context.IUnityContext)typeof(Svelto.Context.Unity.Internal.GameObjectDestroyedHandlerNew)
 					.GetField("_root", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(handler);
+				if (root == null)
+					continue;
 				root.OnMonoBehaviourAdded(behaviour);
 				return;
 			}

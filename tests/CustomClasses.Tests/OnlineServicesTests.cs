@@ -145,6 +145,17 @@ public class OnlineServicesTests
 	}
 
 	[Fact]
+	public void APremiumPackPurchaseStaysUnpaid()
+	{
+		string folder = NewPlayerFolder();
+		string output = SceneStartTests.Run(folder, "login", "-name", "alice", "-pw", "secret", "-frames", "400", "-key", "TogglePremium@200",
+			"-click", "30 days of premium 1000@240", "-print", "gcTotalLabel@300");
+		Assert.Contains("Unable to buy a new premium pack", output);
+		Assert.Contains("label gcTotalLabel: 0", output);
+		Assert.False(File.Exists(Path.Combine(folder, "ServerStore", "alice", "wallet")));
+	}
+
+	[Fact]
 	public void AnEmptyPasswordStaysOnTheLoginScreen()
 	{
 		string output = SceneStartTests.Run(NewPlayerFolder(), "login", "-type", "username", "alice", "-type", "password", "", "-click", "LoginButton", "-frames", "40");
