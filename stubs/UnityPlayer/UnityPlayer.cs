@@ -16,6 +16,8 @@ static class UnityPlayer
 	{
 		{ "login", new[] { "Login.Login", "CheckGameVersion", "EasyAntiCheatClient" } },
 		{ "mothership", new[] { "EditorContext", "PauseMenuWidget", "Mothership.TechTree", "CubeSelector", "CubeDepot", "RobotShopView", "Mothership.GarageView", "HUDChatWidget", "Social",
+			"TechTree/Mothership.TechTreeLayout", "-TechTree/TechTreeLayout/Mothership.TechTreeCubeButton", "-TechTree/UnlockTechTreeNodeDialog", "TechTree/UITechTreeHintPopup", "RobotShopView/RobotShopItemView", "BuyPremiumView", "BuyPremiumView/UIButtonBroadcasterUInt",
+			"CubeDepot/CubeDepotLayout", "CubeDepot/CubeDepotLayout/UIPanel", "-CubeDepot/CubeDepotLayout/DepotCubeButton", "CubeDepot/CustomClasses.UI.DepotCartListener", "CubeDepot/CustomClasses.UI.DepotCartView",
 			"Social/FriendLayout", "Social/PlatoonLayout", "PlatoonInvitePopup", "-Mothership.LevelRewardsWidget", "-HeroBonusesRewardsWidget", "Mothership.BattleCountdownScreen", "GalaxyCashATMView", "EnterCodeScreen", "RankedBattleTimerView", "Mothership.EnterPlanetDialogue",
 			"LoadingScreenSelector", "EnterPlanetSandboxButton", "Mothership.GridSizeData", "HintSystemData", "WalletWidget", "Mothership.MothershipPropActivator",
 			"EnterPlanetDialogue/Mothership.BattleOnlineButton",
@@ -42,6 +44,35 @@ static class UnityPlayer
 		{ "login", new[] { "LoginButton UIButton.onClick OnClickLoginButton", "ForgotPassword UIButton.onClick OnClickRecoverPassword",
 			"username UIInput.onSubmit OnSubmitUsername", "password UIInput.onSubmit OnSubmitPassword" } },
 		{ "mothership", new[] { "SocialButton UIButton.onClick Social.Show", "platoonButton UIButton.onClick PlatoonLayout.SetActive",
+			"CubeDepotLayout CubeDepotLayout.cubeWidget DepotCubeButton", "CubeDepotLayout CubeDepotLayout.panel CubeDepotLayout/UIPanel", "CubeDepotLayout CubeDepotLayout.toggleButtonGroup CubeDepotLayout/Categories",
+			"Categories/NoCategory UICubeCategoryButton.cubeCategory None", "Categories/NoCategory UIToggleButtonBroadcaster.toggleObject NoCategory/Toggled",
+			"DepotCubeButton DepotCubeButton.nameLabel DepotCubeButton/Name", "DepotCubeButton DepotCubeButton.numberOwnesLabel DepotCubeButton/Owned",
+			"DepotCubeButton DepotCubeButton.softCurrencyLabel DepotCubeButton/RobotPoints", "DepotCubeButton DepotCubeButton.hardCurrencyLabel DepotCubeButton/GalaxyCash",
+			"DepotCubeButton DepotCubeButton.rpButton DepotCubeButton/BuyWithRP", "DepotCubeButton DepotCubeButton.gcButton DepotCubeButton/BuyWithGC", "DepotCubeButton DepotCubeButton.sellButton DepotCubeButton/Sell",
+			"DepotCubeButton/BuyWithRP CustomClasses.UI.DepotCartButton.currencyType SC", "DepotCubeButton/BuyWithGC CustomClasses.UI.DepotCartButton.currencyType HC", "DepotCubeButton/Sell CustomClasses.UI.DepotCartButton.currencyType SellSC",
+			"TechTreeLayout Mothership.TechTreeLayout.cubeWidget TechTreeCubeButton", "TechTreeCubeButton UnlockTTNodeListener.layoutPanelListener TechTreeLayout",
+			"TechTreeCubeButton Mothership.TechTreeCubeButton.unlockableState TechTreeLayout/UnlockableTemplate", "TechTreeCubeButton Mothership.TechTreeCubeButton.lockedState TechTreeLayout/LockedTemplate",
+			"TechTreeCubeButton Mothership.TechTreeCubeButton.nonPremiumState TechTreeLayout/LockedTemplate", "TechTreeCubeButton Mothership.TechTreeCubeButton.playerLevelLockedState TechTreeLayout/LockedTemplate",
+			"TechTreeCubeButton Mothership.TechTreeCubeButton.purchasedState TechTreeLayout/PurchasedTemplate", "UnlockableTemplate Mothership.UIGenericButtonBroadcaster.buttonType UnlockTechTreeNode",
+			"UnlockableTemplate Mothership.TechTreeItemState.nameLabel UnlockableTemplate/Name", "UnlockableTemplate Mothership.TechTreeItemState.cubeSprite UnlockableTemplate/Sprite",
+			"UnlockableTemplate Mothership.TechTreeItemState.buttonLabel UnlockableTemplate/Cost", "LockedTemplate Mothership.TechTreeItemState.nameLabel LockedTemplate/Name",
+			"LockedTemplate Mothership.TechTreeItemState.cubeSprite LockedTemplate/Sprite", "PurchasedTemplate Mothership.TechTreeItemState.nameLabel PurchasedTemplate/Name",
+			"PurchasedTemplate Mothership.TechTreeItemState.cubeSprite PurchasedTemplate/Sprite",
+			"UnlockTechTreeNodeDialog UnlockTechTreeNodeDialog.unlockWithTierTpButton UnlockTechTreeNodeDialog/UnlockWithTierTp", "UnlockWithTierTp Mothership.UIGenericButtonBroadcaster.buttonType UnlockTier",
+			"UnlockTechTreeNodeDialog UnlockTechTreeNodeDialog.unlockWithUberButton UnlockTechTreeNodeDialog/UnlockWithUber", "UnlockWithUber Mothership.UIGenericButtonBroadcaster.buttonType UnlockUber",
+			"UnlockTechTreeNodeDialog UnlockTechTreeNodeDialog.unlockCancelButton UnlockTechTreeNodeDialog/Cancel", "UnlockTechTreeNodeDialog/Cancel Mothership.UIGenericButtonBroadcaster.buttonType CancelUnlock",
+			"UnlockWithTierTp Mothership.UIGenericButtonBroadcaster.listener UnlockTechTreeNodeDialog", "UnlockWithUber Mothership.UIGenericButtonBroadcaster.listener UnlockTechTreeNodeDialog",
+			"UnlockTechTreeNodeDialog/Cancel Mothership.UIGenericButtonBroadcaster.listener UnlockTechTreeNodeDialog",
+			"UnlockTechTreeNodeDialog UnlockTechTreeNodeDialog.insufficientTokensMessage UnlockTechTreeNodeDialog/InsufficientTokens",
+			"RobotShopView RobotShopView.itemListGameObject RobotShopItemView", "RobotShopItemView RobotShopItemView.robotNameLabel RobotShopItemView/Name",
+			"RobotShopItemView RobotShopItemView.buttonBroadcaster RobotShopItemView/Name", "RobotShopView/BuyRobot Mothership.UIGenericButtonBroadcaster.buttonType ShopBuy_BuyRobotButton",
+			"RobotShopView/BuyRobot Mothership.UIGenericButtonBroadcaster.listener RobotShopView", "RobotShopView RobotShopView.confirmDialog RobotShopView/ConfirmDialog",
+			"RobotShopView/ConfirmDialog/Buy Mothership.UIGenericButtonBroadcaster.buttonType Confirm", "RobotShopView/ConfirmDialog/Buy Mothership.UIGenericButtonBroadcaster.listener RobotShopView",
+			"RobotShopView RobotShopView.notEnoughMoneyDialog RobotShopView/NotEnoughMoneyDialog", "RobotShopView/NotEnoughMoneyDialog/Close Mothership.UIGenericButtonBroadcaster.buttonType Cancel",
+			"RobotShopView/NotEnoughMoneyDialog/Close Mothership.UIGenericButtonBroadcaster.listener RobotShopView",
+			"BuyPremiumView BuyPremiumView.packTemplate BuyPremiumView/UIButtonBroadcasterUInt",
+			"DepotCartView/Buy UIButton.onClick DepotCartView.Buy", "DepotCartView CustomClasses.UI.DepotCartView.robotPointsCostLabel DepotCartView/CartRobotPoints",
+			"DepotCartView CustomClasses.UI.DepotCartView.galaxyCashCostLabel DepotCartView/CartGalaxyCash", "DepotCartView CustomClasses.UI.DepotCartView.sellPayLabel DepotCartView/CartSell",
 			"FriendLayout/InviteFriend Mothership.UIGenericButtonBroadcaster.buttonType InviteUser", "FriendLayout/InviteFriend Mothership.UIGenericButtonBroadcaster.listener FriendLayout",
 			"_platoonOwnerPanel/InviteToPlatoon Mothership.UIGenericButtonBroadcaster.buttonType InviteToPlatoon", "_platoonOwnerPanel/InviteToPlatoon Mothership.UIGenericButtonBroadcaster.listener PlatoonLayout",
 			"_platoonMemberPanel/LeavePlatoon Mothership.UIGenericButtonBroadcaster.buttonType LeavePlatoon", "_platoonMemberPanel/LeavePlatoon Mothership.UIGenericButtonBroadcaster.listener PlatoonLayout",
@@ -214,6 +245,8 @@ static class UnityPlayer
 				FieldInfo field = uiType.GetField(wire[1].Substring(dot + 1));
 				if (field.FieldType == typeof(List<EventDelegate>))
 					((List<EventDelegate>)field.GetValue(ui)).Add(Call(wire[2], root));
+				else if (field.FieldType == typeof(GameObject))
+					field.SetValue(ui, SceneObject(wire[2], root));
 				else if (typeof(Component).IsAssignableFrom(field.FieldType))
 				{
 					GameObject value = SceneObject(wire[2], root);
@@ -233,7 +266,7 @@ static class UnityPlayer
 		return root;
 	}
 
-	// A scene object by name or path: the root's own, hidden ones included, then the other active ones; made when the scene has none (a dialog hidden).
+	// A scene object by name or path: the root's own, hidden ones included, then the other active ones; made when the scene has none (a dialog or a template hidden).
 	static GameObject SceneObject(string path, Component root)
 	{
 		string[] names = path.Split('/');
@@ -243,7 +276,7 @@ static class UnityPlayer
 		if (found != null)
 			return found.gameObject;
 		GameObject made = new GameObject(names[names.Length - 1]);
-		made.SetActive(!made.name.EndsWith("Dialog", StringComparison.OrdinalIgnoreCase));
+		made.SetActive(!made.name.EndsWith("Dialog", StringComparison.OrdinalIgnoreCase) && !made.name.EndsWith("Template"));
 		made.transform.SetParent(names.Length > 1 ? SceneObject(string.Join("/", names.Take(names.Length - 1)), root).transform : root.transform);
 		return made;
 	}
@@ -382,7 +415,7 @@ static class UnityPlayer
 	}
 
 	// A script stood in on an object whose scripts were handed to a root (a context's scene object, a prefab built through its factory: Svelto's
-	// destroy handler holds that root) is handed to that root too, as the object would have held it.
+	// destroy handler holds that root; one copied with its object holds none) is handed to that root too, as the object would have held it.
 	static void HandToRoot(Component script)
 	{
 		Fill(script);
@@ -393,6 +426,8 @@ static class UnityPlayer
 			{
 				var root = (Svelto.Context.IUnityContext)typeof(Svelto.Context.Unity.Internal.GameObjectDestroyedHandlerNew)
 					.GetField("_root", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(handler);
+				if (root == null)
+					continue;
 				root.OnMonoBehaviourAdded(behaviour);
 				return;
 			}

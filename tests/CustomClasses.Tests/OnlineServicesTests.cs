@@ -156,6 +156,93 @@ public class OnlineServicesTests
 		Assert.False(File.Exists(Path.Combine(folder, "ServerStore", "alice", "wallet")));
 	}
 
+	// The depot lists the cubes the server's cube list unlocks (their category is the blank cube bundle's, None); 88D7A0E0 costs 50 robot points
+	// or 1 galaxy cash, 5EA70001 500 or 5, a sale pays half the robot points (the stand-in's sell scale).
+	static string InTheDepot(string folder, params string[] clicks)
+	{
+		return SceneStartTests.Run(folder, new[] { "login", "-name", "alice", "-pw", "secret", "-frames", "400", "-key", "ToggleCubeDepot@200", "-click", "NoCategory@210" }
+			.Concat(clicks.SelectMany(click => new[] { "-click", click + "@220" })).Concat(new[] { "-print", "DepotCartView@240", "-click", "DepotCartView/Buy@250", "-print", "CubeDepot@390", "-print", "rpTotalLabel@390" }).ToArray());
+	}
+
+	[Fact]
+	public void CubesBoughtInTheDepotArePaidFromTheStoredWalletAndACartItDoesNotCoverIsNotSent()
+	{
+		string folder = NewPlayerFolder(), store = Path.Combine(folder, "ServerStore", "alice");
+		string output = InTheDepot(folder, "88D7A0E0/BuyWithRP", "5EA70001/BuyWithRP");
+		Assert.Contains("label Name: 88D7A0E0", output);
+		Assert.Contains("label rpTotalLabel: 99 450", output);
+		Assert.Equal("99450 0", File.ReadAllText(Path.Combine(store, "wallet")));
+		using (JsonDocument inventory = JsonDocument.Parse(File.ReadAllText(Path.Combine(store, "inventory"))))
+		{
+			Assert.Equal(1001, inventory.RootElement.GetProperty("2295832800").GetInt32());
+			Assert.Equal(1001, inventory.RootElement.GetProperty("1588002817").GetInt32());
+		}
+		string inventoryBefore = File.ReadAllText(Path.Combine(store, "inventory"));
+		output = InTheDepot(folder, Enumerable.Repeat("5EA70001/BuyWithRP", 199).ToArray());
+		Assert.Contains("label CartRobotPoints: 99 500", output);
+		Assert.Contains("label rpTotalLabel: 99 450", output);
+		Assert.DoesNotContain("Unable to process this Cube Depot purchase", output);
+		Assert.DoesNotContain("Unable to process this Cube Depot purchase", InTheDepot(folder, "88D7A0E0/BuyWithGC"));
+		Assert.Equal("99450 0", File.ReadAllText(Path.Combine(store, "wallet")));
+		Assert.Equal(inventoryBefore, File.ReadAllText(Path.Combine(store, "inventory")));
+	}
+
+	[Fact]
+	public void CubesSoldInTheDepotLeaveTheStoredInventoryForTheirSellPrice()
+	{
+		string folder = NewPlayerFolder(), store = Path.Combine(folder, "ServerStore", "alice");
+		string output = InTheDepot(folder, "88D7A0E0/Sell", "88D7A0E0/Sell");
+		Assert.Contains("label CartSell: 50", output);
+		Assert.Contains("label rpTotalLabel: 100 050", output);
+		Assert.Equal("100050 0", File.ReadAllText(Path.Combine(store, "wallet")));
+		using JsonDocument inventory = JsonDocument.Parse(File.ReadAllText(Path.Combine(store, "inventory")));
+		Assert.Equal(998, inventory.RootElement.GetProperty("2295832800").GetInt32());
+	}
+
+	// The stand-in's tree: 85083D67 costs 10 of a new player's 100 tier-1 tech points, E9B04FD9 1000; both lie beside the start.
+	[Fact]
+	public void ATechTreeNodeIsUnlockedWithTechPointsAndOneTheyDoNotCoverIsRefused()
+	{
+		string folder = NewPlayerFolder(), store = Path.Combine(folder, "ServerStore", "alice");
+		SceneStartTests.Run(folder, "login", "-name", "alice", "-pw", "secret", "-frames", "400", "-key", "ToggleTechTree@200",
+			"-click", "85083D67/UnlockableTemplate(Clone)@230", "-click", "UnlockWithTierTp@250",
+			"-click", "E9B04FD9/UnlockableTemplate(Clone)@260", "-print", "UnlockTechTreeNodeDialog/InsufficientTokens@270", "-click", "UnlockTechTreeNodeDialog/Cancel@280");
+		Assert.Equal("{\"0\":0,\"1\":90}", File.ReadAllText(Path.Combine(store, "techpoints")));
+		Assert.Equal("2231909735", File.ReadAllText(Path.Combine(store, "unlockedcubes")));
+		string output = SceneStartTests.Run(folder, "login", "-name", "alice", "-pw", "secret", "-frames", "400", "-key", "ToggleTechTree@200",
+			"-print", "85083D67/PurchasedTemplate(Clone)@300", "-print", "E9B04FD9/UnlockableTemplate(Clone)@300");
+		Assert.Contains("label Name: 85083D67", output);
+		Assert.Contains("label Cost: 1 000", output);
+	}
+
+	// The stand-in's shop: Starter is free, Runner costs 500 galaxy cash (a new player has none). The purchase is stored; leaving the shop
+	// afterwards still fails where the mothership has no main camera (MothershipPropActivator), which the code logs.
+	[Fact]
+	public void ARobotBoughtInTheShopGoesToANewGarageSlotAndOneTheWalletDoesNotCoverIsRefused()
+	{
+		string folder = NewPlayerFolder(), store = Path.Combine(folder, "ServerStore", "alice");
+		string output = SceneStartTests.Run(folder, "login", "-name", "alice", "-pw", "secret", "-frames", "400", "-key", "ToggleRobotShop@200",
+			"-print", "RobotShopView@220", "-click", "Runner@230", "-click", "BuyRobot@240", "-click", "RobotShopView/NotEnoughMoneyDialog/Close@250",
+			"-click", "Starter@260", "-click", "BuyRobot@270", "-key", "Return@280");
+		Assert.Contains("label Name: Runner", output);
+		Assert.Contains("The robot in your garage will be replaced", output);
+		Assert.DoesNotContain("Error while buying the robot", output);
+		using JsonDocument garage = JsonDocument.Parse(File.ReadAllText(Path.Combine(store, "garage")));
+		Assert.Equal(new[] { "Robot", "Starter" }, garage.RootElement.GetProperty("Slots").EnumerateArray().Select(slot => slot.GetProperty("Name").GetString()));
+		Assert.Equal("100000 0", File.ReadAllText(Path.Combine(store, "wallet")));
+	}
+
+	[Fact]
+	public void APremiumPackPurchaseStaysUnpaid()
+	{
+		string folder = NewPlayerFolder();
+		string output = SceneStartTests.Run(folder, "login", "-name", "alice", "-pw", "secret", "-frames", "400", "-key", "TogglePremium@200",
+			"-click", "30 days of premium 1000@240", "-print", "gcTotalLabel@300");
+		Assert.Contains("Unable to buy a new premium pack", output);
+		Assert.Contains("label gcTotalLabel: 0", output);
+		Assert.False(File.Exists(Path.Combine(folder, "ServerStore", "alice", "wallet")));
+	}
+
 	[Fact]
 	public void AnEmptyPasswordStaysOnTheLoginScreen()
 	{
