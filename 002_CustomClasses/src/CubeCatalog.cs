@@ -65,8 +65,6 @@ public sealed class CubeCatalog : ICubeCatalog, IInitialize
 					string itemCode = id.ID.ToString("X");
 					data = new CubeTypeData { name = itemCode, itemCode = itemCode, itemCodeValue = id.ID, prefab = bundle.Load(itemCode, typeof(GameObject)) as GameObject };
 					data.cubeData.cubeType = id;
-					// The cube list's category is part of the bundle; such a type is listed in the selector's first one.
-					data.cubeData.inventoryCategory = CubeCategory.Chassis;
 				}
 				cubeTypes[id.ID] = data;
 			}

@@ -21,7 +21,7 @@ static class UnityPlayer
 			"Social/FriendLayout", "Social/PlatoonLayout", "PlatoonInvitePopup", "-Mothership.LevelRewardsWidget", "-HeroBonusesRewardsWidget", "Mothership.BattleCountdownScreen", "GalaxyCashATMView", "EnterCodeScreen", "RankedBattleTimerView", "Mothership.EnterPlanetDialogue",
 			"LoadingScreenSelector", "EnterPlanetSandboxButton", "Mothership.GridSizeData", "HintSystemData", "WalletWidget", "Mothership.MothershipPropActivator",
 			"EnterPlanetDialogue/Mothership.BattleOnlineButton",
-			"CubeSelector/CubeSelectorLayout", "Mothership.CubeLauncher#MainCamera", "InitialSelectedCube", "Mothership.HUDCPUPowerGauge" } },
+			"CubeSelector/CubeSelectorLayout", "CubeSelector/CubeSelectorLayout/UIPanel", "Mothership.CubeLauncher#MainCamera", "InitialSelectedCube", "Mothership.HUDCPUPowerGauge" } },
 		{ "battle", new[] { "SimulationContext", "PauseMenuWidget", "RobotDragData", "HUDChatWidget", "Client.DeadCubeEffectData", "MachineTeleportData", "Simulation.CameraShake#MainCamera",
 			"SpawnPoints", "Simulation.AISpawner", "Simulation.PathController", "PathController/Simulation.PathNode", "HintSystemData" } },
 		{ "multiplayer", new[] { "SimulationContext", "PauseMenuWidget", "RobotDragData", "HUDChatWidget", "Client.DeadCubeEffectData", "MachineTeleportData", "Simulation.CameraShake#MainCamera",
@@ -45,7 +45,7 @@ static class UnityPlayer
 			"username UIInput.onSubmit OnSubmitUsername", "password UIInput.onSubmit OnSubmitPassword" } },
 		{ "mothership", new[] { "SocialButton UIButton.onClick Social.Show", "platoonButton UIButton.onClick PlatoonLayout.SetActive",
 			"CubeDepotLayout CubeDepotLayout.cubeWidget DepotCubeButton", "CubeDepotLayout CubeDepotLayout.panel CubeDepotLayout/UIPanel", "CubeDepotLayout CubeDepotLayout.toggleButtonGroup CubeDepotLayout/Categories",
-			"Categories/NoCategory UICubeCategoryButton.cubeCategory None", "Categories/NoCategory UIToggleButtonBroadcaster.toggleObject NoCategory/Toggled",
+			"CubeDepotLayout/Categories/NoCategory UICubeCategoryButton.cubeCategory None", "CubeDepotLayout/Categories/NoCategory UIToggleButtonBroadcaster.toggleObject CubeDepotLayout/Categories/NoCategory/Toggled",
 			"DepotCubeButton DepotCubeButton.nameLabel DepotCubeButton/Name", "DepotCubeButton DepotCubeButton.numberOwnesLabel DepotCubeButton/Owned",
 			"DepotCubeButton DepotCubeButton.softCurrencyLabel DepotCubeButton/RobotPoints", "DepotCubeButton DepotCubeButton.hardCurrencyLabel DepotCubeButton/GalaxyCash",
 			"DepotCubeButton DepotCubeButton.rpButton DepotCubeButton/BuyWithRP", "DepotCubeButton DepotCubeButton.gcButton DepotCubeButton/BuyWithGC", "DepotCubeButton DepotCubeButton.sellButton DepotCubeButton/Sell",
@@ -90,7 +90,9 @@ static class UnityPlayer
 			"EnterPlanetDialogue Mothership.EnterPlanetDialogue.battleOnlineButton BattleOnlineButton",
 			"EnterPlanetDialogue Mothership.EnterPlanetDialogue.cooldownTimeSymbol {TIME}", "EnterPlanetDialogue Mothership.EnterPlanetDialogue.cooldownUnitSymbol {UNIT}",
 			"EnterPlanetDialogue Mothership.EnterPlanetDialogue.originalText Next in {TIME} {UNIT}",
-			"CubeSelectorLayout CubeSelectorLayout.panel CubeSelectorLayout/panel" } },
+			"CubeSelectorLayout CubeSelectorLayout.panel CubeSelectorLayout/UIPanel", "CubeSelectorLayout CubeSelectorLayout.toggleButtonGroup CubeSelectorLayout/Categories",
+			"CubeSelectorLayout/Categories/NoCategory UICubeCategoryButton.cubeCategory None",
+			"CubeSelectorLayout/Categories/NoCategory UIToggleButtonBroadcaster.toggleObject CubeSelectorLayout/Categories/NoCategory/Toggled" } },
 	};
 
 	// What a scene object's list holds (type.field), by name: blank prefabs outside the scene, scene objects below their holder, or plain entries
@@ -251,13 +253,6 @@ static class UnityPlayer
 				{
 					GameObject value = SceneObject(wire[2], root);
 					field.SetValue(ui, value.transform.GetComponents(field.FieldType).FirstOrDefault() ?? value.AddComponent(field.FieldType));
-				}
-				// A referenced object is a blank part of its holder: it holds the scripts asked of it.
-				else if (field.FieldType == typeof(GameObject))
-				{
-					GameObject value = SceneObject(wire[2], root);
-					value.placeholder = true;
-					field.SetValue(ui, value);
 				}
 				else
 					field.SetValue(ui, field.FieldType == typeof(string) ? wire[2] : Enum.Parse(field.FieldType, wire[2]));

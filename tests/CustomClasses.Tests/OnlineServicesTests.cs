@@ -75,7 +75,7 @@ public class OnlineServicesTests
 	public void ACubeChosenInTheSelectorIsFiredOntoTheAimedFaceAndSaved()
 	{
 		string folder = NewPlayerFolder();
-		string output = SceneStartTests.Run(folder, "login", "-name", "alice", "-pw", "secret", "-frames", "800", "-print", "cpuPowerLabel@290", "-key", "ToggleCubeSelect@300",
+		string output = SceneStartTests.Run(folder, "login", "-name", "alice", "-pw", "secret", "-frames", "800", "-print", "cpuPowerLabel@290", "-key", "ToggleCubeSelect@300", "-click", "NoCategory@305",
 			"-print", "85083D67@310", "-click", "85083D67/buttonRoot@320", "-key", "Fire 1@400", "-key", "Fire 1@420", "-key", "ToggleCubeSelect@440",
 			"-print", "85083D67@450", "-key", "ToggleCubeSelect@460", "-print", "cpuPowerLabel@470", "-key", "SwitchWorld@650", "-key", "SwitchWorldToBots@700");
 		Assert.Contains("label numberOwnesLabel: 1 000", output);
@@ -85,7 +85,7 @@ public class OnlineServicesTests
 		Assert.Contains("escaped exceptions 0", output);
 		Assert.Equal(new[] { (0x85083D67u, (byte)15, (byte)0, (byte)14), (0x85083D67u, (byte)15, (byte)0, (byte)15) }, SavedCubes(folder).Where(c => c.Item1 == 0x85083D67u));
 		Assert.Contains("label numberOwnesLabel: 998", SceneStartTests.Run(folder, "login", "-name", "alice", "-pw", "secret", "-frames", "400",
-			"-key", "ToggleCubeSelect@300", "-print", "85083D67@310"));
+			"-key", "ToggleCubeSelect@300", "-click", "NoCategory@305", "-print", "85083D67@310"));
 	}
 
 	// The last cube of a type is placed; the next shot is refused by the launcher's permission (none left), so the robot keeps one of them.
@@ -95,7 +95,7 @@ public class OnlineServicesTests
 		string folder = NewPlayerFolder();
 		Directory.CreateDirectory(Path.Combine(folder, "ServerStore", "alice"));
 		File.WriteAllText(Path.Combine(folder, "ServerStore", "alice", "inventory"), "{\"2295832800\":1000,\"2231909735\":1,\"1588002817\":1000}");
-		string output = SceneStartTests.Run(folder, "login", "-name", "alice", "-pw", "secret", "-frames", "800", "-key", "ToggleCubeSelect@300",
+		string output = SceneStartTests.Run(folder, "login", "-name", "alice", "-pw", "secret", "-frames", "800", "-key", "ToggleCubeSelect@300", "-click", "NoCategory@305",
 			"-click", "85083D67/buttonRoot@320", "-key", "Fire 1@400", "-key", "Fire 1@420", "-key", "ToggleCubeSelect@440", "-print", "85083D67@450",
 			"-key", "ToggleCubeSelect@460", "-key", "SwitchWorld@650", "-key", "SwitchWorldToBots@700");
 		Assert.Contains("label numberOwnesLabel: 0", output);
@@ -122,7 +122,7 @@ public class OnlineServicesTests
 	public void PaintModeRecoloursTheAimedCube()
 	{
 		string folder = NewPlayerFolder();
-		SceneStartTests.Run(folder, "login", "-name", "alice", "-pw", "secret", "-frames", "800", "-key", "ToggleCubeSelect@300", "-click", "85083D67/buttonRoot@320",
+		SceneStartTests.Run(folder, "login", "-name", "alice", "-pw", "secret", "-frames", "800", "-key", "ToggleCubeSelect@300", "-click", "NoCategory@305", "-click", "85083D67/buttonRoot@320",
 			"-key", "TogglePaintMode@380", "-key", "Fire 1@400", "-key", "SwitchWorld@650", "-key", "SwitchWorldToBots@700");
 		Assert.Equal(new[] { (0x85083D67u, (byte)15, (byte)0, (byte)16) }, SavedCubes(folder).Where(c => c.Item1 == 0x85083D67u));
 		Assert.Equal(4, SavedCubes(folder).Length);
