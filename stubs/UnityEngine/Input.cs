@@ -1,6 +1,7 @@
 // Stands in for the Unity engine API: input devices, the screen and the machine (the player presses keys and buttons by name; no mouse is read).
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -24,23 +25,23 @@ namespace UnityEngine
 
 	public static class Input
 	{
-		static readonly Dictionary<string, int> pressed = new Dictionary<string, int>();
+		static readonly Dictionary<string, (int from, int to)> pressed = new Dictionary<string, (int from, int to)>();
 
 		public static Vector3 mousePosition => Vector3.zero;
 		public static Vector2 mouseScrollDelta => Vector2.zero;
-		public static bool anyKeyDown => pressed.ContainsValue(Time.frameCount);
+		public static bool anyKeyDown => pressed.Values.Any(p => p.from == Time.frameCount);
 
-		// A key (its KeyCode name) or a button (its name) is down for the next frame and up again in the one after.
-		public static void Press(string name) => pressed[name] = Time.frameCount + 1;
+		// A key (its KeyCode name) or a button (its name) goes down in the next frame, is held for the frames given and is up again in the one after.
+		public static void Press(string name, int frames = 1) => pressed[name] = (Time.frameCount + 1, Time.frameCount + frames);
 
 		public static bool GetKey(KeyCode key) => GetButton(key.ToString());
 		public static bool GetKeyDown(KeyCode key) => GetButtonDown(key.ToString());
 		public static bool GetMouseButton(int button) => false;
 		public static bool GetMouseButtonDown(int button) => false;
 		public static bool GetMouseButtonUp(int button) => false;
-		public static bool GetButton(string buttonName) => pressed.TryGetValue(buttonName, out int frame) && frame == Time.frameCount;
-		public static bool GetButtonDown(string buttonName) => GetButton(buttonName);
-		public static bool GetButtonUp(string buttonName) => pressed.TryGetValue(buttonName, out int frame) && frame + 1 == Time.frameCount;
+		public static bool GetButton(string buttonName) => pressed.TryGetValue(buttonName, out var p) && p.from <= Time.frameCount && Time.frameCount <= p.to;
+		public static bool GetButtonDown(string buttonName) => pressed.TryGetValue(buttonName, out var p) && p.from == Time.frameCount;
+		public static bool GetButtonUp(string buttonName) => pressed.TryGetValue(buttonName, out var p) && p.to + 1 == Time.frameCount;
 		// An axis given as a button (e.g. "Fire 1") is full while it is held.
 		public static float GetAxis(string axisName) => GetButton(axisName) ? 1f : 0f;
 	}

@@ -93,6 +93,8 @@ static class UnityPlayer
 			"CubeSelectorLayout CubeSelectorLayout.panel CubeSelectorLayout/UIPanel", "CubeSelectorLayout CubeSelectorLayout.toggleButtonGroup CubeSelectorLayout/Categories",
 			"CubeSelectorLayout/Categories/NoCategory UICubeCategoryButton.cubeCategory None",
 			"CubeSelectorLayout/Categories/NoCategory UIToggleButtonBroadcaster.toggleObject CubeSelectorLayout/Categories/NoCategory/Toggled" } },
+		// A blank prefab's objects, under the type of its stood-in script: made below it, the script's methods their handlers.
+		{ "MissingCubesErrorScreenView", new[] { "DepotButton UIButton.onClick OnClickDepot" } },
 	};
 
 	// What a scene object's list holds (type.field), by name: blank prefabs outside the scene, scene objects below their holder, or plain entries
@@ -121,7 +123,7 @@ static class UnityPlayer
 	static int escaped;
 
 	// player <scene | file.rc15replay> [-frames N] [-click <object>[@<frame>]]... [-type <input> <text>[@<frame>]]... [-print <object>[@<frame>]]... [-key <key or button>[@<frame>]]...
-	// [game arguments...]:
+	// [-hold <key or button> <frames>[@<frame>]]... [game arguments...]:
 	// the game reads its own arguments from the command line; a person's input runs at the end of its frame (default: half the run), in the order given;
 	// -print writes the text of the labels shown at or below an object.
 	static int Main(string[] args)
@@ -145,10 +147,10 @@ static class UnityPlayer
 				: CustomMaps.IsCustomMap(level) ? "custommap" : WorldSwitching.IsMultiplayer() ? "multiplayer" : "battle");
 			var inputs = new List<(int frame, string option, string target, string text)>();
 			for (int i = 0; i + 1 < args.Length; i++)
-				if (args[i] == "-click" || args[i] == "-print" || args[i] == "-key" || args[i] == "-type" && i + 2 < args.Length)
+				if (args[i] == "-click" || args[i] == "-print" || args[i] == "-key" || (args[i] == "-type" || args[i] == "-hold") && i + 2 < args.Length)
 				{
-					string option = args[i], target = args[++i], text = option == "-type" ? args[++i] : null;
-					inputs.Add((option == "-type" ? AtFrame(ref text, frames / 2) : AtFrame(ref target, frames / 2), option, target, text));
+					string option = args[i], target = args[++i], text = option == "-type" || option == "-hold" ? args[++i] : null;
+					inputs.Add((text != null ? AtFrame(ref text, frames / 2) : AtFrame(ref target, frames / 2), option, target, text));
 				}
 			int ran = 0;
 			foreach (var input in inputs.OrderBy(input => input.frame))
@@ -239,26 +241,30 @@ static class UnityPlayer
 		string[] wires;
 		if (wiring.TryGetValue(scene, out wires))
 			foreach (string[] wire in wires.Select(w => w.Split(new[] { ' ' }, 3)))
-			{
-				GameObject go = SceneObject(wire[0], root);
-				int dot = wire[1].LastIndexOf('.');
-				Type uiType = Type.GetType(wire[1].Substring(0, dot) + ", Assembly-CSharp", true);
-				Component ui = go.transform.GetComponents(uiType).FirstOrDefault() ?? go.AddComponent(uiType);
-				FieldInfo field = uiType.GetField(wire[1].Substring(dot + 1));
-				if (field.FieldType == typeof(List<EventDelegate>))
-					((List<EventDelegate>)field.GetValue(ui)).Add(Call(wire[2], root));
-				else if (field.FieldType == typeof(GameObject))
-					field.SetValue(ui, SceneObject(wire[2], root));
-				else if (typeof(Component).IsAssignableFrom(field.FieldType))
-				{
-					GameObject value = SceneObject(wire[2], root);
-					field.SetValue(ui, value.transform.GetComponents(field.FieldType).FirstOrDefault() ?? value.AddComponent(field.FieldType));
-				}
-				else
-					field.SetValue(ui, field.FieldType == typeof(string) ? wire[2] : Enum.Parse(field.FieldType, wire[2]));
-			}
+				Wire(wire, root);
 		root.gameObject.SetActive(true);
 		return root;
+	}
+
+	// One wire of the scene's settings: object, component.field, value, found or made below the root.
+	static void Wire(string[] wire, Component root)
+	{
+		GameObject go = SceneObject(wire[0], root);
+		int dot = wire[1].LastIndexOf('.');
+		Type uiType = Type.GetType(wire[1].Substring(0, dot) + ", Assembly-CSharp", true);
+		Component ui = go.transform.GetComponents(uiType).FirstOrDefault() ?? go.AddComponent(uiType);
+		FieldInfo field = uiType.GetField(wire[1].Substring(dot + 1));
+		if (field.FieldType == typeof(List<EventDelegate>))
+			((List<EventDelegate>)field.GetValue(ui)).Add(Call(wire[2], root));
+		else if (field.FieldType == typeof(GameObject))
+			field.SetValue(ui, SceneObject(wire[2], root));
+		else if (typeof(Component).IsAssignableFrom(field.FieldType))
+		{
+			GameObject value = SceneObject(wire[2], root);
+			field.SetValue(ui, value.transform.GetComponents(field.FieldType).FirstOrDefault() ?? value.AddComponent(field.FieldType));
+		}
+		else
+			field.SetValue(ui, field.FieldType == typeof(string) ? wire[2] : Enum.Parse(field.FieldType, wire[2]));
 	}
 
 	// A scene object by name or path: the root's own, hidden ones included, then the other active ones; made when the scene has none (a dialog or a template hidden).
@@ -303,12 +309,12 @@ static class UnityPlayer
 	static GameObject selected;
 
 	// A click is what UICamera sends for a mouse click on the first active object of that name (or path a/b), else on the first label showing
-	// that text; the pressed object takes the selection. Typing fills an input and submits it, as Enter does. A key is pressed for one frame.
+	// that text; the pressed object takes the selection. Typing fills an input and submits it, as Enter does. A key is pressed for one frame, a held one for its frames.
 	static bool Press(string option, string target, string text)
 	{
-		if (option == "-key")
+		if (option == "-key" || option == "-hold")
 		{
-			Input.Press(target);
+			Input.Press(target, text == null ? 1 : int.Parse(text));
 			return true;
 		}
 		GameObject go = GameObject.Find(target) ?? (option == "-click" ? UnityEngine.Object.FindObjectsOfType<UILabel>().FirstOrDefault(l => l.text == target)?.gameObject : null);
@@ -429,9 +435,12 @@ static class UnityPlayer
 	}
 
 	// A stood-in script is a blank prefab's: its lists hold what the scene data gives them (as a scene object's), a reference to an abstract
-	// graphic a blank image.
+	// graphic a blank image; the prefab's objects wired under the script's type are made below it, their handlers the script's.
 	static void Fill(Component script)
 	{
+		if (wiring.TryGetValue(script.GetType().Name, out string[] wires))
+			foreach (string[] wire in wires.Select(w => w.Split(new[] { ' ' }, 3)))
+				Wire(wire, script);
 		for (Type t = script.GetType(); t.Assembly != typeof(GameObject).Assembly; t = t.BaseType)
 			foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				if (lists.TryGetValue(t.Name + "." + f.Name, out string[] names))

@@ -199,6 +199,19 @@ public class OnlineServicesTests
 		Assert.Equal(998, inventory.RootElement.GetProperty("2295832800").GetInt32());
 	}
 
+	// The stock robot holds two white cubes (88D7A0E0) and a red one (85083D67): with that red one alone in the inventory, a red bucket fill (the
+	// button held for its charge-up) lacks two, and the missing-cubes screen's depot button opens the depot with them in the cart.
+	[Fact]
+	public void ABucketFillWithMissingCubesOpensTheDepotWithThemInTheCart()
+	{
+		string folder = NewPlayerFolder();
+		Directory.CreateDirectory(Path.Combine(folder, "ServerStore", "alice"));
+		File.WriteAllText(Path.Combine(folder, "ServerStore", "alice", "inventory"), "{\"2295832800\":1000,\"2231909735\":1,\"1588002817\":1000}");
+		string output = SceneStartTests.Run(folder, "login", "-name", "alice", "-pw", "secret", "-frames", "520", "-key", "ToggleCubeSelect@300", "-click", "NoCategory@305",
+			"-click", "85083D67/buttonRoot@320", "-key", "TogglePaintMode@380", "-hold", "PaintBucket", "70@400", "-click", "DepotButton@490", "-print", "DepotCartView@500");
+		Assert.Contains("label CartRobotPoints: 100", output);
+	}
+
 	// The stand-in's tree: 85083D67 costs 10 of a new player's 100 tier-1 tech points, E9B04FD9 1000; both lie beside the start.
 	[Fact]
 	public void ATechTreeNodeIsUnlockedWithTechPointsAndOneTheyDoNotCoverIsRefused()
