@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using Xunit;
 
 // Jobs 7, 8 and 12 against the lobby and battle-server stand-ins: a battle entered from the mothership, recorded, and played back.
@@ -28,8 +27,7 @@ public class MultiplayerBattleTests
 		Assert.Contains("Opened on game end", battle);
 		Assert.Contains("level RC_Mothership", battle);
 
-		string player = typeof(SceneStartTests).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>().First(a => a.Key == "UnityPlayer").Value;
-		string replays = Path.Combine(Path.GetDirectoryName(player), "..", "..", "Replays");
+		string replays = Path.Combine(SceneStartTests.GameFolder, "Replays");
 		string replay = Directory.GetFiles(replays, "*_" + _name + "_*.rc15replay").Single();
 		try
 		{
@@ -112,8 +110,7 @@ public class MultiplayerBattleTests
 
 	void DeleteReplays()
 	{
-		string player = typeof(SceneStartTests).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>().First(a => a.Key == "UnityPlayer").Value;
-		foreach (string replay in Directory.GetFiles(Path.Combine(Path.GetDirectoryName(player), "..", "..", "Replays"), "*_" + _name + "_*.rc15replay"))
+		foreach (string replay in Directory.GetFiles(Path.Combine(SceneStartTests.GameFolder, "Replays"), "*_" + _name + "_*.rc15replay"))
 			File.Delete(replay);
 	}
 }

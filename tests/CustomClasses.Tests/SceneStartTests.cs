@@ -9,6 +9,10 @@ using Xunit;
 // Each scene starts in its own player process (stubs/UnityPlayer), since the engine's state is per process.
 public class SceneStartTests
 {
+	// The player, and the game's folder around its data folder, where replays and screenshots are written.
+	internal static readonly string Player = typeof(SceneStartTests).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>().First(a => a.Key == "UnityPlayer").Value;
+	internal static readonly string GameFolder = Path.Combine(Path.GetDirectoryName(Player), "..", "..");
+
 	static string Start(params string[] args)
 	{
 		return Run(Path.Combine(Path.GetTempPath(), "rc15-scene-tests"), args.Concat(new[] { "-frames", "10" }).ToArray());
@@ -17,9 +21,8 @@ public class SceneStartTests
 	// The player keeps its files, the server stand-in's store among them, in the given persistent-data folder.
 	internal static string Run(string persistentData, params string[] args)
 	{
-		string player = typeof(SceneStartTests).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>().First(a => a.Key == "UnityPlayer").Value;
 		var info = new ProcessStartInfo(Environment.GetEnvironmentVariable("DOTNET_HOST_PATH") ?? "dotnet") { RedirectStandardOutput = true, RedirectStandardError = true };
-		info.ArgumentList.Add(player);
+		info.ArgumentList.Add(Player);
 		foreach (string arg in args)
 			info.ArgumentList.Add(arg);
 		info.Environment["UNITY_PERSISTENT_DATA_PATH"] = persistentData;
@@ -94,8 +97,7 @@ public class SceneStartTests
 	{
 		string output = FromTheLogin("-key", "TakeScreenshot@300");
 		string name = Regex.Match(output, @"capturing (\S+)").Groups[1].Value;
-		string player = typeof(SceneStartTests).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>().First(a => a.Key == "UnityPlayer").Value;
-		string file = Path.Combine(Path.GetDirectoryName(player), "..", "..", "Screenshots", name);
+		string file = Path.Combine(GameFolder, "Screenshots", name);
 		byte[] png = File.ReadAllBytes(file);
 		File.Delete(file);
 		Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, png.Take(4).ToArray());
