@@ -8,6 +8,7 @@ using Svelto.IoC;
 /// <summary>
 /// Network bootstrap of a single-player battle: no connection is opened. The requests the client
 /// sends are answered by the server mock's commands, and Start asks it for the first spawn point.
+/// No server counts a practice battle down: it starts with that request.
 /// </summary>
 sealed class NetworkInitialisationMockClientUnity : INetworkInitialisation
 {
@@ -17,6 +18,7 @@ sealed class NetworkInitialisationMockClientUnity : INetworkInitialisation
 		_commandFactory = container.Build<ICommandFactory>();
 		_networkEventManagerClient = container.Build<INetworkEventManagerClient>();
 		_networkEventManagerServer = container.Build<INetworkEventManagerServer>();
+		_gameStartDispatcher = container.Build<GameStartDispatcher>();
 
 		RegisterServerEvents();
 		RegisterClientEvents();
@@ -25,6 +27,7 @@ sealed class NetworkInitialisationMockClientUnity : INetworkInitialisation
 	public void Start()
 	{
 		_commandFactory.Build<RequestSpawnPointCommand>().Execute();
+		_gameStartDispatcher.OnGameStart();
 	}
 
 	void RegisterServerEvents()
@@ -46,4 +49,5 @@ sealed class NetworkInitialisationMockClientUnity : INetworkInitialisation
 	readonly ICommandFactory _commandFactory;
 	readonly INetworkEventManagerClient _networkEventManagerClient;
 	readonly INetworkEventManagerServer _networkEventManagerServer;
+	readonly GameStartDispatcher _gameStartDispatcher;
 }

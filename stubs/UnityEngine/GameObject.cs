@@ -89,7 +89,8 @@ namespace UnityEngine
 			Component component = (Component)Activator.CreateInstance(componentType, true);
 			component.m_GameObject = this;
 			components.Add(component);
-			if (component is Behaviour b && activeInHierarchy)
+			// A prefab's scripts (outside the scene) wake in their copies only.
+			if (component is Behaviour b && activeInHierarchy && EngineLoop.gameObjects.Contains(transform.root.gameObject))
 				EngineLoop.Awaken(b);
 			return component;
 		}

@@ -108,7 +108,8 @@ namespace UnityEngine
 
 	public class LineRenderer : Renderer
 	{
-		readonly List<Vector3> positions = new List<Vector3>();
+		// A new line renderer holds two points, as the engine's does.
+		readonly List<Vector3> positions = new List<Vector3> { Vector3.zero, Vector3.forward };
 
 		public bool useWorldSpace { get; set; } = true;
 

@@ -23,13 +23,17 @@ static class UnityPlayer
 			"EnterPlanetDialogue/Mothership.BattleOnlineButton",
 			"CubeSelector/CubeSelectorLayout", "CubeSelector/CubeSelectorLayout/UIPanel", "Mothership.CubeLauncher#MainCamera", "InitialSelectedCube", "Mothership.HUDCPUPowerGauge" } },
 		{ "battle", new[] { "SimulationContext", "PauseMenuWidget", "RobotDragData", "HUDChatWidget", "Client.DeadCubeEffectData", "MachineTeleportData", "Simulation.CameraShake#MainCamera",
-			"SpawnPoints", "Simulation.AISpawner", "Simulation.PathController", "PathController/Simulation.PathNode", "HintSystemData" } },
+			"SpawnPoints", "Simulation.AISpawner", "Simulation.PathController", "PathController/Simulation.PathNode", "HintSystemData",
+			}.Concat(BattleViews()).ToArray() },
 		{ "multiplayer", new[] { "SimulationContext", "PauseMenuWidget", "RobotDragData", "HUDChatWidget", "Client.DeadCubeEffectData", "MachineTeleportData", "Simulation.CameraShake#MainCamera",
-			"SpawnPoints", "HintSystemData", "/LobbyPlayerListViewSimulation" } },
+			"SpawnPoints", "HintSystemData", "/LobbyPlayerListViewSimulation",
+			}.Concat(BattleViews(false)).ToArray() },
 		{ "custommap", new[] { "CustomMapStarter", "PauseMenuWidget", "RobotDragData", "HUDChatWidget", "Client.DeadCubeEffectData", "MachineTeleportData", "Simulation.CameraShake#MainCamera",
-			"SpawnPoints", "Simulation.AISpawner", "Simulation.PathController", "PathController/Simulation.PathNode", "HintSystemData" } },
+			"SpawnPoints", "Simulation.AISpawner", "Simulation.PathController", "PathController/Simulation.PathNode", "HintSystemData",
+			}.Concat(BattleViews()).ToArray() },
 		{ "damagesimulator", new[] { "DamageSimulatorRoot", "PauseMenuWidget", "RobotDragData", "HUDChatWidget", "Client.DeadCubeEffectData", "MachineTeleportData", "Simulation.CameraShake#MainCamera",
-			"SpawnPoints", "HintSystemData" } },
+			"SpawnPoints", "HintSystemData",
+			}.Concat(BattleViews()).ToArray() },
 	};
 
 	// Where a scene object stands, facing +z: the editor's avatar (its camera) before the robot's bay, aimed at the front of the garage robot's
@@ -93,8 +97,11 @@ static class UnityPlayer
 			"CubeSelectorLayout CubeSelectorLayout.panel CubeSelectorLayout/UIPanel", "CubeSelectorLayout CubeSelectorLayout.toggleButtonGroup CubeSelectorLayout/Categories",
 			"CubeSelectorLayout/Categories/NoCategory UICubeCategoryButton.cubeCategory None",
 			"CubeSelectorLayout/Categories/NoCategory UIToggleButtonBroadcaster.toggleObject CubeSelectorLayout/Categories/NoCategory/Toggled" } },
-		// A blank prefab's objects, under the type of its stood-in script: made below it, the script's methods their handlers.
+		// A blank prefab's objects, under the type of its stood-in script (or the prefab's name): made below it, the script's methods their handlers;
+		// a script without a field is added to its object.
 		{ "MissingCubesErrorScreenView", new[] { "DepotButton UIButton.onClick OnClickDepot" } },
+		// The pilot seat's cube (5EA70001 in the stand-in's cube list): its simulation cube's name plate, a script and the label it fills.
+		{ "5EA70001", new[] { "simulationCube/NamePlate RobotNameWriter", "simulationCube/NamePlate/RobotName UILabel" } },
 	};
 
 	// What a scene object's list holds (type.field), by name: blank prefabs outside the scene, scene objects below their holder, or plain entries
@@ -113,6 +120,15 @@ static class UnityPlayer
 		{ "BattleCountdownScreen.battlesToday", Rows("BattlesToday") },
 		{ "BattleScoreScreenRow.sideButtons", new[] { "InviteFriend", "StartFriendChat" } },
 	};
+
+	// The battle's views that its presenters fill, in each scene that builds MainSimulation's HUD; the spectator's respawn hint where every
+	// battle binds its presenter (not the multiplayer scene, whose classic modes have no respawns).
+	static string[] BattleViews(bool respawnHint = true)
+	{
+		return new[] { "CustomClasses.Common.GUI.GameTimerUnityUI", "Simulation.OverclockLevelView", "HUDCrosshairCubeHit", "Simulation.SpotCooldownDisplay", "Simulation.SpottedMarkerView",
+			"-Simulation.EnableOnSpectatorMode", "-Simulation.PlayAnimationOnSpectatorModeSwitch", "CursorModeObjectToggler", "DisableOnGUIOpen", "HUDCursorModeHider",
+			"Simulation.OverclockLevelUpEffectData", "VisibleOnScreenData" }.Concat(respawnHint ? new[] { "EnableOnSpectatorMode/Simulation.SpectatorHintView" } : new string[0]).ToArray();
+	}
 
 	// A table of the scene's rows: one entry a tier.
 	static string[] Rows(string name)
@@ -250,9 +266,11 @@ static class UnityPlayer
 	static void Wire(string[] wire, Component root)
 	{
 		GameObject go = SceneObject(wire[0], root);
-		int dot = wire[1].LastIndexOf('.');
+		int dot = wire.Length > 2 ? wire[1].LastIndexOf('.') : wire[1].Length;
 		Type uiType = Type.GetType(wire[1].Substring(0, dot) + ", Assembly-CSharp", true);
 		Component ui = go.transform.GetComponents(uiType).FirstOrDefault() ?? go.AddComponent(uiType);
+		if (wire.Length < 3)
+			return;
 		FieldInfo field = uiType.GetField(wire[1].Substring(dot + 1));
 		if (field.FieldType == typeof(List<EventDelegate>))
 			((List<EventDelegate>)field.GetValue(ui)).Add(Call(wire[2], root));
@@ -279,6 +297,8 @@ static class UnityPlayer
 		GameObject made = new GameObject(names[names.Length - 1]);
 		made.SetActive(!made.name.EndsWith("Dialog", StringComparison.OrdinalIgnoreCase) && !made.name.EndsWith("Template"));
 		made.transform.SetParent(names.Length > 1 ? SceneObject(string.Join("/", names.Take(names.Length - 1)), root).transform : root.transform);
+		if (!EngineLoop.gameObjects.Contains(made.transform.root.gameObject))
+			EngineLoop.gameObjects.Remove(made);
 		return made;
 	}
 
@@ -337,6 +357,8 @@ static class UnityPlayer
 		if (option == "-print")
 		{
 			foreach (UILabel label in go.GetComponentsInChildren<UILabel>().Where(l => l.text.Length > 0))
+				Console.WriteLine("label " + label.name + ": " + label.text);
+			foreach (UnityEngine.UI.Text label in go.GetComponentsInChildren<UnityEngine.UI.Text>().Where(l => l.text.Length > 0))
 				Console.WriteLine("label " + label.name + ": " + label.text);
 			return true;
 		}
@@ -435,12 +457,13 @@ static class UnityPlayer
 	}
 
 	// A stood-in script is a blank prefab's: its lists hold what the scene data gives them (as a scene object's), a reference to an abstract
-	// graphic a blank image; the prefab's objects wired under the script's type are made below it, their handlers the script's.
+	// graphic a blank image; the prefab's objects wired under the script's type or the prefab's name are made below it, their handlers the script's.
 	static void Fill(Component script)
 	{
-		if (wiring.TryGetValue(script.GetType().Name, out string[] wires))
-			foreach (string[] wire in wires.Select(w => w.Split(new[] { ' ' }, 3)))
-				Wire(wire, script);
+		foreach (string key in new[] { script.GetType().Name, script.name })
+			if (wiring.TryGetValue(key, out string[] wires))
+				foreach (string[] wire in wires.Select(w => w.Split(new[] { ' ' }, 3)))
+					Wire(wire, script);
 		for (Type t = script.GetType(); t.Assembly != typeof(GameObject).Assembly; t = t.BaseType)
 			foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				if (lists.TryGetValue(t.Name + "." + f.Name, out string[] names))

@@ -1,0 +1,38 @@
+using System;
+using System.IO;
+using Xunit;
+
+// The battle's views that its presenters fill: the player's scene data, seen through -print.
+public class BattleHudTests
+{
+	static string Folder()
+	{
+		return Path.Combine(Path.GetTempPath(), "rc15-hud-" + Guid.NewGuid().ToString("N"));
+	}
+
+	// The multiplayer battle's timer counts down the battle server's time; in practice a level up shows the overclock level, a failed spot
+	// its cooldown, and the pilot seat's name plate the robot's name.
+	[Fact]
+	public void TheBattleHudShowsTimerOverclockSpotAndNamePlate()
+	{
+		Environment.SetEnvironmentVariable("RC15_BATTLE_SECONDS", "10");
+		string name = "hud" + Guid.NewGuid().ToString("N").Substring(0, 8);
+		try
+		{
+			string battle = SceneStartTests.Run(Folder(), "login", "-name", name, "-pw", "secret", "-frames", "700",
+				"-key", "SwitchWorld@250", "-click", "BattleOnlineButton@260", "-print", "timeLabel@600");
+			Assert.Matches(@"label timeLabel: 0:0[1-9]", battle);
+		}
+		finally
+		{
+			foreach (string replay in Directory.GetFiles(SceneStartTests.GameFolder, "*_" + name + "_*.rc15replay", SearchOption.AllDirectories))
+				File.Delete(replay);
+		}
+
+		string practice = SceneStartTests.Run(Folder(), "login", "-name", name, "-pw", "secret", "-autosp", "-no-ai", "-frames", "560",
+			"-key", "KeypadPlus@400", "-key", "Spot@420", "-print", "TimeLabel@425", "-print", "overclockLevelLabel@540", "-print", "RobotName@550");
+		Assert.Matches(@"label TimeLabel: 4\.\d\d", practice);
+		Assert.Contains("label overclockLevelLabel: 2", practice);
+		Assert.Contains("label RobotName: Robot", practice);
+	}
+}
