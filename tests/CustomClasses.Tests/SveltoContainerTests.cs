@@ -207,6 +207,20 @@ public class SveltoContainerTests
 	}
 
 	[Fact]
+	public void BoundSingleThatWaitsForTheFrameworkIsCreatedByTheStartAndToldOnce()
+	{
+		var container = NewContainer();
+		container.BindSelf<Waiting>();
+
+		container.NotifyFrameworkInitialized();
+		container.NotifyFrameworkDeinitialized();
+		var waiting = container.Build<Waiting>();
+
+		Assert.Equal(1, waiting.initialized);
+		Assert.Equal(1, waiting.destroyed);
+	}
+
+	[Fact]
 	public void CommandFactoryBuildsWithArgumentsAndInjects()
 	{
 		var container = NewContainer();

@@ -10,7 +10,8 @@ namespace Svelto.Context
 	/// The scene container. A single binding gets its type through the hooks, which may swap it or
 	/// drop it (the contract then resolves to null). Objects it injects that wait for the
 	/// framework are told when it starts and stops, unless they are in processed: the root tells
-	/// those itself.
+	/// those itself. A single that waits for the framework is created when it starts, even if nothing
+	/// resolves it.
 	/// </summary>
 	public class ContextContainer : IContainer
 	{
@@ -18,6 +19,7 @@ namespace Svelto.Context
 		readonly IContainerHooks _hooks;
 		readonly Dictionary<Type, Binding> _bindings = new Dictionary<Type, Binding>();
 		readonly List<object> _waitingForFramework = new List<object>();
+		readonly List<Type> _startWithFramework = new List<Type>();
 		bool _frameworkInitialized;
 
 		static readonly Dictionary<Type, List<KeyValuePair<MemberInfo, InjectAttribute>>> _injectedMembers =
@@ -82,6 +84,11 @@ namespace Svelto.Context
 
 		public void NotifyFrameworkInitialized()
 		{
+			// A bound single that waits for the framework is there when it starts, resolved or not.
+			// It is created before the start counts, so the start below tells it once.
+			foreach (var contract in _startWithFramework.ToArray())
+				Resolve(contract, true);
+
 			_frameworkInitialized = true;
 
 			foreach (var obj in _waitingForFramework.ToArray())
@@ -186,6 +193,9 @@ namespace Svelto.Context
 				provider.SetupTypeToCreate(out isNull);
 
 				_container._bindings[typeof(TContract)] = new Binding { provider = isNull ? null : provider };
+
+				if (typeof(IWaitForFrameworkInitialization).IsAssignableFrom(typeof(TImpl)))
+					_container._startWithFramework.Add(typeof(TContract));
 			}
 
 			public void AsInstance<TImpl>(TImpl instance) where TImpl : TContract
