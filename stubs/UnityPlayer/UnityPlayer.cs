@@ -95,6 +95,8 @@ static class UnityPlayer
 			"CubeSelectorLayout/Categories/NoCategory UIToggleButtonBroadcaster.toggleObject CubeSelectorLayout/Categories/NoCategory/Toggled" } },
 		// A blank prefab's objects, under the type of its stood-in script: made below it, the script's methods their handlers.
 		{ "MissingCubesErrorScreenView", new[] { "DepotButton UIButton.onClick OnClickDepot" } },
+		// The blank CustomUI bundle's info object: the name the bundle registers under (the one blank bundle file that holds one).
+		{ "BundleInfo", new[] { "bundleinfo BundleInfo.registerBundleAs CustomUI" } },
 	};
 
 	// What a scene object's list holds (type.field), by name: blank prefabs outside the scene, scene objects below their holder, or plain entries
