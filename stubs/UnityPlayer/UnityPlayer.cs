@@ -100,6 +100,8 @@ static class UnityPlayer
 		// A blank prefab's objects, under the type of its stood-in script (or the prefab's name): made below it, the script's methods their handlers;
 		// a script without a field is added to its object.
 		{ "MissingCubesErrorScreenView", new[] { "DepotButton UIButton.onClick OnClickDepot" } },
+		// The blank CustomUI bundle's info object: the name the bundle registers under (the one blank bundle file that holds one).
+		{ "BundleInfo", new[] { "bundleinfo BundleInfo.registerBundleAs CustomUI" } },
 		// The pilot seat's cube (5EA70001 in the stand-in's cube list): its simulation cube's name plate, a script and the label it fills.
 		{ "5EA70001", new[] { "simulationCube/NamePlate RobotNameWriter", "simulationCube/NamePlate/RobotName UILabel" } },
 	};
