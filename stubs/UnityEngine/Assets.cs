@@ -19,7 +19,8 @@ namespace UnityEngine
 
 	public class AssetBundle : Object
 	{
-		// A bundle file of the player's data is a blank placeholder: a line an asset, its name and type (e.g. "ConsoleSplashScreenA Material").
+		// A bundle file of the player's data is a blank placeholder: a line an asset, its name and type (e.g. "ConsoleSplashScreenA Material"); a prefab's
+		// type may be the game's script it holds (e.g. "HUD_Normal_GameStats Simulation.GameStatsHUDDisplay").
 		Dictionary<string, string> assets;
 
 		public static AssetBundle CreateFromFile(string path)
@@ -43,6 +44,8 @@ namespace UnityEngine
 			if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type) && !type.IsAbstract)
 			{
 				GameObject prefab = GameObject.BlankPrefab(name);
+				if (assets != null && Type.GetType(assets[name] + ", Assembly-CSharp") is Type script)
+					prefab.GetComponent(script);
 				return type == typeof(GameObject) ? prefab : (Object)prefab.GetComponent(type);
 			}
 			Object blank;

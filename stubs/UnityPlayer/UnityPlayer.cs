@@ -98,12 +98,13 @@ static class UnityPlayer
 			"CubeSelectorLayout/Categories/NoCategory UICubeCategoryButton.cubeCategory None",
 			"CubeSelectorLayout/Categories/NoCategory UIToggleButtonBroadcaster.toggleObject CubeSelectorLayout/Categories/NoCategory/Toggled" } },
 		// A blank prefab's objects, under the type of its stood-in script (or the prefab's name): made below it, the script's methods their handlers;
-		// a script without a field is added to its object.
+		// a script without a field is added to its object; an object after "-" lies hidden.
 		{ "MissingCubesErrorScreenView", new[] { "DepotButton UIButton.onClick OnClickDepot" } },
 		// The blank CustomUI bundle's info object: the name the bundle registers under (the one blank bundle file that holds one).
 		{ "BundleInfo", new[] { "bundleinfo BundleInfo.registerBundleAs CustomUI" } },
-		// The pilot seat's cube (5EA70001 in the stand-in's cube list): its simulation cube's name plate, a script and the label it fills.
-		{ "5EA70001", new[] { "simulationCube/NamePlate RobotNameWriter", "simulationCube/NamePlate/RobotName UILabel" } },
+		// The pilot seat's cube (5EA70001 in the stand-in's cube list): its simulation cube (a prefab, hidden until the cube factory shows its copy)
+		// holds the name plate, a script and the label it fills.
+		{ "5EA70001", new[] { "-simulationCube RobotNameWriter", "simulationCube/RobotName UILabel" } },
 	};
 
 	// What a scene object's list holds (type.field), by name: blank prefabs outside the scene, scene objects below their holder, or plain entries
@@ -267,7 +268,9 @@ static class UnityPlayer
 	// One wire of the scene's settings: object, component.field, value, found or made below the root.
 	static void Wire(string[] wire, Component root)
 	{
-		GameObject go = SceneObject(wire[0], root);
+		GameObject go = SceneObject(wire[0].TrimStart('-'), root);
+		if (wire[0].StartsWith("-"))
+			go.SetActive(false);
 		int dot = wire.Length > 2 ? wire[1].LastIndexOf('.') : wire[1].Length;
 		Type uiType = Type.GetType(wire[1].Substring(0, dot) + ", Assembly-CSharp", true);
 		Component ui = go.transform.GetComponents(uiType).FirstOrDefault() ?? go.AddComponent(uiType);

@@ -10,7 +10,8 @@ public class BattleHudTests
 		return Path.Combine(Path.GetTempPath(), "rc15-hud-" + Guid.NewGuid().ToString("N"));
 	}
 
-	// The multiplayer battle's timer counts down the battle server's time; in practice a level up shows the overclock level, a failed spot
+	// The multiplayer battle's timer counts down the battle server's time and the arena's stats show (the CustomUI bundle's blank prefab holds
+	// GameStatsHUDDisplay); in practice a level up shows the overclock level, a failed spot
 	// its cooldown, and the pilot seat's name plate the robot's name.
 	[Fact]
 	public void TheBattleHudShowsTimerOverclockSpotAndNamePlate()
@@ -20,8 +21,10 @@ public class BattleHudTests
 		try
 		{
 			string battle = SceneStartTests.Run(Folder(), "login", "-name", name, "-pw", "secret", "-frames", "700",
-				"-key", "SwitchWorld@250", "-click", "BattleOnlineButton@260", "-print", "timeLabel@600");
+				"-key", "SwitchWorld@250", "-click", "BattleOnlineButton@260", "-print", "timeLabel@600",
+				"-print", "HUD_Normal_GameStats(Clone)@610");
 			Assert.Matches(@"label timeLabel: 0:0[1-9]", battle);
+			Assert.Contains("label protonivityLabelAlly: ", battle);
 		}
 		finally
 		{
