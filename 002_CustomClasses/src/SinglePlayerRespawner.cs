@@ -5,7 +5,7 @@ using Svelto.IoC;
 
 /// <summary>
 /// Single-player has no server to grant respawns: the local robot comes back on its own
-/// RESPAWN_DELAY seconds after it was killed, at a free spawn point of the player's team, with
+/// RESPAWN_DELAY seconds after it was killed or self-destructed, at a free spawn point of the player's team, with
 /// spawn protection.
 /// </summary>
 internal sealed class SinglePlayerRespawner : IInitialize, IWaitForFrameworkDestruction
@@ -24,11 +24,18 @@ internal sealed class SinglePlayerRespawner : IInitialize, IWaitForFrameworkDest
 	public void OnDependenciesInjected()
 	{
 		destructionReporter.OnMachineKilled += HandleOnMachineKilled;
+		destructionReporter.OnLocalPlayerSelfDestructs += HandleOnLocalPlayerSelfDestructs;
 	}
 
 	public void OnFrameworkDestroyed()
 	{
 		destructionReporter.OnMachineKilled -= HandleOnMachineKilled;
+		destructionReporter.OnLocalPlayerSelfDestructs -= HandleOnLocalPlayerSelfDestructs;
+	}
+
+	void HandleOnLocalPlayerSelfDestructs()
+	{
+		HandleOnMachineKilled(playerTeamsContainer.localPlayerId, playerTeamsContainer.localPlayerId);
 	}
 
 	void HandleOnMachineKilled(int ownerId, int shooterId)

@@ -95,6 +95,10 @@ namespace GameServers
 						if (other != client)
 							Send(other, NetworkEvent.RegisterMachine, data);
 					break;
+				// A destroyed robot respawns at once at its spawn point.
+				case NetworkEvent.MachineDestroyed:
+					Send(client, NetworkEvent.RespawnPlayerAtPosition, SpawnPoint(_players[client]));
+					break;
 				case NetworkEvent.GetClientPings:
 					Send(client, NetworkEvent.OnPingRequestAck, data);
 					break;

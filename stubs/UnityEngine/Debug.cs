@@ -82,10 +82,11 @@ namespace UnityEngine
 		// Nothing is drawn: the capture is a blank image of the screen's size.
 		public static void CaptureScreenshot(string filename, int superSize = 0) => File.WriteAllBytes(filename, new Texture2D(Screen.width * Math.Max(superSize, 1), Screen.height * Math.Max(superSize, 1)).EncodeToPNG());
 
+		// The player quits once the frame ends: no later frame runs, and whoever runs the loop ends its run.
 		public static void Quit()
 		{
 			EngineLoop.Broadcast("OnApplicationQuit");
-			Environment.Exit(0);
+			EngineLoop.quit = true;
 		}
 
 		public static void CommitSuicide(int mode) => Environment.Exit(1);

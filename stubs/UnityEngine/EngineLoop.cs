@@ -14,6 +14,8 @@ namespace UnityEngine
 		static readonly List<KeyValuePair<Object, float>> destroyQueue = new List<KeyValuePair<Object, float>>();
 		static readonly Dictionary<(Type, string, int), MethodInfo> methods = new Dictionary<(Type, string, int), MethodInfo>();
 		static string pendingLevel;
+		// Set by Application.Quit.
+		internal static bool quit;
 
 		// Raised with the level's name when a level load takes place (at the end of the frame that asked for it);
 		// the stand-in has no scene files, so whoever builds a level's objects listens here.
@@ -23,7 +25,7 @@ namespace UnityEngine
 		// LateUpdate, end of frame, pending Destroy and level loads.
 		public static void RunFrames(int count)
 		{
-			for (int i = 0; i < count; i++)
+			for (int i = 0; i < count && !quit; i++)
 				RunFrame();
 		}
 

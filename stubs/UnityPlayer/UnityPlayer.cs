@@ -23,9 +23,11 @@ static class UnityPlayer
 			"EnterPlanetDialogue/Mothership.BattleOnlineButton",
 			"CubeSelector/CubeSelectorLayout", "CubeSelector/CubeSelectorLayout/UIPanel", "Mothership.CubeLauncher#MainCamera", "InitialSelectedCube", "Mothership.HUDCPUPowerGauge" } },
 		{ "battle", new[] { "SimulationContext", "PauseMenuWidget", "RobotDragData", "HUDChatWidget", "Client.DeadCubeEffectData", "MachineTeleportData", "Simulation.CameraShake#MainCamera",
-			"SpawnPoints", "Simulation.AISpawner", "Simulation.PathController", "PathController/Simulation.PathNode", "HintSystemData" } },
+			"SpawnPoints", "Simulation.AISpawner", "Simulation.PathController", "PathController/Simulation.PathNode", "HintSystemData",
+			"LoadingScreenSelector" } },
 		{ "multiplayer", new[] { "SimulationContext", "PauseMenuWidget", "RobotDragData", "HUDChatWidget", "Client.DeadCubeEffectData", "MachineTeleportData", "Simulation.CameraShake#MainCamera",
-			"SpawnPoints", "HintSystemData", "/LobbyPlayerListViewSimulation" } },
+			"SpawnPoints", "HintSystemData", "/LobbyPlayerListViewSimulation",
+			"LoadingScreenSelector" } },
 		{ "custommap", new[] { "CustomMapStarter", "PauseMenuWidget", "RobotDragData", "HUDChatWidget", "Client.DeadCubeEffectData", "MachineTeleportData", "Simulation.CameraShake#MainCamera",
 			"SpawnPoints", "Simulation.AISpawner", "Simulation.PathController", "PathController/Simulation.PathNode", "HintSystemData" } },
 		{ "damagesimulator", new[] { "DamageSimulatorRoot", "PauseMenuWidget", "RobotDragData", "HUDChatWidget", "Client.DeadCubeEffectData", "MachineTeleportData", "Simulation.CameraShake#MainCamera",
@@ -35,6 +37,18 @@ static class UnityPlayer
 	// Where a scene object stands, facing +z: the editor's avatar (its camera) before the robot's bay, aimed at the front of the garage robot's
 	// lowest cubes (a cell is 0.2 wide; the stock robot fills x 15 to 17 at z 16).
 	static readonly Dictionary<string, Vector3> places = new Dictionary<string, Vector3> { { "CubeLauncher", new Vector3(3.1f, 0.1f, 1f) } };
+
+	// A battle scene's pause menus (PauseMenuWidget): the buttons its controllers handle, each sending its type to the widget; alive (practice,
+	// respawn modes), dead (spectator) and classic.
+	static readonly string[] battlePauseMenus = new[] { "PauseMenuWidget PauseMenuWidget.singlePlayerPauseMenuObject PauseMenuWidget/PauseMenu",
+		"PauseMenuWidget PauseMenuWidget.spectatorPauseMenuObject PauseMenuWidget/SpectatorPauseMenu", "PauseMenuWidget PauseMenuWidget.classicPauseMenuObject PauseMenuWidget/ClassicPauseMenu",
+		"PauseMenu/Continue Mothership.UIGenericButtonBroadcaster.buttonType Cancel", "PauseMenu/Continue Mothership.UIGenericButtonBroadcaster.listener PauseMenuWidget",
+		"PauseMenu/SelfDestruct Mothership.UIGenericButtonBroadcaster.buttonType Teleport", "PauseMenu/SelfDestruct Mothership.UIGenericButtonBroadcaster.listener PauseMenuWidget",
+		"PauseMenu/Quit Mothership.UIGenericButtonBroadcaster.buttonType Confirm", "PauseMenu/Quit Mothership.UIGenericButtonBroadcaster.listener PauseMenuWidget",
+		"SpectatorPauseMenu/Continue Mothership.UIGenericButtonBroadcaster.buttonType Cancel", "SpectatorPauseMenu/Continue Mothership.UIGenericButtonBroadcaster.listener PauseMenuWidget",
+		"SpectatorPauseMenu/Quit Mothership.UIGenericButtonBroadcaster.buttonType Confirm", "SpectatorPauseMenu/Quit Mothership.UIGenericButtonBroadcaster.listener PauseMenuWidget",
+		"ClassicPauseMenu/Continue Mothership.UIGenericButtonBroadcaster.buttonType Cancel", "ClassicPauseMenu/Continue Mothership.UIGenericButtonBroadcaster.listener PauseMenuWidget",
+		"ClassicPauseMenu/Quit Mothership.UIGenericButtonBroadcaster.buttonType Confirm", "ClassicPauseMenu/Quit Mothership.UIGenericButtonBroadcaster.listener PauseMenuWidget" };
 
 	// The scene's settings of its objects' fields: object, component.field, value. An object that nothing in code adds is made below the root, or below
 	// the object its path (a/b) names. The value of an NGUI event list is the method it calls: the root's, or Object.Method of that object's script
@@ -92,16 +106,26 @@ static class UnityPlayer
 			"EnterPlanetDialogue Mothership.EnterPlanetDialogue.originalText Next in {TIME} {UNIT}",
 			"CubeSelectorLayout CubeSelectorLayout.panel CubeSelectorLayout/UIPanel", "CubeSelectorLayout CubeSelectorLayout.toggleButtonGroup CubeSelectorLayout/Categories",
 			"CubeSelectorLayout/Categories/NoCategory UICubeCategoryButton.cubeCategory None",
-			"CubeSelectorLayout/Categories/NoCategory UIToggleButtonBroadcaster.toggleObject CubeSelectorLayout/Categories/NoCategory/Toggled" } },
+			"CubeSelectorLayout/Categories/NoCategory UIToggleButtonBroadcaster.toggleObject CubeSelectorLayout/Categories/NoCategory/Toggled",
+			"PauseMenuWidget PauseMenuWidget.singlePlayerPauseMenuObject PauseMenuWidget/PauseMenu", "PauseMenuWidget PauseMenuWidget.quitConfirmDialog PauseMenuWidget/QuitConfirmDialog",
+			"PauseMenu/QuitGame Mothership.UIGenericButtonBroadcaster.buttonType QuitGame", "PauseMenu/QuitGame Mothership.UIGenericButtonBroadcaster.listener PauseMenuWidget",
+			"QuitConfirmDialog/Confirm Mothership.UIGenericButtonBroadcaster.buttonType Confirm", "QuitConfirmDialog/Confirm Mothership.UIGenericButtonBroadcaster.listener PauseMenuWidget",
+			"QuitConfirmDialog/Cancel Mothership.UIGenericButtonBroadcaster.buttonType Cancel", "QuitConfirmDialog/Cancel Mothership.UIGenericButtonBroadcaster.listener PauseMenuWidget" } },
 		// A blank prefab's objects, under the type of its stood-in script: made below it, the script's methods their handlers.
 		{ "MissingCubesErrorScreenView", new[] { "DepotButton UIButton.onClick OnClickDepot" } },
+		{ "ExitPlanetDialog", new[] { "Confirm Mothership.UIGenericButtonBroadcaster.buttonType Confirm", "Confirm Mothership.UIGenericButtonBroadcaster.listener ExitPlanetDialog",
+			"Cancel Mothership.UIGenericButtonBroadcaster.buttonType Cancel", "Cancel Mothership.UIGenericButtonBroadcaster.listener ExitPlanetDialog" } },
+		{ "battle", battlePauseMenus },
+		{ "multiplayer", battlePauseMenus },
+		{ "custommap", battlePauseMenus },
+		{ "damagesimulator", battlePauseMenus },
 	};
 
 	// What a scene object's list holds (type.field), by name: blank prefabs outside the scene, scene objects below their holder, or plain entries
 	// (one AI spawn level: the spawner's levels when the practice battle's robots don't come from the server).
 	static readonly Dictionary<string, string[]> lists = new Dictionary<string, string[]>
 	{
-		{ "LoadingScreenSelector.loadingScreens", new[] { "FadeInLoadingDialog", "GenericLoadingDialog", "ErrorDialog" } },
+		{ "LoadingScreenSelector.loadingScreens", new[] { "FadeInLoadingDialog", "GenericLoadingDialog", "ErrorDialog", "Simulation.ExitPlanetDialog" } },
 		{ "SpawnPoints.spawningPoints", new[] { "SpawningPoint" } },
 		{ "AISpawner.AISpawnLeveled", new[] { "AISpawnLevel" } },
 		{ "GalaxyCashATMView.labels", new[] { "GalaxyCashLabel" } },
@@ -156,12 +180,16 @@ static class UnityPlayer
 			foreach (var input in inputs.OrderBy(input => input.frame))
 			{
 				EngineLoop.RunFrames(input.frame - ran);
+				if (EngineLoop.quit)
+					break;
 				ran = Math.Max(ran, input.frame);
 				if (!Press(input.option, input.target, input.text))
 					return 3;
 			}
 			EngineLoop.RunFrames(frames - ran);
 			frames = Math.Max(frames, ran);
+			if (EngineLoop.quit)
+				Console.WriteLine("the game quit at frame " + Time.frameCount);
 			Console.WriteLine("scene " + scene + ": root " + root.GetType().FullName + ", " + frames + " frames, level " + Application.loadedLevelName);
 			foreach (MonoBehaviour context in UnityEngine.Object.FindObjectsOfType<MonoBehaviour>())
 				for (Type t = context.GetType(); t != null; t = t.BaseType)
@@ -378,7 +406,7 @@ static class UnityPlayer
 		for (int i = 0; i < names.Length; i++)
 		{
 			if (element == typeof(GameObject))
-				items.SetValue(GameObject.BlankPrefab(names[i]), i);
+				items.SetValue(Prefab(names[i]), i);
 			else if (typeof(Component).IsAssignableFrom(element))
 			{
 				Component part = Build(names[i], element, depth);
@@ -390,6 +418,19 @@ static class UnityPlayer
 				items.SetValue(Activator.CreateInstance(element), i);
 		}
 		return listType.IsArray ? items : Activator.CreateInstance(listType, items);
+	}
+
+	// A blank prefab outside the scene; one named by a script's type holds that script, and the objects wired under the type (e.g. a dialog's buttons).
+	static GameObject Prefab(string name)
+	{
+		Type script = Type.GetType(name + ", Assembly-CSharp");
+		if (script == null)
+			return GameObject.BlankPrefab(name);
+		GameObject prefab = GameObject.BlankPrefab(script.Name);
+		prefab.StandIn(script);
+		foreach (Transform part in prefab.GetComponentsInChildren<Transform>(true))
+			EngineLoop.gameObjects.Remove(part.gameObject);
+		return prefab;
 	}
 
 	// A dialog lies hidden in the scene until it is shown; a serializable class is never empty in a scene.
