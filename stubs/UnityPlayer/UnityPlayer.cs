@@ -113,6 +113,9 @@ static class UnityPlayer
 			"QuitConfirmDialog/Cancel Mothership.UIGenericButtonBroadcaster.buttonType Cancel", "QuitConfirmDialog/Cancel Mothership.UIGenericButtonBroadcaster.listener PauseMenuWidget" } },
 		// A blank prefab's objects, under the type of its stood-in script: made below it, the script's methods their handlers.
 		{ "MissingCubesErrorScreenView", new[] { "DepotButton UIButton.onClick OnClickDepot" } },
+		// The blank CustomUI bundle's info object: the name the bundle registers under (the one blank bundle file that holds one).
+		{ "BundleInfo", new[] { "bundleinfo BundleInfo.registerBundleAs CustomUI" } },
+		// The battle's exit dialog (a prefab of the scene's LoadingScreenSelector): its Confirm and Cancel.
 		{ "ExitPlanetDialog", new[] { "Confirm Mothership.UIGenericButtonBroadcaster.buttonType Confirm", "Confirm Mothership.UIGenericButtonBroadcaster.listener ExitPlanetDialog",
 			"Cancel Mothership.UIGenericButtonBroadcaster.buttonType Cancel", "Cancel Mothership.UIGenericButtonBroadcaster.listener ExitPlanetDialog" } },
 		{ "battle", battlePauseMenus },
