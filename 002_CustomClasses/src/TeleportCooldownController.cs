@@ -1,11 +1,12 @@
 using System;
+using Svelto.Context;
 using UnityEngine;
 
 /// <summary>
 /// Blocks leaving the planet for a cooldown after the battle starts. Listeners hear when the
 /// cooldown starts and ends and when a teleport attempt starts and ends.
 /// </summary>
-internal sealed class TeleportCooldownController : ITeleportCooldownController
+internal sealed class TeleportCooldownController : ITeleportCooldownController, IWaitForFrameworkInitialization
 {
     const float COOLDOWN_TIME = 10f;
 
@@ -17,7 +18,7 @@ internal sealed class TeleportCooldownController : ITeleportCooldownController
     float _cooldownEnd;
     bool _cooldownActive;
 
-    public TeleportCooldownController()
+    public void OnFrameworkInitialized()
     {
         RestartCooldown();
     }

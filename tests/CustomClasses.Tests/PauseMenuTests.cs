@@ -17,13 +17,15 @@ public class PauseMenuTests
 		return SceneStartTests.Run(_folder, new[] { "login", "-name", _name, "-pw", "secret" }.Concat(args).ToArray());
 	}
 
-	// A battle arena battle of 10 s: its teleport cooldown passes at frame 600, the battle ends at 740.
-	string InABattle(params string[] args)
+	// A battle of 10 s: a battle arena's teleport cooldown passes at frame 600, the battle ends at 740; a boss battle's, at 700 and after 790.
+	static readonly string[] BattleArena = { "-click", "BattleOnlineButton@260" }, BossBattle = { "-key", "SwitchWorldToChallenge@260" };
+
+	string InABattle(string[] mode, params string[] args)
 	{
 		Environment.SetEnvironmentVariable("RC15_BATTLE_SECONDS", "10");
 		try
 		{
-			return SignIn(new[] { "-frames", "750", "-key", "SwitchWorld@250", "-click", "BattleOnlineButton@260" }.Concat(args).ToArray());
+			return SignIn(new[] { "-frames", "760", "-key", "SwitchWorld@250" }.Concat(mode).Concat(args).ToArray());
 		}
 		finally
 		{
@@ -41,12 +43,16 @@ public class PauseMenuTests
 		Assert.Contains("level RC_Mothership", output);
 	}
 
-	// Quit opens the exit dialog; its Cancel stays in the battle, its Confirm leaves it.
+	// Quit opens the exit dialog; its Cancel stays in the battle, its Confirm leaves it; in a boss battle (classic menu) once the cooldown from
+	// the battle's start has passed.
 	[Fact]
 	public void BattlePauseMenuQuitsThroughTheExitDialog()
 	{
-		string output = InABattle("-key", "Quit@610", "-click", "PauseMenu/Quit@620", "-click", "ExitPlanetDialog(Clone)/Cancel@630",
+		string output = InABattle(BattleArena, "-key", "Quit@610", "-click", "PauseMenu/Quit@620", "-click", "ExitPlanetDialog(Clone)/Cancel@630",
 			"-key", "Quit@640", "-click", "PauseMenu/Quit@650", "-click", "ExitPlanetDialog(Clone)/Confirm@660");
+		Assert.Contains("level RC_Mothership", output);
+
+		output = InABattle(BossBattle, "-key", "Quit@720", "-click", "ClassicPauseMenu/Quit@730", "-click", "ExitPlanetDialog(Clone)/Confirm@740");
 		Assert.Contains("level RC_Mothership", output);
 	}
 
@@ -72,7 +78,7 @@ public class PauseMenuTests
 	[Fact]
 	public void BattleSelfDestructRespawnsTheRobot()
 	{
-		string output = InABattle("-key", "Quit@610", "-click", "PauseMenu/SelfDestruct@620", "-key", "Quit@640", "-click", "PauseMenu/SelfDestruct@650");
+		string output = InABattle(BattleArena, "-key", "Quit@610", "-click", "PauseMenu/SelfDestruct@620", "-key", "Quit@640", "-click", "PauseMenu/SelfDestruct@650");
 		Assert.Equal(2, Regex.Matches(output, "SelfDestructClientCommand:PerformVisualDestruction").Count);
 	}
 }
