@@ -32,9 +32,10 @@ internal sealed class TechPointsTradePresenter : IWaitForFrameworkInitialization
     const uint MULTI_DELTA_TP = 10;
 
     /// <summary>
-    /// Per-tier working balance. It is replaced, not edited, whenever a stored balance arrives.
+    /// Per-tier working balance. It is replaced, not edited, whenever a stored balance arrives;
+    /// empty until then, so views that register first show no points.
     /// </summary>
-    private Dictionary<uint, uint> _temporaryTpBalance;
+    private Dictionary<uint, uint> _temporaryTpBalance = new Dictionary<uint, uint>();
 
     private UnlockTechTreeNodeDialog _unlockTechTreeNodeDialog;
     private UITechTreeHintPopup _uITechTreeHintPopup;

@@ -21,7 +21,9 @@ static class UnityPlayer
 			"Social/FriendLayout", "Social/PlatoonLayout", "PlatoonInvitePopup", "-Mothership.LevelRewardsWidget", "-HeroBonusesRewardsWidget", "Mothership.BattleCountdownScreen", "GalaxyCashATMView", "EnterCodeScreen", "RankedBattleTimerView", "Mothership.EnterPlanetDialogue",
 			"LoadingScreenSelector", "EnterPlanetSandboxButton", "Mothership.GridSizeData", "HintSystemData", "WalletWidget", "Mothership.MothershipPropActivator",
 			"EnterPlanetDialogue/Mothership.BattleOnlineButton",
-			"CubeSelector/CubeSelectorLayout", "CubeSelector/CubeSelectorLayout/UIPanel", "Mothership.CubeLauncher#MainCamera", "InitialSelectedCube", "Mothership.HUDCPUPowerGauge" } },
+			"CubeSelector/CubeSelectorLayout", "CubeSelector/CubeSelectorLayout/UIPanel", "Mothership.CubeLauncher#MainCamera", "InitialSelectedCube", "Mothership.HUDCPUPowerGauge",
+			"HUDPlayerLevelUpdater", "HUDPlayerLevelProgress", "LevelUpWidget", "Mothership.HUDRobotRankingUpdater", "Mothership.HUDRobotTierGauge", "PremiumAccountIndicator", "HintSystemWidget",
+			"Mothership.LeaderboardView", "Mothership.FriendsLeaderboardView", "-TechTree/TechPointsTradeView", "-TechTree/InsufficientFundsDialog" } },
 		{ "battle", new[] { "SimulationContext", "PauseMenuWidget", "RobotDragData", "HUDChatWidget", "Client.DeadCubeEffectData", "MachineTeleportData", "Simulation.CameraShake#MainCamera",
 			"SpawnPoints", "Simulation.AISpawner", "Simulation.PathController", "PathController/Simulation.PathNode", "HintSystemData" } },
 		{ "multiplayer", new[] { "SimulationContext", "PauseMenuWidget", "RobotDragData", "HUDChatWidget", "Client.DeadCubeEffectData", "MachineTeleportData", "Simulation.CameraShake#MainCamera",
@@ -38,7 +40,7 @@ static class UnityPlayer
 
 	// The scene's settings of its objects' fields: object, component.field, value. An object that nothing in code adds is made below the root, or below
 	// the object its path (a/b) names. The value of an NGUI event list is the method it calls: the root's, or Object.Method of that object's script
-	// (Object.SetActive shows the object); of a reference, the scene object of that name; of a string, the text; else the name of an enum value.
+	// (Object.SetActive shows the object); of a reference, the scene object of that name; of a string, the text; of an enum, a value's name; else a number.
 	static readonly Dictionary<string, string[]> wiring = new Dictionary<string, string[]>
 	{
 		{ "login", new[] { "LoginButton UIButton.onClick OnClickLoginButton", "ForgotPassword UIButton.onClick OnClickRecoverPassword",
@@ -92,7 +94,20 @@ static class UnityPlayer
 			"EnterPlanetDialogue Mothership.EnterPlanetDialogue.originalText Next in {TIME} {UNIT}",
 			"CubeSelectorLayout CubeSelectorLayout.panel CubeSelectorLayout/UIPanel", "CubeSelectorLayout CubeSelectorLayout.toggleButtonGroup CubeSelectorLayout/Categories",
 			"CubeSelectorLayout/Categories/NoCategory UICubeCategoryButton.cubeCategory None",
-			"CubeSelectorLayout/Categories/NoCategory UIToggleButtonBroadcaster.toggleObject CubeSelectorLayout/Categories/NoCategory/Toggled" } },
+			"CubeSelectorLayout/Categories/NoCategory UIToggleButtonBroadcaster.toggleObject CubeSelectorLayout/Categories/NoCategory/Toggled",
+			"HUDRobotTierGauge Mothership.HUDRobotTierGauge.tierValueLabel HUDRobotTierGauge/Tier", "HUDRobotTierGauge Mothership.HUDRobotTierGauge.tierMarkerSprite HUDRobotTierGauge/Marker",
+			"MothershipPropActivator Mothership.MothershipPropActivator.leaderboardView LeaderboardView", "LeaderboardView Mothership.LeaderboardView.playerTierAndLeague LeaderboardView/TierAndLeague",
+			"FriendsLeaderboardView Mothership.FriendsLeaderboardView.leaderboardTier FriendsLeaderboardView/Tier", "HintSystemWidget HintSystemWidget.HintLabel HintSystemWidget/HintLabel",
+			"TechTree/TechPointsExchange UIButton.onClick TechPointsTradeView.SetActive", "TechPointsTradeView TechPointsTradeView.uberTechPointsItem TechPointsTradeView/UberTechPoints",
+			"TechPointsTradeView TechPointsTradeView.transactionGcItem TechPointsTradeView/GalaxyCash", "TechPointsTradeView TechPointsTradeView.transactionExchangedTPsItem TechPointsTradeView/Exchanged",
+			"TechPointsTradeView TechPointsTradeView.startTransactionButton TechPointsTradeView/Confirm",
+			"TechPointsTradeView/Confirm Mothership.UIGenericButtonBroadcaster.buttonType TechPointExchangeConfirm", "TechPointsTradeView/Confirm Mothership.UIGenericButtonBroadcaster.listener TechPointsTradeView",
+			"TechPointsTradeView/Cancel Mothership.UIGenericButtonBroadcaster.buttonType TechPointExchangeCancel", "TechPointsTradeView/Cancel Mothership.UIGenericButtonBroadcaster.listener TechPointsTradeView",
+			"TechPointsTradeView/Tier1 TechPointsTradeTierView.techPointsLabel TechPointsTradeView/Tier1/TechPoints", "Tier1 TechPointsTradeTierView.tierValue 1",
+			"Tier1/Exchange Mothership.UIGenericButtonBroadcaster.buttonType TechPointExchange", "Tier1/Exchange Mothership.UIGenericButtonBroadcaster.listener Tier1",
+			"TechPointsTradeView/Tier2 TechPointsTradeTierView.techPointsLabel TechPointsTradeView/Tier2/TechPoints", "Tier2 TechPointsTradeTierView.tierValue 2",
+			"Tier2/Exchange Mothership.UIGenericButtonBroadcaster.buttonType TechPointExchange", "Tier2/Exchange Mothership.UIGenericButtonBroadcaster.listener Tier2",
+			"InsufficientFundsDialog/Close Mothership.UIGenericButtonBroadcaster.buttonType Cancel", "InsufficientFundsDialog/Close Mothership.UIGenericButtonBroadcaster.listener InsufficientFundsDialog" } },
 		// A blank prefab's objects, under the type of its stood-in script: made below it, the script's methods their handlers.
 		{ "MissingCubesErrorScreenView", new[] { "DepotButton UIButton.onClick OnClickDepot" } },
 	};
@@ -112,12 +127,20 @@ static class UnityPlayer
 		{ "BattleCountdownScreen.serversOnline", Rows("ServersOnline") },
 		{ "BattleCountdownScreen.battlesToday", Rows("BattlesToday") },
 		{ "BattleScoreScreenRow.sideButtons", new[] { "InviteFriend", "StartFriendChat" } },
+		{ "LeaderboardView.playerLines", Lines("LeagueLine", "Label Rank,Label name,Label Ave Score,box grey stripe") },
+		{ "FriendsLeaderboardView.playerLines", Lines("FriendLine", "Label Rank,Label name,Label Ave Score,box grey stripe,sprite head") },
 	};
 
 	// A table of the scene's rows: one entry a tier.
 	static string[] Rows(string name)
 	{
 		return Enumerable.Range(0, 10).Select(i => name + i).ToArray();
+	}
+
+	// A table's rows as scene objects (row/child,child...), each holding the children its code looks up by name.
+	static string[] Lines(string name, string children)
+	{
+		return Rows(name).Select(row => row + "/" + children).ToArray();
 	}
 
 	static int escaped;
@@ -264,7 +287,7 @@ static class UnityPlayer
 			field.SetValue(ui, value.transform.GetComponents(field.FieldType).FirstOrDefault() ?? value.AddComponent(field.FieldType));
 		}
 		else
-			field.SetValue(ui, field.FieldType == typeof(string) ? wire[2] : Enum.Parse(field.FieldType, wire[2]));
+			field.SetValue(ui, field.FieldType == typeof(string) ? wire[2] : field.FieldType.IsEnum ? Enum.Parse(field.FieldType, wire[2]) : Convert.ChangeType(wire[2], field.FieldType));
 	}
 
 	// A scene object by name or path: the root's own, hidden ones included, then the other active ones; made when the scene has none (a dialog or a template hidden).
@@ -338,6 +361,8 @@ static class UnityPlayer
 		{
 			foreach (UILabel label in go.GetComponentsInChildren<UILabel>().Where(l => l.text.Length > 0))
 				Console.WriteLine("label " + label.name + ": " + label.text);
+			foreach (UISlider slider in go.GetComponentsInChildren<Transform>().SelectMany(t => t.GetComponents<UISlider>()))
+				Console.WriteLine("slider " + slider.name + ": " + slider.value.ToString("0.###", System.Globalization.CultureInfo.InvariantCulture));
 			return true;
 		}
 		UICamera.Notify(go, "OnPress", true);
@@ -377,7 +402,16 @@ static class UnityPlayer
 		Array items = Array.CreateInstance(element, names.Length);
 		for (int i = 0; i < names.Length; i++)
 		{
-			if (element == typeof(GameObject))
+			if (element == typeof(GameObject) && names[i].Contains('/'))
+			{
+				string[] row = names[i].Split('/');
+				GameObject line = new GameObject(row[0]) { placeholder = true };
+				line.transform.SetParent(holder);
+				foreach (string child in row[1].Split(','))
+					new GameObject(child) { placeholder = true }.transform.SetParent(line.transform);
+				items.SetValue(line, i);
+			}
+			else if (element == typeof(GameObject))
 				items.SetValue(GameObject.BlankPrefab(names[i]), i);
 			else if (typeof(Component).IsAssignableFrom(element))
 			{

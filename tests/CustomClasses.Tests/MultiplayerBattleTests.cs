@@ -85,17 +85,7 @@ public class MultiplayerBattleTests
 		Assert.DoesNotContain("desired mode: MegaBoss", output);
 		Assert.DoesNotContain("Sending Register Message", output);
 
-		// A pilot seat and 2500 cubes of one CPU each, in a block, and the cubes to own them.
-		var robot = new MemoryStream();
-		var writer = new BinaryWriter(robot);
-		writer.Write(2501);
-		for (int i = 0; i < 2501; i++)
-		{
-			writer.Write(i == 0 ? 1588002817u : 2295832800u);
-			writer.Write(new byte[] { (byte)(9 + i % 14), (byte)(i / 196), (byte)(9 + i / 14 % 14), 0 });
-		}
-		File.WriteAllText(Path.Combine(_folder, "ServerStore", _name, "garage"), "{\"Current\":0,\"Slots\":[{\"Name\":\"Mega\",\"Robot\":\"" + Convert.ToBase64String(robot.ToArray()) + "\",\"Compressed\":false}]}");
-		File.WriteAllText(Path.Combine(_folder, "ServerStore", _name, "inventory"), "{\"2295832800\":2500,\"1588002817\":1}");
+		StoreBlockRobot(Path.Combine(_folder, "ServerStore", _name), 2501);
 		try
 		{
 			output = SignIn(megaBoss);
@@ -106,6 +96,21 @@ public class MultiplayerBattleTests
 		{
 			DeleteReplays();
 		}
+	}
+
+	// A robot stored for a user: a pilot seat and cubes of one CPU each, in a block, and the cubes to own them.
+	internal static void StoreBlockRobot(string store, int cubes)
+	{
+		var robot = new MemoryStream();
+		var writer = new BinaryWriter(robot);
+		writer.Write(cubes);
+		for (int i = 0; i < cubes; i++)
+		{
+			writer.Write(i == 0 ? 1588002817u : 2295832800u);
+			writer.Write(new byte[] { (byte)(9 + i % 14), (byte)(i / 196), (byte)(9 + i / 14 % 14), 0 });
+		}
+		File.WriteAllText(Path.Combine(store, "garage"), "{\"Current\":0,\"Slots\":[{\"Name\":\"Block\",\"Robot\":\"" + Convert.ToBase64String(robot.ToArray()) + "\",\"Compressed\":false}]}");
+		File.WriteAllText(Path.Combine(store, "inventory"), "{\"2295832800\":" + (cubes - 1) + ",\"1588002817\":1}");
 	}
 
 	void DeleteReplays()

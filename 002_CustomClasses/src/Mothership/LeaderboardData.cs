@@ -8,7 +8,7 @@ namespace Mothership
 {
     /// <summary>
     /// Loads the friends leaderboard of a tier: the accepted friends from the social server, then
-    /// their scores and the local player's from the web service.
+    /// their scores and the local player's from the web service; and the league table of a tier.
     /// </summary>
     internal sealed class LeaderboardData
     {
@@ -29,6 +29,13 @@ namespace Mothership
                     .SetAnswer(new ServiceAnswer<LeaderboardFriendScoresServiceAnswer>(answer => onLoaded(answer, friendNames), ErrorWindow.ShowStandardErrorWindow))
                     .Execute();
             }, ErrorWindow.ShowStandardErrorWindow)).Execute();
+        }
+
+        // The league table's page around the player in a tier.
+        public void LoadLeague(uint tier, Action<LeaderboardPlayerIndexServiceAnswer> onLoaded)
+        {
+            serviceFactory.Create<ILeaderboardPlayerIndexRequest, uint>(tier)
+                .SetAnswer(new ServiceAnswer<LeaderboardPlayerIndexServiceAnswer>(onLoaded, ErrorWindow.ShowStandardErrorWindow)).Execute();
         }
     }
 }

@@ -149,6 +149,7 @@ namespace Mothership
         {
             _registeredRobotTierChangeEvent = false;
             robotTier.UnregisterOnRobotTierChanged(HandleOnRobotTierChanged);
+            leaderboardData.LoadLeague(newtier, answer => OnChangedLeaderboard(answer));
 
             // A change that arrives during a load is not queued; OnLoadFriendsScores re-requests
             // only if the answered tier differs from _lastRequestedTier.
