@@ -114,8 +114,8 @@ static class UnityPlayer
 		{ "BundleInfo", new[] { "bundleinfo BundleInfo.registerBundleAs CustomUI" } },
 	};
 
-	// What a scene object's list holds (type.field), by name: blank prefabs outside the scene, scene objects below their holder, or plain entries
-	// (one AI spawn level: the spawner's levels when the practice battle's robots don't come from the server).
+	// What a scene object's list holds (type.field), by name: blank prefabs outside the scene, scene objects below their holder (a table's rows:
+	// row/child,child...), or plain entries (one AI spawn level: the spawner's levels when the practice battle's robots don't come from the server).
 	static readonly Dictionary<string, string[]> lists = new Dictionary<string, string[]>
 	{
 		{ "LoadingScreenSelector.loadingScreens", new[] { "FadeInLoadingDialog", "GenericLoadingDialog", "ErrorDialog" } },
