@@ -4,7 +4,7 @@ using UnityEngine;
 
 /// <summary>
 /// Turns each destruction the DestructionManager applies into events: cubes destroyed or damaged
-/// on the local player, on any player, on towers, and robots killed or gone.
+/// on the local player, on any player, on towers and team bases, and robots killed or gone.
 /// </summary>
 internal sealed class DestructionReporter
 {
@@ -19,6 +19,7 @@ internal sealed class DestructionReporter
 	public event Action<int, int, FasterList<InstantiatedCube>, bool> OnAnyPlayerCubesDestroyed = delegate { };
 	public event Action<int, int, FasterList<InstantiatedCube>> OnAnyPlayerCubesDamaged = delegate { };
 	public event Action<int, int, FasterList<InstantiatedCube>> OnFusionTowerCubesDamaged = delegate { };
+	public event Action<int, int, FasterList<InstantiatedCube>> OnTeamBaseCubesDamaged = delegate { };
 
 	static readonly FasterList<InstantiatedCube> _noCubes = new FasterList<InstantiatedCube>();
 
@@ -55,12 +56,16 @@ internal sealed class DestructionReporter
 				}
 				break;
 			case TargetType.FusionTower:
+			case TargetType.TeamBase:
 				FasterList<InstantiatedCube> hit = new FasterList<InstantiatedCube>(destroyed.Count + damaged.Count);
 				for (int i = 0; i < destroyed.Count; i++)
 					hit.Add(destroyed[i]);
 				for (int i = 0; i < damaged.Count; i++)
 					hit.Add(damaged[i]);
-				OnFusionTowerCubesDamaged(shooterId, hitPlayerId, hit);
+				if (targetType == TargetType.FusionTower)
+					OnFusionTowerCubesDamaged(shooterId, hitPlayerId, hit);
+				else
+					OnTeamBaseCubesDamaged(shooterId, hitPlayerId, hit);
 				break;
 		}
 	}

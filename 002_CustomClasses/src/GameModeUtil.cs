@@ -40,7 +40,7 @@ public static class GameModeUtil
 
 	public static bool HasTeamBases(GameModeType gameModeType)
 	{
-		return IsBattleArenaStyle(gameModeType) || IsClassicStyle(gameModeType);
+		return IsClassicStyle(gameModeType);
 	}
 
 	public static bool HasTeamChat(GameModeType gameModeType)

@@ -25,6 +25,7 @@ internal sealed class LastBattleScoreController
         request.SetAnswer(new ServiceAnswer<BattleScoreServiceAnswer>(answer =>
         {
             _lastAnswer = answer;
+            Utility.Console.Log(string.Format("[{0}] Last battle score {1}, range {2} to {3}", GetType(), answer.lastBattleScore, answer.oldRange, answer.newRange));
             isReady = true;
         }, behaviour =>
         {

@@ -229,6 +229,7 @@ internal sealed class MainLevel : SystemRoot, IUnityContext, IEntitySystemContex
     this.container.BindSelf<CustomClasses.Roboshop.RobotShopBayColourifier>();
     this.container.BindSelf<LeaderboardPresenter>();
     this.container.BindSelf<LeaderboardData>();
+    this.container.BindSelf<LastBattleScoreController>();
     this.container.BindSelf<MachineEditorBuilder>();
     this.container.BindSelf<MachineEditorGraphUpdater>();
     this.container.BindSelf<MachineColorUpdater>();

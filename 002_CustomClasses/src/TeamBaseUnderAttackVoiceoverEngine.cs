@@ -1,17 +1,17 @@
 using Framework.ES;
-using Simulation;
 using Svelto.Command;
 using Svelto.Context;
+using Svelto.DataStructures;
 using Svelto.IoC;
 
 /// <summary>
-/// Plays an under-attack voice line when the enemy starts capturing the local team's base, at
-/// most once every 30 s.
+/// Plays an under-attack voice line when the local team's base is damaged, at most once every
+/// 30 s.
 /// </summary>
 sealed class TeamBaseUnderAttackVoiceoverEngine : IWaitForFrameworkDestruction, IWaitForFrameworkInitialization, IEngine
 {
     [Inject(true)]
-    public TeamBaseProgressDispatcher teamBaseProgressDispatcher { private get; set; }
+    public DestructionReporter destructionReporter { private get; set; }
 
     [Inject(true)]
     public PlayerTeamsContainer teamsContainer { private get; set; }
@@ -37,17 +37,17 @@ sealed class TeamBaseUnderAttackVoiceoverEngine : IWaitForFrameworkDestruction, 
 
     public void OnFrameworkInitialized()
     {
-        teamBaseProgressDispatcher.onCaptureStarted += HandleOnCaptureStarted;
+        destructionReporter.OnTeamBaseCubesDamaged += HandleOnTeamBaseDamaged;
     }
 
     public void OnFrameworkDestroyed()
     {
-        teamBaseProgressDispatcher.onCaptureStarted -= HandleOnCaptureStarted;
+        destructionReporter.OnTeamBaseCubesDamaged -= HandleOnTeamBaseDamaged;
     }
 
-    void HandleOnCaptureStarted(int team)
+    void HandleOnTeamBaseDamaged(int shooterId, int baseId, FasterList<InstantiatedCube> damagedCubes)
     {
-        if (!teamsContainer.IsMyTeam(team))
+        if (shooterId == -1 || !teamsContainer.IsOnMyTeam(TargetType.TeamBase, baseId))
             return;
 
         if (TimeC.timeSinceLevelLoad - _lastVOTime > TIME_WITHOUT_REPLAY)

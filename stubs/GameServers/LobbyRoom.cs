@@ -45,11 +45,12 @@ namespace GameServers
 					player.Send("UpdateBossBattle", 1u, 0, 0, 0, 1u);
 					player.Send("RoomCreationTime", RoomData["creationDate"]);
 					break;
-				// First in a queue of one, no wait.
+				// First in a queue of one, no wait; the battle's mode is the one asked for, or the lobby's choice RC15_LOBBY_MODE (e.g. TDM, CTF) where it is set.
 				case "RegisterInGame":
 					player.Send("Registered");
 					player.Send("PersonalLobbyData", 1, 1, 0, LobbyTier, 0);
-					player.Send(GameServerData(player, (GameModeType)message.GetUInt(0)));
+					string chosen = Environment.GetEnvironmentVariable("RC15_LOBBY_MODE");
+					player.Send(GameServerData(player, chosen != null ? Enum.Parse<GameModeType>(chosen) : (GameModeType)message.GetUInt(0)));
 					break;
 				case "DeregisterFromGame":
 					player.Send("Deregistered");

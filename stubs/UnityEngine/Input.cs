@@ -1,4 +1,4 @@
-// Stands in for the Unity engine API: input devices, the screen and the machine (the player presses keys and buttons by name; no mouse is read).
+// Stands in for the Unity engine API: input devices, the screen and the machine (the player presses keys, mouse buttons and buttons by name; the mouse stays still).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -36,9 +36,10 @@ namespace UnityEngine
 
 		public static bool GetKey(KeyCode key) => GetButton(key.ToString());
 		public static bool GetKeyDown(KeyCode key) => GetButtonDown(key.ToString());
-		public static bool GetMouseButton(int button) => false;
-		public static bool GetMouseButtonDown(int button) => false;
-		public static bool GetMouseButtonUp(int button) => false;
+		// A mouse button is pressed as its KeyCode name (Mouse0 the left button).
+		public static bool GetMouseButton(int button) => GetButton("Mouse" + button);
+		public static bool GetMouseButtonDown(int button) => GetButtonDown("Mouse" + button);
+		public static bool GetMouseButtonUp(int button) => GetButtonUp("Mouse" + button);
 		public static bool GetButton(string buttonName) => pressed.TryGetValue(buttonName, out var p) && p.from <= Time.frameCount && Time.frameCount <= p.to;
 		public static bool GetButtonDown(string buttonName) => pressed.TryGetValue(buttonName, out var p) && p.from == Time.frameCount;
 		public static bool GetButtonUp(string buttonName) => pressed.TryGetValue(buttonName, out var p) && p.to + 1 == Time.frameCount;

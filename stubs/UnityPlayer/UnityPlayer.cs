@@ -21,7 +21,9 @@ static class UnityPlayer
 			"Social/FriendLayout", "Social/PlatoonLayout", "PlatoonInvitePopup", "-Mothership.LevelRewardsWidget", "-HeroBonusesRewardsWidget", "Mothership.BattleCountdownScreen", "GalaxyCashATMView", "EnterCodeScreen", "RankedBattleTimerView", "Mothership.EnterPlanetDialogue",
 			"LoadingScreenSelector", "EnterPlanetSandboxButton", "Mothership.GridSizeData", "HintSystemData", "WalletWidget", "Mothership.MothershipPropActivator",
 			"EnterPlanetDialogue/Mothership.BattleOnlineButton",
-			"CubeSelector/CubeSelectorLayout", "CubeSelector/CubeSelectorLayout/UIPanel", "Mothership.CubeLauncher#MainCamera", "InitialSelectedCube", "Mothership.HUDCPUPowerGauge" } },
+			"CubeSelector/CubeSelectorLayout", "CubeSelector/CubeSelectorLayout/UIPanel", "Mothership.CubeLauncher#MainCamera", "InitialSelectedCube", "Mothership.HUDCPUPowerGauge",
+			"EnterPlanetDialogue/Mothership.MatchModeButton", "EnterPlanetDialogue/Mothership.ClassicModeButton", "EnterPlanetDialogue/Mothership.PlatoonChallengeButton",
+			"EnterPlanetDialogue/Mothership.MegabossBattleButton", "EnterPlanetDialogue/EnterPlanetSinglePlayerButton", "RangeUpWidget" } },
 		{ "battle", new[] { "SimulationContext", "PauseMenuWidget", "RobotDragData", "HUDChatWidget", "Client.DeadCubeEffectData", "MachineTeleportData", "Simulation.CameraShake#MainCamera",
 			"SpawnPoints", "Simulation.AISpawner", "Simulation.PathController", "PathController/Simulation.PathNode", "HintSystemData" } },
 		{ "multiplayer", new[] { "SimulationContext", "PauseMenuWidget", "RobotDragData", "HUDChatWidget", "Client.DeadCubeEffectData", "MachineTeleportData", "Simulation.CameraShake#MainCamera",
@@ -92,7 +94,9 @@ static class UnityPlayer
 			"EnterPlanetDialogue Mothership.EnterPlanetDialogue.originalText Next in {TIME} {UNIT}",
 			"CubeSelectorLayout CubeSelectorLayout.panel CubeSelectorLayout/UIPanel", "CubeSelectorLayout CubeSelectorLayout.toggleButtonGroup CubeSelectorLayout/Categories",
 			"CubeSelectorLayout/Categories/NoCategory UICubeCategoryButton.cubeCategory None",
-			"CubeSelectorLayout/Categories/NoCategory UIToggleButtonBroadcaster.toggleObject CubeSelectorLayout/Categories/NoCategory/Toggled" } },
+			"CubeSelectorLayout/Categories/NoCategory UIToggleButtonBroadcaster.toggleObject CubeSelectorLayout/Categories/NoCategory/Toggled",
+			"EnterPlanetDialogue Mothership.EnterPlanetDialogue.matchModeButton MatchModeButton", "EnterPlanetDialogue Mothership.EnterPlanetDialogue.classicModeButton ClassicModeButton",
+			"EnterPlanetDialogue Mothership.EnterPlanetDialogue.challengeButton PlatoonChallengeButton", "EnterPlanetDialogue Mothership.EnterPlanetDialogue.megaBossButton MegabossBattleButton" } },
 		// A blank prefab's objects, under the type of its stood-in script: made below it, the script's methods their handlers.
 		{ "MissingCubesErrorScreenView", new[] { "DepotButton UIButton.onClick OnClickDepot" } },
 	};
@@ -261,6 +265,9 @@ static class UnityPlayer
 		else if (typeof(Component).IsAssignableFrom(field.FieldType))
 		{
 			GameObject value = SceneObject(wire[2], root);
+			// The placeholder that the build left outside the scene for the reference is gone.
+			if (field.GetValue(ui) is Component left && left.gameObject.placeholder && left.transform.parent == null && left.gameObject != value)
+				UnityEngine.Object.Destroy(left.gameObject);
 			field.SetValue(ui, value.transform.GetComponents(field.FieldType).FirstOrDefault() ?? value.AddComponent(field.FieldType));
 		}
 		else

@@ -26,13 +26,16 @@ public class MultiplayerBattleTests
 		Assert.Contains("Registering own machine 0", battle);
 		Assert.Contains("Opened on game end", battle);
 		Assert.Contains("level RC_Mothership", battle);
+		Assert.DoesNotContain("Error initializing", battle);
 
 		string replays = Path.Combine(SceneStartTests.GameFolder, "Replays");
 		string replay = Directory.GetFiles(replays, "*_" + _name + "_*.rc15replay").Single();
 		try
 		{
-			string playback = SignIn("-frames", "1300", "-key", "Escape@1100", replay);
+			// The left mouse button switches the replay's camera mode (until the recorded battle's end).
+			string playback = SignIn("-frames", "1300", "-key", "Mouse0@300", "-key", "Escape@1100", replay);
 			Assert.Contains("Starting replay playback", playback);
+			Assert.Contains("Camera mode: Free", playback);
 			Assert.Contains("[ReplayPlayer] OnPlaybackEnded", playback);
 			Assert.Contains("level RC_Mothership", playback);
 

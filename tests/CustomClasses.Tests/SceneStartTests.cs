@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -21,11 +22,19 @@ public class SceneStartTests
 	// The player keeps its files, the server stand-in's store among them, in the given persistent-data folder.
 	internal static string Run(string persistentData, params string[] args)
 	{
+		return Run(persistentData, new Dictionary<string, string>(), args);
+	}
+
+	// The same, with settings of the stand-ins for this run alone (e.g. the lobby's mode).
+	internal static string Run(string persistentData, Dictionary<string, string> settings, params string[] args)
+	{
 		var info = new ProcessStartInfo(Environment.GetEnvironmentVariable("DOTNET_HOST_PATH") ?? "dotnet") { RedirectStandardOutput = true, RedirectStandardError = true };
 		info.ArgumentList.Add(Player);
 		foreach (string arg in args)
 			info.ArgumentList.Add(arg);
 		info.Environment["UNITY_PERSISTENT_DATA_PATH"] = persistentData;
+		foreach (KeyValuePair<string, string> setting in settings)
+			info.Environment[setting.Key] = setting.Value;
 		using (Process process = Process.Start(info))
 		{
 			var errors = process.StandardError.ReadToEndAsync();

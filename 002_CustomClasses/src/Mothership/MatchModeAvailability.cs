@@ -48,13 +48,10 @@ namespace Mothership
             }
         }
 
-        /// <summary>
-        /// This does not re-run UpdateTierLocked; the lock is recomputed only on the next robot
-        /// tier change.
-        /// </summary>
         public void SetMatchModeTier(uint matchModeTier)
         {
             _matchModeTier = matchModeTier;
+            UpdateTierLocked();
         }
 
         private void OnEventWrapperCreated(PlayerIOClient.Connection conn)
