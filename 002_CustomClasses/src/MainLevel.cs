@@ -364,6 +364,7 @@ internal sealed class MainLevel : SystemRoot, IUnityContext, IEntitySystemContex
     this.container.Build<InitialMothershipGUIFlow>();
     this.container.Build<LeaderboardPresenter>();
     this.container.Build<MachineColorUpdater>();
+    this.container.Build<MachineCollisionsChecker>();
     this.container.Build<IncompatibleCubesUpdater>();
     this.container.Build<RankedBattleAudio>();
     this.container.Build<PlayerRankingController>();

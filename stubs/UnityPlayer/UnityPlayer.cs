@@ -163,6 +163,8 @@ static class UnityPlayer
 			EngineLoop.RunFrames(frames - ran);
 			frames = Math.Max(frames, ran);
 			Console.WriteLine("scene " + scene + ": root " + root.GetType().FullName + ", " + frames + " frames, level " + Application.loadedLevelName);
+			// The game's time stands still while its time scale is 0 (a pause).
+			Console.WriteLine(FormattableString.Invariant($"game time {Time.time:0.00} s of {Time.unscaledTime:0.00} s"));
 			foreach (MonoBehaviour context in UnityEngine.Object.FindObjectsOfType<MonoBehaviour>())
 				for (Type t = context.GetType(); t != null; t = t.BaseType)
 					if (t.IsGenericType && t.GetGenericTypeDefinition().Name == "UnityContext`1")
