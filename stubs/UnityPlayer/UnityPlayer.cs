@@ -22,6 +22,8 @@ static class UnityPlayer
 			"LoadingScreenSelector", "EnterPlanetSandboxButton", "Mothership.GridSizeData", "HintSystemData", "WalletWidget", "Mothership.MothershipPropActivator",
 			"EnterPlanetDialogue/Mothership.BattleOnlineButton",
 			"CubeSelector/CubeSelectorLayout", "CubeSelector/CubeSelectorLayout/UIPanel", "Mothership.CubeLauncher#MainCamera", "InitialSelectedCube", "Mothership.HUDCPUPowerGauge",
+			"EnterPlanetDialogue/Mothership.MatchModeButton", "EnterPlanetDialogue/Mothership.ClassicModeButton", "EnterPlanetDialogue/Mothership.PlatoonChallengeButton",
+			"EnterPlanetDialogue/Mothership.MegabossBattleButton", "EnterPlanetDialogue/EnterPlanetSinglePlayerButton", "RangeUpWidget",
 			"HUDPlayerLevelUpdater", "HUDPlayerLevelProgress", "LevelUpWidget", "Mothership.HUDRobotRankingUpdater", "Mothership.HUDRobotTierGauge", "PremiumAccountIndicator", "HintSystemWidget",
 			"Mothership.LeaderboardView", "Mothership.FriendsLeaderboardView", "-TechTree/TechPointsTradeView", "-TechTree/InsufficientFundsDialog" } },
 		{ "battle", new[] { "SimulationContext", "PauseMenuWidget", "RobotDragData", "HUDChatWidget", "Client.DeadCubeEffectData", "MachineTeleportData", "Simulation.CameraShake#MainCamera",
@@ -95,6 +97,8 @@ static class UnityPlayer
 			"CubeSelectorLayout CubeSelectorLayout.panel CubeSelectorLayout/UIPanel", "CubeSelectorLayout CubeSelectorLayout.toggleButtonGroup CubeSelectorLayout/Categories",
 			"CubeSelectorLayout/Categories/NoCategory UICubeCategoryButton.cubeCategory None",
 			"CubeSelectorLayout/Categories/NoCategory UIToggleButtonBroadcaster.toggleObject CubeSelectorLayout/Categories/NoCategory/Toggled",
+			"EnterPlanetDialogue Mothership.EnterPlanetDialogue.matchModeButton MatchModeButton", "EnterPlanetDialogue Mothership.EnterPlanetDialogue.classicModeButton ClassicModeButton",
+			"EnterPlanetDialogue Mothership.EnterPlanetDialogue.challengeButton PlatoonChallengeButton", "EnterPlanetDialogue Mothership.EnterPlanetDialogue.megaBossButton MegabossBattleButton",
 			"HUDRobotTierGauge Mothership.HUDRobotTierGauge.tierValueLabel HUDRobotTierGauge/Tier", "HUDRobotTierGauge Mothership.HUDRobotTierGauge.tierMarkerSprite HUDRobotTierGauge/Marker",
 			"MothershipPropActivator Mothership.MothershipPropActivator.leaderboardView LeaderboardView", "LeaderboardView Mothership.LeaderboardView.playerTierAndLeague LeaderboardView/TierAndLeague",
 			"FriendsLeaderboardView Mothership.FriendsLeaderboardView.leaderboardTier FriendsLeaderboardView/Tier", "HintSystemWidget HintSystemWidget.HintLabel HintSystemWidget/HintLabel",
@@ -188,6 +192,8 @@ static class UnityPlayer
 			EngineLoop.RunFrames(frames - ran);
 			frames = Math.Max(frames, ran);
 			Console.WriteLine("scene " + scene + ": root " + root.GetType().FullName + ", " + frames + " frames, level " + Application.loadedLevelName);
+			// The game's time stands still while its time scale is 0 (a pause).
+			Console.WriteLine(FormattableString.Invariant($"game time {Time.time:0.00} s of {Time.unscaledTime:0.00} s"));
 			foreach (MonoBehaviour context in UnityEngine.Object.FindObjectsOfType<MonoBehaviour>())
 				for (Type t = context.GetType(); t != null; t = t.BaseType)
 					if (t.IsGenericType && t.GetGenericTypeDefinition().Name == "UnityContext`1")
@@ -286,6 +292,9 @@ static class UnityPlayer
 		else if (typeof(Component).IsAssignableFrom(field.FieldType))
 		{
 			GameObject value = SceneObject(wire[2], root);
+			// The placeholder that the build left outside the scene for the reference is gone.
+			if (field.GetValue(ui) is Component left && left.gameObject.placeholder && left.transform.parent == null && left.gameObject != value)
+				UnityEngine.Object.Destroy(left.gameObject);
 			field.SetValue(ui, value.transform.GetComponents(field.FieldType).FirstOrDefault() ?? value.AddComponent(field.FieldType));
 		}
 		else
