@@ -38,4 +38,16 @@ public class BattleHudTests
 		Assert.Contains("label overclockLevelLabel: 2", practice);
 		Assert.Contains("label RobotName: Robot", practice);
 	}
+
+	// A self-destruct in practice turns the spectator mode on: the spectator view (the respawn modes' player HUD) shows with its loaded hint,
+	// the overclock bar hides; the respawn 6 s later turns it off and shows the bar again.
+	[Fact]
+	public void TheSpectatorViewShowsFromASelfDestructUntilTheRespawn()
+	{
+		string practice = SceneStartTests.Run(Folder(), "login", "-name", "spectator", "-pw", "secret", "-autosp", "-no-ai", "-frames", "1150",
+			"-key", "Quit@700", "-click", "PauseMenu/SelfDestruct@710", "-print", "SpectatorHint@800", "-print", "OverclockLevelView@1140");
+		Assert.Contains("[SpectatorRespawnHintPresenter] loading complete, loaded 1 hints", practice);
+		Assert.Contains("SelfDestructClientCommand:PerformVisualDestruction", practice);
+		Assert.Equal(2, practice.Split("Start protection on local player 0").Length - 1);
+	}
 }

@@ -6,7 +6,8 @@ using Svelto.IoC;
 namespace Simulation
 {
     /// <summary>
-    /// Switches to spectator mode when the local robot is killed, following the killer, and back
+    /// Switches to spectator mode when the local robot is killed, following the killer (or self-destructs,
+    /// following itself), and back
     /// when it respawns. Listeners get the killer id and whether spectator mode is on.
     /// </summary>
     internal class SpectatorModeActivator : ISpectatorModeActivator, IInitialize, IWaitForFrameworkDestruction
@@ -33,13 +34,20 @@ namespace Simulation
         public void OnDependenciesInjected()
         {
             destructionReporter.OnMachineKilled += HandleOnMachineKilled;
+            destructionReporter.OnLocalPlayerSelfDestructs += HandleOnLocalPlayerSelfDestructs;
             spawnDispatcher.onRespawnedIn += HandleOnRespawnedIn;
         }
 
         public void OnFrameworkDestroyed()
         {
             destructionReporter.OnMachineKilled -= HandleOnMachineKilled;
+            destructionReporter.OnLocalPlayerSelfDestructs -= HandleOnLocalPlayerSelfDestructs;
             spawnDispatcher.onRespawnedIn -= HandleOnRespawnedIn;
+        }
+
+        void HandleOnLocalPlayerSelfDestructs()
+        {
+            HandleOnMachineKilled(playerTeamsContainer.localPlayerId, playerTeamsContainer.localPlayerId);
         }
 
         protected virtual void HandleOnMachineKilled(int ownerId, int shooterId)
