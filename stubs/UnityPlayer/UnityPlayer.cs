@@ -172,6 +172,10 @@ static class UnityPlayer
 		{ "BattleScoreScreenRow.sideButtons", new[] { "InviteFriend", "StartFriendChat" } },
 		{ "LeaderboardView.playerLines", Lines("LeagueLine", "Label Rank,Label name,Label Ave Score,box grey stripe") },
 		{ "FriendsLeaderboardView.playerLines", Lines("FriendLine", "Label Rank,Label name,Label Ave Score,box grey stripe,sprite head") },
+		{ "TdmScoresWidget._teamSliders", new[] { "AllyScoreBar", "EnemyScoreBar" } },
+		{ "TdmScoresWidget._teamDisplays", new[] { "AllyScore", "EnemyScore" } },
+		{ "TdmScoresWidget._teamPercentagesDisplays", new[] { "AllyPercentage", "EnemyPercentage" } },
+		{ "TdmScoresWidget._targetScoreDisplays", new[] { "TargetScore" } },
 	};
 
 	// The battle's views that its presenters fill, in each scene that builds MainSimulation's HUD (the spectator's respawn hint is in the
