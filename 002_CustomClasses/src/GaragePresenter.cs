@@ -175,6 +175,7 @@ internal sealed class GaragePresenter : IInitialize
             currentGarageSlot = CacheDTO.currentGarageSlot[0];
 
         OnGarageSlotChange(currentGarageSlot);
+        ShowCurrentSlot();
     }
 
     /// <summary>
@@ -214,7 +215,11 @@ internal sealed class GaragePresenter : IInitialize
     public void LoadAndBuildRobotInMothership()
     {
         isBuildingRobot = true;
-        _machineLoader.BuildGarageSlotMachine(currentGarageSlot, () => isBuildingRobot = false);
+        _machineLoader.BuildGarageSlotMachine(currentGarageSlot, () =>
+        {
+            isBuildingRobot = false;
+            OnGarageSlotDataUpdated();
+        });
     }
 
     #endregion
@@ -242,23 +247,17 @@ internal sealed class GaragePresenter : IInitialize
     {
         CurrentSlot().name = name;
         _onCurrentNameChanged(name);
+        ShowCurrentSlot();
     }
 
     /// <summary>
-    /// When the name box loses focus with a new name, the robot is renamed on the server.
+    /// The selected name box holds the current robot's name to edit; the view renames the robot
+    /// when the box is submitted (GarageView.OnRobotNameChange).
     /// </summary>
     public void OnSelectRobotNameInputBox(GameObject inputBox, bool selected)
     {
         if (selected)
-            return;
-
-        string name = inputBox.GetComponent<UIInput>().value;
-        if (string.IsNullOrEmpty(name) || name == CurrentSlot().name)
-            return;
-
-        ISetRobotNameRequest request = serviceFactory.Create<ISetRobotNameRequest, SetRobotNameDependency>(new SetRobotNameDependency(currentGarageSlot, name));
-        request.SetAnswer(new ServiceAnswer<string>(SetCurrentName, ErrorWindow.ShowStandardErrorWindow));
-        request.Execute();
+            inputBox.GetComponent<UIInput>().value = CurrentSlot().name;
     }
 
     #endregion
@@ -294,13 +293,25 @@ internal sealed class GaragePresenter : IInitialize
             PopulateView();
     }
 
+    /// <summary>
+    /// An open garage shows the current robot's name, tier and cube count, and its bay's labels.
+    /// </summary>
+    void ShowCurrentSlot()
+    {
+        if (IsGarageActive())
+            garageView.SetCurrentGarageData(currentGarageSlot, CurrentSlot());
+    }
+
     void PopulateView()
     {
         var request = serviceFactory.Create<ILoadGarageSlotCostRequest>();
         request.SetAnswer(new ServiceAnswer<GarageSlotCostAnswer>(cost =>
         {
             if (garageView != null)
+            {
                 garageView.PopulateSlots(_slots, currentGarageSlot, cost.costGC, cost.costRP, cost.leftToBuyForRP);
+                garageView.ShowSlots();
+            }
         }, ErrorWindow.ShowStandardErrorWindow));
         request.Execute();
     }

@@ -88,11 +88,26 @@ namespace GameServers
 			return new object[0];
 		}
 
-		// The robot leaves the slot; the reply is the soft currency balance, not credited.
+		// The robot leaves the slot and its cubes are sold as the depot sells them, each paid its sell price and taken from the inventory;
+		// the reply is the new soft currency balance.
 		object[] SellRobot()
 		{
+			byte[] robot = LoadGarage().Slots[Request.GetInt(0)].Robot;
+			Dictionary<uint, uint> inventory = Inventory();
+			uint[] wallet = Wallet();
+			for (int i = 0; i < BitConverter.ToInt32(robot, 0); i++)
+			{
+				uint cube = BitConverter.ToUInt32(robot, 4 + 8 * i), owned;
+				JsonElement? price = CatalogEntry(cube);
+				if (price != null)
+					wallet[0] += SellPrice(price.Value);
+				if (inventory.TryGetValue(cube, out owned) && owned > 0)
+					inventory[cube] = owned - 1;
+			}
+			Store.Set(User, "wallet", wallet[0] + " " + wallet[1]);
+			SetInventory(inventory);
 			SetRobot(Request.GetUInt(0), NoRobot, false);
-			return new object[] { Wallet()[0] };
+			return new object[] { wallet[0] };
 		}
 
 		// Valid, bay 0, reason 0.

@@ -33,6 +33,12 @@ namespace GameServers
 			return null;
 		}
 
+		// What a cube sells for: the catalog's soft cost times the sell scale, rounded up as the depot shows it.
+		uint SellPrice(JsonElement catalogEntry)
+		{
+			return (uint)System.Math.Ceiling(catalogEntry.GetProperty("softCost").GetUInt32() * Data("LoadIncomeScalesSellData").GetDouble());
+		}
+
 		object[] LoadCubeItemList()
 		{
 			return Table("LoadCubeItemList");
@@ -68,7 +74,7 @@ namespace GameServers
 					throw new ServiceRefusal("Not enough cubes to sell");
 				soft += (amounts & 0x3FF) * (ulong)price.Value.GetProperty("softCost").GetUInt32();
 				hard += ((amounts >> 10) & 0x3FF) * (ulong)price.Value.GetProperty("hardCost").GetUInt32();
-				sold += (amounts >> 20) * (ulong)System.Math.Ceiling(price.Value.GetProperty("softCost").GetUInt32() * Data("LoadIncomeScalesSellData").GetDouble());
+				sold += (amounts >> 20) * (ulong)SellPrice(price.Value);
 				totals[cube] = inventory[cube] = (uint)(total - (amounts >> 20));
 			}
 			uint[] wallet = Wallet();

@@ -21,7 +21,8 @@ static class UnityPlayer
 			"Social/FriendLayout", "Social/PlatoonLayout", "PlatoonInvitePopup", "-Mothership.LevelRewardsWidget", "-HeroBonusesRewardsWidget", "Mothership.BattleCountdownScreen", "GalaxyCashATMView", "EnterCodeScreen", "RankedBattleTimerView", "Mothership.EnterPlanetDialogue",
 			"LoadingScreenSelector", "EnterPlanetSandboxButton", "Mothership.GridSizeData", "HintSystemData", "WalletWidget", "Mothership.MothershipPropActivator",
 			"EnterPlanetDialogue/Mothership.BattleOnlineButton",
-			"CubeSelector/CubeSelectorLayout", "CubeSelector/CubeSelectorLayout/UIPanel", "Mothership.CubeLauncher#MainCamera", "InitialSelectedCube", "Mothership.HUDCPUPowerGauge" } },
+			"CubeSelector/CubeSelectorLayout", "CubeSelector/CubeSelectorLayout/UIPanel", "Mothership.CubeLauncher#MainCamera", "InitialSelectedCube", "Mothership.HUDCPUPowerGauge",
+			"GarageView/SellRobotListener", "GarageView/SellRobotDialog" } },
 		{ "battle", new[] { "SimulationContext", "PauseMenuWidget", "RobotDragData", "HUDChatWidget", "Client.DeadCubeEffectData", "MachineTeleportData", "Simulation.CameraShake#MainCamera",
 			"SpawnPoints", "Simulation.AISpawner", "Simulation.PathController", "PathController/Simulation.PathNode", "HintSystemData" } },
 		{ "multiplayer", new[] { "SimulationContext", "PauseMenuWidget", "RobotDragData", "HUDChatWidget", "Client.DeadCubeEffectData", "MachineTeleportData", "Simulation.CameraShake#MainCamera",
@@ -92,7 +93,17 @@ static class UnityPlayer
 			"EnterPlanetDialogue Mothership.EnterPlanetDialogue.originalText Next in {TIME} {UNIT}",
 			"CubeSelectorLayout CubeSelectorLayout.panel CubeSelectorLayout/UIPanel", "CubeSelectorLayout CubeSelectorLayout.toggleButtonGroup CubeSelectorLayout/Categories",
 			"CubeSelectorLayout/Categories/NoCategory UICubeCategoryButton.cubeCategory None",
-			"CubeSelectorLayout/Categories/NoCategory UIToggleButtonBroadcaster.toggleObject CubeSelectorLayout/Categories/NoCategory/Toggled" } },
+			"CubeSelectorLayout/Categories/NoCategory UIToggleButtonBroadcaster.toggleObject CubeSelectorLayout/Categories/NoCategory/Toggled",
+			"GarageView Mothership.GarageView.garageSlotObject GarageView/Bay", "Bay Mothership.GarageSlot.buttonBroadcaster Bay/Name",
+			"Bay Mothership.GarageSlot.robotNameLabel Bay/Name", "Bay Mothership.GarageSlot.robotRatingLabel Bay/Tier",
+			"Bay Mothership.GarageSlot.bigLabel Bay/Number", "Bay Mothership.GarageSlot.smallLabel Bay/Number",
+			"Bay Mothership.GarageSlot.bigLabelTitle Bay/Number", "Bay Mothership.GarageSlot.smallLabelTitle Bay/Number",
+			"Bay Mothership.GarageSlot.bigx2Label Bay/x2", "Bay Mothership.GarageSlot.smallx2Label Bay/x2",
+			"GarageView/Select Mothership.UIGenericButtonBroadcaster.buttonType SELECT_GARAGE_SLOT", "GarageView/Select Mothership.UIGenericButtonBroadcaster.listener GarageView",
+			"GarageView Mothership.GarageView.robotNameInput GarageView/robotNameInput", "GarageView/robotNameInput UIInput.onSubmit GarageView.OnRobotNameChange",
+			"SellRobotListener SellRobotListener.startSellRobotButton SellRobotListener/SellRobot", "SellRobotListener/SellRobot Mothership.UIGenericButtonBroadcaster.buttonType Confirm",
+			"SellRobotListener/SellRobot Mothership.UIGenericButtonBroadcaster.listener SellRobotListener", "SellRobotDialog SellRobotDialog.saleEarningLabel SellRobotDialog/Earning",
+			"SellRobotDialog/Confirm UIButton.onClick SellRobotDialog.OnConfirmClicked", "SellRobotDialog/Cancel UIButton.onClick SellRobotDialog.OnCancelClicked" } },
 		// A blank prefab's objects, under the type of its stood-in script: made below it, the script's methods their handlers.
 		{ "MissingCubesErrorScreenView", new[] { "DepotButton UIButton.onClick OnClickDepot" } },
 	};
@@ -254,6 +265,10 @@ static class UnityPlayer
 		Type uiType = Type.GetType(wire[1].Substring(0, dot) + ", Assembly-CSharp", true);
 		Component ui = go.transform.GetComponents(uiType).FirstOrDefault() ?? go.AddComponent(uiType);
 		FieldInfo field = uiType.GetField(wire[1].Substring(dot + 1));
+		// A reference's blank, wired to a path that ends in its own name, is put at that place (it holds the scripts its users ask of it).
+		int slash = wire[2].LastIndexOf('/');
+		if (field.GetValue(ui) is Component blank && blank.transform.parent == null && slash > 0 && blank.name == wire[2].Substring(slash + 1))
+			blank.transform.SetParent(SceneObject(wire[2].Substring(0, slash), root).transform);
 		if (field.FieldType == typeof(List<EventDelegate>))
 			((List<EventDelegate>)field.GetValue(ui)).Add(Call(wire[2], root));
 		else if (field.FieldType == typeof(GameObject))
@@ -309,7 +324,7 @@ static class UnityPlayer
 	static GameObject selected;
 
 	// A click is what UICamera sends for a mouse click on the first active object of that name (or path a/b), else on the first label showing
-	// that text; the pressed object takes the selection. Typing fills an input and submits it, as Enter does. A key is pressed for one frame, a held one for its frames.
+	// that text; the pressed object takes the selection, a disabled button none (its collider is off). Typing fills an input and submits it, as Enter does. A key is pressed for one frame, a held one for its frames.
 	static bool Press(string option, string target, string text)
 	{
 		if (option == "-key" || option == "-hold")
@@ -338,6 +353,11 @@ static class UnityPlayer
 		{
 			foreach (UILabel label in go.GetComponentsInChildren<UILabel>().Where(l => l.text.Length > 0))
 				Console.WriteLine("label " + label.name + ": " + label.text);
+			return true;
+		}
+		if (go.GetComponents<UIButton>().Any(button => !button.isEnabled))
+		{
+			Console.WriteLine(option + " " + target + ": a disabled button takes no click");
 			return true;
 		}
 		UICamera.Notify(go, "OnPress", true);

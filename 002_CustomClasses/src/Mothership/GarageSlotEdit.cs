@@ -28,8 +28,9 @@ namespace Mothership
             if (slotId == garage.currentGarageSlot || garage.isLoading)
                 return;
 
+            // The robot left in the mothership is saved to its bay first.
             _switching = true;
-            serviceFactory.Create<ISetSelectedRobotRequest, uint>(slotId).SetAnswer(new ServiceAnswer<uint>(selectedSlot =>
+            container.Build<AutoSaveController>().SaveNow(() => serviceFactory.Create<ISetSelectedRobotRequest, uint>(slotId).SetAnswer(new ServiceAnswer<uint>(selectedSlot =>
             {
                 _switching = false;
                 garage.SetGarageSlotSilent(selectedSlot);
@@ -39,7 +40,7 @@ namespace Mothership
             {
                 _switching = false;
                 ErrorWindow.ShowStandardErrorWindow(behaviour);
-            })).Execute();
+            })).Execute());
         }
 
         public void SetCurrentSlotName(string name)
