@@ -229,6 +229,7 @@ internal sealed class MainLevel : SystemRoot, IUnityContext, IEntitySystemContex
     this.container.BindSelf<CustomClasses.Roboshop.RobotShopBayColourifier>();
     this.container.BindSelf<LeaderboardPresenter>();
     this.container.BindSelf<LeaderboardData>();
+    this.container.BindSelf<LastBattleScoreController>();
     this.container.BindSelf<MachineEditorBuilder>();
     this.container.BindSelf<MachineEditorGraphUpdater>();
     this.container.BindSelf<MachineColorUpdater>();
@@ -364,6 +365,7 @@ internal sealed class MainLevel : SystemRoot, IUnityContext, IEntitySystemContex
     this.container.Build<InitialMothershipGUIFlow>();
     this.container.Build<LeaderboardPresenter>();
     this.container.Build<MachineColorUpdater>();
+    this.container.Build<MachineCollisionsChecker>();
     this.container.Build<IncompatibleCubesUpdater>();
     this.container.Build<RankedBattleAudio>();
     this.container.Build<PlayerRankingController>();

@@ -22,6 +22,8 @@ static class UnityPlayer
 			"LoadingScreenSelector", "EnterPlanetSandboxButton", "Mothership.GridSizeData", "HintSystemData", "WalletWidget", "Mothership.MothershipPropActivator",
 			"EnterPlanetDialogue/Mothership.BattleOnlineButton",
 			"CubeSelector/CubeSelectorLayout", "CubeSelector/CubeSelectorLayout/UIPanel", "Mothership.CubeLauncher#MainCamera", "InitialSelectedCube", "Mothership.HUDCPUPowerGauge",
+			"EnterPlanetDialogue/Mothership.MatchModeButton", "EnterPlanetDialogue/Mothership.ClassicModeButton", "EnterPlanetDialogue/Mothership.PlatoonChallengeButton",
+			"EnterPlanetDialogue/Mothership.MegabossBattleButton", "EnterPlanetDialogue/EnterPlanetSinglePlayerButton", "RangeUpWidget",
 			"GarageView/SellRobotListener", "GarageView/SellRobotDialog" } },
 		{ "battle", new[] { "SimulationContext", "PauseMenuWidget", "RobotDragData", "HUDChatWidget", "Client.DeadCubeEffectData", "MachineTeleportData", "Simulation.CameraShake#MainCamera",
 			"SpawnPoints", "Simulation.AISpawner", "Simulation.PathController", "PathController/Simulation.PathNode", "HintSystemData" } },
@@ -94,6 +96,8 @@ static class UnityPlayer
 			"CubeSelectorLayout CubeSelectorLayout.panel CubeSelectorLayout/UIPanel", "CubeSelectorLayout CubeSelectorLayout.toggleButtonGroup CubeSelectorLayout/Categories",
 			"CubeSelectorLayout/Categories/NoCategory UICubeCategoryButton.cubeCategory None",
 			"CubeSelectorLayout/Categories/NoCategory UIToggleButtonBroadcaster.toggleObject CubeSelectorLayout/Categories/NoCategory/Toggled",
+			"EnterPlanetDialogue Mothership.EnterPlanetDialogue.matchModeButton MatchModeButton", "EnterPlanetDialogue Mothership.EnterPlanetDialogue.classicModeButton ClassicModeButton",
+			"EnterPlanetDialogue Mothership.EnterPlanetDialogue.challengeButton PlatoonChallengeButton", "EnterPlanetDialogue Mothership.EnterPlanetDialogue.megaBossButton MegabossBattleButton",
 			"GarageView Mothership.GarageView.garageSlotObject GarageView/Bay", "Bay Mothership.GarageSlot.buttonBroadcaster Bay/Name",
 			"Bay Mothership.GarageSlot.robotNameLabel Bay/Name", "Bay Mothership.GarageSlot.robotRatingLabel Bay/Tier",
 			"Bay Mothership.GarageSlot.bigLabel Bay/Number", "Bay Mothership.GarageSlot.smallLabel Bay/Number",
@@ -106,6 +110,8 @@ static class UnityPlayer
 			"SellRobotDialog/Confirm UIButton.onClick SellRobotDialog.OnConfirmClicked", "SellRobotDialog/Cancel UIButton.onClick SellRobotDialog.OnCancelClicked" } },
 		// A blank prefab's objects, under the type of its stood-in script: made below it, the script's methods their handlers.
 		{ "MissingCubesErrorScreenView", new[] { "DepotButton UIButton.onClick OnClickDepot" } },
+		// The blank CustomUI bundle's info object: the name the bundle registers under (the one blank bundle file that holds one).
+		{ "BundleInfo", new[] { "bundleinfo BundleInfo.registerBundleAs CustomUI" } },
 	};
 
 	// What a scene object's list holds (type.field), by name: blank prefabs outside the scene, scene objects below their holder, or plain entries
@@ -174,6 +180,8 @@ static class UnityPlayer
 			EngineLoop.RunFrames(frames - ran);
 			frames = Math.Max(frames, ran);
 			Console.WriteLine("scene " + scene + ": root " + root.GetType().FullName + ", " + frames + " frames, level " + Application.loadedLevelName);
+			// The game's time stands still while its time scale is 0 (a pause).
+			Console.WriteLine(FormattableString.Invariant($"game time {Time.time:0.00} s of {Time.unscaledTime:0.00} s"));
 			foreach (MonoBehaviour context in UnityEngine.Object.FindObjectsOfType<MonoBehaviour>())
 				for (Type t = context.GetType(); t != null; t = t.BaseType)
 					if (t.IsGenericType && t.GetGenericTypeDefinition().Name == "UnityContext`1")
@@ -276,6 +284,9 @@ static class UnityPlayer
 		else if (typeof(Component).IsAssignableFrom(field.FieldType))
 		{
 			GameObject value = SceneObject(wire[2], root);
+			// The placeholder that the build left outside the scene for the reference is gone.
+			if (field.GetValue(ui) is Component left && left.gameObject.placeholder && left.transform.parent == null && left.gameObject != value)
+				UnityEngine.Object.Destroy(left.gameObject);
 			field.SetValue(ui, value.transform.GetComponents(field.FieldType).FirstOrDefault() ?? value.AddComponent(field.FieldType));
 		}
 		else
