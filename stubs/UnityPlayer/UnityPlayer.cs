@@ -5,6 +5,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using UnityEngine;
 
 static class UnityPlayer
@@ -36,8 +37,10 @@ static class UnityPlayer
 	};
 
 	// Where a scene object stands, facing +z: the editor's avatar (its camera) before the robot's bay, aimed at the front of the garage robot's
-	// lowest cubes (a cell is 0.2 wide; the stock robot fills x 15 to 17 at z 16).
-	static readonly Dictionary<string, Vector3> places = new Dictionary<string, Vector3> { { "CubeLauncher", new Vector3(3.1f, 0.1f, 1f) } };
+	// lowest cubes (a cell is 0.2 wide; the stock robot fills x 15 to 17 at z 16); the garage's bay template, where the bay row starts, just left of
+	// the screen's centre (no UI root scales it: the bays stand 144 apart, so the first alone is on screen, where a bay's icon is shown).
+	static readonly Dictionary<string, Vector3> places = new Dictionary<string, Vector3> { { "CubeLauncher", new Vector3(3.1f, 0.1f, 1f) },
+		{ "Bay", new Vector3(-1f, 0f, 0f) } };
 
 	// The scene's settings of its objects' fields: object, component.field, value. An object that nothing in code adds is made below the root, or below
 	// the object its path (a/b) names. The value of an NGUI event list is the method it calls: the root's, or Object.Method of that object's script
@@ -101,7 +104,9 @@ static class UnityPlayer
 			"GarageView Mothership.GarageView.garageSlotObject GarageView/Bay", "Bay Mothership.GarageSlot.buttonBroadcaster Bay/Name",
 			"Bay Mothership.GarageSlot.robotNameLabel Bay/Name", "Bay Mothership.GarageSlot.robotRatingLabel Bay/Tier",
 			"Bay Mothership.GarageSlot.bigLabel Bay/Number", "Bay Mothership.GarageSlot.smallLabel Bay/Number",
-			"Bay Mothership.GarageSlot.bigLabelTitle Bay/Number", "Bay Mothership.GarageSlot.smallLabelTitle Bay/Number",
+			"Bay Mothership.GarageSlot.bigLabelTitle Bay/Label_BayTitle", "Bay Mothership.GarageSlot.smallLabelTitle Bay/Label_BayTitle",
+			"Bay/Label_BayTitle UIButton.tweenTarget Bay/Label_BayTitle", "Bay/Icon UIButton.tweenTarget Bay/Icon/small Sprite_GreyBackground",
+			"Bay/Icon/small Sprite_GreyBackground UISprite.spriteName Sprite_GreyBackground",
 			"Bay Mothership.GarageSlot.bigx2Label Bay/x2", "Bay Mothership.GarageSlot.smallx2Label Bay/x2",
 			"GarageView/Select Mothership.UIGenericButtonBroadcaster.buttonType SELECT_GARAGE_SLOT", "GarageView/Select Mothership.UIGenericButtonBroadcaster.listener GarageView",
 			"GarageView Mothership.GarageView.robotNameInput GarageView/robotNameInput", "GarageView/robotNameInput UIInput.onSubmit GarageView.OnRobotNameChange",
@@ -259,10 +264,17 @@ static class UnityPlayer
 		}
 		string[] wires;
 		if (wiring.TryGetValue(scene, out wires))
-			foreach (string[] wire in wires.Select(w => w.Split(new[] { ' ' }, 3)))
+			foreach (string[] wire in wires.Select(WireParts))
 				Wire(wire, root);
 		root.gameObject.SetActive(true);
 		return root;
+	}
+
+	// A wire's object (a name may hold spaces), its component.field (the first word with a dot) and the value.
+	static string[] WireParts(string wire)
+	{
+		Match parts = Regex.Match(wire, @"^(.+?) (\S+\.\S+) (.*)$");
+		return new[] { parts.Groups[1].Value, parts.Groups[2].Value, parts.Groups[3].Value };
 	}
 
 	// One wire of the scene's settings: object, component.field, value, found or made below the root.
@@ -305,6 +317,8 @@ static class UnityPlayer
 		GameObject made = new GameObject(names[names.Length - 1]);
 		made.SetActive(!made.name.EndsWith("Dialog", StringComparison.OrdinalIgnoreCase) && !made.name.EndsWith("Template"));
 		made.transform.SetParent(names.Length > 1 ? SceneObject(string.Join("/", names.Take(names.Length - 1)), root).transform : root.transform);
+		if (places.TryGetValue(made.name, out Vector3 place))
+			made.transform.position = place;
 		return made;
 	}
 
@@ -470,7 +484,7 @@ static class UnityPlayer
 	static void Fill(Component script)
 	{
 		if (wiring.TryGetValue(script.GetType().Name, out string[] wires))
-			foreach (string[] wire in wires.Select(w => w.Split(new[] { ' ' }, 3)))
+			foreach (string[] wire in wires.Select(WireParts))
 				Wire(wire, script);
 		for (Type t = script.GetType(); t.Assembly != typeof(GameObject).Assembly; t = t.BaseType)
 			foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))

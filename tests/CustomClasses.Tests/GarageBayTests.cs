@@ -30,15 +30,15 @@ public class GarageBayTests
 		return JsonDocument.Parse(File.ReadAllText(Path.Combine(_folder, "ServerStore", "bob", "garage"))).RootElement;
 	}
 
-	// A bay per robot; a click on the other bay's robot builds it in the mothership and makes it current, the select button closes the garage
-	// (the garage key opens it again), and the next run starts with that robot.
+	// A bay per robot (bay 01's icon, written by the auto-save's snapshot of its robot, hides its title); a click on the other bay's robot builds it
+	// in the mothership and makes it current, the select button closes the garage (the garage key opens it again), and the next run starts with it.
 	[Fact]
 	public void APickedBayIsTheRobotOfTheMothershipAndOfTheNextRun()
 	{
 		SeedTwoRobots();
 		string output = SignIn("-frames", "400", "-print", "cpuPowerLabel@240", "-key", "ToggleGarage@250", "-print", "GarageView@260", "-click", "Second@270",
 			"-print", "cpuPowerLabel@320", "-click", "GarageView/Select@330", "-key", "ToggleGarage@350", "-print", "GarageView@360");
-		Assert.Contains("label Name: Robot\nlabel Tier: Tier 0\nlabel Number: 01\nlabel Name: Second\nlabel Tier: Tier 0\nlabel Number: 02", output);
+		Assert.Contains("label Name: Robot\nlabel Tier: Tier 0\nlabel Number: 01\nlabel Name: Second\nlabel Tier: Tier 0\nlabel Number: 02\nlabel Label_BayTitle: 02", output);
 		Assert.Contains("label cpuPowerLabel: 4/2 000", output);
 		Assert.Contains("label cpuPowerLabel: 3/2 000", output);
 		Assert.Equal(1u, StoredGarage().GetProperty("Current").GetUInt32());
