@@ -25,11 +25,15 @@ static class UnityPlayer
 			"CubeSelector/CubeSelectorLayout", "CubeSelector/CubeSelectorLayout/UIPanel", "Mothership.CubeLauncher#MainCamera", "InitialSelectedCube", "Mothership.HUDCPUPowerGauge",
 			"EnterPlanetDialogue/Mothership.MatchModeButton", "EnterPlanetDialogue/Mothership.ClassicModeButton", "EnterPlanetDialogue/Mothership.PlatoonChallengeButton",
 			"EnterPlanetDialogue/Mothership.MegabossBattleButton", "EnterPlanetDialogue/EnterPlanetSinglePlayerButton", "RangeUpWidget",
+			"HUDPlayerLevelUpdater", "HUDPlayerLevelProgress", "LevelUpWidget", "Mothership.HUDRobotRankingUpdater", "Mothership.HUDRobotTierGauge", "PremiumAccountIndicator", "HintSystemWidget",
+			"Mothership.LeaderboardView", "Mothership.FriendsLeaderboardView", "-TechTree/TechPointsTradeView", "-TechTree/InsufficientFundsDialog",
 			"GarageView/SellRobotListener", "GarageView/SellRobotDialog" } },
 		{ "battle", new[] { "SimulationContext", "PauseMenuWidget", "RobotDragData", "HUDChatWidget", "Client.DeadCubeEffectData", "MachineTeleportData", "Simulation.CameraShake#MainCamera",
-			"SpawnPoints", "Simulation.AISpawner", "Simulation.PathController", "PathController/Simulation.PathNode", "HintSystemData" } },
+			"SpawnPoints", "Simulation.AISpawner", "Simulation.PathController", "PathController/Simulation.PathNode", "HintSystemData",
+			"LoadingScreenSelector" } },
 		{ "multiplayer", new[] { "SimulationContext", "PauseMenuWidget", "RobotDragData", "HUDChatWidget", "Client.DeadCubeEffectData", "MachineTeleportData", "Simulation.CameraShake#MainCamera",
-			"SpawnPoints", "HintSystemData", "/LobbyPlayerListViewSimulation" } },
+			"SpawnPoints", "HintSystemData", "/LobbyPlayerListViewSimulation",
+			"LoadingScreenSelector" } },
 		{ "custommap", new[] { "CustomMapStarter", "PauseMenuWidget", "RobotDragData", "HUDChatWidget", "Client.DeadCubeEffectData", "MachineTeleportData", "Simulation.CameraShake#MainCamera",
 			"SpawnPoints", "Simulation.AISpawner", "Simulation.PathController", "PathController/Simulation.PathNode", "HintSystemData" } },
 		{ "damagesimulator", new[] { "DamageSimulatorRoot", "PauseMenuWidget", "RobotDragData", "HUDChatWidget", "Client.DeadCubeEffectData", "MachineTeleportData", "Simulation.CameraShake#MainCamera",
@@ -42,9 +46,21 @@ static class UnityPlayer
 	static readonly Dictionary<string, Vector3> places = new Dictionary<string, Vector3> { { "CubeLauncher", new Vector3(3.1f, 0.1f, 1f) },
 		{ "Bay", new Vector3(-1f, 0f, 0f) } };
 
+	// A battle scene's pause menus (PauseMenuWidget): the buttons its controllers handle, each sending its type to the widget; alive (practice,
+	// respawn modes), dead (spectator) and classic.
+	static readonly string[] battlePauseMenus = new[] { "PauseMenuWidget PauseMenuWidget.singlePlayerPauseMenuObject PauseMenuWidget/PauseMenu",
+		"PauseMenuWidget PauseMenuWidget.spectatorPauseMenuObject PauseMenuWidget/SpectatorPauseMenu", "PauseMenuWidget PauseMenuWidget.classicPauseMenuObject PauseMenuWidget/ClassicPauseMenu",
+		"PauseMenu/Continue Mothership.UIGenericButtonBroadcaster.buttonType Cancel", "PauseMenu/Continue Mothership.UIGenericButtonBroadcaster.listener PauseMenuWidget",
+		"PauseMenu/SelfDestruct Mothership.UIGenericButtonBroadcaster.buttonType Teleport", "PauseMenu/SelfDestruct Mothership.UIGenericButtonBroadcaster.listener PauseMenuWidget",
+		"PauseMenu/Quit Mothership.UIGenericButtonBroadcaster.buttonType Confirm", "PauseMenu/Quit Mothership.UIGenericButtonBroadcaster.listener PauseMenuWidget",
+		"SpectatorPauseMenu/Continue Mothership.UIGenericButtonBroadcaster.buttonType Cancel", "SpectatorPauseMenu/Continue Mothership.UIGenericButtonBroadcaster.listener PauseMenuWidget",
+		"SpectatorPauseMenu/Quit Mothership.UIGenericButtonBroadcaster.buttonType Confirm", "SpectatorPauseMenu/Quit Mothership.UIGenericButtonBroadcaster.listener PauseMenuWidget",
+		"ClassicPauseMenu/Continue Mothership.UIGenericButtonBroadcaster.buttonType Cancel", "ClassicPauseMenu/Continue Mothership.UIGenericButtonBroadcaster.listener PauseMenuWidget",
+		"ClassicPauseMenu/Quit Mothership.UIGenericButtonBroadcaster.buttonType Confirm", "ClassicPauseMenu/Quit Mothership.UIGenericButtonBroadcaster.listener PauseMenuWidget" };
+
 	// The scene's settings of its objects' fields: object, component.field, value. An object that nothing in code adds is made below the root, or below
 	// the object its path (a/b) names. The value of an NGUI event list is the method it calls: the root's, or Object.Method of that object's script
-	// (Object.SetActive shows the object); of a reference, the scene object of that name; of a string, the text; else the name of an enum value.
+	// (Object.SetActive shows the object); of a reference, the scene object of that name; of a string, the text; of an enum, a value's name; else a number.
 	static readonly Dictionary<string, string[]> wiring = new Dictionary<string, string[]>
 	{
 		{ "login", new[] { "LoginButton UIButton.onClick OnClickLoginButton", "ForgotPassword UIButton.onClick OnClickRecoverPassword",
@@ -101,6 +117,23 @@ static class UnityPlayer
 			"CubeSelectorLayout/Categories/NoCategory UIToggleButtonBroadcaster.toggleObject CubeSelectorLayout/Categories/NoCategory/Toggled",
 			"EnterPlanetDialogue Mothership.EnterPlanetDialogue.matchModeButton MatchModeButton", "EnterPlanetDialogue Mothership.EnterPlanetDialogue.classicModeButton ClassicModeButton",
 			"EnterPlanetDialogue Mothership.EnterPlanetDialogue.challengeButton PlatoonChallengeButton", "EnterPlanetDialogue Mothership.EnterPlanetDialogue.megaBossButton MegabossBattleButton",
+			"HUDRobotTierGauge Mothership.HUDRobotTierGauge.tierValueLabel HUDRobotTierGauge/Tier", "HUDRobotTierGauge Mothership.HUDRobotTierGauge.tierMarkerSprite HUDRobotTierGauge/Marker",
+			"MothershipPropActivator Mothership.MothershipPropActivator.leaderboardView LeaderboardView", "LeaderboardView Mothership.LeaderboardView.playerTierAndLeague LeaderboardView/TierAndLeague",
+			"FriendsLeaderboardView Mothership.FriendsLeaderboardView.leaderboardTier FriendsLeaderboardView/Tier", "HintSystemWidget HintSystemWidget.HintLabel HintSystemWidget/HintLabel",
+			"TechTree/TechPointsExchange UIButton.onClick TechPointsTradeView.SetActive", "TechPointsTradeView TechPointsTradeView.uberTechPointsItem TechPointsTradeView/UberTechPoints",
+			"TechPointsTradeView TechPointsTradeView.transactionGcItem TechPointsTradeView/GalaxyCash", "TechPointsTradeView TechPointsTradeView.transactionExchangedTPsItem TechPointsTradeView/Exchanged",
+			"TechPointsTradeView TechPointsTradeView.startTransactionButton TechPointsTradeView/Confirm",
+			"TechPointsTradeView/Confirm Mothership.UIGenericButtonBroadcaster.buttonType TechPointExchangeConfirm", "TechPointsTradeView/Confirm Mothership.UIGenericButtonBroadcaster.listener TechPointsTradeView",
+			"TechPointsTradeView/Cancel Mothership.UIGenericButtonBroadcaster.buttonType TechPointExchangeCancel", "TechPointsTradeView/Cancel Mothership.UIGenericButtonBroadcaster.listener TechPointsTradeView",
+			"TechPointsTradeView/Tier1 TechPointsTradeTierView.techPointsLabel TechPointsTradeView/Tier1/TechPoints", "Tier1 TechPointsTradeTierView.tierValue 1",
+			"Tier1/Exchange Mothership.UIGenericButtonBroadcaster.buttonType TechPointExchange", "Tier1/Exchange Mothership.UIGenericButtonBroadcaster.listener Tier1",
+			"TechPointsTradeView/Tier2 TechPointsTradeTierView.techPointsLabel TechPointsTradeView/Tier2/TechPoints", "Tier2 TechPointsTradeTierView.tierValue 2",
+			"Tier2/Exchange Mothership.UIGenericButtonBroadcaster.buttonType TechPointExchange", "Tier2/Exchange Mothership.UIGenericButtonBroadcaster.listener Tier2",
+			"InsufficientFundsDialog/Close Mothership.UIGenericButtonBroadcaster.buttonType Cancel", "InsufficientFundsDialog/Close Mothership.UIGenericButtonBroadcaster.listener InsufficientFundsDialog",
+			"PauseMenuWidget PauseMenuWidget.singlePlayerPauseMenuObject PauseMenuWidget/PauseMenu", "PauseMenuWidget PauseMenuWidget.quitConfirmDialog PauseMenuWidget/QuitConfirmDialog",
+			"PauseMenu/QuitGame Mothership.UIGenericButtonBroadcaster.buttonType QuitGame", "PauseMenu/QuitGame Mothership.UIGenericButtonBroadcaster.listener PauseMenuWidget",
+			"QuitConfirmDialog/Confirm Mothership.UIGenericButtonBroadcaster.buttonType Confirm", "QuitConfirmDialog/Confirm Mothership.UIGenericButtonBroadcaster.listener PauseMenuWidget",
+			"QuitConfirmDialog/Cancel Mothership.UIGenericButtonBroadcaster.buttonType Cancel", "QuitConfirmDialog/Cancel Mothership.UIGenericButtonBroadcaster.listener PauseMenuWidget",
 			"GarageView Mothership.GarageView.garageSlotObject GarageView/Bay", "Bay Mothership.GarageSlot.buttonBroadcaster Bay/Name",
 			"Bay Mothership.GarageSlot.robotNameLabel Bay/Name", "Bay Mothership.GarageSlot.robotRatingLabel Bay/Tier",
 			"Bay Mothership.GarageSlot.bigLabel Bay/Number", "Bay Mothership.GarageSlot.smallLabel Bay/Number",
@@ -117,13 +150,20 @@ static class UnityPlayer
 		{ "MissingCubesErrorScreenView", new[] { "DepotButton UIButton.onClick OnClickDepot" } },
 		// The blank CustomUI bundle's info object: the name the bundle registers under (the one blank bundle file that holds one).
 		{ "BundleInfo", new[] { "bundleinfo BundleInfo.registerBundleAs CustomUI" } },
+		// The battle's exit dialog (a prefab of the scene's LoadingScreenSelector): its Confirm and Cancel.
+		{ "ExitPlanetDialog", new[] { "Confirm Mothership.UIGenericButtonBroadcaster.buttonType Confirm", "Confirm Mothership.UIGenericButtonBroadcaster.listener ExitPlanetDialog",
+			"Cancel Mothership.UIGenericButtonBroadcaster.buttonType Cancel", "Cancel Mothership.UIGenericButtonBroadcaster.listener ExitPlanetDialog" } },
+		{ "battle", battlePauseMenus },
+		{ "multiplayer", battlePauseMenus },
+		{ "custommap", battlePauseMenus },
+		{ "damagesimulator", battlePauseMenus },
 	};
 
-	// What a scene object's list holds (type.field), by name: blank prefabs outside the scene, scene objects below their holder, or plain entries
-	// (one AI spawn level: the spawner's levels when the practice battle's robots don't come from the server).
+	// What a scene object's list holds (type.field), by name: blank prefabs outside the scene, scene objects below their holder (a table's rows:
+	// row/child,child...), or plain entries (one AI spawn level: the spawner's levels when the practice battle's robots don't come from the server).
 	static readonly Dictionary<string, string[]> lists = new Dictionary<string, string[]>
 	{
-		{ "LoadingScreenSelector.loadingScreens", new[] { "FadeInLoadingDialog", "GenericLoadingDialog", "ErrorDialog" } },
+		{ "LoadingScreenSelector.loadingScreens", new[] { "FadeInLoadingDialog", "GenericLoadingDialog", "ErrorDialog", "Simulation.ExitPlanetDialog" } },
 		{ "SpawnPoints.spawningPoints", new[] { "SpawningPoint" } },
 		{ "AISpawner.AISpawnLeveled", new[] { "AISpawnLevel" } },
 		{ "GalaxyCashATMView.labels", new[] { "GalaxyCashLabel" } },
@@ -134,12 +174,20 @@ static class UnityPlayer
 		{ "BattleCountdownScreen.serversOnline", Rows("ServersOnline") },
 		{ "BattleCountdownScreen.battlesToday", Rows("BattlesToday") },
 		{ "BattleScoreScreenRow.sideButtons", new[] { "InviteFriend", "StartFriendChat" } },
+		{ "LeaderboardView.playerLines", Lines("LeagueLine", "Label Rank,Label name,Label Ave Score,box grey stripe") },
+		{ "FriendsLeaderboardView.playerLines", Lines("FriendLine", "Label Rank,Label name,Label Ave Score,box grey stripe,sprite head") },
 	};
 
 	// A table of the scene's rows: one entry a tier.
 	static string[] Rows(string name)
 	{
 		return Enumerable.Range(0, 10).Select(i => name + i).ToArray();
+	}
+
+	// A table's rows as scene objects (row/child,child...), each holding the children its code looks up by name.
+	static string[] Lines(string name, string children)
+	{
+		return Rows(name).Select(row => row + "/" + children).ToArray();
 	}
 
 	static int escaped;
@@ -178,12 +226,16 @@ static class UnityPlayer
 			foreach (var input in inputs.OrderBy(input => input.frame))
 			{
 				EngineLoop.RunFrames(input.frame - ran);
+				if (EngineLoop.quit)
+					break;
 				ran = Math.Max(ran, input.frame);
 				if (!Press(input.option, input.target, input.text))
 					return 3;
 			}
 			EngineLoop.RunFrames(frames - ran);
 			frames = Math.Max(frames, ran);
+			if (EngineLoop.quit)
+				Console.WriteLine("the game quit at frame " + Time.frameCount);
 			Console.WriteLine("scene " + scene + ": root " + root.GetType().FullName + ", " + frames + " frames, level " + Application.loadedLevelName);
 			// The game's time stands still while its time scale is 0 (a pause).
 			Console.WriteLine(FormattableString.Invariant($"game time {Time.time:0.00} s of {Time.unscaledTime:0.00} s"));
@@ -302,7 +354,7 @@ static class UnityPlayer
 			field.SetValue(ui, value.transform.GetComponents(field.FieldType).FirstOrDefault() ?? value.AddComponent(field.FieldType));
 		}
 		else
-			field.SetValue(ui, field.FieldType == typeof(string) ? wire[2] : Enum.Parse(field.FieldType, wire[2]));
+			field.SetValue(ui, field.FieldType == typeof(string) ? wire[2] : field.FieldType.IsEnum ? Enum.Parse(field.FieldType, wire[2]) : Convert.ChangeType(wire[2], field.FieldType));
 	}
 
 	// A scene object by name or path: the root's own, hidden ones included, then the other active ones; made when the scene has none (a dialog or a template hidden).
@@ -378,6 +430,8 @@ static class UnityPlayer
 		{
 			foreach (UILabel label in go.GetComponentsInChildren<UILabel>().Where(l => l.text.Length > 0))
 				Console.WriteLine("label " + label.name + ": " + label.text);
+			foreach (UISlider slider in go.GetComponentsInChildren<Transform>().SelectMany(t => t.GetComponents<UISlider>()))
+				Console.WriteLine("slider " + slider.name + ": " + slider.value.ToString("0.###", System.Globalization.CultureInfo.InvariantCulture));
 			return true;
 		}
 		if (go.GetComponents<UIButton>().Any(button => !button.isEnabled))
@@ -422,8 +476,17 @@ static class UnityPlayer
 		Array items = Array.CreateInstance(element, names.Length);
 		for (int i = 0; i < names.Length; i++)
 		{
-			if (element == typeof(GameObject))
-				items.SetValue(GameObject.BlankPrefab(names[i]), i);
+			if (element == typeof(GameObject) && names[i].Contains('/'))
+			{
+				string[] row = names[i].Split('/');
+				GameObject line = new GameObject(row[0]) { placeholder = true };
+				line.transform.SetParent(holder);
+				foreach (string child in row[1].Split(','))
+					new GameObject(child) { placeholder = true }.transform.SetParent(line.transform);
+				items.SetValue(line, i);
+			}
+			else if (element == typeof(GameObject))
+				items.SetValue(Prefab(names[i]), i);
 			else if (typeof(Component).IsAssignableFrom(element))
 			{
 				Component part = Build(names[i], element, depth);
@@ -435,6 +498,19 @@ static class UnityPlayer
 				items.SetValue(Activator.CreateInstance(element), i);
 		}
 		return listType.IsArray ? items : Activator.CreateInstance(listType, items);
+	}
+
+	// A blank prefab outside the scene; one named by a script's type holds that script, and the objects wired under the type (e.g. a dialog's buttons).
+	static GameObject Prefab(string name)
+	{
+		Type script = Type.GetType(name + ", Assembly-CSharp");
+		if (script == null)
+			return GameObject.BlankPrefab(name);
+		GameObject prefab = GameObject.BlankPrefab(script.Name);
+		prefab.StandIn(script);
+		foreach (Transform part in prefab.GetComponentsInChildren<Transform>(true))
+			EngineLoop.gameObjects.Remove(part.gameObject);
+		return prefab;
 	}
 
 	// A dialog lies hidden in the scene until it is shown; a serializable class is never empty in a scene.
