@@ -74,10 +74,11 @@ namespace GameServers
 			return room;
 		}
 
-		// The lobbies, opened when first listed, and the chat rooms open of a chat type with their players' counts; no other room type is listed.
+		// The lobbies, opened when first listed, and the rooms open of a chat type, or the web service's (one a signed-in player), with their players'
+		// counts; no other room type is listed.
 		public RoomInfo[] ListRooms(string roomType, Dictionary<string, string> searchCriteria)
 		{
-			if (roomType != null && roomType.StartsWith("Chat"))
+			if (roomType != null && (roomType.StartsWith("Chat") || roomType == "WebService"))
 				return _rooms.Values.Where(room => room.RoomType == roomType)
 					.Select(room => new RoomInfo { Id = room.Id, RoomType = roomType, OnlineUsers = room.PlayerCount, RoomData = room.RoomData }).ToArray();
 			if (roomType != LobbyRoom.ROOM_TYPE)

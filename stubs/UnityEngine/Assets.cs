@@ -19,21 +19,22 @@ namespace UnityEngine
 
 	public class AssetBundle : Object
 	{
-		// A bundle file of the player's data is a blank placeholder: a line an asset, its name and type (e.g. "ConsoleSplashScreenA Material").
-		Dictionary<string, string> assets;
+		// A bundle file of the player's data is a blank placeholder: a line an asset, its name and type (e.g. "ConsoleSplashScreenA Material"), a prefab's
+		// then the scripts it holds (their full names), stood in on it as a placeholder's scripts are.
+		Dictionary<string, string[]> assets;
 
 		public static AssetBundle CreateFromFile(string path)
 		{
 			if (!File.Exists(path))
 				return null;
-			var bundle = new AssetBundle { name = Path.GetFileName(path), assets = new Dictionary<string, string>() };
-			foreach (string[] asset in File.ReadAllLines(path).Select(line => line.Split(' ')).Where(asset => asset.Length == 2))
-				bundle.assets[asset[0]] = asset[1];
+			var bundle = new AssetBundle { name = Path.GetFileName(path), assets = new Dictionary<string, string[]>() };
+			foreach (string[] asset in File.ReadAllLines(path).Select(line => line.Split(' ')).Where(asset => asset.Length >= 2))
+				bundle.assets[asset[0]] = asset;
 			return bundle;
 		}
 		public static AssetBundleCreateRequest CreateFromMemory(byte[] binary) => new AssetBundleCreateRequest { assetBundle = new AssetBundle() };
 
-		public Object Load(string name) => assets != null && assets.TryGetValue(name, out string type) ? Load(name, typeof(Object).Assembly.GetType("UnityEngine." + type)) : null;
+		public Object Load(string name) => assets != null && assets.TryGetValue(name, out string[] asset) ? Load(name, typeof(Object).Assembly.GetType("UnityEngine." + asset[1])) : null;
 		// Its assets are not here: an asked asset is a blank of the asked type (a prefab is a bare object outside the scene); a bundle file holds
 		// only the assets it lists.
 		public Object Load(string name, Type type)
@@ -43,6 +44,8 @@ namespace UnityEngine
 			if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type) && !type.IsAbstract)
 			{
 				GameObject prefab = GameObject.BlankPrefab(name);
+				foreach (string script in assets?[name].Skip(2) ?? Enumerable.Empty<string>())
+					prefab.StandIn(Type.GetType(script + ", Assembly-CSharp", true));
 				return type == typeof(GameObject) ? prefab : (Object)prefab.GetComponent(type);
 			}
 			Object blank;

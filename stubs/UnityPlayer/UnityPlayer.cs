@@ -21,7 +21,8 @@ static class UnityPlayer
 			"Social/FriendLayout", "Social/PlatoonLayout", "PlatoonInvitePopup", "-Mothership.LevelRewardsWidget", "-HeroBonusesRewardsWidget", "Mothership.BattleCountdownScreen", "GalaxyCashATMView", "EnterCodeScreen", "RankedBattleTimerView", "Mothership.EnterPlanetDialogue",
 			"LoadingScreenSelector", "EnterPlanetSandboxButton", "Mothership.GridSizeData", "HintSystemData", "WalletWidget", "Mothership.MothershipPropActivator",
 			"EnterPlanetDialogue/Mothership.BattleOnlineButton",
-			"CubeSelector/CubeSelectorLayout", "CubeSelector/CubeSelectorLayout/UIPanel", "Mothership.CubeLauncher#MainCamera", "InitialSelectedCube", "Mothership.HUDCPUPowerGauge" } },
+			"CubeSelector/CubeSelectorLayout", "CubeSelector/CubeSelectorLayout/UIPanel", "Mothership.CubeLauncher#MainCamera", "InitialSelectedCube", "Mothership.HUDCPUPowerGauge",
+			"Mothership.MirrorModeToggler", "MirrorModeToggler/Mothership.MirrorLineDisplay" } },
 		{ "battle", new[] { "SimulationContext", "PauseMenuWidget", "RobotDragData", "HUDChatWidget", "Client.DeadCubeEffectData", "MachineTeleportData", "Simulation.CameraShake#MainCamera",
 			"SpawnPoints", "Simulation.AISpawner", "Simulation.PathController", "PathController/Simulation.PathNode", "HintSystemData" } },
 		{ "multiplayer", new[] { "SimulationContext", "PauseMenuWidget", "RobotDragData", "HUDChatWidget", "Client.DeadCubeEffectData", "MachineTeleportData", "Simulation.CameraShake#MainCamera",
@@ -38,7 +39,7 @@ static class UnityPlayer
 
 	// The scene's settings of its objects' fields: object, component.field, value. An object that nothing in code adds is made below the root, or below
 	// the object its path (a/b) names. The value of an NGUI event list is the method it calls: the root's, or Object.Method of that object's script
-	// (Object.SetActive shows the object); of a reference, the scene object of that name; of a string, the text; else the name of an enum value.
+	// (Object.SetActive shows the object); of a reference, the scene object of that name; of an enum, the name of its value; else the value (a text, True).
 	static readonly Dictionary<string, string[]> wiring = new Dictionary<string, string[]>
 	{
 		{ "login", new[] { "LoginButton UIButton.onClick OnClickLoginButton", "ForgotPassword UIButton.onClick OnClickRecoverPassword",
@@ -97,6 +98,10 @@ static class UnityPlayer
 		{ "MissingCubesErrorScreenView", new[] { "DepotButton UIButton.onClick OnClickDepot" } },
 		// The blank CustomUI bundle's info object: the name the bundle registers under (the one blank bundle file that holds one).
 		{ "BundleInfo", new[] { "bundleinfo BundleInfo.registerBundleAs CustomUI" } },
+		// The editor's paint mode display: the bucket fill's countdown, and the paint mode's key hint, shown in paint mode.
+		{ "PaintModeIndicatorDisplay", new[] { "BucketFillTimer CustomClasses.UI.Mothership.BucketFillChargeUpTimer._timerLabel BucketFillTimer/Label",
+			"PaintModeHint CustomClasses.UI.Mothership.ToggleOnPaintMode.showInPaintMode True", "PaintModeHint/PaintBucketKey CustomClasses.UI.KeybindDisplay.axisName PaintBucket",
+			"PaintModeHint/PaintBucketKey CustomClasses.UI.KeybindDisplay.bindingText PaintModeHint/PaintBucketKey" } },
 	};
 
 	// What a scene object's list holds (type.field), by name: blank prefabs outside the scene, scene objects below their holder, or plain entries
@@ -127,7 +132,7 @@ static class UnityPlayer
 	// player <scene | file.rc15replay> [-frames N] [-click <object>[@<frame>]]... [-type <input> <text>[@<frame>]]... [-print <object>[@<frame>]]... [-key <key or button>[@<frame>]]...
 	// [-hold <key or button> <frames>[@<frame>]]... [game arguments...]:
 	// the game reads its own arguments from the command line; a person's input runs at the end of its frame (default: half the run), in the order given;
-	// -print writes the text of the labels shown at or below an object.
+	// -print writes the text of the labels (NGUI's and the UI's) shown at or below an object.
 	static int Main(string[] args)
 	{
 		string scene = args.Length > 0 ? args[0] : "login";
@@ -255,7 +260,7 @@ static class UnityPlayer
 		int dot = wire[1].LastIndexOf('.');
 		Type uiType = Type.GetType(wire[1].Substring(0, dot) + ", Assembly-CSharp", true);
 		Component ui = go.transform.GetComponents(uiType).FirstOrDefault() ?? go.AddComponent(uiType);
-		FieldInfo field = uiType.GetField(wire[1].Substring(dot + 1));
+		FieldInfo field = uiType.GetField(wire[1].Substring(dot + 1), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
 		if (field.FieldType == typeof(List<EventDelegate>))
 			((List<EventDelegate>)field.GetValue(ui)).Add(Call(wire[2], root));
 		else if (field.FieldType == typeof(GameObject))
@@ -266,7 +271,7 @@ static class UnityPlayer
 			field.SetValue(ui, value.transform.GetComponents(field.FieldType).FirstOrDefault() ?? value.AddComponent(field.FieldType));
 		}
 		else
-			field.SetValue(ui, field.FieldType == typeof(string) ? wire[2] : Enum.Parse(field.FieldType, wire[2]));
+			field.SetValue(ui, field.FieldType.IsEnum ? Enum.Parse(field.FieldType, wire[2]) : Convert.ChangeType(wire[2], field.FieldType));
 	}
 
 	// A scene object by name or path: the root's own, hidden ones included, then the other active ones; made when the scene has none (a dialog or a template hidden).
@@ -339,6 +344,8 @@ static class UnityPlayer
 		if (option == "-print")
 		{
 			foreach (UILabel label in go.GetComponentsInChildren<UILabel>().Where(l => l.text.Length > 0))
+				Console.WriteLine("label " + label.name + ": " + label.text);
+			foreach (UnityEngine.UI.Text label in go.GetComponentsInChildren<Transform>().SelectMany(t => t.GetComponents<UnityEngine.UI.Text>()).Where(l => l.text?.Length > 0))
 				Console.WriteLine("label " + label.name + ": " + label.text);
 			return true;
 		}

@@ -1,0 +1,30 @@
+using System;
+using System.IO;
+using System.Linq;
+using Xunit;
+
+// The mothership's views that its presenters fill (issue 24, groups 5 to 8), each seen from the login scene with the player's input.
+public class MothershipEditorViewTests
+{
+	static string SignIn(params string[] input)
+	{
+		string folder = Path.Combine(Path.GetTempPath(), "rc15-editor-views-" + Guid.NewGuid().ToString("N"));
+		return SceneStartTests.Run(folder, new[] { "login", "-name", "alice", "-pw", "secret", "-frames", "520" }.Concat(input).ToArray());
+	}
+
+	// The CustomUI bundle's editor widgets (a -print of a hidden object fails the run): the robot's stats, its centre of mass, the online count
+	// (the stand-in's one web service room); the bucket fill's countdown while it charges; the mirror line with mirror mode on.
+	[Fact]
+	public void TheEditorWidgetsShowTheRobotTheOnlineCountTheBucketFillAndTheMirrorLine()
+	{
+		string output = SignIn("-key", "ToggleCubeSelect@300", "-click", "NoCategory@305", "-click", "85083D67/buttonRoot@320", "-key", "TogglePaintMode@380",
+			"-hold", "PaintBucket", "70@400", "-print", "Editor_PaintModeDisplay(Clone)@430", "-key", "MirrorMode@450", "-print", "MirrorLineDisplay@460",
+			"-print", "Editor_ComWidget(Clone)@500", "-print", "Editor_MachineStatsWidget(Clone)@500", "-print", "Editor_PlayerCountWidget(Clone)@500");
+		Assert.Contains("label _modeLabel: <color=#00a2ff>PAINT MODE</color>", output);
+		Assert.Contains("label Label: Filling in: <b>", output);
+		Assert.Contains("label label: Cubes: 4", output);
+		Assert.Contains("Mass: 40.000 kg", output);
+		Assert.Contains("label playerCountLabel: Players Online:  <color=#e8bd10>1</color>", output);
+		Assert.Contains("escaped exceptions 0", output);
+	}
+}
