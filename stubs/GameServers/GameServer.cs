@@ -49,7 +49,7 @@ namespace GameServers
 				Battle = new BattleServer()
 			};
 			server.Battle.Start(server.BattlePort, BattleServer.MAX_PLAYERS);
-			server.Social = new SocialServer(server.Store);
+			server.Social = new SocialServer(server.Store, LobbyRoom.Lobbies(server.Data).First().Key);
 			Multiplayer.Server = server;
 			PhotonPeer.Server = server.Social;
 			return server;

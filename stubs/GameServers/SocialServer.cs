@@ -35,8 +35,10 @@ namespace GameServers
 		// Store keys, a line an entry: "friends" the invite status and the name; "platoonInvites" the inviters; "platoon" the platoon's id, then its members, the leader first (the same copy for each member).
 		const string FRIENDS = "friends", PLATOON_INVITES = "platoonInvites", PLATOON = "platoon";
 
-		// Nothing sends a platoon's tier or lobby here: every platoon has the plainest ones (the load balancing data's tiers count from 1).
+		// Nothing sends a platoon's tier or lobby here: every platoon has the plainest ones, tier 1 (the load balancing data's tiers count from 1)
+		// and the first lobby, which its members join.
 		const uint PLATOON_TIER = 1;
+		readonly string _platoonLobby;
 
 		sealed class Refusal : Exception
 		{
@@ -61,9 +63,10 @@ namespace GameServers
 		// The social event rooms' players (SocialEventRoom).
 		internal readonly List<RoomPlayer> EventRooms = new List<RoomPlayer>();
 
-		public SocialServer(Store store)
+		public SocialServer(Store store, string platoonLobby)
 		{
 			_store = store;
+			_platoonLobby = platoonLobby;
 		}
 
 		public Action<OperationRequest> Connect(string applicationName, PhotonPeer client)
@@ -218,7 +221,7 @@ namespace GameServers
 			reply[PLATOON_ID] = platoon[0];
 			reply[PLATOON_LEADER] = members[0];
 			reply[TIER] = PLATOON_TIER;
-			reply[IDEAL_LOBBY] = string.Empty;
+			reply[IDEAL_LOBBY] = _platoonLobby;
 			reply[USER_LIST] = members;
 			reply[STATUS_LIST] = new byte[members.Length];
 		}

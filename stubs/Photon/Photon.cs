@@ -61,7 +61,8 @@ namespace ExitGames.Client.Photon
 		Action<OperationRequest> Connect(string applicationName, PhotonPeer peer);
 	}
 
-	// What arrives for the peer (its connection's status, responses, events) waits for Service, which hands it to the listener.
+	// What arrives for the peer (its connection's status, responses, events) waits for Service, which hands it to the listener; what arrives
+	// meanwhile waits for the next Service, as a reply over the network comes a frame later at the least.
 	public class PhotonPeer
 	{
 		public static IPhotonServer Server { get; set; }
@@ -101,7 +102,7 @@ namespace ExitGames.Client.Photon
 
 		public void Service()
 		{
-			while (_incoming.Count > 0)
+			for (int waiting = _incoming.Count; waiting > 0; waiting--)
 				_incoming.Dequeue()();
 		}
 

@@ -22,7 +22,8 @@ static class UnityPlayer
 			"LoadingScreenSelector", "EnterPlanetSandboxButton", "Mothership.GridSizeData", "HintSystemData", "WalletWidget", "Mothership.MothershipPropActivator",
 			"EnterPlanetDialogue/Mothership.BattleOnlineButton",
 			"CubeSelector/CubeSelectorLayout", "CubeSelector/CubeSelectorLayout/UIPanel", "Mothership.CubeLauncher#MainCamera", "InitialSelectedCube", "Mothership.HUDCPUPowerGauge",
-			"Mothership.MirrorModeToggler", "MirrorModeToggler/Mothership.MirrorLineDisplay" } },
+			"Mothership.MirrorModeToggler", "MirrorModeToggler/Mothership.MirrorLineDisplay", "Mothership.MothershipEventStreamDisplay", "PlatoonReadyForBattleView", "PlatoonBlocker",
+			"Social/PlatoonListPremiumToggle" } },
 		{ "battle", new[] { "SimulationContext", "PauseMenuWidget", "RobotDragData", "HUDChatWidget", "Client.DeadCubeEffectData", "MachineTeleportData", "Simulation.CameraShake#MainCamera",
 			"SpawnPoints", "Simulation.AISpawner", "Simulation.PathController", "PathController/Simulation.PathNode", "HintSystemData" } },
 		{ "multiplayer", new[] { "SimulationContext", "PauseMenuWidget", "RobotDragData", "HUDChatWidget", "Client.DeadCubeEffectData", "MachineTeleportData", "Simulation.CameraShake#MainCamera",
@@ -93,7 +94,10 @@ static class UnityPlayer
 			"EnterPlanetDialogue Mothership.EnterPlanetDialogue.originalText Next in {TIME} {UNIT}",
 			"CubeSelectorLayout CubeSelectorLayout.panel CubeSelectorLayout/UIPanel", "CubeSelectorLayout CubeSelectorLayout.toggleButtonGroup CubeSelectorLayout/Categories",
 			"CubeSelectorLayout/Categories/NoCategory UICubeCategoryButton.cubeCategory None",
-			"CubeSelectorLayout/Categories/NoCategory UIToggleButtonBroadcaster.toggleObject CubeSelectorLayout/Categories/NoCategory/Toggled" } },
+			"CubeSelectorLayout/Categories/NoCategory UIToggleButtonBroadcaster.toggleObject CubeSelectorLayout/Categories/NoCategory/Toggled",
+			"PlatoonReadyForBattleView PlatoonReadyForBattleView.waitingForLocalPlayerText Your platoon is waiting for you",
+			"PlatoonReadyForBattleView PlatoonReadyForBattleView.waitingForRemotePlayerText Waiting for your platoon",
+			"PlatoonReadyForBattleView PlatoonReadyForBattleView.allPlayersPresentText Your platoon is in the queue" } },
 		// A blank prefab's objects, under the type of its stood-in script: made below it, the script's methods their handlers.
 		{ "MissingCubesErrorScreenView", new[] { "DepotButton UIButton.onClick OnClickDepot" } },
 		// The blank CustomUI bundle's info object: the name the bundle registers under (the one blank bundle file that holds one).

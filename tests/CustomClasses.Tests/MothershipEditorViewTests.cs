@@ -12,6 +12,24 @@ public class MothershipEditorViewTests
 		return SceneStartTests.Run(folder, new[] { "login", "-name", "alice", "-pw", "secret", "-frames", "520" }.Concat(input).ToArray());
 	}
 
+	// A friend and a platoon invite show their notices in the invitee's next run; a platoon joins its lobby (the social stand-in's) and is queued.
+	[Fact]
+	public void InvitesShowTheirNoticesAndAPlatoonIsQueuedInItsLobby()
+	{
+		string folder = Path.Combine(Path.GetTempPath(), "rc15-editor-views-" + Guid.NewGuid().ToString("N"));
+		SceneStartTests.Run(folder, "login", "-name", "bob", "-pw", "secret", "-frames", "200");
+		SceneStartTests.Run(folder, "login", "-name", "alice", "-pw", "secret", "-frames", "200", "-click", "SocialButton@150", "-type", "_friendSearchEdit", "bob@151",
+			"-click", "InviteFriend@152", "-click", "platoonButton@160", "-type", "_platoonOwnerSearchEdit", "bob@161", "-click", "InviteToPlatoon@162");
+		string bob = SceneStartTests.Run(folder, "login", "-name", "bob", "-pw", "secret", "-frames", "200", "-print", "MothershipEventStreamDisplay@140",
+			"-click", "SocialButton@150", "-click", "platoonButton@151", "-click", "AcceptPlatoonInvite@161");
+		Assert.Contains("label label: [418bd9]alice[-] has sent you a friend invite", bob);
+		Assert.Contains("label label: [ffffff]alice has invited you to a platoon", bob);
+
+		string alice = SceneStartTests.Run(folder, "login", "-name", "alice", "-pw", "secret", "-frames", "300", "-key", "SwitchWorld@250", "-click", "BattleOnlineButton@260");
+		Assert.Contains("Received Registered Message", alice);
+		Assert.DoesNotContain("Fail to join Lobby", alice);
+	}
+
 	// The CustomUI bundle's editor widgets (a -print of a hidden object fails the run): the robot's stats, its centre of mass, the online count
 	// (the stand-in's one web service room); the bucket fill's countdown while it charges; the mirror line with mirror mode on.
 	[Fact]
