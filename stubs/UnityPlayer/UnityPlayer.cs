@@ -23,7 +23,9 @@ static class UnityPlayer
 			"EnterPlanetDialogue/Mothership.BattleOnlineButton",
 			"CubeSelector/CubeSelectorLayout", "CubeSelector/CubeSelectorLayout/UIPanel", "Mothership.CubeLauncher#MainCamera", "InitialSelectedCube", "Mothership.HUDCPUPowerGauge",
 			"Mothership.MirrorModeToggler", "MirrorModeToggler/Mothership.MirrorLineDisplay", "Mothership.MothershipEventStreamDisplay", "PlatoonReadyForBattleView", "PlatoonBlocker",
-			"Social/PlatoonListPremiumToggle" } },
+			"Social/PlatoonListPremiumToggle",
+			"EnterPlanetDialogue/Mothership.MatchModeButton", "EnterPlanetDialogue/Mothership.ClassicModeButton", "EnterPlanetDialogue/Mothership.PlatoonChallengeButton",
+			"EnterPlanetDialogue/Mothership.MegabossBattleButton", "EnterPlanetDialogue/EnterPlanetSinglePlayerButton", "RangeUpWidget" } },
 		{ "battle", new[] { "SimulationContext", "PauseMenuWidget", "RobotDragData", "HUDChatWidget", "Client.DeadCubeEffectData", "MachineTeleportData", "Simulation.CameraShake#MainCamera",
 			"SpawnPoints", "Simulation.AISpawner", "Simulation.PathController", "PathController/Simulation.PathNode", "HintSystemData" } },
 		{ "multiplayer", new[] { "SimulationContext", "PauseMenuWidget", "RobotDragData", "HUDChatWidget", "Client.DeadCubeEffectData", "MachineTeleportData", "Simulation.CameraShake#MainCamera",
@@ -95,6 +97,8 @@ static class UnityPlayer
 			"CubeSelectorLayout CubeSelectorLayout.panel CubeSelectorLayout/UIPanel", "CubeSelectorLayout CubeSelectorLayout.toggleButtonGroup CubeSelectorLayout/Categories",
 			"CubeSelectorLayout/Categories/NoCategory UICubeCategoryButton.cubeCategory None",
 			"CubeSelectorLayout/Categories/NoCategory UIToggleButtonBroadcaster.toggleObject CubeSelectorLayout/Categories/NoCategory/Toggled",
+			"EnterPlanetDialogue Mothership.EnterPlanetDialogue.matchModeButton MatchModeButton", "EnterPlanetDialogue Mothership.EnterPlanetDialogue.classicModeButton ClassicModeButton",
+			"EnterPlanetDialogue Mothership.EnterPlanetDialogue.challengeButton PlatoonChallengeButton", "EnterPlanetDialogue Mothership.EnterPlanetDialogue.megaBossButton MegabossBattleButton",
 			"PlatoonReadyForBattleView PlatoonReadyForBattleView.waitingForLocalPlayerText Your platoon is waiting for you",
 			"PlatoonReadyForBattleView PlatoonReadyForBattleView.waitingForRemotePlayerText Waiting for your platoon",
 			"PlatoonReadyForBattleView PlatoonReadyForBattleView.allPlayersPresentText Your platoon is in the queue" } },
@@ -272,6 +276,9 @@ static class UnityPlayer
 		else if (typeof(Component).IsAssignableFrom(field.FieldType))
 		{
 			GameObject value = SceneObject(wire[2], root);
+			// The placeholder that the build left outside the scene for the reference is gone.
+			if (field.GetValue(ui) is Component left && left.gameObject.placeholder && left.transform.parent == null && left.gameObject != value)
+				UnityEngine.Object.Destroy(left.gameObject);
 			field.SetValue(ui, value.transform.GetComponents(field.FieldType).FirstOrDefault() ?? value.AddComponent(field.FieldType));
 		}
 		else
