@@ -12,18 +12,20 @@ public class MothershipEditorViewTests
 		return SceneStartTests.Run(folder, new[] { "login", "-name", "alice", "-pw", "secret", "-frames", "520" }.Concat(input).ToArray());
 	}
 
-	// A friend and a platoon invite show their notices in the invitee's next run; a platoon joins its lobby (the social stand-in's) and is queued.
+	// A friend and a platoon invite show their notices in the invitee's next run, hidden while a screen is open (HUDCursorModeHider: the robot
+	// shop); a platoon joins its lobby (the social stand-in's) and is queued.
 	[Fact]
-	public void InvitesShowTheirNoticesAndAPlatoonIsQueuedInItsLobby()
+	public void InvitesShowTheirNoticesWhileNoScreenIsOpenAndAPlatoonIsQueuedInItsLobby()
 	{
 		string folder = Path.Combine(Path.GetTempPath(), "rc15-editor-views-" + Guid.NewGuid().ToString("N"));
 		SceneStartTests.Run(folder, "login", "-name", "bob", "-pw", "secret", "-frames", "200");
 		SceneStartTests.Run(folder, "login", "-name", "alice", "-pw", "secret", "-frames", "200", "-click", "SocialButton@150", "-type", "_friendSearchEdit", "bob@151",
 			"-click", "InviteFriend@152", "-click", "platoonButton@160", "-type", "_platoonOwnerSearchEdit", "bob@161", "-click", "InviteToPlatoon@162");
 		string bob = SceneStartTests.Run(folder, "login", "-name", "bob", "-pw", "secret", "-frames", "200", "-print", "MothershipEventStreamDisplay@140",
-			"-click", "SocialButton@150", "-click", "platoonButton@151", "-click", "AcceptPlatoonInvite@161");
+			"-key", "ToggleRobotShop@142", "-print", "EditorContext@143", "-key", "ToggleRobotShop@144", "-click", "SocialButton@150", "-click", "platoonButton@151",
+			"-click", "AcceptPlatoonInvite@161");
 		Assert.Contains("label label: [418bd9]alice[-] has sent you a friend invite", bob);
-		Assert.Contains("label label: [ffffff]alice has invited you to a platoon", bob);
+		Assert.Single(bob.Split('\n'), line => line.StartsWith("label label: [ffffff]alice has invited you to a platoon"));
 
 		string alice = SceneStartTests.Run(folder, "login", "-name", "alice", "-pw", "secret", "-frames", "300", "-key", "SwitchWorld@250", "-click", "BattleOnlineButton@260");
 		Assert.Contains("Received Registered Message", alice);
