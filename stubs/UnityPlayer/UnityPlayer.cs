@@ -23,10 +23,13 @@ static class UnityPlayer
 			"LoadingScreenSelector", "EnterPlanetSandboxButton", "Mothership.GridSizeData", "HintSystemData", "WalletWidget", "Mothership.MothershipPropActivator",
 			"EnterPlanetDialogue/Mothership.BattleOnlineButton",
 			"CubeSelector/CubeSelectorLayout", "CubeSelector/CubeSelectorLayout/UIPanel", "Mothership.CubeLauncher#MainCamera", "InitialSelectedCube", "Mothership.HUDCPUPowerGauge",
+			"Mothership.MirrorModeToggler", "MirrorModeToggler/Mothership.MirrorLineDisplay", "HUDCursorModeHider", "HUDCursorModeHider/Mothership.MothershipEventStreamDisplay",
+			"PlatoonReadyForBattleView", "PlatoonBlocker", "Social/PlatoonListPremiumToggle",
 			"EnterPlanetDialogue/Mothership.MatchModeButton", "EnterPlanetDialogue/Mothership.ClassicModeButton", "EnterPlanetDialogue/Mothership.PlatoonChallengeButton",
 			"EnterPlanetDialogue/Mothership.MegabossBattleButton", "EnterPlanetDialogue/EnterPlanetSinglePlayerButton", "RangeUpWidget",
 			"HUDPlayerLevelUpdater", "HUDPlayerLevelProgress", "LevelUpWidget", "Mothership.HUDRobotRankingUpdater", "Mothership.HUDRobotTierGauge", "PremiumAccountIndicator", "HintSystemWidget",
 			"Mothership.LeaderboardView", "Mothership.FriendsLeaderboardView", "-TechTree/TechPointsTradeView", "-TechTree/InsufficientFundsDialog",
+			"MothershipHealthBarView", "RepairTimerDisplay", "CursorModeObjectToggler", "DisableOnGUIOpen", "RobotShopView/CustomClasses.UI.LockGarageCameraOnEnable",
 			"GarageView/SellRobotListener", "GarageView/SellRobotDialog" } },
 		{ "battle", new[] { "SimulationContext", "PauseMenuWidget", "RobotDragData", "HUDChatWidget", "Client.DeadCubeEffectData", "MachineTeleportData", "Simulation.CameraShake#MainCamera",
 			"SpawnPoints", "Simulation.AISpawner", "Simulation.PathController", "PathController/Simulation.PathNode", "HintSystemData",
@@ -60,7 +63,7 @@ static class UnityPlayer
 
 	// The scene's settings of its objects' fields: object, component.field, value. An object that nothing in code adds is made below the root, or below
 	// the object its path (a/b) names. The value of an NGUI event list is the method it calls: the root's, or Object.Method of that object's script
-	// (Object.SetActive shows the object); of a reference, the scene object of that name; of a string, the text; of an enum, a value's name; else a number.
+	// (Object.SetActive shows the object); of a reference, the scene object of that name; of a string, the text; of an enum, a value's name; else a value (a number, True).
 	static readonly Dictionary<string, string[]> wiring = new Dictionary<string, string[]>
 	{
 		{ "login", new[] { "LoginButton UIButton.onClick OnClickLoginButton", "ForgotPassword UIButton.onClick OnClickRecoverPassword",
@@ -134,6 +137,9 @@ static class UnityPlayer
 			"PauseMenu/QuitGame Mothership.UIGenericButtonBroadcaster.buttonType QuitGame", "PauseMenu/QuitGame Mothership.UIGenericButtonBroadcaster.listener PauseMenuWidget",
 			"QuitConfirmDialog/Confirm Mothership.UIGenericButtonBroadcaster.buttonType Confirm", "QuitConfirmDialog/Confirm Mothership.UIGenericButtonBroadcaster.listener PauseMenuWidget",
 			"QuitConfirmDialog/Cancel Mothership.UIGenericButtonBroadcaster.buttonType Cancel", "QuitConfirmDialog/Cancel Mothership.UIGenericButtonBroadcaster.listener PauseMenuWidget",
+			"PlatoonReadyForBattleView PlatoonReadyForBattleView.waitingForLocalPlayerText Your platoon is waiting for you",
+			"PlatoonReadyForBattleView PlatoonReadyForBattleView.waitingForRemotePlayerText Waiting for your platoon",
+			"PlatoonReadyForBattleView PlatoonReadyForBattleView.allPlayersPresentText Your platoon is in the queue",
 			"GarageView Mothership.GarageView.garageSlotObject GarageView/Bay", "Bay Mothership.GarageSlot.buttonBroadcaster Bay/Name",
 			"Bay Mothership.GarageSlot.robotNameLabel Bay/Name", "Bay Mothership.GarageSlot.robotRatingLabel Bay/Tier",
 			"Bay Mothership.GarageSlot.bigLabel Bay/Number", "Bay Mothership.GarageSlot.smallLabel Bay/Number",
@@ -150,6 +156,10 @@ static class UnityPlayer
 		{ "MissingCubesErrorScreenView", new[] { "DepotButton UIButton.onClick OnClickDepot" } },
 		// The blank CustomUI bundle's info object: the name the bundle registers under (the one blank bundle file that holds one).
 		{ "BundleInfo", new[] { "bundleinfo BundleInfo.registerBundleAs CustomUI" } },
+		// The editor's paint mode display: the bucket fill's countdown, and the paint mode's key hint, shown in paint mode.
+		{ "PaintModeIndicatorDisplay", new[] { "BucketFillTimer CustomClasses.UI.Mothership.BucketFillChargeUpTimer._timerLabel BucketFillTimer/Label",
+			"PaintModeHint CustomClasses.UI.Mothership.ToggleOnPaintMode.showInPaintMode True", "PaintModeHint/PaintBucketKey CustomClasses.UI.KeybindDisplay.axisName PaintBucket",
+			"PaintModeHint/PaintBucketKey CustomClasses.UI.KeybindDisplay.bindingText PaintModeHint/PaintBucketKey" } },
 		// The battle's exit dialog (a prefab of the scene's LoadingScreenSelector): its Confirm and Cancel.
 		{ "ExitPlanetDialog", new[] { "Confirm Mothership.UIGenericButtonBroadcaster.buttonType Confirm", "Confirm Mothership.UIGenericButtonBroadcaster.listener ExitPlanetDialog",
 			"Cancel Mothership.UIGenericButtonBroadcaster.buttonType Cancel", "Cancel Mothership.UIGenericButtonBroadcaster.listener ExitPlanetDialog" } },
@@ -195,7 +205,7 @@ static class UnityPlayer
 	// player <scene | file.rc15replay> [-frames N] [-click <object>[@<frame>]]... [-type <input> <text>[@<frame>]]... [-print <object>[@<frame>]]... [-key <key or button>[@<frame>]]...
 	// [-hold <key or button> <frames>[@<frame>]]... [game arguments...]:
 	// the game reads its own arguments from the command line; a person's input runs at the end of its frame (default: half the run), in the order given;
-	// -print writes the text of the labels shown at or below an object.
+	// -print writes the text of the labels (NGUI's and the UI's) shown at or below an object.
 	static int Main(string[] args)
 	{
 		string scene = args.Length > 0 ? args[0] : "login";
@@ -336,7 +346,7 @@ static class UnityPlayer
 		int dot = wire[1].LastIndexOf('.');
 		Type uiType = Type.GetType(wire[1].Substring(0, dot) + ", Assembly-CSharp", true);
 		Component ui = go.transform.GetComponents(uiType).FirstOrDefault() ?? go.AddComponent(uiType);
-		FieldInfo field = uiType.GetField(wire[1].Substring(dot + 1));
+		FieldInfo field = uiType.GetField(wire[1].Substring(dot + 1), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
 		// A reference's blank, wired to a path that ends in its own name, is put at that place (it holds the scripts its users ask of it).
 		int slash = wire[2].LastIndexOf('/');
 		if (field.GetValue(ui) is Component blank && blank.transform.parent == null && slash > 0 && blank.name == wire[2].Substring(slash + 1))
@@ -429,6 +439,8 @@ static class UnityPlayer
 		if (option == "-print")
 		{
 			foreach (UILabel label in go.GetComponentsInChildren<UILabel>().Where(l => l.text.Length > 0))
+				Console.WriteLine("label " + label.name + ": " + label.text);
+			foreach (UnityEngine.UI.Text label in go.GetComponentsInChildren<Transform>().SelectMany(t => t.GetComponents<UnityEngine.UI.Text>()).Where(l => l.text?.Length > 0))
 				Console.WriteLine("label " + label.name + ": " + label.text);
 			foreach (UISlider slider in go.GetComponentsInChildren<Transform>().SelectMany(t => t.GetComponents<UISlider>()))
 				Console.WriteLine("slider " + slider.name + ": " + slider.value.ToString("0.###", System.Globalization.CultureInfo.InvariantCulture));
