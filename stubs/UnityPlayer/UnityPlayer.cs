@@ -5,6 +5,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using UnityEngine;
 
 static class UnityPlayer
@@ -22,10 +23,14 @@ static class UnityPlayer
 			"LoadingScreenSelector", "EnterPlanetSandboxButton", "Mothership.GridSizeData", "HintSystemData", "WalletWidget", "Mothership.MothershipPropActivator",
 			"EnterPlanetDialogue/Mothership.BattleOnlineButton",
 			"CubeSelector/CubeSelectorLayout", "CubeSelector/CubeSelectorLayout/UIPanel", "Mothership.CubeLauncher#MainCamera", "InitialSelectedCube", "Mothership.HUDCPUPowerGauge",
+			"Mothership.MirrorModeToggler", "MirrorModeToggler/Mothership.MirrorLineDisplay", "HUDCursorModeHider", "HUDCursorModeHider/Mothership.MothershipEventStreamDisplay",
+			"PlatoonReadyForBattleView", "PlatoonBlocker", "Social/PlatoonListPremiumToggle",
 			"EnterPlanetDialogue/Mothership.MatchModeButton", "EnterPlanetDialogue/Mothership.ClassicModeButton", "EnterPlanetDialogue/Mothership.PlatoonChallengeButton",
 			"EnterPlanetDialogue/Mothership.MegabossBattleButton", "EnterPlanetDialogue/EnterPlanetSinglePlayerButton", "RangeUpWidget",
 			"HUDPlayerLevelUpdater", "HUDPlayerLevelProgress", "LevelUpWidget", "Mothership.HUDRobotRankingUpdater", "Mothership.HUDRobotTierGauge", "PremiumAccountIndicator", "HintSystemWidget",
-			"Mothership.LeaderboardView", "Mothership.FriendsLeaderboardView", "-TechTree/TechPointsTradeView", "-TechTree/InsufficientFundsDialog" } },
+			"Mothership.LeaderboardView", "Mothership.FriendsLeaderboardView", "-TechTree/TechPointsTradeView", "-TechTree/InsufficientFundsDialog",
+			"MothershipHealthBarView", "RepairTimerDisplay", "CursorModeObjectToggler", "DisableOnGUIOpen", "RobotShopView/CustomClasses.UI.LockGarageCameraOnEnable",
+			"GarageView/SellRobotListener", "GarageView/SellRobotDialog" } },
 		{ "battle", new[] { "SimulationContext", "PauseMenuWidget", "RobotDragData", "HUDChatWidget", "Client.DeadCubeEffectData", "MachineTeleportData", "Simulation.CameraShake#MainCamera",
 			"SpawnPoints", "Simulation.AISpawner", "Simulation.PathController", "PathController/Simulation.PathNode", "HintSystemData",
 			"LoadingScreenSelector",
@@ -43,8 +48,10 @@ static class UnityPlayer
 	};
 
 	// Where a scene object stands, facing +z: the editor's avatar (its camera) before the robot's bay, aimed at the front of the garage robot's
-	// lowest cubes (a cell is 0.2 wide; the stock robot fills x 15 to 17 at z 16).
-	static readonly Dictionary<string, Vector3> places = new Dictionary<string, Vector3> { { "CubeLauncher", new Vector3(3.1f, 0.1f, 1f) } };
+	// lowest cubes (a cell is 0.2 wide; the stock robot fills x 15 to 17 at z 16); the garage's bay template, where the bay row starts, just left of
+	// the screen's centre (no UI root scales it: the bays stand 144 apart, so the first alone is on screen, where a bay's icon is shown).
+	static readonly Dictionary<string, Vector3> places = new Dictionary<string, Vector3> { { "CubeLauncher", new Vector3(3.1f, 0.1f, 1f) },
+		{ "Bay", new Vector3(-1f, 0f, 0f) } };
 
 	// A battle scene's pause menus (PauseMenuWidget): the buttons its controllers handle, each sending its type to the widget; alive (practice,
 	// respawn modes), dead (spectator) and classic.
@@ -60,7 +67,7 @@ static class UnityPlayer
 
 	// The scene's settings of its objects' fields: object, component.field, value. An object that nothing in code adds is made below the root, or below
 	// the object its path (a/b) names. The value of an NGUI event list is the method it calls: the root's, or Object.Method of that object's script
-	// (Object.SetActive shows the object); of a reference, the scene object of that name; of a string, the text; of an enum, a value's name; else a number.
+	// (Object.SetActive shows the object); of a reference, the scene object of that name; of a string, the text; of an enum, a value's name; else a value (a number, True).
 	static readonly Dictionary<string, string[]> wiring = new Dictionary<string, string[]>
 	{
 		{ "login", new[] { "LoginButton UIButton.onClick OnClickLoginButton", "ForgotPassword UIButton.onClick OnClickRecoverPassword",
@@ -133,12 +140,31 @@ static class UnityPlayer
 			"PauseMenuWidget PauseMenuWidget.singlePlayerPauseMenuObject PauseMenuWidget/PauseMenu", "PauseMenuWidget PauseMenuWidget.quitConfirmDialog PauseMenuWidget/QuitConfirmDialog",
 			"PauseMenu/QuitGame Mothership.UIGenericButtonBroadcaster.buttonType QuitGame", "PauseMenu/QuitGame Mothership.UIGenericButtonBroadcaster.listener PauseMenuWidget",
 			"QuitConfirmDialog/Confirm Mothership.UIGenericButtonBroadcaster.buttonType Confirm", "QuitConfirmDialog/Confirm Mothership.UIGenericButtonBroadcaster.listener PauseMenuWidget",
-			"QuitConfirmDialog/Cancel Mothership.UIGenericButtonBroadcaster.buttonType Cancel", "QuitConfirmDialog/Cancel Mothership.UIGenericButtonBroadcaster.listener PauseMenuWidget" } },
+			"QuitConfirmDialog/Cancel Mothership.UIGenericButtonBroadcaster.buttonType Cancel", "QuitConfirmDialog/Cancel Mothership.UIGenericButtonBroadcaster.listener PauseMenuWidget",
+			"PlatoonReadyForBattleView PlatoonReadyForBattleView.waitingForLocalPlayerText Your platoon is waiting for you",
+			"PlatoonReadyForBattleView PlatoonReadyForBattleView.waitingForRemotePlayerText Waiting for your platoon",
+			"PlatoonReadyForBattleView PlatoonReadyForBattleView.allPlayersPresentText Your platoon is in the queue",
+			"GarageView Mothership.GarageView.garageSlotObject GarageView/Bay", "Bay Mothership.GarageSlot.buttonBroadcaster Bay/Name",
+			"Bay Mothership.GarageSlot.robotNameLabel Bay/Name", "Bay Mothership.GarageSlot.robotRatingLabel Bay/Tier",
+			"Bay Mothership.GarageSlot.bigLabel Bay/Number", "Bay Mothership.GarageSlot.smallLabel Bay/Number",
+			"Bay Mothership.GarageSlot.bigLabelTitle Bay/Label_BayTitle", "Bay Mothership.GarageSlot.smallLabelTitle Bay/Label_BayTitle",
+			"Bay/Label_BayTitle UIButton.tweenTarget Bay/Label_BayTitle", "Bay/Icon UIButton.tweenTarget Bay/Icon/small Sprite_GreyBackground",
+			"Bay/Icon/small Sprite_GreyBackground UISprite.spriteName Sprite_GreyBackground",
+			"Bay Mothership.GarageSlot.bigx2Label Bay/x2", "Bay Mothership.GarageSlot.smallx2Label Bay/x2",
+			"GarageView/Select Mothership.UIGenericButtonBroadcaster.buttonType SELECT_GARAGE_SLOT", "GarageView/Select Mothership.UIGenericButtonBroadcaster.listener GarageView",
+			"GarageView Mothership.GarageView.robotNameInput GarageView/robotNameInput", "GarageView/robotNameInput UIInput.onSubmit GarageView.OnRobotNameChange",
+			"SellRobotListener SellRobotListener.startSellRobotButton SellRobotListener/SellRobot", "SellRobotListener/SellRobot Mothership.UIGenericButtonBroadcaster.buttonType Confirm",
+			"SellRobotListener/SellRobot Mothership.UIGenericButtonBroadcaster.listener SellRobotListener", "SellRobotDialog SellRobotDialog.saleEarningLabel SellRobotDialog/Earning",
+			"SellRobotDialog/Confirm UIButton.onClick SellRobotDialog.OnConfirmClicked", "SellRobotDialog/Cancel UIButton.onClick SellRobotDialog.OnCancelClicked" } },
 		// A blank prefab's objects, under the type of its stood-in script (or the prefab's name): made below it, the script's methods their handlers;
 		// a script without a field is added to its object; an object after "-" lies hidden.
 		{ "MissingCubesErrorScreenView", new[] { "DepotButton UIButton.onClick OnClickDepot" } },
 		// The blank CustomUI bundle's info object: the name the bundle registers under (the one blank bundle file that holds one).
 		{ "BundleInfo", new[] { "bundleinfo BundleInfo.registerBundleAs CustomUI" } },
+		// The editor's paint mode display: the bucket fill's countdown, and the paint mode's key hint, shown in paint mode.
+		{ "PaintModeIndicatorDisplay", new[] { "BucketFillTimer CustomClasses.UI.Mothership.BucketFillChargeUpTimer._timerLabel BucketFillTimer/Label",
+			"PaintModeHint CustomClasses.UI.Mothership.ToggleOnPaintMode.showInPaintMode True", "PaintModeHint/PaintBucketKey CustomClasses.UI.KeybindDisplay.axisName PaintBucket",
+			"PaintModeHint/PaintBucketKey CustomClasses.UI.KeybindDisplay.bindingText PaintModeHint/PaintBucketKey" } },
 		// The battle's exit dialog (a prefab of the scene's LoadingScreenSelector): its Confirm and Cancel.
 		{ "ExitPlanetDialog", new[] { "Confirm Mothership.UIGenericButtonBroadcaster.buttonType Confirm", "Confirm Mothership.UIGenericButtonBroadcaster.listener ExitPlanetDialog",
 			"Cancel Mothership.UIGenericButtonBroadcaster.buttonType Cancel", "Cancel Mothership.UIGenericButtonBroadcaster.listener ExitPlanetDialog" } },
@@ -203,7 +229,7 @@ static class UnityPlayer
 	// player <scene | file.rc15replay> [-frames N] [-click <object>[@<frame>]]... [-type <input> <text>[@<frame>]]... [-print <object>[@<frame>]]... [-key <key or button>[@<frame>]]...
 	// [-hold <key or button> <frames>[@<frame>]]... [game arguments...]:
 	// the game reads its own arguments from the command line; a person's input runs at the end of its frame (default: half the run), in the order given;
-	// -print writes the text of the labels shown at or below an object.
+	// -print writes the text of the labels (NGUI's and the UI's) shown at or below an object.
 	static int Main(string[] args)
 	{
 		string scene = args.Length > 0 ? args[0] : "login";
@@ -324,10 +350,17 @@ static class UnityPlayer
 		}
 		string[] wires;
 		if (wiring.TryGetValue(scene, out wires))
-			foreach (string[] wire in wires.Select(w => w.Split(new[] { ' ' }, 3)))
+			foreach (string[] wire in wires.Select(WireParts))
 				Wire(wire, root);
 		root.gameObject.SetActive(true);
 		return root;
+	}
+
+	// A wire's object (a name may hold spaces), its component.field (the first word with a dot) and the value; or an object and a script alone.
+	static string[] WireParts(string wire)
+	{
+		Match parts = Regex.Match(wire, @"^(.+?) (\S+\.\S+) (.*)$");
+		return parts.Success ? new[] { parts.Groups[1].Value, parts.Groups[2].Value, parts.Groups[3].Value } : wire.Split(' ');
 	}
 
 	// One wire of the scene's settings: object, component.field, value, found or made below the root.
@@ -341,7 +374,11 @@ static class UnityPlayer
 		Component ui = go.transform.GetComponents(uiType).FirstOrDefault() ?? go.AddComponent(uiType);
 		if (wire.Length < 3)
 			return;
-		FieldInfo field = uiType.GetField(wire[1].Substring(dot + 1));
+		FieldInfo field = uiType.GetField(wire[1].Substring(dot + 1), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+		// A reference's blank, wired to a path that ends in its own name, is put at that place (it holds the scripts its users ask of it).
+		int slash = wire[2].LastIndexOf('/');
+		if (field.GetValue(ui) is Component blank && blank.transform.parent == null && slash > 0 && blank.name == wire[2].Substring(slash + 1))
+			blank.transform.SetParent(SceneObject(wire[2].Substring(0, slash), root).transform);
 		if (field.FieldType == typeof(List<EventDelegate>))
 			((List<EventDelegate>)field.GetValue(ui)).Add(Call(wire[2], root));
 		else if (field.FieldType == typeof(GameObject))
@@ -372,6 +409,8 @@ static class UnityPlayer
 		made.transform.SetParent(names.Length > 1 ? SceneObject(string.Join("/", names.Take(names.Length - 1)), root).transform : root.transform);
 		if (!EngineLoop.gameObjects.Contains(made.transform.root.gameObject))
 			EngineLoop.gameObjects.Remove(made);
+		if (places.TryGetValue(made.name, out Vector3 place))
+			made.transform.position = place;
 		return made;
 	}
 
@@ -402,7 +441,7 @@ static class UnityPlayer
 	static GameObject selected;
 
 	// A click is what UICamera sends for a mouse click on the first active object of that name (or path a/b), else on the first label showing
-	// that text; the pressed object takes the selection. Typing fills an input and submits it, as Enter does. A key is pressed for one frame, a held one for its frames.
+	// that text; the pressed object takes the selection, a disabled button none (its collider is off). Typing fills an input and submits it, as Enter does. A key is pressed for one frame, a held one for its frames.
 	static bool Press(string option, string target, string text)
 	{
 		if (option == "-key" || option == "-hold")
@@ -431,10 +470,15 @@ static class UnityPlayer
 		{
 			foreach (UILabel label in go.GetComponentsInChildren<UILabel>().Where(l => l.text.Length > 0))
 				Console.WriteLine("label " + label.name + ": " + label.text);
-			foreach (UnityEngine.UI.Text label in go.GetComponentsInChildren<Transform>().SelectMany(t => t.GetComponents<UnityEngine.UI.Text>()).Where(l => l.text.Length > 0))
+			foreach (UnityEngine.UI.Text label in go.GetComponentsInChildren<Transform>().SelectMany(t => t.GetComponents<UnityEngine.UI.Text>()).Where(l => l.text?.Length > 0))
 				Console.WriteLine("label " + label.name + ": " + label.text);
 			foreach (UISlider slider in go.GetComponentsInChildren<Transform>().SelectMany(t => t.GetComponents<UISlider>()))
 				Console.WriteLine("slider " + slider.name + ": " + slider.value.ToString("0.###", System.Globalization.CultureInfo.InvariantCulture));
+			return true;
+		}
+		if (go.GetComponents<UIButton>().Any(button => !button.isEnabled))
+		{
+			Console.WriteLine(option + " " + target + ": a disabled button takes no click");
 			return true;
 		}
 		UICamera.Notify(go, "OnPress", true);
@@ -506,7 +550,7 @@ static class UnityPlayer
 		if (script == null && wiring.TryGetValue(name, out string[] wires))
 		{
 			GameObject blank = GameObject.BlankPrefab(name);
-			foreach (string[] wire in wires.Select(w => w.Split(new[] { ' ' }, 3)))
+			foreach (string[] wire in wires.Select(WireParts))
 				Wire(wire, blank.transform);
 			return blank;
 		}
@@ -567,7 +611,7 @@ static class UnityPlayer
 	{
 		foreach (string key in new[] { script.GetType().Name, script.name })
 			if (wiring.TryGetValue(key, out string[] wires))
-				foreach (string[] wire in wires.Select(w => w.Split(new[] { ' ' }, 3)))
+				foreach (string[] wire in wires.Select(WireParts))
 					Wire(wire, script);
 		for (Type t = script.GetType(); t.Assembly != typeof(GameObject).Assembly; t = t.BaseType)
 			foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
