@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using Xunit;
 
@@ -11,28 +12,17 @@ public class BattleHudTests
 	}
 
 	// The multiplayer battle's timer counts down the battle server's time and the arena's stats show (the CustomUI bundle's blank prefab holds
-	// GameStatsHUDDisplay); in practice a level up shows the overclock level, a failed spot
-	// its cooldown, and the pilot seat's name plate the robot's name.
+	// GameStatsHUDDisplay); in practice a level up shows the overclock level, a failed spot its cooldown, and the pilot seat's name plate the
+	// robot's name.
 	[Fact]
 	public void TheBattleHudShowsTimerOverclockSpotAndNamePlate()
 	{
-		Environment.SetEnvironmentVariable("RC15_BATTLE_SECONDS", "10");
-		string name = "hud" + Guid.NewGuid().ToString("N").Substring(0, 8);
-		try
-		{
-			string battle = SceneStartTests.Run(Folder(), "login", "-name", name, "-pw", "secret", "-frames", "700",
-				"-key", "SwitchWorld@250", "-click", "BattleOnlineButton@260", "-print", "timeLabel@600",
-				"-print", "HUD_Normal_GameStats(Clone)@610");
-			Assert.Matches(@"label timeLabel: 0:0[1-9]", battle);
-			Assert.Contains("label protonivityLabelAlly: ", battle);
-		}
-		finally
-		{
-			foreach (string replay in Directory.GetFiles(SceneStartTests.GameFolder, "*_" + name + "_*.rc15replay", SearchOption.AllDirectories))
-				File.Delete(replay);
-		}
+		string battle = SceneStartTests.Run(Folder(), new Dictionary<string, string> { { "RC15_BATTLE_SECONDS", "10" } }, "login", "-name", "hud", "-pw", "secret",
+			"-frames", "700", "-key", "SwitchWorld@250", "-click", "BattleOnlineButton@260", "-print", "timeLabel@600", "-print", "HUD_Normal_GameStats(Clone)@610");
+		Assert.Matches(@"label timeLabel: 0:0[1-9]", battle);
+		Assert.Contains("label protonivityLabelAlly: ", battle);
 
-		string practice = SceneStartTests.Run(Folder(), "login", "-name", name, "-pw", "secret", "-autosp", "-no-ai", "-frames", "560",
+		string practice = SceneStartTests.Run(Folder(), "login", "-name", "hud", "-pw", "secret", "-autosp", "-no-ai", "-frames", "560",
 			"-key", "KeypadPlus@400", "-key", "Spot@420", "-print", "TimeLabel@425", "-print", "overclockLevelLabel@540", "-print", "RobotName@550");
 		Assert.Matches(@"label TimeLabel: 4\.\d\d", practice);
 		Assert.Contains("label overclockLevelLabel: 2", practice);

@@ -6,9 +6,9 @@ using Svelto.IoC;
 namespace Simulation
 {
     /// <summary>
-    /// Switches to spectator mode when the local robot is killed, following the killer (or self-destructs,
-    /// following itself), and back
-    /// when it respawns. Listeners get the killer id and whether spectator mode is on.
+    /// Switches to spectator mode when the local robot is killed, following the killer (or
+    /// self-destructs, following itself), and back when it respawns. Listeners get the killer id
+    /// and whether spectator mode is on.
     /// </summary>
     internal class SpectatorModeActivator : ISpectatorModeActivator, IInitialize, IWaitForFrameworkDestruction
     {
