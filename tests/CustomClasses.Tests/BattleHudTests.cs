@@ -12,14 +12,15 @@ public class BattleHudTests
 	}
 
 	// The multiplayer battle's timer counts down the battle server's time and the arena's stats show (the CustomUI bundle's blank prefab holds
-	// GameStatsHUDDisplay); in practice a level up shows the overclock level, a failed spot its cooldown, and the pilot seat's name plate the
+	// GameStatsHUDDisplay), with the robot's name plate; in practice a level up shows the overclock level, a failed spot its cooldown, and the pilot seat's name plate the
 	// robot's name.
 	[Fact]
 	public void TheBattleHudShowsTimerOverclockSpotAndNamePlate()
 	{
 		string battle = SceneStartTests.Run(Folder(), new Dictionary<string, string> { { "RC15_BATTLE_SECONDS", "10" } }, "login", "-name", "hud", "-pw", "secret",
-			"-frames", "700", "-key", "SwitchWorld@250", "-click", "BattleOnlineButton@260", "-print", "timeLabel@600", "-print", "HUD_Normal_GameStats(Clone)@610");
+			"-frames", "700", "-key", "SwitchWorld@250", "-click", "BattleOnlineButton@260", "-print", "timeLabel@600", "-print", "HUD_Normal_GameStats(Clone)@610", "-print", "RobotName@620");
 		Assert.Matches(@"label timeLabel: 0:0[1-9]", battle);
+		Assert.Contains("label RobotName: Robot", battle);
 		Assert.Contains("label protonivityLabelAlly: ", battle);
 
 		string practice = SceneStartTests.Run(Folder(), "login", "-name", "hud", "-pw", "secret", "-autosp", "-no-ai", "-frames", "560",

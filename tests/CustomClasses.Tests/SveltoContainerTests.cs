@@ -88,13 +88,13 @@ public class SveltoContainerTests
 	}
 
 	[Fact]
-	public void EachContractHasItsOwnSingle()
+	public void ContractsBoundToOneTypeShareItsSingle()
 	{
 		var container = NewContainer();
 		container.Bind<IService>().AsSingle<Service>();
 		container.BindSelf<Service>();
 
-		Assert.NotSame(container.Build<IService>(), container.Build<Service>());
+		Assert.Same(container.Build<IService>(), container.Build<Service>());
 	}
 
 	[Fact]

@@ -11,7 +11,7 @@ namespace Svelto.Context
 	/// drop it (the contract then resolves to null). Objects it injects that wait for the
 	/// framework are told when it starts and stops, unless they are in processed: the root tells
 	/// those itself. A single that waits for the framework is created when it starts, even if nothing
-	/// resolves it.
+	/// resolves it. Contracts bound as singles of one type share its instance.
 	/// </summary>
 	public class ContextContainer : IContainer
 	{
@@ -20,6 +20,7 @@ namespace Svelto.Context
 		readonly Dictionary<Type, Binding> _bindings = new Dictionary<Type, Binding>();
 		readonly List<object> _waitingForFramework = new List<object>();
 		readonly List<Type> _startWithFramework = new List<Type>();
+		readonly Dictionary<Type, object> _singles = new Dictionary<Type, object>();
 		bool _frameworkInitialized;
 
 		static readonly Dictionary<Type, List<KeyValuePair<MemberInfo, InjectAttribute>>> _injectedMembers =
@@ -117,8 +118,10 @@ namespace Svelto.Context
 					// Marked and stored before the injection, so two singles that need each other
 					// both resolve.
 					binding.resolved = true;
+					if (binding.provider != null && _singles.TryGetValue(binding.type, out binding.instance))
+						return binding.instance;
 					if (binding.provider != null)
-						binding.instance = binding.provider.Create(contract);
+						binding.instance = _singles[binding.type] = binding.provider.Create(contract);
 					if (binding.instance != null)
 						Inject(binding.instance);
 				}
@@ -172,6 +175,8 @@ namespace Svelto.Context
 		class Binding
 		{
 			public IProvider provider;
+			// The type that the hooks made of the bound one: the key of its shared single.
+			public Type type;
 			public object instance;
 			public bool resolved;
 		}
@@ -192,7 +197,9 @@ namespace Svelto.Context
 
 				provider.SetupTypeToCreate(out isNull);
 
-				_container._bindings[typeof(TContract)] = new Binding { provider = isNull ? null : provider };
+				Type type = typeof(TImpl);
+				_container._hooks.GetHookForInterfaceType(typeof(TContract), ref type);
+				_container._bindings[typeof(TContract)] = new Binding { provider = isNull ? null : provider, type = type };
 
 				if (typeof(IWaitForFrameworkInitialization).IsAssignableFrom(typeof(TImpl)))
 					_container._startWithFramework.Add(typeof(TContract));

@@ -6,7 +6,7 @@ namespace Svelto.IoC
 	public interface IBinder<TContract>
 	{
 		/// <summary>
-		/// One TImpl, built on first use and shared by every user of the contract.
+		/// One TImpl, built on first use and shared by every user of the contract (and of each other contract bound to TImpl).
 		/// </summary>
 		void AsSingle<TImpl>() where TImpl : TContract, new();
 
