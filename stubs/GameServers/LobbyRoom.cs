@@ -1,9 +1,11 @@
 // Stand-in for the game's matchmaking lobby ("TierScalingLobby2" rooms): one room a game mode and lobby tier. A player who registers is sent at once to the
-// battle server stand-in with his current garage robot, alone: the lobby waits for no one and fills no team.
+// battle server stand-in with his current garage robot, alone: the lobby fills no team. A platoon member waits until as many members of his platoon
+// (the leader and size that his register message names) are registered in the room, then each is sent alone as a player is.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Text.Json;
 using PlayerIOClient;
 
@@ -35,6 +37,9 @@ namespace GameServers
 
 		uint LobbyTier { get { return uint.Parse(RoomData["lobbyTier"]); } }
 
+		// The platoon members registered here and waiting for their platoon, with their register messages.
+		readonly Dictionary<RoomPlayer, Message> _waiting = new Dictionary<RoomPlayer, Message>();
+
 		protected override void OnMessage(RoomPlayer player, Message message)
 		{
 			switch (message.Type)
@@ -45,23 +50,45 @@ namespace GameServers
 					player.Send("UpdateBossBattle", 1u, 0, 0, 0, 1u);
 					player.Send("RoomCreationTime", RoomData["creationDate"]);
 					break;
-				// First in a queue of one, no wait; the battle's mode is the one asked for, or the lobby's choice RC15_LOBBY_MODE (e.g. TDM, CTF) where it is set.
+				// First in a queue of one, no wait; a platoon member (leader and size after the mode) waits for the rest of his platoon.
 				case "RegisterInGame":
 					player.Send("Registered");
 					player.Send("PersonalLobbyData", 1, 1, 0, LobbyTier, 0);
-					string chosen = Environment.GetEnvironmentVariable("RC15_LOBBY_MODE");
-					player.Send(GameServerData(player, chosen != null ? Enum.Parse<GameModeType>(chosen) : (GameModeType)message.GetUInt(0)));
+					_waiting[player] = message;
+					string leader = Leader(message);
+					List<RoomPlayer> platoon = _waiting.Keys.Where(other => other == player || leader != null && Leader(_waiting[other]) == leader).ToList();
+					if (platoon.Count < (leader != null ? message.GetInt(2) : 1))
+						break;
+					foreach (RoomPlayer member in platoon)
+					{
+						member.Send(GameServerData(member, _waiting[member]));
+						_waiting.Remove(member);
+					}
 					break;
 				case "DeregisterFromGame":
+					_waiting.Remove(player);
 					player.Send("Deregistered");
 					break;
 			}
 		}
 
-		// The battle: a stock map, the battle server's address, the player on team 0, no robot switcher, the flag word of the client's defaults (not ranked, day, radar and spotting on),
-		// the mode asked for, the lobby tier, and the data file's stock robot as the team base and fusion tower models where the mode has them.
-		Message GameServerData(RoomPlayer player, GameModeType mode)
+		static string Leader(Message register)
 		{
+			return register.Count > 1 ? register.GetString(1) : null;
+		}
+
+		protected override void OnLeave(RoomPlayer player)
+		{
+			_waiting.Remove(player);
+		}
+
+		// The battle: a stock map, the battle server's address, the player on team 0, no robot switcher, the flag word of the client's defaults (not ranked, day, radar and spotting on),
+		// the mode asked for (or the lobby's choice RC15_LOBBY_MODE, e.g. TDM, CTF, where it is set), the lobby tier, and the data file's stock robot as the team base
+		// and fusion tower models where the mode has them.
+		Message GameServerData(RoomPlayer player, Message register)
+		{
+			string chosen = Environment.GetEnvironmentVariable("RC15_LOBBY_MODE");
+			GameModeType mode = chosen != null ? Enum.Parse<GameModeType>(chosen) : (GameModeType)register.GetUInt(0);
 			byte[] model = GameModeUtil.IsBattleArenaStyle(mode) ? Server.Data["NewPlayerGarage"].GetProperty("robot").GetBytesFromBase64() : new byte[0];
 			return Message.Create("GameServerData", CustomMaps.VanillaMaps[1], "127.0.0.1", (int)Server.BattlePort, 1, PlayerData(player), false, 12u, (uint)mode, LobbyTier, model, model);
 		}

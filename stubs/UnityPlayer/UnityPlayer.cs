@@ -155,7 +155,8 @@ static class UnityPlayer
 			"GarageView Mothership.GarageView.robotNameInput GarageView/robotNameInput", "GarageView/robotNameInput UIInput.onSubmit GarageView.OnRobotNameChange",
 			"SellRobotListener SellRobotListener.startSellRobotButton SellRobotListener/SellRobot", "SellRobotListener/SellRobot Mothership.UIGenericButtonBroadcaster.buttonType Confirm",
 			"SellRobotListener/SellRobot Mothership.UIGenericButtonBroadcaster.listener SellRobotListener", "SellRobotDialog SellRobotDialog.saleEarningLabel SellRobotDialog/Earning",
-			"SellRobotDialog/Confirm UIButton.onClick SellRobotDialog.OnConfirmClicked", "SellRobotDialog/Cancel UIButton.onClick SellRobotDialog.OnCancelClicked" } },
+			"SellRobotDialog/Confirm UIButton.onClick SellRobotDialog.OnConfirmClicked", "SellRobotDialog/Cancel UIButton.onClick SellRobotDialog.OnCancelClicked",
+			"PlatoonReadyForBattleView PlatoonReadyForBattleView.textLabel PlatoonReadyForBattleView/textLabel" } },
 		// A blank prefab's objects, under the type of its stood-in script (or the prefab's name): made below it, the script's methods their handlers;
 		// a script without a field is added to its object; an object after "-" lies hidden.
 		{ "MissingCubesErrorScreenView", new[] { "DepotButton UIButton.onClick OnClickDepot" } },

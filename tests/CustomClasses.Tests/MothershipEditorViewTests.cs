@@ -13,7 +13,8 @@ public class MothershipEditorViewTests
 	}
 
 	// A friend and a platoon invite show their notices in the invitee's next run, hidden while a screen is open (HUDCursorModeHider: the robot
-	// shop); a platoon joins its lobby (the social stand-in's) and is queued.
+	// shop); a platoon (loaded by its panel) joins its lobby (the social stand-in's) and is queued: the banner waits for bob, who isn't signed in,
+	// until alice leaves the queue.
 	[Fact]
 	public void InvitesShowTheirNoticesWhileNoScreenIsOpenAndAPlatoonIsQueuedInItsLobby()
 	{
@@ -27,9 +28,12 @@ public class MothershipEditorViewTests
 		Assert.Contains("label label: [418bd9]alice[-] has sent you a friend invite", bob);
 		Assert.Single(bob.Split('\n'), line => line.StartsWith("label label: [ffffff]alice has invited you to a platoon"));
 
-		string alice = SceneStartTests.Run(folder, "login", "-name", "alice", "-pw", "secret", "-frames", "300", "-key", "SwitchWorld@250", "-click", "BattleOnlineButton@260");
+		string alice = SceneStartTests.Run(folder, "login", "-name", "alice", "-pw", "secret", "-frames", "300", "-click", "SocialButton@230", "-click", "platoonButton@231",
+			"-key", "SwitchWorld@250", "-click", "BattleOnlineButton@260", "-print", "PlatoonReadyForBattleView@280", "-key", "Quit@285", "-print", "PlatoonReadyForBattleView@290");
 		Assert.Contains("Received Registered Message", alice);
 		Assert.DoesNotContain("Fail to join Lobby", alice);
+		Assert.Single(alice.Split('\n'), line => line == "label textLabel: Waiting for your platoon");
+		Assert.Contains("Received Deregistered Message", alice);
 	}
 
 	// The CustomUI bundle's editor widgets (a -print of a hidden object fails the run): the robot's stats, its centre of mass, the online count
