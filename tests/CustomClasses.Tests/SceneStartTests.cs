@@ -7,6 +7,9 @@ using System.Reflection;
 using System.Text.RegularExpressions;
 using Xunit;
 
+// The players run one at a time: each start rewrites the game's Config.xml beside the data folder that they share, as one game an install does.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 // Each scene starts in its own player process (stubs/UnityPlayer), since the engine's state is per process.
 public class SceneStartTests
 {
