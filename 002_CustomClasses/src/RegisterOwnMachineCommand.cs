@@ -69,6 +69,8 @@ internal sealed class RegisterOwnMachineCommand : ICommand, IMultiInjectableComm
     public Simulation.NetworkInputRecievedManager inputRecievedManager { private get; set; }
     [Inject]
     internal Simulation.SpectateTarget spectateTarget { private get; set; }
+    [Inject]
+    internal DataSenderClient dataSender { private get; set; }
 
     public ICommand Inject(params object[] notification)
     {
@@ -199,6 +201,14 @@ internal sealed class RegisterOwnMachineCommand : ICommand, IMultiInjectableComm
 
         rigidbodyDataContainer.RegisterRigidBodyData(TargetType.Player, playerId, machineId, preloadedMachine.rbData[0].rigidBody);
         weaponRaycastContainer.RegisterWeaponRaycast(playerId, machineId, weaponRaycast);
+        // The motion sender sends the active machine's motion: machine 0 until a switch.
+        dataSender.rbs[machineId] = preloadedMachine.rbData[0].rigidBody;
+        dataSender.weaponRaycasts[machineId] = weaponRaycast;
+        if (machineId == 0)
+        {
+            dataSender.SetRB(preloadedMachine.rbData[0].rigidBody);
+            dataSender.currentWeaponRaycast = weaponRaycast;
+        }
         machineClusterContainer.RegisterMachineCluster(TargetType.Player, playerId, machineId, preloadedMachine.machineCluster);
         machineRootContainer.RegisterMachineRoot(TargetType.Player, playerId, machineId, preloadedMachine.machineBoard);
         weaponsContainer.RegisterWeapons(playerId, machineId, preloadedMachine.weaponList);

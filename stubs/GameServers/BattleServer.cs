@@ -52,7 +52,7 @@ namespace GameServers
 			}
 		}
 
-		// A player id, then the request for his spawn point, and the countdown to the start.
+		// A player id, then the request for his spawn point, the robot switcher open, and the countdown to the start.
 		void OnConnected(object sender, ServerConnectedEventArgs e)
 		{
 			if (_players.Count == 0)
@@ -65,6 +65,7 @@ namespace GameServers
 				id++;
 			_players[e.Client.Id] = id;
 			Send(e.Client.Id, NetworkEvent.RequestSpawnPointReplace, new[] { (byte)id });
+			Send(e.Client.Id, NetworkEvent.SetMachineSwitcherState, new[] { (byte)1 });
 			if (!_started)
 				Send(e.Client.Id, NetworkEvent.TimeToGameStart, GameTime(COUNTDOWN - Now));
 			foreach (byte[] machine in _machines.Values)
@@ -98,6 +99,10 @@ namespace GameServers
 				// A destroyed robot respawns at once at its spawn point.
 				case NetworkEvent.MachineDestroyed:
 					Send(client, NetworkEvent.RespawnPlayerAtPosition, SpawnPoint(_players[client]));
+					break;
+				// A player's switch to one of his robots (SwitchMachineDependency: the robot, the player, no spawn protection), told to all.
+				case NetworkEvent.SwitchMachine:
+					SendToAll(NetworkEvent.SwitchMachine, Write(writer => { writer.Write(data[0]); writer.Write((ushort)_players[client]); writer.Write(false); }));
 					break;
 				case NetworkEvent.GetClientPings:
 					Send(client, NetworkEvent.OnPingRequestAck, data);

@@ -82,7 +82,8 @@ namespace GameServers
 			_waiting.Remove(player);
 		}
 
-		// The battle: a stock map, the battle server's address, the player on team 0, no robot switcher, the flag word of the client's defaults (not ranked, day, radar and spotting on),
+		// The battle: a stock map, the battle server's address, the player on team 0, the robot switcher where he has chosen alternative robots (on, and the
+		// garage bay number of each of his robots, his current one first), the flag word of the client's defaults (not ranked, day, radar and spotting on),
 		// the mode asked for (or the lobby's choice RC15_LOBBY_MODE, e.g. TDM, CTF, where it is set), the lobby tier, and the data file's stock robot as the team base
 		// and fusion tower models where the mode has them.
 		Message GameServerData(RoomPlayer player, Message register)
@@ -90,14 +91,27 @@ namespace GameServers
 			string chosen = Environment.GetEnvironmentVariable("RC15_LOBBY_MODE");
 			GameModeType mode = chosen != null ? Enum.Parse<GameModeType>(chosen) : (GameModeType)register.GetUInt(0);
 			byte[] model = GameModeUtil.IsBattleArenaStyle(mode) ? Server.Data["NewPlayerGarage"].GetProperty("robot").GetBytesFromBase64() : new byte[0];
-			return Message.Create("GameServerData", CustomMaps.VanillaMaps[1], "127.0.0.1", (int)Server.BattlePort, 1, PlayerData(player), false, 12u, (uint)mode, LobbyTier, model, model);
+			Garage garage = Garage.Load(Server, player.Name);
+			int[] alternatives = Alternatives(player);
+			List<object> values = new List<object> { CustomMaps.VanillaMaps[1], "127.0.0.1", (int)Server.BattlePort, 1, PlayerData(player, garage, alternatives), alternatives.Any() };
+			if (alternatives.Any())
+				values.AddRange(alternatives.Prepend((int)garage.Current).Select(slot => (object)(slot + 1)));
+			values.AddRange(new object[] { 12u, (uint)mode, LobbyTier, model, model });
+			return Message.Create("GameServerData", values.ToArray());
+		}
+
+		// The garage slots of the alternative robots that the player chose in the garage (the web service's store), in their order.
+		int[] Alternatives(RoomPlayer player)
+		{
+			string chosen = Server.Store.Get(player.Name, "altMachines");
+			return chosen == null ? new int[0] : JsonSerializer.Deserialize<int[]>(chosen).Where(slot => slot >= 0).ToArray();
 		}
 
 		// The player's entry as PlayerDataDependency reads it: his current garage slot's robot, the lobby tier, rank 0, team 0, no platoon, no weapon or class,
-		// not a boss, not premium, no alternative robots.
-		byte[] PlayerData(RoomPlayer player)
+		// not a boss, not premium, then his alternative robots (name, no class, robot).
+		byte[] PlayerData(RoomPlayer player, Garage garage, int[] alternatives)
 		{
-			GarageSlot slot = Garage.Load(Server, player.Name).CurrentSlot;
+			GarageSlot slot = garage.CurrentSlot;
 			using (MemoryStream stream = new MemoryStream())
 			using (BinaryWriter writer = new BinaryWriter(stream))
 			{
@@ -116,7 +130,14 @@ namespace GameServers
 				writer.Write((byte)0);
 				writer.Write(slot.Robot.Length);
 				writer.Write(slot.Robot);
-				writer.Write((byte)0);
+				writer.Write((byte)alternatives.Length);
+				foreach (int alternative in alternatives)
+				{
+					writer.Write(garage.Slots[alternative].Name);
+					writer.Write((byte)0);
+					writer.Write(garage.Slots[alternative].Robot.Length);
+					writer.Write(garage.Slots[alternative].Robot);
+				}
 				writer.Flush();
 				return stream.ToArray();
 			}

@@ -20,7 +20,7 @@ namespace UnityEngine
 	public class AssetBundle : Object
 	{
 		// A bundle file of the player's data is a blank placeholder: a line an asset, its name and type (e.g. "ConsoleSplashScreenA Material"), a prefab's
-		// then the scripts it holds (their full names), stood in on it as a placeholder's scripts are.
+		// then the scripts it holds (their full names), stood in on it as a placeholder's scripts are, each followed by its text fields' values (field=text).
 		Dictionary<string, string[]> assets;
 
 		public static AssetBundle CreateFromFile(string path)
@@ -44,8 +44,12 @@ namespace UnityEngine
 			if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type) && !type.IsAbstract)
 			{
 				GameObject prefab = GameObject.BlankPrefab(name);
-				foreach (string script in assets?[name].Skip(2) ?? Enumerable.Empty<string>())
-					prefab.StandIn(Type.GetType(script + ", Assembly-CSharp", true));
+				Component script = null;
+				foreach (string part in assets?[name].Skip(2) ?? Enumerable.Empty<string>())
+					if (part.Split('=') is string[] field && field.Length == 2)
+						script.GetType().GetField(field[0]).SetValue(script, field[1]);
+					else
+						script = prefab.StandIn(Type.GetType(part + ", Assembly-CSharp", true));
 				return type == typeof(GameObject) ? prefab : (Object)prefab.GetComponent(type);
 			}
 			Object blank;

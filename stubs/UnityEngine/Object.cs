@@ -197,6 +197,8 @@ namespace UnityEngine
 								copy.SetValue(m, i);
 						f.SetValue(target, copy);
 					}
+					else if (value is Events.UnityEvent unityEvent)
+						f.SetValue(target, unityEvent.Copy(map));
 					else if (value is IList list && f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>))
 					{
 						IList copy = (IList)Activator.CreateInstance(f.FieldType);

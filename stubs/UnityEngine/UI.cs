@@ -92,5 +92,15 @@ namespace UnityEngine.UI
 	}
 
 	public class Button : Selectable
-	{	}
+	{
+		[SerializeField]
+		Events.UnityEvent m_OnClick = new Events.UnityEvent();
+
+		// The player's click reaches it as NGUI's does; an inactive or not interactable button ignores it.
+		void OnClick()
+		{
+			if (isActiveAndEnabled && interactable)
+				m_OnClick.Invoke();
+		}
+	}
 }

@@ -160,8 +160,11 @@ static class UnityPlayer
 		// A blank prefab's objects, under the type of its stood-in script (or the prefab's name): made below it, the script's methods their handlers;
 		// a script without a field is added to its object; an object after "-" lies hidden.
 		{ "MissingCubesErrorScreenView", new[] { "DepotButton UIButton.onClick OnClickDepot" } },
-		// The blank CustomUI bundle's info object: the name the bundle registers under (the one blank bundle file that holds one).
-		{ "BundleInfo", new[] { "bundleinfo BundleInfo.registerBundleAs CustomUI" } },
+		// The robot selector's button (a carousel entry; its name lies on its select button, where a click on the name lands) and the battle selector's switch button.
+		{ "RobotSelectorButton", new[] { "buttonTemplate CustomClasses.UI.RobotSwitching.RobotSelectorButton.robotNameText selfButton",
+			"selfButton UnityEngine.UI.Button.m_OnClick OnSelectPressed", "clearSelectionButton UnityEngine.UI.Button.m_OnClick OnClearPressed",
+			"goToRobotButton UnityEngine.UI.Button.m_OnClick OnGoToPressed" } },
+		{ "RobotSelectorSimulation", new[] { "confirmationButton UnityEngine.UI.Button.m_OnClick RobotSelector.SwitchButtonPressed" } },
 		// The editor's paint mode display: the bucket fill's countdown, and the paint mode's key hint, shown in paint mode.
 		{ "PaintModeIndicatorDisplay", new[] { "BucketFillTimer CustomClasses.UI.Mothership.BucketFillChargeUpTimer._timerLabel BucketFillTimer/Label",
 			"PaintModeHint CustomClasses.UI.Mothership.ToggleOnPaintMode.showInPaintMode True", "PaintModeHint/PaintBucketKey CustomClasses.UI.KeybindDisplay.axisName PaintBucket",
@@ -371,7 +374,7 @@ static class UnityPlayer
 		if (wire[0].StartsWith("-"))
 			go.SetActive(false);
 		int dot = wire.Length > 2 ? wire[1].LastIndexOf('.') : wire[1].Length;
-		Type uiType = Type.GetType(wire[1].Substring(0, dot) + ", Assembly-CSharp", true);
+		Type uiType = Type.GetType(wire[1].Substring(0, dot) + ", Assembly-CSharp") ?? Type.GetType(wire[1].Substring(0, dot) + ", UnityEngine", true);
 		Component ui = go.transform.GetComponents(uiType).FirstOrDefault() ?? go.AddComponent(uiType);
 		if (wire.Length < 3)
 			return;
@@ -381,7 +384,9 @@ static class UnityPlayer
 		if (field.GetValue(ui) is Component blank && blank.transform.parent == null && slash > 0 && blank.name == wire[2].Substring(slash + 1))
 			blank.transform.SetParent(SceneObject(wire[2].Substring(0, slash), root).transform);
 		if (field.FieldType == typeof(List<EventDelegate>))
-			((List<EventDelegate>)field.GetValue(ui)).Add(Call(wire[2], root));
+			((List<EventDelegate>)field.GetValue(ui)).Add(new EventDelegate((EventDelegate.Callback)Call(wire[2], root, typeof(EventDelegate.Callback))));
+		else if (field.GetValue(ui) is UnityEngine.Events.UnityEvent unityEvent)
+			unityEvent.AddPersistentListener((UnityEngine.Events.UnityAction)Call(wire[2], root, typeof(UnityEngine.Events.UnityAction)));
 		else if (field.FieldType == typeof(GameObject))
 			field.SetValue(ui, SceneObject(wire[2], root));
 		else if (typeof(Component).IsAssignableFrom(field.FieldType))
@@ -415,18 +420,20 @@ static class UnityPlayer
 		return made;
 	}
 
-	static EventDelegate Call(string target, Component root)
+	// The method an event calls, as a delegate of the event's type.
+	static Delegate Call(string target, Component root, Type callType)
 	{
 		int dot = target.LastIndexOf('.');
 		string method = target.Substring(dot + 1);
 		if (method == "SetActive")
 		{
 			GameObject shown = SceneObject(target.Substring(0, dot), root);
-			return new EventDelegate(() => shown.SetActive(true));
+			Action show = () => shown.SetActive(true);
+			return Delegate.CreateDelegate(callType, show.Target, show.Method);
 		}
 		Component script = dot < 0 ? root : SceneObject(target.Substring(0, dot), root).GetComponents<MonoBehaviour>()
 			.First(b => b.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) != null);
-		return new EventDelegate((EventDelegate.Callback)Delegate.CreateDelegate(typeof(EventDelegate.Callback), script, method));
+		return Delegate.CreateDelegate(callType, script, method);
 	}
 
 	// Takes a value's "@<frame>" suffix off; without one, the frame given.
@@ -450,7 +457,8 @@ static class UnityPlayer
 			Input.Press(target, text == null ? 1 : int.Parse(text));
 			return true;
 		}
-		GameObject go = GameObject.Find(target) ?? (option == "-click" ? UnityEngine.Object.FindObjectsOfType<UILabel>().FirstOrDefault(l => l.text == target)?.gameObject : null);
+		GameObject go = GameObject.Find(target) ?? (option == "-click" ? UnityEngine.Object.FindObjectsOfType<UILabel>().FirstOrDefault(l => l.text == target)?.gameObject
+			?? UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Text>().FirstOrDefault(l => l.text == target)?.gameObject : null);
 		UIInput input = go?.GetComponents<UIInput>().FirstOrDefault();
 		if (go == null || option == "-type" && input == null)
 		{

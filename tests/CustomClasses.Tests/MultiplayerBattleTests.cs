@@ -24,6 +24,7 @@ public class MultiplayerBattleTests
 		Assert.Contains("GameState: Simulation. IsMultiplayer: True", battle);
 		Assert.Contains("[NetworkManagerRiptide] Connected to game server", battle);
 		Assert.Contains("Registering own machine 0", battle);
+		Assert.Contains("Robot switcher not active", battle);
 		Assert.Contains("Opened on game end", battle);
 		Assert.Contains("level RC_Mothership", battle);
 		Assert.DoesNotContain("Error initializing", battle);

@@ -1,0 +1,64 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Xunit;
+
+// Alternate robots from the login scene: chosen in the garage's robot selector, switched to in a multiplayer battle.
+public class RobotSwitchingTests
+{
+	// The stand-in's stock robot in bay 01, "Second" (the same without its first cube) in bay 02.
+	static readonly byte[] Stock = Convert.FromBase64String("BAAAAOCg14gPABAA4KDXiBAAEADgoNeIEQAQAAEAp14QARAA");
+
+	readonly string _folder = Path.Combine(Path.GetTempPath(), "rc15-switch-" + Guid.NewGuid().ToString("N"));
+
+	string SignIn(Dictionary<string, string> settings, params string[] args)
+	{
+		return SceneStartTests.Run(_folder, settings, new[] { "login", "-name", "bob", "-pw", "secret" }.Concat(args).ToArray());
+	}
+
+	string Store(string key, string value = null)
+	{
+		string file = Path.Combine(_folder, "ServerStore", "bob", key);
+		Directory.CreateDirectory(Path.GetDirectoryName(file));
+		if (value != null)
+			File.WriteAllText(file, value);
+		return File.ReadAllText(file).Trim();
+	}
+
+	void SeedTwoRobots()
+	{
+		byte[] second = BitConverter.GetBytes(3).Concat(Stock.Skip(12)).ToArray();
+		Store("garage", "{\"Current\":0,\"Slots\":[{\"Name\":\"Robot\",\"Robot\":\"" + Convert.ToBase64String(Stock) + "\",\"Compressed\":false},{\"Name\":\"Second\",\"Robot\":\""
+			+ Convert.ToBase64String(second) + "\",\"Compressed\":false}]}");
+	}
+
+	// With bay 02 current, a click on the first alternate's button stores bay 02 there; the next run shows it chosen, and its clear button stores none.
+	[Fact]
+	public void AnAlternateIsChosenAndClearedInTheGarage()
+	{
+		SeedTwoRobots();
+		var none = new Dictionary<string, string>();
+		SignIn(none, "-frames", "350", "-key", "ToggleGarage@250", "-click", "Second@270", "-click", "No Robot selected@320");
+		Assert.Equal("[1,-1,-1]", Store("altMachines"));
+
+		string output = SignIn(none, "-frames", "350", "-key", "ToggleGarage@250", "-print", "RobotSelectorEditor(Clone)@300",
+			"-click", "buttonTemplate(Clone)/clearSelectionButton@320");
+		Assert.Contains("label garageBayText: 02\nlabel selfButton: Second\nlabel garageBayText: 00\nlabel selfButton: No Robot selected", output);
+		Assert.Equal("[-1,-1,-1]", Store("altMachines"));
+	}
+
+	// The battle selector lists the robot and its alternate; picking the alternate and switching destroys the robot and spawns the alternate,
+	// whose name plate shows (a team deathmatch: no team base robots whose plates stay blank; a battle long enough whatever another test set).
+	[Fact]
+	public void TheAlternateIsSwitchedToInBattle()
+	{
+		SeedTwoRobots();
+		Store("altMachines", "[1,-1,-1]");
+		string output = SignIn(new Dictionary<string, string> { { "RC15_LOBBY_MODE", "TDM" }, { "RC15_BATTLE_SECONDS", "120" } }, "-frames", "800", "-key", "SwitchWorld@250", "-click", "BattleOnlineButton@260",
+			"-key", "OpenRobotSwitcher@700", "-click", "Second@720", "-print", "RobotSelector(Clone)@725", "-click", "confirmationButton@730", "-print", "RobotName@780");
+		Assert.Contains("label confirmationButtonText: SWITCH TO:\nlabel garageBayText: 01\nlabel selfButton: Robot\nlabel garageBayText: 02\nlabel selfButton: Second", output);
+		Assert.Contains("SelfDestructClientCommand:PerformVisualDestruction", output);
+		Assert.Contains("label RobotName: Second", output);
+	}
+}
