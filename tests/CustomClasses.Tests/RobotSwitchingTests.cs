@@ -11,15 +11,17 @@ public class RobotSwitchingTests
 	static readonly byte[] Stock = Convert.FromBase64String("BAAAAOCg14gPABAA4KDXiBAAEADgoNeIEQAQAAEAp14QARAA");
 
 	readonly string _folder = Path.Combine(Path.GetTempPath(), "rc15-switch-" + Guid.NewGuid().ToString("N"));
+	// The replay's file name holds the player's name: a name of this test's own.
+	readonly string _name = "sw" + Guid.NewGuid().ToString("N").Substring(0, 8);
 
 	string SignIn(Dictionary<string, string> settings, params string[] args)
 	{
-		return SceneStartTests.Run(_folder, settings, new[] { "login", "-name", "bob", "-pw", "secret" }.Concat(args).ToArray());
+		return SceneStartTests.Run(_folder, settings, new[] { "login", "-name", _name, "-pw", "secret" }.Concat(args).ToArray());
 	}
 
 	string Store(string key, string value = null)
 	{
-		string file = Path.Combine(_folder, "ServerStore", "bob", key);
+		string file = Path.Combine(_folder, "ServerStore", _name, key);
 		Directory.CreateDirectory(Path.GetDirectoryName(file));
 		if (value != null)
 			File.WriteAllText(file, value);
@@ -49,16 +51,28 @@ public class RobotSwitchingTests
 	}
 
 	// The battle selector lists the robot and its alternate; picking the alternate and switching destroys the robot and spawns the alternate,
-	// whose name plate shows (a team deathmatch: no team base robots whose plates stay blank; a battle long enough whatever another test set).
+	// whose name plate shows (a team deathmatch: no team base robots whose plates stay blank). The battle's replay plays the switch back.
 	[Fact]
 	public void TheAlternateIsSwitchedToInBattle()
 	{
 		SeedTwoRobots();
 		Store("altMachines", "[1,-1,-1]");
-		string output = SignIn(new Dictionary<string, string> { { "RC15_LOBBY_MODE", "TDM" }, { "RC15_BATTLE_SECONDS", "120" } }, "-frames", "800", "-key", "SwitchWorld@250", "-click", "BattleOnlineButton@260",
-			"-key", "OpenRobotSwitcher@700", "-click", "Second@720", "-print", "RobotSelector(Clone)@725", "-click", "confirmationButton@730", "-print", "RobotName@780");
+		string output = SignIn(new Dictionary<string, string> { { "RC15_LOBBY_MODE", "TDM" }, { "RC15_BATTLE_SECONDS", "20" } }, "-frames", "1200", "-key", "SwitchWorld@250", "-click", "BattleOnlineButton@260",
+			"-key", "OpenRobotSwitcher@700", "-click", "Second@720", "-print", "RobotSelector(Clone)@725", "-click", "confirmationButton@730", "-print", "RobotName@780", "-key", "Escape@1100");
 		Assert.Contains("label confirmationButtonText: SWITCH TO:\nlabel garageBayText: 01\nlabel selfButton: Robot\nlabel garageBayText: 02\nlabel selfButton: Second", output);
 		Assert.Contains("SelfDestructClientCommand:PerformVisualDestruction", output);
 		Assert.Contains("label RobotName: Second", output);
+
+		string replay = Directory.GetFiles(Path.Combine(SceneStartTests.GameFolder, "Replays"), "*_" + _name + "_*.rc15replay").Single();
+		try
+		{
+			string playback = SignIn(new Dictionary<string, string>(), "-frames", "1300", "-key", "Escape@1100", replay);
+			Assert.Contains("[ReplayPlayer] OnPlaybackEnded", playback);
+			Assert.DoesNotContain("Error occured while receiving event", playback);
+		}
+		finally
+		{
+			File.Delete(replay);
+		}
 	}
 }

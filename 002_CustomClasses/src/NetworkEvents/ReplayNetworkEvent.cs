@@ -30,11 +30,12 @@ namespace NetworkEvents
         }
 
         /// <summary>
-        /// Sent events are recorded only when the client also handles them itself.
+        /// Sent events are recorded only when the client also handles them itself. A switch request
+        /// is not: the server's answer, recorded as it arrives, carries the switch.
         /// </summary>
         public static bool RecordOnSend(NetworkEvent type)
         {
-            return type == NetworkEvent.EnemySpotted || type == NetworkEvent.SwitchMachine;
+            return type == NetworkEvent.EnemySpotted;
         }
 
         /// <summary>
