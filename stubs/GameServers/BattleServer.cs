@@ -100,9 +100,9 @@ namespace GameServers
 				case NetworkEvent.MachineDestroyed:
 					Send(client, NetworkEvent.RespawnPlayerAtPosition, SpawnPoint(_players[client]));
 					break;
-				// A player's switch to one of his robots (SwitchMachineDependency: the robot, the player, no spawn protection), told to all.
+				// A player's switch to one of his robots (SwitchMachineDependency: the robot, the player, no spawn protection).
 				case NetworkEvent.SwitchMachine:
-					SendToAll(NetworkEvent.SwitchMachine, Write(writer => { writer.Write(data[0]); writer.Write((ushort)_players[client]); writer.Write(false); }));
+					Send(client, NetworkEvent.SwitchMachine, Write(writer => { writer.Write(data[0]); writer.Write((ushort)_players[client]); writer.Write(false); }));
 					break;
 				case NetworkEvent.GetClientPings:
 					Send(client, NetworkEvent.OnPingRequestAck, data);
