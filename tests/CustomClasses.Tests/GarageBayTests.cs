@@ -18,10 +18,11 @@ public class GarageBayTests
 		return SceneStartTests.Run(_folder, new[] { "login", "-name", "bob", "-pw", "secret" }.Concat(args).ToArray());
 	}
 
-	void SeedTwoRobots()
+	// The server stand-in's stored garage of a player: the two robots above, bay 01 current.
+	internal static void SeedTwoRobots(string folder, string player)
 	{
-		Directory.CreateDirectory(Path.Combine(_folder, "ServerStore", "bob"));
-		File.WriteAllText(Path.Combine(_folder, "ServerStore", "bob", "garage"), "{\"Current\":0,\"Slots\":[{\"Name\":\"Robot\",\"Robot\":\""
+		Directory.CreateDirectory(Path.Combine(folder, "ServerStore", player));
+		File.WriteAllText(Path.Combine(folder, "ServerStore", player, "garage"), "{\"Current\":0,\"Slots\":[{\"Name\":\"Robot\",\"Robot\":\""
 			+ Convert.ToBase64String(Stock) + "\",\"Compressed\":false},{\"Name\":\"Second\",\"Robot\":\"" + Convert.ToBase64String(Second) + "\",\"Compressed\":false}]}");
 	}
 
@@ -35,7 +36,7 @@ public class GarageBayTests
 	[Fact]
 	public void APickedBayIsTheRobotOfTheMothershipAndOfTheNextRun()
 	{
-		SeedTwoRobots();
+		SeedTwoRobots(_folder, "bob");
 		string output = SignIn("-frames", "400", "-print", "cpuPowerLabel@240", "-key", "ToggleGarage@250", "-print", "GarageView@260", "-click", "Second@270",
 			"-print", "cpuPowerLabel@320", "-click", "GarageView/Select@330", "-key", "ToggleGarage@350", "-print", "GarageView@360");
 		Assert.Contains("label Name: Robot\nlabel Tier: Tier 0\nlabel Number: 01\nlabel Name: Second\nlabel Tier: Tier 0\nlabel Number: 02\nlabel Label_BayTitle: 02", output);
@@ -59,7 +60,7 @@ public class GarageBayTests
 	[Fact]
 	public void ASoldRobotEmptiesItsBayAndPaysItsCubes()
 	{
-		SeedTwoRobots();
+		SeedTwoRobots(_folder, "bob");
 		string output = SignIn("-frames", "500", "-key", "ToggleGarage@250", "-click", "Second@260", "-click", "SellRobot@310", "-print", "SellRobotDialog@315",
 			"-click", "SellRobotDialog/Confirm@320", "-click", "Robot@360", "-click", "SellRobot@410", "-print", "SellRobotDialog@415", "-click", "SellRobotDialog/Cancel@420",
 			"-click", "Second@430", "-click", "SellRobot@480");

@@ -4,12 +4,10 @@ using System.IO;
 using System.Linq;
 using Xunit;
 
-// Alternate robots from the login scene: chosen in the garage's robot selector, switched to in a multiplayer battle.
+// Alternate robots from the login scene: chosen in the garage's robot selector, switched to in a multiplayer battle (a garage of two robots,
+// "Robot" in bay 01 and "Second" in bay 02).
 public class RobotSwitchingTests
 {
-	// The stand-in's stock robot in bay 01, "Second" (the same without its first cube) in bay 02.
-	static readonly byte[] Stock = Convert.FromBase64String("BAAAAOCg14gPABAA4KDXiBAAEADgoNeIEQAQAAEAp14QARAA");
-
 	readonly string _folder = Path.Combine(Path.GetTempPath(), "rc15-switch-" + Guid.NewGuid().ToString("N"));
 	// The replay's file name holds the player's name: a name of this test's own.
 	readonly string _name = "sw" + Guid.NewGuid().ToString("N").Substring(0, 8);
@@ -28,18 +26,11 @@ public class RobotSwitchingTests
 		return File.ReadAllText(file).Trim();
 	}
 
-	void SeedTwoRobots()
-	{
-		byte[] second = BitConverter.GetBytes(3).Concat(Stock.Skip(12)).ToArray();
-		Store("garage", "{\"Current\":0,\"Slots\":[{\"Name\":\"Robot\",\"Robot\":\"" + Convert.ToBase64String(Stock) + "\",\"Compressed\":false},{\"Name\":\"Second\",\"Robot\":\""
-			+ Convert.ToBase64String(second) + "\",\"Compressed\":false}]}");
-	}
-
 	// With bay 02 current, a click on the first alternate's button stores bay 02 there; the next run shows it chosen, and its clear button stores none.
 	[Fact]
 	public void AnAlternateIsChosenAndClearedInTheGarage()
 	{
-		SeedTwoRobots();
+		GarageBayTests.SeedTwoRobots(_folder, _name);
 		var none = new Dictionary<string, string>();
 		SignIn(none, "-frames", "350", "-key", "ToggleGarage@250", "-click", "Second@270", "-click", "No Robot selected@320");
 		Assert.Equal("[1,-1,-1]", Store("altMachines"));
@@ -55,7 +46,7 @@ public class RobotSwitchingTests
 	[Fact]
 	public void TheAlternateIsSwitchedToInBattle()
 	{
-		SeedTwoRobots();
+		GarageBayTests.SeedTwoRobots(_folder, _name);
 		Store("altMachines", "[1,-1,-1]");
 		string output = SignIn(new Dictionary<string, string> { { "RC15_LOBBY_MODE", "TDM" }, { "RC15_BATTLE_SECONDS", "20" } }, "-frames", "1200", "-key", "SwitchWorld@250", "-click", "BattleOnlineButton@260",
 			"-key", "OpenRobotSwitcher@700", "-click", "Second@720", "-print", "RobotSelector(Clone)@725", "-click", "confirmationButton@730", "-print", "RobotName@780", "-key", "Escape@1100");
