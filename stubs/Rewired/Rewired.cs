@@ -1,8 +1,6 @@
 // Stand-in for Rewired's input configuration data (actions, categories, maps), kept in the private fields the game's injector reads by name.
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using Rewired.Data;
-using UnityEngine;
 
 namespace Rewired
 {
@@ -35,11 +33,6 @@ namespace Rewired
 		End,
 		F2,
 		LeftControl
-	}
-
-	public class InputManager : MonoBehaviour
-	{
-		public UserData userData = new UserData();
 	}
 
 	public class InputAction

@@ -15,7 +15,7 @@ static class UnityPlayer
 	// and wakes before it.
 	static readonly Dictionary<string, string[]> scenes = new Dictionary<string, string[]>
 	{
-		{ "login", new[] { "Login.Login", "CheckGameVersion", "EasyAntiCheatClient" } },
+		{ "login", new[] { "Login.Login", "CheckGameVersion", "EasyAntiCheatClient", "/Rewired.InputManager" } },
 		{ "mothership", new[] { "EditorContext", "PauseMenuWidget", "Mothership.TechTree", "CubeSelector", "CubeDepot", "RobotShopView", "Mothership.GarageView", "HUDChatWidget", "Social",
 			"TechTree/Mothership.TechTreeLayout", "-TechTree/TechTreeLayout/Mothership.TechTreeCubeButton", "-TechTree/UnlockTechTreeNodeDialog", "TechTree/UITechTreeHintPopup", "RobotShopView/RobotShopItemView", "BuyPremiumView", "BuyPremiumView/UIButtonBroadcasterUInt",
 			"CubeDepot/CubeDepotLayout", "CubeDepot/CubeDepotLayout/UIPanel", "-CubeDepot/CubeDepotLayout/DepotCubeButton", "CubeDepot/CustomClasses.UI.DepotCartListener", "CubeDepot/CustomClasses.UI.DepotCartView",

@@ -51,4 +51,19 @@ public class MothershipEditorViewTests
 		Assert.Contains("label playerCountLabel: Players Online:  <color=#e8bd10>1</color>", output);
 		Assert.Contains("escaped exceptions 0", output);
 	}
+
+	// Paint mode names the keys of the game's own actions (their defaults, added to the input data at login), a binding saved to the input
+	// remapping file in place of its default: the bucket fill's (the build category's keyboard map's third entry) on Space.
+	[Fact]
+	public void PaintModeNamesTheDefaultAndTheSavedKeys()
+	{
+		string folder = Path.Combine(Path.GetTempPath(), "rc15-keys-" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(folder);
+		File.WriteAllText(Path.Combine(folder, "InputRemapping.txt"), "0 4 2 -1 2\n");
+		string output = SceneStartTests.Run(folder, "login", "-name", "alice", "-pw", "secret", "-frames", "420", "-key", "TogglePaintMode@380",
+			"-print", "Editor_PaintModeDisplay(Clone)@400");
+		Assert.Contains("Hold <color=#00a2ff>Space</color> to bucket fill.", output);
+		Assert.Contains("Press <color=#ffc300>Back Quote (tilde)</color> to switch", output);
+		Assert.Contains("escaped exceptions 0", output);
+	}
 }

@@ -3,11 +3,13 @@ using System.Collections;
 using System.IO;
 using Login;
 using CustomClasses;
+using CustomClasses.InputSystem;
 using CustomClasses.Login;
 using CustomClasses.ReplaySystem;
 using CustomClasses.UI;
 using LobbyServiceLayer;
 using PlayerIOClient;
+using Rewired;
 using Svelto.Tasks;
 using UnityEngine;
 using Utility;
@@ -56,6 +58,7 @@ namespace Login {
 
             PersistentDataFolder.Start();
             AssetsFolder.Start();
+            InputInjector.Run(FindObjectOfType<InputManager>());
 
             ValidateScreenResolution();
 
