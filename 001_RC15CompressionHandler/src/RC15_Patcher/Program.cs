@@ -280,7 +280,17 @@ namespace RC15_Patcher
 
             File.Move(launcher, launcher + ".old");
 
-            WebHandler.DownloadFile(fileUrl, launcher, true);
+            try
+            {
+                WebHandler.DownloadFile(fileUrl, launcher, true);
+            }
+            catch
+            {
+                if (File.Exists(launcher))
+                    File.Delete(launcher);
+                File.Move(launcher + ".old", launcher);
+                throw;
+            }
             if (!RuntimeInformation.IsOSPlatform(OSPlatform.Windows))
                 File.SetUnixFileMode(launcher, File.GetUnixFileMode(launcher + ".old")); //the download is not executable yet
             System.Threading.Thread.Sleep(1000); //wait for file creation
