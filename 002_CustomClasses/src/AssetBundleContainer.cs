@@ -307,7 +307,7 @@ internal static class AssetBundleContainer
     /// </summary>
     internal static GameObject[] LoadAllGameObjectsFromBundle(string bundleName)
     {
-        return GetBundle(bundleName).LoadAll(typeof(GameObject)) as GameObject[];
+        return Array.ConvertAll<Object, GameObject>(GetBundle(bundleName).LoadAll(typeof(GameObject)), o => o as GameObject);
     }
 
     /// <summary>
