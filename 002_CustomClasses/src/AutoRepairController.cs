@@ -139,9 +139,13 @@ internal sealed class AutoRepairController : IWaitForFrameworkDestruction, IInit
         healthBar.InstantRepair();
         RepairComplete();
         
+        if (_currentAnimationListNode == null)
+            _currentAnimationListNode = _repairAnimations.First;
+        
         while(_currentAnimationListNode != null)
         {
-            _currentAnimationListNode.Value.machinePartDarkener.InstantRepair();
+            if (!_currentAnimationListNode.Value.machinePartDarkener.HasAnimationStarted())
+                _currentAnimationListNode.Value.machinePartDarkener.InstantRepair();
             _currentAnimationListNode = _currentAnimationListNode.Next;
         }
         _repairAnimations.Clear();
@@ -372,7 +376,7 @@ internal sealed class AutoRepairController : IWaitForFrameworkDestruction, IInit
                 yield break;
             
             elapsedTime += Time.deltaTime;
-            int toLaunch = Mathf.FloorToInt(elapsedTime / _launchAnimationPeriod / _speedMult);
+            int toLaunch = Mathf.FloorToInt(elapsedTime * _speedMult / _launchAnimationPeriod);
             for (int i = 0; i < toLaunch; i++)
             {
                 if (_currentAnimationListNode == null)
