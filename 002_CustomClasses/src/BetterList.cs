@@ -136,7 +136,7 @@ public class BetterList<T>
         {
             // Uses the stored element's own Equals, unlike Remove, which uses
             // EqualityComparer<T>.Default.
-            if (this.buffer[index].Equals((object) item))
+            if (object.Equals((object) this.buffer[index], (object) item))
                 return true;
         }
         return false;
@@ -148,7 +148,7 @@ public class BetterList<T>
             return -1;
         for (int index = 0; index < this.size; ++index)
         {
-            if (this.buffer[index].Equals((object) item))
+            if (object.Equals((object) this.buffer[index], (object) item))
                 return index;
         }
         return -1;
