@@ -191,6 +191,12 @@ internal sealed class ChatController : Svelto.Context.IWaitForFrameworkDestructi
 
     private void JoinChatRoom(ChatRoomType chatRoomType, string roomName, bool disposable)
     {
+        ChatRoomController oldController;
+        if (_roomControllers.TryGetValue(chatRoomType, out oldController) && oldController != null)
+        {
+            oldController.Disconnect(true);
+        }
+
         _roomControllers[chatRoomType] = new ChatRoomController(this, chatRoomType, chatSettings.GetLanguage(), roomName, disposable);
         _roomControllers[chatRoomType].Connect();
 
@@ -208,6 +214,16 @@ internal sealed class ChatController : Svelto.Context.IWaitForFrameworkDestructi
         }
 
         _roomControllers.Clear();
+
+        foreach (var friendChat in _friendChats)
+        {
+            if (friendChat._roomController != null)
+            {
+                friendChat._roomController.Disconnect(false);
+            }
+        }
+
+        _friendChats.Clear();
 
         UnregisterCallbacks();
     }
@@ -405,6 +421,11 @@ internal sealed class ChatController : Svelto.Context.IWaitForFrameworkDestructi
 
             if (type == (int)ChatRoomType.Friend)
             {
+                if (numFriendPages == 0 && type == (int)_currentSendRoomType)
+                {
+                    type = (int)_currentWhisperRoomType;
+                    break;
+                }
                 _friendChatIndex = forward ? -1 : numFriendPages;
             }
             else if (_roomControllers.ContainsKey((ChatRoomType)type) || type == (int)_currentSendRoomType)
@@ -783,6 +804,10 @@ internal sealed class ChatController : Svelto.Context.IWaitForFrameworkDestructi
 
     private void PaintAllWidgets()
     {
+        if (_widget == null)
+        {
+            return;
+        }
         if(_currentSendRoomType == ChatRoomType.Friend)
         {
             _widget.OnDataChanged(_friendChats[_friendChatIndex]._chatLog);
@@ -1054,7 +1079,7 @@ internal sealed class ChatController : Svelto.Context.IWaitForFrameworkDestructi
         {
             _friendChats[chatIndex]._roomController.Disconnect(true);
             _friendChats.RemoveAt(chatIndex);
-            if(_friendChatIndex == chatIndex)
+            if(_currentSendRoomType == ChatRoomType.Friend && _friendChatIndex == chatIndex)
             {
                 if (_roomControllers.ContainsKey(ChatRoomType.Mothership))
                 {
@@ -1068,6 +1093,10 @@ internal sealed class ChatController : Svelto.Context.IWaitForFrameworkDestructi
                 }
                 FireChangedEvent();
                 _widget.SetWidgetToggle(HUDChatWidget.ChatType.Global);
+            }
+            else if (chatIndex < _friendChatIndex)
+            {
+                --_friendChatIndex;
             }
         }
 
