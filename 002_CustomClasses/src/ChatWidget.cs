@@ -364,7 +364,7 @@ public class ChatWidget : MonoBehaviour, IInitialize
 				{
 					int num3;
 					int num4;
-					if (line._tags[i].StartsWith("#") && int.TryParse(line._tags[i].Substring(1, 6), NumberStyles.AllowLeadingWhite | NumberStyles.AllowHexSpecifier | NumberStyles.AllowTrailingWhite, null, out num4))
+					if (line._tags[i].StartsWith("#") && line._tags[i].Length >= 7 && int.TryParse(line._tags[i].Substring(1, 6), NumberStyles.AllowLeadingWhite | NumberStyles.AllowHexSpecifier | NumberStyles.AllowTrailingWhite, null, out num4))
 					{
 						// A "#RRGGBB" tag overrides the name colour; if several appear, the last
 						// one wins.
