@@ -91,9 +91,9 @@ sealed class CheckGameVersion : MonoBehaviour
             case "GetGameVersion":
                 {
                     Int32 correctVersionNumber = mex.GetInt(0);
-                    // The reply is doubled before the check: 6420 becomes 12840, the highest value
+                    // The reply is checked as returned: 6420 is the highest value
                     // accepted.
-                    CheckBigDBVersion(correctVersionNumber * 2, onComplete, onFail);
+                    CheckBigDBVersion(correctVersionNumber, onComplete, onFail);
                     break;
                 }
             case "ServiceError":
@@ -119,7 +119,7 @@ sealed class CheckGameVersion : MonoBehaviour
     {
         try
         {
-            if (correctVersionNumber <= 12840)
+            if (correctVersionNumber <= 6420)
             {
                 if (onComplete != null) onComplete(correctVersionNumber);
             }
