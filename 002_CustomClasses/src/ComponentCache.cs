@@ -35,16 +35,17 @@ internal sealed class ComponentCache
     {
         // One long key mixes the object's and the type's hash codes, so the same pair always maps
         // to the same entry.
-        long hash = -71521134295L + (gameObj.GetHashCode() * 2) + (typeof(T).GetHashCode() * (1<<9) );
+        long hash = ((long)gameObj.GetHashCode() << 32) | (uint)typeof(T).GetHashCode();
         Component item;
         if (this._dict.TryGetValue(hash, out item))
         {
             // Unity's overloaded null check is true for a destroyed component, so a destroyed
             // cached entry reads as null.
             if (item == null) {
-                return null; //null case here
+                this._dict.Remove(hash); //null case here, search again
+            } else {
+                return item as T;
             }
-            return item as T;
         }
         switch (_type)
         {
