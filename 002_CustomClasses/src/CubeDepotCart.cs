@@ -427,6 +427,9 @@ internal sealed class CubeDepotCart : IInitialize {
     }
 
     if (!_depotCart.ContainsKey(cubeType)) {
+      if (data.numberToAdd > 1000) {
+        data.numberToAdd = 1000;
+      }
       return true;
     }
 
