@@ -18,6 +18,7 @@ internal sealed class CubeDepotData : IInitialize, ICubeDepotData {
   }
   Dictionary<CubeTypeID, Balance> depotCatalogue;
   bool _dataLoaded;
+  bool _catalogLoaded;
 
   /// <summary>
   /// Runs the callback at once if both loads have finished. Otherwise it is queued until
@@ -53,6 +54,7 @@ internal sealed class CubeDepotData : IInitialize, ICubeDepotData {
 
   void OnLoadCatalogResponse(LoadCubeCatalogResult result) {
     depotCatalogue = result.catalog;
+    _catalogLoaded = true;
     // The catalog and the sell scale load in parallel. Whichever answer arrives second calls
     // LoadCatalog.
     if (_sellScale != null) {
@@ -63,7 +65,7 @@ internal sealed class CubeDepotData : IInitialize, ICubeDepotData {
   void OnLoadSellDataResponse(IncomeScalesSellDataResponse response) {
     _sellScale = response.depotSellScale;
 
-    if (depotCatalogue != null) {
+    if (_catalogLoaded) {
       LoadCatalog();
     }
   }
