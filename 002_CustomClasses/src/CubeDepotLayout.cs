@@ -131,11 +131,14 @@ public sealed class CubeDepotLayout : MonoBehaviour, IChainListener, Framework.T
   #region Update Cube Layout
   private void UpdateCubeButtons() {
     ClearCubeButtons();
+    _lastResolution.x = UnityEngine.Screen.width;
+    _lastResolution.y = UnityEngine.Screen.height;
 
     // Layout waits for both the depot catalog and the unlocked items. If both are loaded it runs
     // at once.
     cubeDepotData.RunWhenCatalogLoaded = delegate {
       unlockedItemsData.RunWhenUnlockedItemsLoaded = delegate {
+        ClearCubeButtons();
         int buttonsInWidth = GetButtonsInWidth();
         // Starts at -1 because CreateLayout increments it before placing the first button, which
         // then lands in column 0.
