@@ -49,6 +49,7 @@ internal sealed class CubeJammerManager : IWaitForFrameworkDestruction, IInitial
         JammerState theState;
         if(_registeredJammerStates.TryGetValue(playerId, out theState))
         {
+            theState.enemyRadars.Add(enemyRadar);
             theState.totalEnemyPower += enemyRadar.GetPower();
             // Enemy radar power is added only for players who already have a state. The total is
             // lost when the state is removed at zero jammers.
@@ -59,7 +60,7 @@ internal sealed class CubeJammerManager : IWaitForFrameworkDestruction, IInitial
     private void HandleOnRangeExit(int playerId, CubeEnemyRadar enemyRadar)
     {
         JammerState theState;
-        if (_registeredJammerStates.TryGetValue(playerId, out theState))
+        if (_registeredJammerStates.TryGetValue(playerId, out theState) && theState.enemyRadars.Remove(enemyRadar))
         {
             theState.totalEnemyPower -= enemyRadar.GetPower();
             UpdateJammerState(theState);
@@ -220,6 +221,7 @@ internal sealed class CubeJammerManager : IWaitForFrameworkDestruction, IInitial
 		
         public float totalPower;
         public float totalEnemyPower;
+        public HashSet<CubeEnemyRadar> enemyRadars = new HashSet<CubeEnemyRadar>();
         public float rawSpottingReduction;
         public float totalSpottingReduction;
 
