@@ -116,7 +116,13 @@ public sealed class CubeSelectorLayout : MonoBehaviour, IChainListener
 
             foreach (var type in defaultSortedTypes)
             {
-                CreateLayout(ref num, ref num2, ref num3, ref num4, ref buttonsInWidth, type);
+                if (!Config.Current.Mothership.HideT1ToT9Chassis || cubeTagManager.GetFlagTagExact(type, "hide_t1_to_t9_chassis") == null)
+                {
+                    if (!Config.Current.Mothership.HideT1ToT9Weapons || cubeTagManager.GetFlagTagExact(type, "hide_t1_to_t9_weapon") == null)
+                    {
+                        CreateLayout(ref num, ref num2, ref num3, ref num4, ref buttonsInWidth, type);
+                    }
+                }
             }
         }
         else
