@@ -8,11 +8,11 @@ public sealed class CubeTransformGet
         Vector3 position2 = b.position;
         if (a.GetComponent<Joint>() != null)
         {
-            GetClosestChild(a, position2);
+            a = GetClosestChild(a, position2);
         }
-        if (a.GetComponent<Joint>() != null)
+        if (b.GetComponent<Joint>() != null)
         {
-            GetClosestChild(b, position);
+            b = GetClosestChild(b, position);
         }
     }
 
