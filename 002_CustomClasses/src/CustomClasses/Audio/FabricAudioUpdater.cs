@@ -129,9 +129,8 @@ namespace CustomClasses.Audio
                                 {
                                     if (childComponent.OverrideParentVolume)
                                     {
-                                        // The child is stored with the parent's volume, not its
-                                        // own.
-                                        _audioToBaseVolumeDict.Add(childComponent, component.Volume);
+                                        // The child is stored with its own authored volume.
+                                        _audioToBaseVolumeDict.Add(childComponent, childComponent.Volume);
                                     }
                                 }
                             }
