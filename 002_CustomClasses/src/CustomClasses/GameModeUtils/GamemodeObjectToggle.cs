@@ -27,7 +27,7 @@ namespace CustomClasses.GameModeUtils
             var available = (_availableInBoss
                              && GameModeUtil.IsClassicStyle(gamemodeType)
                              && (gamemodeType != GameModeType.ClassicMode))
-                            || (_availableInClassic && GameModeUtil.IsClassicStyle(gamemodeType))
+                            || (_availableInClassic && (gamemodeType == GameModeType.ClassicMode))
                             || (_availableInBattleArena && GameModeUtil.IsBattleArenaStyle(gamemodeType));
 
             if (!available)
