@@ -109,11 +109,11 @@ namespace CustomClasses.Hotbar
 
             float xWidth = 0f;
 
-            // Clones are made while the templates are still active, because the templates are only
-            // disabled after the loops and clones copy their active state.
+            // Clones copy the template's active state, so each clone is activated explicitly.
             for (int i = 0; i < SLOT_COUNT; i++)
             {
                 CubeHotbarSlot slot = Instantiate(slotTemplate) as CubeHotbarSlot;
+                slot.gameObject.SetActive(true);
 
                 slot.transform.SetParent(slotTemplate.transform.parent);
                 slot.transform.localPosition = slotTemplate.transform.localPosition + (Vector3.right * slotOffset * i);
@@ -141,6 +141,7 @@ namespace CustomClasses.Hotbar
             for (int i = 0; i < PAGE_COUNT; i++)
             {
                 var page = Instantiate(pageTemplate) as HotbarSelectableItem;
+                page.gameObject.SetActive(true);
 
                 page.transform.SetParent(pageTemplate.transform.parent);
                 // Pages use the same half width as the slots so both rows start together, then
