@@ -292,7 +292,7 @@ internal class CubeHotbarController : ITickable, IInitialize
 			return;
 		}
 
-		if (_currentSlot == idx)
+		if (_currentSlot == idx && !_technicallyNoSlotSelected)
 		{
 			return;
 		}
