@@ -87,10 +87,11 @@ namespace CustomClasses.Mothership.CubeDescriptions
 
         private DescriptionDataFile DeserializeFile(string path)
         {
-            var fs = new FileStream(path, FileMode.Open);
+            FileStream fs = null;
 
             try
             {
+                fs = new FileStream(path, FileMode.Open, FileAccess.Read);
                 var serializer = new XmlSerializer(typeof(DescriptionDataFile));
                 var data = serializer.Deserialize(fs) as DescriptionDataFile;
                 fs.Close();
@@ -99,7 +100,7 @@ namespace CustomClasses.Mothership.CubeDescriptions
             catch (Exception e)
             {
                 Console.LogError(new Exception("Error loading file " + path, e));
-                fs.Close();
+                fs?.Close();
                 return null;
             }
         }
