@@ -270,16 +270,19 @@ namespace CustomClasses.Mothership
                     if (nullableMirrorCell != null)
                         mirrorReplacedCubeID = nullableMirrorCell.info.CubeType;
 
-                    //Add mirror cube gridPos
-                    gridPossToReplace.Add(mirroredGridPos);
+                    if (nullableMirrorCell != null)
+                    {
+                        //Add mirror cube gridPos
+                        gridPossToReplace.Add(mirroredGridPos);
 
-                    //Main check
-                    if (!CubePaintChecker(ref mirrorHeldCubeID, ref mirrorHeldCubeTag, ref mirrorReplacedCubeID, ref mirrorReplacedCubeTag))
-                        return;
+                        //Main check
+                        if (!CubePaintChecker(ref mirrorHeldCubeID, ref mirrorHeldCubeTag, ref mirrorReplacedCubeID, ref mirrorReplacedCubeTag))
+                            return;
 
-                    //Correlate CubeIDs
-                    CorrelateCubeIDToCubeID(ref mirrorHeldCubeTag, ref mirrorReplacedCubeTag, ref _mirrorPreviousHeldCubeTag, ref _mirrorPreviousReplacedCubeTag,
-                        ref mirrorReplacedCubeIDToHeldCubeID, ref mirrorHeldCubeIDToReplacedCubeID);
+                        //Correlate CubeIDs
+                        CorrelateCubeIDToCubeID(ref mirrorHeldCubeTag, ref mirrorReplacedCubeTag, ref _mirrorPreviousHeldCubeTag, ref _mirrorPreviousReplacedCubeTag,
+                            ref mirrorReplacedCubeIDToHeldCubeID, ref mirrorHeldCubeIDToReplacedCubeID);
+                    }
                 }
             }
 
