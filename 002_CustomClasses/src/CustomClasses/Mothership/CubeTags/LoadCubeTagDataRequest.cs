@@ -79,11 +79,12 @@ namespace CustomClasses.Mothership.CubeTags
 
         private TagDataFile DeserializeFile(string path)
         {
-            // Opened before try, so a missing or locked file throws out of the loading task.
-            var fs = new FileStream(path, FileMode.Open);
+            // Opened inside try, so a missing or locked file is logged and skipped.
+            FileStream fs = null;
 
             try
             {
+                fs = new FileStream(path, FileMode.Open, FileAccess.Read);
                 var serializer = new XmlSerializer(typeof(TagDataFile));
                 var data = serializer.Deserialize(fs) as TagDataFile;
                 fs.Close();
@@ -92,7 +93,7 @@ namespace CustomClasses.Mothership.CubeTags
             catch (Exception e)
             {
                 Console.LogError(new Exception("Error loading file " + path, e));
-                fs.Close();
+                fs?.Close();
                 return null;
             }
         }
