@@ -41,6 +41,7 @@ namespace CustomClasses.Mothership
 			if (ServEnv.Exists())
 			{
 				ServEnv.TryGetValue("GarageScreenUrl", out DataAddress);
+				DataAddress = DataAddress ?? "";
 
 				// On live builds a dev address is blanked for non-dev users, so they fall back to
 				// custom images only.
@@ -209,9 +210,10 @@ namespace CustomClasses.Mothership
 						}
 
                         File.WriteAllBytes(cachedFilePath, www.bytes);
-						www.texture.name = FastConcatUtility.FastConcat("ScreenTex_net_", Path.GetFileName(cachedFilePath));
-                        _loadedTextures.Add(www.texture);
-                        _onTextureLoaded?.Invoke(www.texture);
+						var tex = www.texture;
+						tex.name = FastConcatUtility.FastConcat("ScreenTex_net_", Path.GetFileName(cachedFilePath));
+                        _loadedTextures.Add(tex);
+                        _onTextureLoaded?.Invoke(tex);
 					}
 				}
 			}
