@@ -41,6 +41,9 @@ namespace CustomClasses
                 amountOfLines = MULTICAST_AMOUNT;
             }
 
+            var startPosition = ray.startPosition;
+            var startRange = ray.range;
+
             for (int i = 0; i < amountOfLines; i++)
             {
                 if (i != 0)
@@ -51,21 +54,19 @@ namespace CustomClasses
                     parameters.raycastSelf = false;
 
                     //Slightly decrease range for multicast
-                    ray.range *= 0.95f;
+                    ray.range = startRange * 0.95f;
                 }
 
                 Vector3 multicastOffset = _multicastOffsets[i];
-                // The start positions add up as well, so ray i begins at the sum of offsets 0..i
-                // and not at offset i alone.
-                ray.startPosition += multicastOffset;
+                // Each ray begins at the centre start moved by its own offset alone.
+                ray.startPosition = startPosition + multicastOffset;
 
                 bool hit = base.RaycastProjectileHit(ray, parameters, ref hitResult);
 
                 if (hit)
                 {
-                    // Only the current offset is subtracted, so the point reported sits back on
-                    // the line of the centre ray for the first ray only, and is approximate for
-                    // the rest.
+                    // Subtracting the current offset puts the point reported back on the line
+                    // of the centre ray.
                     hitResult.hitPoint -= multicastOffset;
                     return hit;
                 }
