@@ -63,8 +63,12 @@ namespace CustomClasses.PowerUps
         {
             foreach (int id in _powerUpsToDespawn)
             {
-                // Throws if the id was never registered or was queued twice in one tick.
-                var instance = _powerUpDictionary[id];
+                // Skips ids that were never registered or were already despawned this tick.
+                PowerUpInstance instance;
+                if (!_powerUpDictionary.TryGetValue(id, out instance))
+                {
+                    continue;
+                }
                 instance.Despawn();
                 _powerUpDictionary.Remove(id);
             }
