@@ -198,7 +198,8 @@ namespace CustomClasses
             TickBehaviour.Instance.Remove(this);
             // Restores the scale and particle values changed by fading before the object returns
             // to the pool.
-            ResetSFX();
+            if (_particles != null)
+                ResetSFX();
 
             try
             {
