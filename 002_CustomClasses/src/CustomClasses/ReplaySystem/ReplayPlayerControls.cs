@@ -72,11 +72,13 @@ namespace CustomClasses.ReplaySystem
         private int _speedIndexBeforePause;
 
         private bool _isJumpingAhead;
+        private float _originalFixedDeltaTime;
 
         private bool IsPaused => _playbackSpeedIndex == 0 || _isPausedByUser;
 
         public void OnDependenciesInjected()
         {
+            _originalFixedDeltaTime = Time.fixedDeltaTime;
             _defaultIndex = System.Array.IndexOf(_playbackSpeeds, DEFAULT_SPEED);
             _playbackSpeedIndex = _defaultIndex;
             _speedIndexBeforePause = _defaultIndex;
@@ -92,6 +94,7 @@ namespace CustomClasses.ReplaySystem
         public void OnFrameworkDestroyed()
         {
             Time.timeScale = 1.0f;
+            Time.fixedDeltaTime = _originalFixedDeltaTime;
             battleEndReporter.OnBattleEnded -= HandleBattleEnded;
         }
 
