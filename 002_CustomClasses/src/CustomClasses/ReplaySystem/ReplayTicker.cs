@@ -90,10 +90,10 @@ namespace CustomClasses.ReplaySystem
 
             for (int i = 0; i < ticks; i++)
             {
-                // Raises events for the current tick and the following ticks without advancing the
-                // timer; for example Jump(3) at tick 10 raises 10, 11 and 12 and leaves the tick
+                // Raises events for the ticks after the current tick without advancing the
+                // timer; for example Jump(3) at tick 10 raises 11, 12 and 13 and leaves the tick
                 // at 13.
-                OnTick?.Invoke(this._replayTick + i);
+                OnTick?.Invoke(this._replayTick + i + 1);
             }
             
             _replayTick += ticks;
