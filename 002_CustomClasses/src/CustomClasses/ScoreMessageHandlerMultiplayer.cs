@@ -24,10 +24,11 @@ namespace CustomClasses
             // Team ids are truncated to a byte, so ids 0 and 256 share one slot.
             byte _teamRef = (byte)_tmp.teamId;
             // Drops score messages older than the newest seen for each team. ushort.MaxValue
-            // always passes and becomes the new latest value, so a wrapped id of 0 afterwards is
-            // rejected.
+            // always passes and becomes the new latest value, after which the next id is accepted
+            // so the counter can wrap to 0.
             if (!_latestMessageIds.ContainsKey(_teamRef) ||
                 _latestMessageIds[_teamRef] < _tmp.msgId ||
+                _latestMessageIds[_teamRef] == ushort.MaxValue ||
                 _tmp.msgId == ushort.MaxValue)
             {
                 scoreController.SetTeamScore(_tmp.teamId, _tmp.score);
