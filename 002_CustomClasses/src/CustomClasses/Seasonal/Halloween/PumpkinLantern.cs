@@ -132,6 +132,13 @@ namespace CustomClasses.Seasonal.Halloween
                 fovRatio = 1.1f;
             }
 
+            if (cameraHelper == null)
+            {
+                rangeRatio = 1f;
+                intensityRatio = 1f;
+                return;
+            }
+
             var distance = cameraHelper.GetDistanceFromPoint(this._baseWorldPosition, true, fovRatio);
             distance -= this.fadeoutStart;
 
