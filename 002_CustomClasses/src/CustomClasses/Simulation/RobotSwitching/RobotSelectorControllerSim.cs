@@ -97,6 +97,7 @@ namespace CustomClasses.Simulation.RobotSwitching
             if (currentMachineId == _selectedMachineToSwitchTo)
             {
                 Utility.Console.LogWarning($"Switch request canceled - already using machine id {_selectedMachineToSwitchTo}");
+                return;
             }
 
             // Local listeners hear the request before it goes to the server.
