@@ -67,8 +67,7 @@ namespace CustomClasses
             _linePointsList.Clear();
             _muzzlePosition = _muzzle.position;
             _directionVelocity = _muzzle.forward * _projectileSpeed;
-            _linePointsList.Add(_muzzlePosition + _firstOffsetPosition * _muzzle.forward);
-            Vector3 prevPoint = Position(0);
+            Vector3 prevPoint = _muzzlePosition + _firstOffsetPosition * _muzzle.forward;
             _linePointsList.Add(prevPoint);
 
             // With the defaults, about 60 steps of 1/30 s cover the 2 s limit. The step that
