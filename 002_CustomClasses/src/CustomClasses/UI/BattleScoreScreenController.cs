@@ -306,9 +306,13 @@ namespace CustomClasses.UI
         private void HandleMachineKilled(int ownerId, int shooterId)
         {
             int kills = killsContainer.GetPlayerKills(shooterId);
-            // GetDataById indexes the dictionary, so a shooter whose name has no row throws
-            // KeyNotFoundException.
-            GetDataById(shooterId).kills = kills;
+            // A shooter whose name has no row is skipped.
+            PlayerBattleScoreData shooterData;
+            if (!_dataDict.TryGetValue(namesContainer.GetPlayerName(shooterId), out shooterData))
+            {
+                return;
+            }
+            shooterData.kills = kills;
             _screen.MarkForUpdate();
         }
 
