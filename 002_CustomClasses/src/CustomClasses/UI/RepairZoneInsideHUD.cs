@@ -196,7 +196,10 @@ namespace CustomClasses.UI
 
                 case STATE_EXITED:
                 default:
-                    healthbarRoot.SetActive(false);
+                    if (healthbarRoot != null)
+                    {
+                        healthbarRoot.SetActive(false);
+                    }
                     cooldownText.gameObject.SetActive(false);
                     break;
             }
