@@ -172,14 +172,14 @@ namespace CustomClasses.UI.RobotSwitching
                         genericError.Open(data2);
                     }
 
-                    // Runs on success and failure alike. With no error callback on either request,
-                    // a failed request leaves the loading screen up.
+                    // Runs on success and failure alike. A failed request hides the loading screen
+                    // through its error callback.
                     ShowLoadingScreen(false);
-                }));
+                }, confirmFailure => ShowLoadingScreen(false)));
 
                 req.Execute();
 
-            }));
+            }, loadFailure => ShowLoadingScreen(false)));
 
             request.Execute();
         }
@@ -216,7 +216,7 @@ namespace CustomClasses.UI.RobotSwitching
 
                 garagePresenter.garageSlotEdit.SwitchSlot((uint) garageSlotToSelect);
                 ShowLoadingScreen(false);
-            }));
+            }, loadFailure => ShowLoadingScreen(false)));
 
             request.Execute();
         }
