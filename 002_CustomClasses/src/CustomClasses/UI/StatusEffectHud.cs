@@ -134,6 +134,11 @@ namespace CustomClasses.UI
         public void Show(int id, Sprite icon, Color iconColor, Color fillColor, string name, float effectDuration, float effectEndTime, TimeType timeType)
         {
             StatusEffectHudElement element;
+            for (int i = _elementIdsToRemove.Count - 1; i >= 0; i--)
+            {
+                if (_elementIdsToRemove[i] == id)
+                    _elementIdsToRemove.RemoveAt(i);
+            }
             if (!_activeElements.TryGetValue(id, out element))
             {
                 element = GetFreeElement();
