@@ -11,7 +11,7 @@ namespace CustomClasses
 
         public Vector3 finalOffset2D = Vector3.zero;
 
-        private bool _visible;
+        private bool _visible = true;
 
         private Transform[] _children;
 
