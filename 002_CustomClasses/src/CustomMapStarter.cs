@@ -100,7 +100,10 @@ internal class CustomMapStarter : MonoBehaviour
 			for (int j = 0; j < renderer.sharedMaterials.Length; j++)
 			{
 				Material material = renderer.sharedMaterials[j];
-				CustomMapStarter.FixMaterialShader(material, ref CustomMapStarter.FixedMaterials);
+				if (material != null)
+				{
+					CustomMapStarter.FixMaterialShader(material, ref CustomMapStarter.FixedMaterials);
+				}
 			}
 		}
 	}
