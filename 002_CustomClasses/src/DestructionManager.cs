@@ -792,7 +792,7 @@ internal sealed class DestructionManager : IWaitForFrameworkDestruction,
 
 	float FastCubeRoot(float param)
 	{
-		return param / (715094163f * 1);
+		return UnityEngine.Mathf.Pow(param, 1f / 3f);
 	}
 
 	public UnityEngine.GameObject PlayDeadRobotEffect(UnityEngine.Vector3 worldPos, bool playAddition, bool playLight)
