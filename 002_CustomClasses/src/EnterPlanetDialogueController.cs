@@ -173,6 +173,14 @@ using Mothership;
             rankedBattleTimer.onModeChanged -= OnRankedModeChanged;
             rankedBattleTimer.onSecondsChanged -= OnRankedSecondsChanged;
 
+            classicModeAvailability.onTierLockChanged -= OnCanPlayClassicModeChanged;
+            classicModeAvailability.onPlatoonTierChanged -= OnCanPlayClassicModeChanged;
+            classicModeAvailability.UnregisterOnModeChanged(OnCanPlayClassicModeChanged);
+            classicModeAvailability.UnregisterOnSecondsChanged(OnClassicSecondsChanged);
+
+            matchModeAvailability.onTierLockChanged -= OnCanPlayMatchModeChanged;
+            matchModeAvailability.onPlatoonTierChanged -= OnCanPlayMatchModeChanged;
+
             return true;
         }
 
@@ -195,6 +203,14 @@ using Mothership;
 
             rankedBattleTimer.onModeChanged -= OnRankedModeChanged;
             rankedBattleTimer.onSecondsChanged -= OnRankedSecondsChanged;
+
+            classicModeAvailability.onTierLockChanged -= OnCanPlayClassicModeChanged;
+            classicModeAvailability.onPlatoonTierChanged -= OnCanPlayClassicModeChanged;
+            classicModeAvailability.UnregisterOnModeChanged(OnCanPlayClassicModeChanged);
+            classicModeAvailability.UnregisterOnSecondsChanged(OnClassicSecondsChanged);
+
+            matchModeAvailability.onTierLockChanged -= OnCanPlayMatchModeChanged;
+            matchModeAvailability.onPlatoonTierChanged -= OnCanPlayMatchModeChanged;
         }
 
         /// <summary>
