@@ -57,13 +57,13 @@ public static class ErrorWindow
         // another error window.
         error.onOkClicked = () => {
             _dialogue.Close();
-            clicked();
+            if (clicked != null) clicked();
         };
 
         var cancelClicked = error.onCancelClicked;
         error.onCancelClicked = () => {
             _dialogue.Close();
-            cancelClicked();
+            if (cancelClicked != null) cancelClicked();
         };
 
 	    _dialogue.Open(error);
