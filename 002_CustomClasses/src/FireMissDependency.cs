@@ -90,8 +90,8 @@ internal sealed class FireMissDependency : NetworkEvents.NetworkDependency
             targetType = (TargetType)reader.ReadUInt16();
 
             // Normal bytes are read only when there is a target and the compatibility version is
-            // below 6223; in every other case the normal is Vector3.up.
-            if (targetType != TargetType.Nothing && ReplayStatic.CompatibilityGameVersion < 6223)
+            // 6223 or higher; in every other case the normal is Vector3.up.
+            if (targetType != TargetType.Nothing && ReplayStatic.CompatibilityGameVersion >= 6223)
             {
                 normal.x = DataCompressor.DecompressFloatAsSignedByte(reader.ReadSByte(), DataCompressor.CompressionType.MachineRotation);
                 normal.y = DataCompressor.DecompressFloatAsSignedByte(reader.ReadSByte(), DataCompressor.CompressionType.MachineRotation);
