@@ -225,6 +225,7 @@ public class FusionTowerEffect : MonoBehaviour
 		blastSphereColor = blastSphereColor * 0.33f;
         blastSphereColor.a = 1f;
 		blastSphereMaterial.SetColor("_Color", blastSphereColor);
+		blastSphereMaterial.SetFloat("_Opacity", 1f);
 		
 		yield return WaitCache.GetWait(blastSphereDelay);
 		particles[0].Play();
