@@ -110,6 +110,7 @@ internal sealed class HARManager : ITickable, IAlignmentRectifierPausable, IComp
         }
         else
         {
+            DeactivateHARS();
             _currentHAR = null;
             _lastLevelAdded = 0;
             if (ARBlinkDataContainer.IsLogicActive)
