@@ -49,6 +49,7 @@ public class HeroBonusesRewardsWidget : MonoBehaviour, IInitialize
 
 	public void Show()
 	{
+		_hideFlag = false;
 		gameObject.SetActive(true);
 		// Cached here because Hide and ShowNextValues use _animation, so Show must run before
 		// either.
