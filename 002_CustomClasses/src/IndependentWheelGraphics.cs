@@ -44,7 +44,7 @@ public sealed class IndependentWheelGraphics : MonoBehaviour, IDisableOffScreen,
 		this._cameraHelper = cameraHelper;
 		this.inputWrapper = wrapper;
 		this.wheelToRotate = wheelGraphics.wheelToRotate;
-		this._wheelToRotateOriginalLocalRotation = this.wheelToRotate.localRotation;
+		if (this.wheelToRotate != null) this._wheelToRotateOriginalLocalRotation = this.wheelToRotate.localRotation;
 		this.wheelVerticalTransform = wheelGraphics.wheelVerticlePosition;
 		this.wheelVerticalTransformParent = wheelGraphics.wheelVerticlePosition.parent;
 		this._wheelVerticalTransformOriginalLocalPosition = this.wheelVerticalTransform.localPosition;
@@ -161,8 +161,8 @@ public sealed class IndependentWheelGraphics : MonoBehaviour, IDisableOffScreen,
 		{
 			this._steerAngle = Mathf.Lerp(this._steerAngle, 0f, WheelManager.steeringSpeed * deltaSec * 0.2f);
 		}
-		// The modifier is applied after the clamp, and the result is stored.
-		this._steerAngle = Mathf.Clamp(this._steerAngle, -3.33f, 3.33f) * this._steerAngleModifier;
+		// The clamped angle is stored; the modifier is applied when the wheel is drawn.
+		this._steerAngle = Mathf.Clamp(this._steerAngle, -3.33f, 3.33f);
 	}
 
 	private void UpdateSpeed()
@@ -231,14 +231,14 @@ public sealed class IndependentWheelGraphics : MonoBehaviour, IDisableOffScreen,
 		{
 			if (this._behindDrivingSeat)
 			{
-				// The stored angle is within ±3.33 times the modifier, so ×10 gives up to about
-				// ±33° before the per-wheel limit.
-				float num = Mathf.Clamp(this._steerAngle * 10f, -this._maxSteeringAngle, this._maxSteeringAngle);
+				// The stored angle is within ±3.33, scaled by the modifier, so ×10 gives up to about
+				// ±33° times the modifier before the per-wheel limit.
+				float num = Mathf.Clamp(this._steerAngle * this._steerAngleModifier * 10f, -this._maxSteeringAngle, this._maxSteeringAngle);
 				this.steeringNode.localRotation = Quaternion.AngleAxis(-num, Vector3.up);
 			}
 			else
 			{
-				float num2 = Mathf.Clamp(this._steerAngle * 10f, -this._maxSteeringAngle, this._maxSteeringAngle);
+				float num2 = Mathf.Clamp(this._steerAngle * this._steerAngleModifier * 10f, -this._maxSteeringAngle, this._maxSteeringAngle);
 				this.steeringNode.localRotation = Quaternion.AngleAxis(num2, Vector3.up);
 			}
 		}
@@ -269,7 +269,7 @@ public sealed class IndependentWheelGraphics : MonoBehaviour, IDisableOffScreen,
 	private void OnDisable()
 	{
 		TickBehaviour.Instance.RemoveLate(this);
-		this.wheelToRotate.localRotation = this._wheelToRotateOriginalLocalRotation;
+		if (this.wheelToRotate != null) this.wheelToRotate.localRotation = this._wheelToRotateOriginalLocalRotation;
 	}
 
 	public int GetLevel()
