@@ -752,6 +752,11 @@ abstract class InternalBaseWeapon : IInternalWeapon, IComponent
     /// </summary>
     void CalculateVelocity(float deltaTime)
     {
+        if (deltaTime <= float.Epsilon)
+        {
+            return;
+        }
+
         float fixedFPS = 1.0f / deltaTime;
 
         Vector3 newPosition = transform.position;
