@@ -33,7 +33,6 @@ public sealed class LevelUpWidget : MonoBehaviour, IInitialize
 		{
 			closeAnimName = string.Empty;
 		}
-		playerLevel.OnPlayerLevelChangedAfterLoading(OnPlayerLevelChange);
 		// Hidden until the first level change opens it.
 		_animation.gameObject.SetActive(false);
 	}
@@ -79,20 +78,24 @@ public sealed class LevelUpWidget : MonoBehaviour, IInitialize
 
 	private IEnumerator PlayCloseAnimation()
 	{
+		// Waits for the longest clip on the Animation plus RemainOpenTime. For example, a 1.5
+		// s clip and the default 1 s close after 2.5 s.
+		float longestAnimDuration = 0f;
+		foreach (AnimationState state in _animation)
+		{
+			longestAnimDuration = Mathf.Max(longestAnimDuration, state.length);
+		}
+		yield return WaitCache.GetWait(longestAnimDuration + RemainOpenTime);
+		_isOpen = false;
 		if (!string.IsNullOrEmpty(closeAnimName))
 		{
-			// Waits for the longest clip on the Animation plus RemainOpenTime. For example, a 1.5
-			// s clip and the default 1 s close after 2.5 s.
-			float longestAnimDuration = 0f;
-			foreach (AnimationState state in _animation)
-			{
-				longestAnimDuration = Mathf.Max(longestAnimDuration, state.length);
-			}
-			yield return WaitCache.GetWait(longestAnimDuration + RemainOpenTime);
-			_isOpen = false;
 			_animation.Play(closeAnimName);
-			Fabric.EventManager.Instance.PostEvent("KUB_DEMO_fabric_pickup_gui_levelup_close");
-			Fabric.EventManager.Instance.PostEvent("DynamicMixer", Fabric.EventAction.MixerPopState, "Mix_GUI_Playing");
 		}
+		else
+		{
+			_animation.gameObject.SetActive(false);
+		}
+		Fabric.EventManager.Instance.PostEvent("KUB_DEMO_fabric_pickup_gui_levelup_close");
+		Fabric.EventManager.Instance.PostEvent("DynamicMixer", Fabric.EventAction.MixerPopState, "Mix_GUI_Playing");
 	}
 }
