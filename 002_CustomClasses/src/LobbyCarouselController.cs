@@ -36,6 +36,7 @@ internal sealed class LobbyCarouselController
             // An empty or cleared address makes the requests below relative to the bare file
             // paths.
             ServEnv.TryGetValue("LobbyCarouselUrl", out DataAddress);
+            DataAddress = DataAddress ?? "";
 
             if (PlayerIOUtility.Instance.isLiveEnvironment)
             {
@@ -203,9 +204,10 @@ internal sealed class LobbyCarouselController
                     }
 
                     File.WriteAllBytes(cachedFilePath, www.bytes);
-                    www.texture.name = FastConcatUtility.FastConcat("AdvertTex_net_", Path.GetFileName(cachedFilePath));
-                    _loadedTextures.Add(www.texture);
-                    _onTextureLoaded?.Invoke(www.texture);
+                    Texture2D texture = www.texture;
+                    texture.name = FastConcatUtility.FastConcat("AdvertTex_net_", Path.GetFileName(cachedFilePath));
+                    _loadedTextures.Add(texture);
+                    _onTextureLoaded?.Invoke(texture);
                 }
             }
         }
