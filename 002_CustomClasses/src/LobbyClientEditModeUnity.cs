@@ -799,6 +799,7 @@ internal sealed class LobbyClientEditModeUnity : IWaitForFrameworkDestruction, I
 		if (_unregisterRequested)
 		{
 			Console.Log("register was aborted was requested, not registering");
+			return;
 		}
 		if (!IsRegistered())
 		{
