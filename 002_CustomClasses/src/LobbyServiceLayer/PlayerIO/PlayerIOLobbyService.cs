@@ -200,8 +200,7 @@ namespace LobbyServiceLayer.PlayerIO
           , Action<Exception>           onError
             )
         {
-            // Under maintenance nothing is sent, neither callback fires and _joiningRoom keeps its
-            // value.
+            // Under maintenance nothing is sent, neither callback fires and _joiningRoom is cleared.
             if (!MaintenanceMode.Instance.isMaintenance)
             {
                 // Set before the request so WaitWhileJoining and DisconnectAfterJoin hold off
@@ -257,6 +256,10 @@ namespace LobbyServiceLayer.PlayerIO
                                     onError(error);
                             }
                     );
+            }
+            else
+            {
+                _joiningRoom = false;
             }
         }
 
@@ -340,7 +343,10 @@ namespace LobbyServiceLayer.PlayerIO
           , Action<Exception> onError)
         {
             if (!WorldSwitching.isMothership)
+            {
+                _joiningRoom = false;
                 yield break;
+            }
 
             // Counts down by scaled frame time. For example, 10 s at 60 fps takes about 600
             // frames, and a changed timeScale stretches or shortens it.
