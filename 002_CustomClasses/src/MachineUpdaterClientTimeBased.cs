@@ -201,13 +201,13 @@ internal sealed class MachineUpdaterClientTimeBased : IMachineUpdater {
 		if (this.PopulatedStateCount() < 20) {
 			return;
 		}
-		// Playback time outside the buffered range is reset to earliestState + 1, whichever side
-		// it left by.
+		// Playback time outside the buffered range is reset to earliestState + 1, or to the middle
+		// of the range when it spans less than two seconds, whichever side it left by.
 		if (this._currentTime > latestState) {
-			this._currentTime = (earliestState + 1f);
+			this._currentTime = (earliestState + UnityEngine.Mathf.Min(1f, (latestState - earliestState) * 0.5f));
 		}
 		if (this._currentTime < earliestState) {
-			this._currentTime = (earliestState + 1f);
+			this._currentTime = (earliestState + UnityEngine.Mathf.Min(1f, (latestState - earliestState) * 0.5f));
 		}
 		// num advances only for bodies with a rigidbody, so rbStates must list those bodies in the
 		// same order as _rbData.
