@@ -149,6 +149,7 @@ namespace Mothership
             {
                 UnityEngine.Object.Destroy(_loadingIcon);
                 _loadingIcon = null;
+                guiInputController.SetShortCutMode(ShortCutMode.OnlyGUINoSwitching);
             }
         }
 
