@@ -15,7 +15,7 @@ namespace Mothership
         [Inject(true)] internal IServiceRequestFactory serviceFactory { private get; set; }
         [Inject(true)] internal ISocialRequestFactory socialRequestFactory { private get; set; }
 
-        public void LoadFriendsLeaderboard(uint tier, Action<LeaderboardFriendScoresServiceAnswer, string[]> onLoaded)
+        public void LoadFriendsLeaderboard(uint tier, Action<LeaderboardFriendScoresServiceAnswer, string[]> onLoaded, Action<ServiceBehaviour> onFailed)
         {
             socialRequestFactory.Create<IGetFriendListRequest>().SetAnswer(new ServiceAnswer<IList<Friend>>(friendList =>
             {
@@ -26,9 +26,9 @@ namespace Mothership
 
                 string[] friendNames = friends.ToArray();
                 serviceFactory.Create<ILeaderboardGetFriendScoresRequest, LeaderboardGetFriendScoresDependency>(new LeaderboardGetFriendScoresDependency(tier, friendNames))
-                    .SetAnswer(new ServiceAnswer<LeaderboardFriendScoresServiceAnswer>(answer => onLoaded(answer, friendNames), ErrorWindow.ShowStandardErrorWindow))
+                    .SetAnswer(new ServiceAnswer<LeaderboardFriendScoresServiceAnswer>(answer => onLoaded(answer, friendNames), onFailed))
                     .Execute();
-            }, ErrorWindow.ShowStandardErrorWindow)).Execute();
+            }, onFailed)).Execute();
         }
 
         // The league table's page around the player in a tier.

@@ -76,7 +76,7 @@ namespace Mothership
                 // While loading, tier paging and tier-change requests are refused, so only one
                 // request is in flight at a time.
                 _loading = true;
-                leaderboardData.LoadFriendsLeaderboard(tier, OnLoadFriendsScores);
+                leaderboardData.LoadFriendsLeaderboard(tier, OnLoadFriendsScores, OnFailRequest);
             }
             else
             {
