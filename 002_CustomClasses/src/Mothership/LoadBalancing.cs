@@ -171,9 +171,9 @@ namespace Mothership {
 			RunWhenInitialised(platoonTier, isMegabot =>{
 				client.Multiplayer.ListRooms(roomType, null, 0, 0, roomInfoArray => {
 					var bestLobby = GetBestLobby(roomInfoArray, lobbyGameModeType, platoonTier, isMegabot);
-					// The best lobby can be null when no room qualifies, and Id is read from it
-					// here without a check.
-					onComplete(bestLobby.Id);
+					// The best lobby can be null when no room qualifies, and then null is passed
+					// on in place of an Id.
+					onComplete(bestLobby != null ? bestLobby.Id : null);
 				}, error => {}
 				);
 			});
@@ -188,6 +188,7 @@ namespace Mothership {
 			
 			if(desiredGameMode.desiredMode == GameModeType.Boss) {
 				return !bossBattle.bossBattleTierLoaded
+					|| string.IsNullOrEmpty(currentLobbyName)
 					|| !LobbyMatchesTier(currentLobbyName, bossBattle.bossBattleTier)
 					|| !LobbyMatchesGameMode(desiredGameMode.desiredMode, currentLobbyGameMode);
 			}
