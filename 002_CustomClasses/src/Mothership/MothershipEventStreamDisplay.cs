@@ -101,7 +101,7 @@ namespace Mothership
 
 		private void OnFriendRequestRemoved(string playerName)
 		{
-			Remove(playerName, MothershipEventType.FriendInvite);
+			Remove(MothershipEventData.TrimName(playerName), MothershipEventType.FriendInvite);
 			UpdateMothershipStreamDisplay();
 		}
 
