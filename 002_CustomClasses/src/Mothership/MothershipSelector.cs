@@ -73,15 +73,15 @@ namespace Mothership
         }
 
         /// <summary>
-        /// Per-unlock path: takes this item's size as is, without comparing against a larger size
-        /// already found.
+        /// Per-unlock path: takes this item's size only when it exceeds the largest size already
+        /// found.
         /// </summary>
         void CheckForLargeMothership(uint id)
         {
             if (unlockedItems.IsSpecialItemUnlocked(id))
             {
                 uint size = specialItems.GetMoterhshipSize(id);
-                if (size != 0)
+                if (size > _largeMothershipSize)
                 {
                     _largeMothershipSize = size;
                     OnUseLargeMothership(_largeMothershipSize);
