@@ -97,18 +97,21 @@ namespace Mothership
         {
             _lastRecordedGarageSlotIndex = garage.currentGarageSlot;
             _lastRecordedRobotClass = garage.CurrentSlotClass;
+            CheckIfReady();
         }
 
         void HandleOnGarageSlotChange(uint currentSlot)
         {
             _lastRecordedGarageSlotIndex = currentSlot;
             _lastRecordedRobotClass = garage.CurrentSlotClass;
+            CheckIfReady();
         }
 
         void InitCurrentGarageSlot()
         {
             _lastRecordedGarageSlotIndex = garage.currentGarageSlot;
             _lastRecordedRobotClass = garage.CurrentSlotClass;
+            CheckIfReady();
         }
 
         public void OnFrameworkDestroyed()
