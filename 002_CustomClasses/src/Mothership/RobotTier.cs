@@ -218,9 +218,9 @@ namespace Mothership
                 int nextTierIndex = tierIndex + 1;
                 if (nextTierIndex >= _tierDataRating.Count)
                 {
-                    // On the top tier, unsigned CPU subtraction wraps if current CPU is below the
-                    // threshold, making the comparison false.
-                    limited = (_currentRobotRanking - _tierDataRating[tierIndex]) > (_currentCPU - _tierDataCpu[tierIndex]);
+                    // On the top tier, CPU difference is signed so current CPU below the
+                    // threshold gives a negative value.
+                    limited = (_currentRobotRanking - _tierDataRating[tierIndex]) > ((long)_currentCPU - (long)_tierDataCpu[tierIndex]);
                 }
                 else
                 {
@@ -241,7 +241,7 @@ namespace Mothership
                     float cpu = 0f;
                     if (_tierDataCpu[lastTierIndex] != _tierDataCpu[tierIndex])
                     {
-                        cpu = (float)(_currentCPU - _tierDataCpu[lastTierIndex]) / (float)(_tierDataCpu[tierIndex] - _tierDataCpu[lastTierIndex]);
+                        cpu = (float)((long)_currentCPU - (long)_tierDataCpu[lastTierIndex]) / (float)(_tierDataCpu[tierIndex] - _tierDataCpu[lastTierIndex]);
                     }
                     else if (_tierDataCpu[0] != 0)
                     {
