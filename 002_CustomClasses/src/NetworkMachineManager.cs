@@ -49,8 +49,8 @@ sealed class SpawnPointManager : ISpawnPointManager
 	
 	uint GetNextFreeSpawnPointIndex(int groupId, bool megabot)
 	{
-		SpawningPoint[] spawnPoints = _spawnPointGroupMap[groupId];
-		if (_spawnPointGroupMap.ContainsKey(groupId))
+		SpawningPoint[] spawnPoints;
+		if (_spawnPointGroupMap.TryGetValue(groupId, out spawnPoints))
 		{
 			// The first pass prefers unlocked points whose megabot flag matches. The second
 			// accepts any unlocked point. Both skip points outside the fusion shield.
@@ -74,7 +74,9 @@ sealed class SpawnPointManager : ISpawnPointManager
 	
 	void LockSpawnPoint(uint id, int groupId)
 	{
-		_lockedSpawnPoints[groupId].Add(id);
+		HashSet<uint> locked;
+		if (_lockedSpawnPoints.TryGetValue(groupId, out locked))
+			locked.Add(id);
 	}
 	
 	void UnlockSpawnPoint(uint id, int groupId)
