@@ -196,9 +196,10 @@ internal class PlasmaCannonProjectile : ProjectileBase, IPhysicallyTickable
 		{
 		case 1:
 		case 2:
+			return PlasmaCannonProjectileData.TrailSoundLvl1;
 		case 3:
 		case 4:
-			return PlasmaCannonProjectileData.TrailSoundLvl1;
+			return PlasmaCannonProjectileData.TrailSoundLvl2;
 		case 5:
 		case 6:
 			return PlasmaCannonProjectileData.TrailSoundLvl3;
