@@ -231,17 +231,21 @@ internal class PlayerIOChat
 							}, delegate(PlayerIOError error)
 							{
 								Utility.Console.LogError("GenerateMothershipRoomName() failed " + error.ToString());
+								roomNameGeneratedCallback(FindUnusedRoomName(baseRoomName, language, new RoomInfo[0]));
 							});
 						});
 						serviceConnection.Send(message, delegate
 						{
+							roomNameGeneratedCallback(FindUnusedRoomName(baseRoomName, language, new RoomInfo[0]));
 						});
 					}
 					catch
 					{
+						roomNameGeneratedCallback(FindUnusedRoomName(baseRoomName, language, new RoomInfo[0]));
 					}
 				}, delegate
 				{
+					roomNameGeneratedCallback(FindUnusedRoomName(baseRoomName, language, new RoomInfo[0]));
 				});
 			});
 		}
@@ -325,7 +329,7 @@ internal class PlayerIOChat
 			roomHandle.JoinRoom(onConnected, delegate(Exception e)
 			{
 				// A failed join removes the handle so a retry starts with a new one.
-				_handles.Remove(roomHandle._roomName);
+				RemoveRoom(roomHandle);
 				onError(e);
 			});
 		}
@@ -364,6 +368,9 @@ internal class PlayerIOChat
 
 	private void RemoveRoom(RoomHandle room)
 	{
-		_handles.Remove(room._roomName);
+		if (FindRoom(room._roomName) == room)
+		{
+			_handles.Remove(room._roomName);
+		}
 	}
 }
