@@ -33,7 +33,7 @@ sealed class PlayerMachineInfo
         Vector3 minGrid = GridScaleUtility.GridToWorld(min, targetType);
         Vector3 maxGrid = GridScaleUtility.GridToWorld(max, targetType);
         Vector3 gridSize = maxGrid - minGrid;
-        machineCenter = GridScaleUtility.GridToWorld(min, targetType) + GridScaleUtility.GridToWorld(max, targetType) * 0.5f;
+        machineCenter = (GridScaleUtility.GridToWorld(min, targetType) + GridScaleUtility.GridToWorld(max, targetType)) * 0.5f;
         // The width is the larger horizontal extent. The height is kept separately.
         machineSize = Mathf.Max(gridSize.x, gridSize.z); //This will be the width of the robot
         machineHeight = gridSize.y;
