@@ -7,7 +7,7 @@ namespace Services.Local
 {
     /// <summary>
     /// Loads Config.xml next to the game data folder, writing a default file when none exists, and
-    /// retries every second on access violations.
+    /// retries every second on access violations and I/O errors.
     /// </summary>
     class LoadLocalConfigRequest : ILoadLocalConfigRequest
     {
@@ -28,7 +28,7 @@ namespace Services.Local
 
         System.Collections.IEnumerator LoadConfigTask()
         {
-            // Only AccessViolationException leads to a retry; any other exception ends the task
+            // Only AccessViolationException and IOException lead to a retry; any other exception ends the task
             // without setting isDone.
             for (;;)
             {
@@ -38,6 +38,11 @@ namespace Services.Local
                     AttemptLoadConfig();
                 }
                 catch (System.AccessViolationException e)
+                {
+                    Utility.Console.LogError(e);
+                    success = false;
+                }
+                catch (IOException e)
                 {
                     Utility.Console.LogError(e);
                     success = false;
