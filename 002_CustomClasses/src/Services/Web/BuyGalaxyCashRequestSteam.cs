@@ -2,6 +2,7 @@ using PlayerIOClient;
 using UnityEngine;
 using Services.Web.Internal;
 using Steamworks;
+using System.Globalization;
 using Svelto.ServiceLayer;
 
 namespace Services.Web
@@ -40,7 +41,7 @@ namespace Services.Web
                                                     _galaxyCashShopItem.steamID.m_SteamID.ToString(),
                                                     _galaxyCashShopItem.coinamount,
                                                     _galaxyCashShopItem.currency,
-                                                    (float.Parse(_galaxyCashShopItem.price) * 100.0f).ToString(),
+                                                    (float.Parse(_galaxyCashShopItem.price, CultureInfo.InvariantCulture) * 100.0f).ToString(CultureInfo.InvariantCulture),
                                                     _galaxyCashShopItem.itemname,
                                                     _galaxyCashShopItem.itemID);
         }
