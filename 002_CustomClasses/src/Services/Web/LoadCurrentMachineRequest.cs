@@ -76,7 +76,6 @@ namespace Services.Web
 				// garageSlots.
 				result.model = new MachineModel(CacheDTO.garageSlots[currentSlot].machineModel);
 				answer.succeed(result);
-				TaskComplete();
 			}
 		}
 
