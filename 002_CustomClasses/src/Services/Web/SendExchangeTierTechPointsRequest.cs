@@ -85,6 +85,11 @@ namespace Services.Web
                 var answer = _answer as IServiceAnswer<ExchangeTpServiceData>;
                 if(answer != null && answer.succeed != null)
                     answer.succeed(data);
+
+                isDone = true;
+                progress = 1f;
+                if(_onComplete != null)
+                    _onComplete(true);
             };
         }
     }
