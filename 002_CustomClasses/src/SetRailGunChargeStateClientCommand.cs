@@ -58,6 +58,10 @@ internal sealed class SetRailGunChargeStateClientCommand : ICommand, IInjectable
 	    {
 	        case RailGunState.Idle:
 	            railGun.StopStatusEffect(true);
+                if (!teamsContainer.IsMe(_dependency.shooter, TargetType.Player) || _isReplay)
+                {
+                    Fabric.EventManager.Instance.PostEvent("RailCannonLoopChargingL5", EventAction.StopSound, null, railGun.transform.gameObject);
+                }
 	            break;
 
             case RailGunState.Charging:
