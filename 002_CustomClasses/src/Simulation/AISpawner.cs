@@ -438,10 +438,6 @@ namespace Simulation
                 NewAIBotData.InjectNewAiBots(this);
             }
 
-            // This runs after the branch above, but it adds profiles only when IsUpgraded, which
-            // needs the loaded data. At this point no upgraded profiles are added yet.
-            InitializeReplacementProfiles();
-            
             worldSwitching.OnStartWorldSwitch += OnStartWorldSwitch;
         }
 
@@ -458,6 +454,7 @@ namespace Simulation
             destructionReporter.OnMachineDestroyed += OnMachineDestroyed;
 
             upgradedPracticeData = data;
+            InitializeReplacementProfiles();
             // The countdown stays at 999 until practice data arrives. Afterwards every non-local
             // machine destroyed lowers it by one.
             _upgradedKillsLeftForBoss = data.GetKillCountForNextBoss();
