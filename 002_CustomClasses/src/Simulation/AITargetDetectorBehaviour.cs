@@ -112,7 +112,7 @@ namespace Simulation
                     }
                     else
                     {
-                        if (playerTeam != _myTeam)
+                        if (playerTeam == _myTeam)
                             continue;
                     }
 
@@ -205,7 +205,7 @@ namespace Simulation
             // Compared squared to avoid a square root.
             if (sqrTargetDistance < _shootingInfo.FollowTargetWithinRanges * _shootingInfo.FollowTargetWithinRanges)
             {
-                if (!_foundTarget || _timeLastChecked + 0.25f  > Time.time)
+                if (!_foundTarget || _timeLastChecked + 0.25f  < Time.time)
                 {
                     _timeLastChecked = Time.time;
                     if (_doFullSearch)
