@@ -123,9 +123,9 @@ namespace Simulation
             {
                 foreach (KeyValuePair<InstantiatedCube, int> pair in destructionGroup.cubes)
                 {
-                    // Dictionary.Add throws on a cube already in the group. The caller's catch
-                    // logs it, and the rest of this hit's cubes are not merged.
-                    localDestructionGroup.cubes.Add(pair.Key, pair.Value);
+                    // A cube already in the group takes this hit's value, and the rest of this
+                    // hit's cubes are still merged.
+                    localDestructionGroup.cubes[pair.Key] = pair.Value;
                 }
             }
             else
