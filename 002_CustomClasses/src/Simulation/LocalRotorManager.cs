@@ -318,14 +318,14 @@ internal sealed class LocalRotorManager : RotorManager, IComponent, IAlignmentRe
         }
         float massRatio = 1f;
         // Up to _avgFullHoverAngle the full mass is supported. Past _avgMinHoverAngle the ratio is
-        // _avgMinHoverRatio. Between the two, the ratio ramps from 0 to 1 as the angle grows: with
-        // a range of 0.2 to 0.6 rad, an angle of 0.4 gives 0.5.
+        // _avgMinHoverRatio. Between the two, the ratio ramps from 1 down to _avgMinHoverRatio as
+        // the angle grows: with a range of 0.2 to 0.6 rad, an angle of 0.4 gives the midpoint.
         if (ang > _avgFullHoverAngle)
         {
             massRatio = _avgMinHoverRatio;
             if (ang > _avgFullHoverAngle && ang < _avgMinHoverAngle)
             {
-                massRatio = (ang - _avgFullHoverAngle) / (_avgMinHoverAngle - _avgFullHoverAngle);
+                massRatio = Mathf.Lerp(1f, _avgMinHoverRatio, (ang - _avgFullHoverAngle) / (_avgMinHoverAngle - _avgFullHoverAngle));
             }
         }
         // Lift is sized for at most the rotors' carrying capacity, so an overweight vehicle gets
@@ -363,6 +363,13 @@ internal sealed class LocalRotorManager : RotorManager, IComponent, IAlignmentRe
     {
         float dirSpecialScale  = 1f;
         var   vel              = _rb.velocity;
+        if (_hoverRotors.Count == 0)
+        {
+            for (int i = 0; i < _propRotors.Count; i++)
+            {
+                UpdateRotorVelocity(deltaTime, _propRotors[i]);
+            }
+        }
 
         for (int i = 0; i < _propRotors.Count; i++)
         {
@@ -506,6 +513,8 @@ internal sealed class LocalRotorManager : RotorManager, IComponent, IAlignmentRe
             _avgDriftAcceleration         *= avgFactor;
             _avgDriveMaxSpeed             *= avgFactor;
             _avgDriftMaxSpeedAngle        *= avgFactor * Mathf.Deg2Rad;
+            _avgRotorSize                 *= avgFactor;
+            _avgZeroTiltSize              *= avgFactor;
             _avgTilt                      *= avgFactor * Mathf.Deg2Rad;
             _avgMovementTilt              *= avgFactor * Mathf.Deg2Rad;
             _avgBankTilt                  *= avgFactor * Mathf.Deg2Rad;
