@@ -31,21 +31,21 @@ namespace Simulation
 			bool result;
 			if (flag)
 			{
-				result = false;
+				result = true;
 			}
 			else
 			{
 				bool flag2 = (object)lhs == null && (object)rhs != null;
 				if (flag2)
 				{
-					result = true;
+					result = false;
 				}
 				else
 				{
 					bool flag3 = (object)lhs != null && (object)rhs == null;
 					if (flag3)
 					{
-						result = true;
+						result = false;
 					}
 					else
 					{
