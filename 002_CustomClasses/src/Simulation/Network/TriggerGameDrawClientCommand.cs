@@ -53,7 +53,7 @@ namespace Simulation.Network
             Fabric.EventManager.Instance.PostEvent("KUB_DEMO_fabric_GUI_PlayerDefeated", EventAction.PlaySound);
             Fabric.EventManager.Instance.PostEvent("KUB_DEMO_fabric_GUI_base_capture_all_capture_EnemyBase", EventAction.PlaySound);
 			// Leaves the battle once the HUD animation ends; a null animation skips that wait.
-			ExitOnAnimationEnd(rootObject.animation);
+			ExitOnAnimationEnd(rootObject.GetComponent<Animation>());
 		}
 	}
 }
