@@ -265,9 +265,13 @@ namespace Simulation
 
         private void OnSpawnedOut(SpawnOutParamaters data)
         {
-            // Clears the list but keeps the key; this throws for a player that has no entry, such
-            // as the local player.
-            _remoteOverclockable[data.playerId].Clear();
+            // Clears the list but keeps the key; a player that has no entry, such as the local
+            // player, is skipped.
+            List<IOverclockable> overclockables;
+            if (_remoteOverclockable.TryGetValue(data.playerId, out overclockables))
+            {
+                overclockables.Clear();
+            }
         }
 
         internal void AddComponent(IOverclockable component)
