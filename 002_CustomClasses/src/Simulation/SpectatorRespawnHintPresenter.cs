@@ -232,7 +232,7 @@ namespace Simulation
             {
                 string localizedText = node.SelectSingleNode("text").InnerText;
                 string imageName = node.SelectSingleNode("imageurl").InnerText;
-                string cachedFilePath = GetLocalCacheFolder() + "/" + imageName;
+                string cachedFilePath = GetLocalCacheFolder() + "/" + Path.GetFileName(imageName);
 
                 if (File.Exists(cachedFilePath))
                 {
@@ -260,8 +260,9 @@ namespace Simulation
 
                             File.WriteAllBytes(cachedFilePath, www.bytes);
 
-                            www.texture.name = "HintTex_net_" + Path.GetFileName(cachedFilePath);
-                            OnHintLoaded(www.texture, localizedText);
+                            var tex = www.texture;
+                            tex.name = "HintTex_net_" + Path.GetFileName(cachedFilePath);
+                            OnHintLoaded(tex, localizedText);
                         }
                         else
                         {
