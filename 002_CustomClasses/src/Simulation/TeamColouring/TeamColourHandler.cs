@@ -97,7 +97,7 @@ namespace Simulation.TeamColouring
 								}
 
 								ColourMaterial(newMat, m.shader.name, teamId);
-								var originalMaterial = renderer.sharedMaterials[x];
+								var originalMaterial = m;
 								materials[x] = newMat;
 								_materialCache.Add(originalMaterial, newMat);
 								// Lets a later pass, from this or another handler, get back to the
