@@ -23,10 +23,11 @@ namespace Simulation
 		public void Execute()
 		{
 			int num = this._dependency.protonivity.Length;
-			// The array is reallocated only when the length changes, so repeated updates reuse it.
+			// The arrays are reallocated only when the length changes, so repeated updates reuse them.
 			if (this.gameStatsContainer.protonivity.Length != num)
 			{
 				this.gameStatsContainer.protonivity = new float[num];
+				this.gameStatsContainer.respawnReduction = new int[num];
 			}
 			for (int i = 0; i < num; i++)
 			{
