@@ -289,6 +289,7 @@ public class SpawnEffectController : MonoBehaviour, Framework.Tick.ILateTickable
 	
 	void OnDisable()
 	{
+		isSpawning = false;
 		TickBehaviour.Instance.RemoveLate(this);
 	}
 
