@@ -293,7 +293,7 @@ internal class SplashDamageUtility
             if (collider is BoxCollider)
                 centerTransformed = transform.TransformPoint((collider as BoxCollider).center) - pos;
             else
-                centerTransformed = transform.TransformPoint(collider.bounds.center) - pos;
+                centerTransformed = collider.bounds.center - pos;
 
             TargetType type = LayerToTargetType.Types[transform.gameObject.layer];
 
