@@ -18,7 +18,7 @@ namespace System.IO
                 {
                     // Each element becomes the combined path so far; for "a\\b\\c" the checks are
                     // "a", "a\\b", "a\\b\\c".
-                    paths[i] = Path.Combine(paths[i - 1], paths[i]);
+                    paths[i] = Path.Combine(paths[i - 1].EndsWith(":") ? paths[i - 1] + "\\" : paths[i - 1], paths[i]);
                 }
 
                 if (!Directory.Exists(paths[i]))
