@@ -59,7 +59,7 @@ sealed class TechTreeData : ITechTreeData
         foreach (KeyValuePair<CubeTypeID, TechTreeNode> pair in _allTechTreeData)
         {
             CubeTypeData cubeTypeData = cubeCatalog.CubeTypeDataOf(pair.Key);
-            if (cubeTypeData.cubeData.category == category)
+            if (cubeTypeData != null && cubeTypeData.cubeData.category == category)
                 nodesInCategory.Add(_allTechTreeData[pair.Key]);
         }
         return nodesInCategory;
