@@ -143,9 +143,9 @@ public sealed class ToggleKinematicForVisibility : MonoBehaviour
 
         Vector3 viewPoint =  mainCam.WorldToViewportPoint(_rb.worldCenterOfMass);
 
-        // The margin depends on the current state: the find margin while paused, the lose margin
-        // while active.
-        float viewportTolerance = isPaused ? _findViewportTolerance : _loseViewportTolerance;
+        // The margin depends on the current state: the narrower lose margin while paused, the wider
+        // find margin while active.
+        float viewportTolerance = isPaused ? _loseViewportTolerance : _findViewportTolerance;
         viewportTolerance *= zoom.sqrDrawDistanceScale;
         bool bVisible =
         viewPoint.y >= -viewportTolerance && viewPoint.y <= 1 + viewportTolerance
