@@ -50,7 +50,7 @@ public sealed class WheelGraphics : MonoBehaviour, IDisableOffScreen, IWheelRpmP
     {
         // A wheel rotated past 180 degrees around Y, at level 5 or above, gets its mesh mirrored
         // by negating local Y scale.
-        if (transform.localEulerAngles.y > 180 && cubeWheel.Level >= 5)
+        if (wheelToRotate != null && transform.localEulerAngles.y > 180 && cubeWheel.Level >= 5)
         {
             Vector3 localScale = wheelToRotate.transform.localScale;
             localScale.y *= -1;
@@ -126,7 +126,10 @@ public sealed class WheelGraphics : MonoBehaviour, IDisableOffScreen, IWheelRpmP
 
         // This is captured after any mirroring. OnDisable restores it so spin does not carry
         // across disable and enable.
-        _wheelToRotateOriginalLocalRotation = this.wheelToRotate.localRotation;
+        if (this.wheelToRotate != null)
+        {
+            _wheelToRotateOriginalLocalRotation = this.wheelToRotate.localRotation;
+        }
     }
 
     void OnEnable()
@@ -136,7 +139,10 @@ public sealed class WheelGraphics : MonoBehaviour, IDisableOffScreen, IWheelRpmP
 
     void OnDisable()
     {
-        this.wheelToRotate.localRotation = this._wheelToRotateOriginalLocalRotation;
+        if (this.wheelToRotate != null)
+        {
+            this.wheelToRotate.localRotation = this._wheelToRotateOriginalLocalRotation;
+        }
         TickBehaviour.Instance.RemoveLate(this);
     }
 
