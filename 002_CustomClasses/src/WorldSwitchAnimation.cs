@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Framework.ES;
 using UnityEngine;
 
@@ -17,13 +18,18 @@ public sealed class WorldSwitchAnimation : MonoBehaviour, IComponent, IRunOnWorl
 
     public int priority = 2;
 
+    private static readonly HashSet<AnimationClip> slowedClips = new HashSet<AnimationClip>();
+
     void Awake()
     {
         if (clip != null)
         {
-            // Changes the shared clip asset, so each Awake divides its frame rate again for every
-            // instance using it.
-            clip.frameRate /= Config.Current.Misc.WorldTransitionTimeMult;
+            // Changes the shared clip asset, so its frame rate is divided only once for all
+            // instances using it.
+            if (slowedClips.Add(clip))
+            {
+                clip.frameRate /= Config.Current.Misc.WorldTransitionTimeMult;
+            }
         }
     }
 
