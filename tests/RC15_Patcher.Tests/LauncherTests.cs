@@ -176,6 +176,34 @@ namespace RC15_Patcher.Tests
         }
 
         [Fact]
+        public void AFailedSelfUpdateDownloadKeepsTheLauncher()
+        {
+            // a server that offers another launcher's checksum but fails its download
+            var url = $"http://127.0.0.1:{FreePort()}/";
+            using var server = new HttpListener();
+            server.Prefixes.Add(url);
+            server.Start();
+            new System.Threading.Thread(() =>
+            {
+                try
+                {
+                    while (true)
+                    {
+                        var ctx = server.GetContext();
+                        ctx.Response.StatusCode = ctx.Request.Url.AbsolutePath == "/LAUNCHER-SHA.txt" ? 200 : 404;
+                        ctx.Response.Close(Encoding.ASCII.GetBytes(new string('0', 64)), false);
+                    }
+                }
+                catch (Exception) { } // the listener stopped
+            }) { IsBackground = true }.Start();
+            var launcher = File.ReadAllBytes(Path.Combine(play, "RC15_Patcher"));
+            var (_, output) = Run("-url", url, "-launcherurl", url);
+            Assert.Contains("Updating launcher, please wait...", output);
+            Assert.Equal(launcher, File.ReadAllBytes(Path.Combine(play, "RC15_Patcher")));
+            Assert.False(File.Exists(Path.Combine(play, "RC15_Patcher.old")));
+        }
+
+        [Fact]
         public void GameStartsAfterPatching()
         {
             GameAtV1();
