@@ -69,12 +69,9 @@ public class CubeRadarJammer : MonoBehaviour, IOverclockable, IOverclockableForR
 		yield break;
 	}
 
-	/// <summary>
-	/// No guard at zero: an exit with no matching enter would wrap the byte count to 255.
-	/// </summary>
 	private void HandleOnRangeExit(int playerId, CubeEnemyRadar radar)
 	{
-		if (playerId == this._ownerId)
+		if (playerId == this._ownerId && this._radarCount > 0)
 		{
 			this._radarCount -= 1;
 			this.ComputeCurrentSpeed();
