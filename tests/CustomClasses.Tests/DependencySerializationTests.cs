@@ -28,6 +28,16 @@ public class DependencySerializationTests
 	}
 
 	[Fact]
+	public void FireMissReadsTheHitNormalWhenThereIsATarget()
+	{
+		ReplayStatic.CompatibilityGameVersion = 6420;
+		var sent = new FireMissDependency(3, 7, new Byte3(1, 2, 3), new Vector3(100f, -20f, 5f), true, false, 12.5f, TargetType.Environment, Vector3.right);
+		var got = new FireMissDependency(sent.Serialise());
+		Assert.Equal(1f, got.normal.x, 0.05f);
+		Assert.Equal(0f, got.normal.y, 0.05f);
+	}
+
+	[Fact]
 	public void PowerUpDatabaseReadsTheParticleColourOnlyWhenItDiffers()
 	{
 		var stream = new MemoryStream();
