@@ -66,4 +66,19 @@ public class RobotSwitchingTests
 			File.Delete(replay);
 		}
 	}
+
+	// Picking the robot already in use (the first button's selfButton: "Robot" names the robot's object) and confirming cancels the switch: nothing
+	// goes to the server and the robot is not destroyed.
+	[Fact]
+	public void ConfirmingTheCurrentRobotDoesNotSwitch()
+	{
+		GarageBayTests.SeedTwoRobots(_folder, _name);
+		Store("altMachines", "[1,-1,-1]");
+		string output = SignIn(new Dictionary<string, string> { { "RC15_LOBBY_MODE", "TDM" }, { "RC15_BATTLE_SECONDS", "20" } }, "-frames", "800", "-key", "SwitchWorld@250", "-click", "BattleOnlineButton@260",
+			"-key", "OpenRobotSwitcher@700", "-click", "selfButton@720", "-click", "confirmationButton@730");
+		Assert.Contains("Switch request canceled", output);
+		Assert.DoesNotContain("SelfDestructClientCommand:PerformVisualDestruction", output);
+		foreach (string replay in Directory.GetFiles(Path.Combine(SceneStartTests.GameFolder, "Replays"), "*_" + _name + "_*.rc15replay"))
+			File.Delete(replay);
+	}
 }
