@@ -68,7 +68,7 @@ internal class PlayerBattleScoreData {
 
             // Unspecified means no platoon, so two players without a platoon never count as
             // platoon mates.
-            if (platoonId != (int)igcl.PlayerId.Unspecified &&
+            if (platoonId != (int)LobbyIds.PlayerId.Unspecified &&
                 platoonId == LobbyClientUnity.GetMyPlatoonId()) {
                 return PlatoonColor;
             }

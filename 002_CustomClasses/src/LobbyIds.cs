@@ -1,7 +1,7 @@
 /// <summary>
 /// Ids shared with the lobby: a platoon id of PlayerId.Unspecified means no platoon.
 /// </summary>
-internal static class igcl
+internal static class LobbyIds
 {
 	internal enum PlayerId
 	{
