@@ -479,14 +479,14 @@ internal sealed class InternalPlasmaCannon : InternalBaseWeapon, IProjectileWeap
         bool hasHitTeamBase = false;
         bool hasHitTower = false;
 
-        InstantiatedCube cubeHitForProtониue = null;
+        InstantiatedCube firstHitCube = null;
 
         int playerUsingWeaponTeam = _playerTeamsContainer.GetPlayerTeam(TargetType.Player, _ownerId);
 
         if (hitCubesPlayers.Count > 0)
         {
             hasHitPlayer = true;
-            cubeHitForProtониue = hitCubesPlayers[0].cubeHit;
+            firstHitCube = hitCubesPlayers[0].cubeHit;
 
             for (int i = 0; i < hitCubesPlayers.Count; i++)
             {
@@ -558,9 +558,9 @@ internal sealed class InternalPlasmaCannon : InternalBaseWeapon, IProjectileWeap
 
             // The cube used for the protonium and impact effects is taken from the first list that
             // has hits, in the order players, then team bases, then towers.
-            if (cubeHitForProtониue == null)
+            if (firstHitCube == null)
             {
-                cubeHitForProtониue = hitCubesTeamBases[0].cubeHit;
+                firstHitCube = hitCubesTeamBases[0].cubeHit;
             }
 
             for (int i = 0; i < hitCubesTeamBases.Count; i++)
@@ -589,9 +589,9 @@ internal sealed class InternalPlasmaCannon : InternalBaseWeapon, IProjectileWeap
         {
             hasHitTower = true;
 
-            if (cubeHitForProtониue == null)
+            if (firstHitCube == null)
             {
-                cubeHitForProtониue = hitCubesTowers[0].cubeHit;
+                firstHitCube = hitCubesTowers[0].cubeHit;
             }
 
             for (int i = 0; i < hitCubesTowers.Count; i++)
@@ -700,12 +700,12 @@ internal sealed class InternalPlasmaCannon : InternalBaseWeapon, IProjectileWeap
             }
             
             PerformExplosionEffect(worldHitPosition, hitCubeWorldPosition, normal, hasHitPlayer || hasHitTeamBase || hasHitTower, 
-                hitSelf, cubeHitForProtониue, calcTargetType, 0);
+                hitSelf, firstHitCube, calcTargetType, 0);
         }
         else
         {
             PerformExplosionEffect(worldHitPosition, hitCubeWorldPosition, normal, hasHitPlayer || hasHitTeamBase || hasHitTower,
-                hitSelf, cubeHitForProtониue, targetType, 0);
+                hitSelf, firstHitCube, targetType, 0);
         }
     }
 
