@@ -466,8 +466,8 @@ internal sealed class InternalInstantProjectileWeapon : InternalBaseWeapon, INot
 				}
 
 				int teamId = _playerTeamsContainer.GetPlayerTeam(TargetType.Player, _ownerId);
-				float toppy = _gameStats.GetProtonivityForTeam(hitResult.targetType, teamId);
-				DestructionGroup destructionGroup = _damagePropagator.GetProposedDamage(hitResult.hitTargetId, hitCube, damageInFlicted, 0f, 0, 1.4f, 1 * toppy, machineMap, rigidbodyLookupKey, hitResult.targetType);
+				float protonivity = _gameStats.GetProtonivityForTeam(hitResult.targetType, teamId);
+				DestructionGroup destructionGroup = _damagePropagator.GetProposedDamage(hitResult.hitTargetId, hitCube, damageInFlicted, 0f, 0, 1.4f, 1 * protonivity, machineMap, rigidbodyLookupKey, hitResult.targetType);
 				List<HitCubeInfo> hitCubeInfos = new List<HitCubeInfo>();
 
 				_damagePropagator.GenerateDestructionGroupHitInfo(hitResult.hitTargetId, destructionGroup, ref hitCubeInfos, machineMap);
@@ -866,8 +866,8 @@ internal sealed class InternalInstantProjectileWeapon : InternalBaseWeapon, INot
 				if (playingFlickeringLight)
 				{
 					int playerTeam = _playerTeamsContainer.GetPlayerTeam(TargetType.Player, _ownerId);
-					var tpe = _gameStats.GetProtonivityForTeam(TargetType.FusionTower, playerTeam);
-					ProtonivityHitEffects.TrySpawn(ProtonivityHitType.Small, tpe, playerTeam, hitPosition + Random.insideUnitSphere * 0.15f, Quaternion.identity);
+					var protonivity = _gameStats.GetProtonivityForTeam(TargetType.FusionTower, playerTeam);
+					ProtonivityHitEffects.TrySpawn(ProtonivityHitType.Small, protonivity, playerTeam, hitPosition + Random.insideUnitSphere * 0.15f, Quaternion.identity);
 				}
 			}
 		}
