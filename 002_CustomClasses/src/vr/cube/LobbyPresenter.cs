@@ -12,7 +12,7 @@ namespace vr.cube
         public ILobbyEventWrapperFactory lobbyEventWrapperFactory { private get; set; }
 
         [Inject(true)]
-        public ILobbyEventHandlerFactory lobbylEventHandlerFactory { private get; set; }
+        public ILobbyEventHandlerFactory lobbyEventHandlerFactory { private get; set; }
 
 
         private IServiceEventWrapper _lobbyEventWrapper;
@@ -31,7 +31,7 @@ namespace vr.cube
                     // The expected-players payload is discarded. Any such event is handled as an
                     // invite.
                     _lobbyEventWrapper.AddServiceEventListener(
-                        lobbylEventHandlerFactory.Create<ExpectedPlayersEventListener, PlayerDataDependency[]>(
+                        lobbyEventHandlerFactory.Create<ExpectedPlayersEventListener, PlayerDataDependency[]>(
                             (a) => OnInviteReceived()));          
         }
     }
