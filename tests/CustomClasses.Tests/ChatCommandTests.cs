@@ -5,7 +5,7 @@ using Svelto.Context;
 using Svelto.IoC;
 using Xunit;
 
-// Job 15: a chat line starting with '/' runs the named chat command; moderation commands go to the whisper room.
+// A chat line starting with '/' runs the named chat command; moderation commands go to the whisper room.
 [Collection("EngineLoop")]
 public class ChatCommandTests
 {

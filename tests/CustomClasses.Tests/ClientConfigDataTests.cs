@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-// Job 1: login waits for the client config before it connects.
+// Login waits for the client config before it connects.
 [Collection("EngineLoop")]
 public class ClientConfigDataTests
 {

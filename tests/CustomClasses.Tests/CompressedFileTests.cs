@@ -10,7 +10,7 @@ using Serialization;
 using UnityEngine;
 using Xunit;
 
-// Job 2: compressed asset bundles (.unity3d_c) unpacked after login.
+// Compressed asset bundles (.unity3d_c) unpacked after login.
 [Collection("EngineLoop")]
 public class CompressedFileTests : IDisposable
 {

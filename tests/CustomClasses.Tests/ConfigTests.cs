@@ -4,7 +4,7 @@ using Services.Local;
 using UnityEngine;
 using Xunit;
 
-// Job 22: Config.xml beside the data folder is read, clamped and written back.
+// Config.xml beside the data folder is read, clamped and written back.
 [Collection("EngineLoop")]
 public class ConfigTests
 {

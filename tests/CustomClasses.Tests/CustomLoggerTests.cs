@@ -5,7 +5,7 @@ using CustomClasses;
 using UnityEngine;
 using Xunit;
 
-// Job 25: the custom logger writes the game's log lines, as plain text, into Logs beside the data folder.
+// The custom logger writes the game's log lines, as plain text, into Logs beside the data folder.
 [Collection("EngineLoop")]
 public class CustomLoggerTests
 {

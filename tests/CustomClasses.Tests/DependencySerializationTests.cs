@@ -5,7 +5,7 @@ using CustomClasses.ReplaySystem;
 using UnityEngine;
 using Xunit;
 
-// Job 8: battle network events carry their data as *Dependency bytes (the replay version is shared with the scene starts).
+// Battle network events carry their data as *Dependency bytes (the replay version is shared with the scene starts).
 [Collection("EngineLoop")]
 public class DependencySerializationTests
 {
@@ -68,7 +68,7 @@ public class DependencySerializationTests
 		Assert.NotEqual(defs[1].color, defs[1].particleColor);
 	}
 
-	// Job 7: the lobby's GameServerData (and a replay) carries each player as PlayerDataDependency bytes.
+	// The lobby's GameServerData (and a replay) carries each player as PlayerDataDependency bytes.
 	[Fact]
 	public void LobbyPlayersReadAlternativeRobotsOnlyFromVersion6300()
 	{

@@ -5,7 +5,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
 
-// The parts that the roots bind only to do their work when the framework starts (issue 22): the container creates them at the start.
+// The parts that the roots bind only to do their work when the framework starts: the container creates them at the start.
 public class FrameworkStartTests
 {
 	readonly string _folder = Path.Combine(Path.GetTempPath(), "rc15-start-" + Guid.NewGuid().ToString("N"));

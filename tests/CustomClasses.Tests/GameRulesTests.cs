@@ -4,7 +4,7 @@ using PlayerIOClient;
 using Services.Web;
 using Xunit;
 
-// Small rules the jobs lean on: movement-part scaling (9), tech points replies (17), server strings (27), custom maps (3).
+// Small rules the game leans on: movement-part scaling, tech points replies, server strings, custom maps.
 // In the engine's collection: the game logs through Utility.Console, which is made for one thread.
 [Collection("EngineLoop")]
 public class GameRulesTests

@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-// Job 3: bundles add scenery to a map; the spawner builds the additions of the loaded level.
+// Bundles add scenery to a map; the spawner builds the additions of the loaded level.
 [Collection("EngineLoop")]
 public class MapAdditionsTests
 {

@@ -3,7 +3,7 @@ using System.IO;
 using System.Linq;
 using Xunit;
 
-// The mothership's views that its presenters fill (issue 24, groups 5 to 8), each seen from the login scene with the player's input.
+// The mothership's views that its presenters fill, each seen from the login scene with the player's input.
 public class MothershipEditorViewTests
 {
 	static string SignIn(params string[] input)

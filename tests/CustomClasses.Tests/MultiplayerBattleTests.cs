@@ -3,7 +3,7 @@ using System.IO;
 using System.Linq;
 using Xunit;
 
-// Jobs 7, 8 and 12 against the lobby and battle-server stand-ins: a battle entered from the mothership, recorded, and played back.
+// Against the lobby and battle-server stand-ins: a battle entered from the mothership, recorded, and played back.
 public class MultiplayerBattleTests
 {
 	readonly string _folder = Path.Combine(Path.GetTempPath(), "rc15-mp-" + Guid.NewGuid().ToString("N"));

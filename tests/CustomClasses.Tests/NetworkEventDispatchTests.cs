@@ -7,7 +7,7 @@ using Svelto.Context;
 using Svelto.IoC;
 using Xunit;
 
-// Job 8: a received network event runs its client command, which updates the battle systems.
+// A received network event runs its client command, which updates the battle systems.
 [Collection("EngineLoop")]
 public class NetworkEventDispatchTests
 {

@@ -4,7 +4,7 @@ using System.Linq;
 using System.Text.Json;
 using Xunit;
 
-// Jobs 1 and 18 against the server stand-ins: each run is a player process started at the login scene, with a store of its own.
+// Sign-in and the online services against the server stand-ins: each run is a player process started at the login scene, with a store of its own.
 public class OnlineServicesTests
 {
 	static string NewPlayerFolder()

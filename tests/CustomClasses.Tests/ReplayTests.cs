@@ -9,7 +9,7 @@ using Svelto.ServiceLayer;
 using UnityEngine;
 using Xunit;
 
-// Jobs 13-14: a replay file starts with its metadata; playback reads it and enters the recorded battle
+// A replay file starts with its metadata; playback reads it and enters the recorded battle
 // (as every switch to a planet, once the overclocker levels are cached).
 [Collection("EngineLoop")]
 public class ReplayTests

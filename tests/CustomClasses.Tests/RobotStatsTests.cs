@@ -5,7 +5,7 @@ using Svelto.ServiceLayer;
 using UnityEngine;
 using Xunit;
 
-// Jobs 5 and 7: the garage shows the robot's CPU and tier (and what limits it); matchmaking picks lobbies by the tier.
+// The garage shows the robot's CPU and tier (and what limits it); matchmaking picks lobbies by the tier.
 public class RobotStatsTests
 {
 	class TierData : ITierData

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using Svelto.ServiceLayer;
 using Xunit;
 
-// Job 18: a typed code goes to the server as a serial key or as a promo code.
+// A typed code goes to the server as a serial key or as a promo code.
 public class SerialKeyTests
 {
 	class Request : IApplySerialKeyRequest, IApplyPromoCodeRequest

@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using Xunit;
 
-// Jobs 14 and 15, chat and the social service against their server stand-ins: each run is a player process signed in from the login scene;
+// Chat and the social service against their server stand-ins: each run is a player process signed in from the login scene;
 // the runs of one test share the store, so a second user is one who signed in in an earlier run.
 public class SocialTests
 {

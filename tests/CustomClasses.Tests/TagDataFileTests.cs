@@ -6,7 +6,7 @@ using CustomClasses.Mothership.CubeTags;
 using UnityEngine;
 using Xunit;
 
-// Job 5: cube tags (selector order, rows, hiding) and cube descriptions, read from XML files under Assets/Data.
+// Cube tags (selector order, rows, hiding) and cube descriptions, read from XML files under Assets/Data.
 [Collection("EngineLoop")]
 public class TagDataFileTests : IDisposable
 {
