@@ -1,22 +1,15 @@
 using ExitGames.Client.Photon;
-using System;
-using UnityEngine;
 
-abstract class PhotonEventListenerBase<T> : PhotonEventListenerBase
+abstract class PhotonEventListenerBase
 {
-    Action<T> _onEvent;
-
     /// <summary>
-    /// listener must be non-null, because Invoke calls it without a check.
+    /// This is a byte, matching EventData.Code, while PhotonEventListener uses an int.
     /// </summary>
-    public PhotonEventListenerBase(Action<T> listener)
-    {
-        _onEvent = listener;
-    }
+    public abstract byte EventCode { get; }
+    protected abstract void ParseData(EventData eventData);
 
-    protected void Invoke(T data)
+    public void OnEvent(EventData eventData)
     {
-		Utility.Console.Log("PhotonEventListenerBase.Invoke");
-        _onEvent(data);
+        ParseData(eventData);
     }
 }
