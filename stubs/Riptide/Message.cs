@@ -43,8 +43,7 @@ namespace Riptide
 
 		public ushort GetUShort()
 		{
-			ushort value = BitConverter.ToUInt16(Read(sizeof(ushort)), 0);
-			return value;
+			return BitConverter.ToUInt16(Read(sizeof(ushort)), 0);
 		}
 
 		public byte[] GetBytes()
