@@ -69,10 +69,10 @@ internal class PlasmaCannonProjectile : ProjectileBase, IPhysicallyTickable
 				{
 					light = base.gameObject.AddComponent<Light>();
 				}
-				int num2 = 18;
+				int num2 = PlasmaCannonProjectileData.MAX_LIGHTS;
 				if (num < 3)
 				{
-					num2 = 12;
+					num2 = PlasmaCannonProjectileData.MAX_LIGHTS_LQ;
 				}
 				// This uses a strict greater-than, so a count equal to the cap still gets a light.
 				if (PlasmaCannonProjectileData.ActiveProjectileCount > num2)
