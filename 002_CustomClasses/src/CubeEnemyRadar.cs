@@ -129,7 +129,7 @@ public sealed class CubeEnemyRadar : MonoBehaviour, IOverclockable, IOverclockab
 		// Staggers start counters over 0..35 so radars placed together do not all scan on the same
 		// frame.
 		this._lastTargetCheck = CubeEnemyRadar._StartFrame++;
-		CubeEnemyRadar._StartFrame %= 36;
+		CubeEnemyRadar._StartFrame %= CubeEnemyRadar.CHECK_FOR_NEW_TARGET_EVERY_X_FRAMES;
 		// Range 110 is remapped to 55 and range 115 to 85; every other value is used as set.
 		if (this.range == 110f)
 		{
@@ -180,7 +180,7 @@ public sealed class CubeEnemyRadar : MonoBehaviour, IOverclockable, IOverclockab
 		this._battleStarted = true;
 		// A negative counter holds off the first scan for about 72 ticks after game start, because
 		// FindTarget only scans once the counter passes 36.
-		this._lastTargetCheck = -36;
+		this._lastTargetCheck = -CubeEnemyRadar.CHECK_FOR_NEW_TARGET_EVERY_X_FRAMES;
 	}
 
 	private void FindTarget()
@@ -191,7 +191,7 @@ public sealed class CubeEnemyRadar : MonoBehaviour, IOverclockable, IOverclockab
 		}
 		// A scan runs when the counter reaches 37, about one tick in 37. The counter is reset to 0
 		// after each scan.
-		if (this._lastTargetCheck > 0 && this._lastTargetCheck > 36)
+		if (this._lastTargetCheck > 0 && this._lastTargetCheck > CubeEnemyRadar.CHECK_FOR_NEW_TARGET_EVERY_X_FRAMES)
 		{
 			this._inCameraRange = this.cameraHelper.InRangeToMachine(TargetType.Player, this.ownerId, 100f, true);
 			// When the radar system is off, only the camera-range flag is refreshed. The counter
@@ -354,7 +354,7 @@ public sealed class CubeEnemyRadar : MonoBehaviour, IOverclockable, IOverclockab
 	private void SetIndicators()
 	{
 		// Runs only on ticks where FindTarget did not just scan and reset the counter.
-		if (this._lastTargetCheck <= 36)
+		if (this._lastTargetCheck <= CubeEnemyRadar.CHECK_FOR_NEW_TARGET_EVERY_X_FRAMES)
 		{
 			return;
 		}
