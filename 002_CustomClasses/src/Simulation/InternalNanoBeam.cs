@@ -187,7 +187,7 @@ namespace Simulation
 		{
 			// Range 33 times the level factor times the modifier; the raycast reach is 5 percent
 			// longer, so 33 gives 34.65.
-			_currentRange = _rangeOC * 33f * _rangeModifier;
+			_currentRange = _rangeOC * RANGE * _rangeModifier;
 			// May run before the beam effect exists, since InitializeWeapon can come before Start;
 			// InstantiateBeamEffects copies the range in later.
 			if (_beamGfx != null)
