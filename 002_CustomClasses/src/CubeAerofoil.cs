@@ -410,7 +410,7 @@ internal sealed class CubeAerofoil : MonoBehaviour, IPausableFunctionalCube, IOv
 		{
 			float num = Mathf.Sign(_inputDir) * flapSpeed * _flapSpeedMult;
 			// Under input the flap angle stays within MAX_ANGLE either way.
-			_flapMag = Mathf.Clamp(_flapMag + num * TimeC.deltaTime * Time.timeScale, -40f, 40f);
+			_flapMag = Mathf.Clamp(_flapMag + num * TimeC.deltaTime * Time.timeScale, -MAX_ANGLE, MAX_ANGLE);
 		}
 		// Undo the previous angle before applying the new one, so the flap sits at _flapMag from
 		// its rest pose and rotations never accumulate.
@@ -523,7 +523,7 @@ internal sealed class CubeAerofoil : MonoBehaviour, IPausableFunctionalCube, IOv
 		float num2 = dragMaxVelocity * _speedModifierValueLerped * _wingTotalDiminishingReturns;
 		// At most 1.4 m/s (SPEED_DOWN_BOOST) is taken off the speed when moving down, slightly
 		// delaying drag while falling.
-		float num3 = Mathf.Clamp(Vector3.Dot(velocity, Vector3.down), 0f, 1f) * 1.4f;
+		float num3 = Mathf.Clamp(Vector3.Dot(velocity, Vector3.down), 0f, 1f) * SPEED_DOWN_BOOST;
 		float num4 = magnitude - num3;
 		float num5 = num2 - num;
 		float curve = InterpollationCurves.GetCurve(Mathf.Clamp(num4 - num, 0f, num5), num5, InterpollationCurve.Square);
