@@ -273,20 +273,20 @@ internal sealed class CubeHAR : MonoBehaviour
 				blinkDirection = Camera.main.transform.forward.normalized;
 				_blinkAccel = blinkDirection;
 				_blinkAccel.Normalize();
-				_blinkAccel *= 1f * ARBlinkDataContainer.Data.forceMultiplier;
+				_blinkAccel *= EXTRA_FORCE_MULTIPLIER * ARBlinkDataContainer.Data.forceMultiplier;
 				applyForces = true;
 				// This force is spent as a velocity change on each of the next ten local Updates
 				// that fall inside the 0.5 s window.
 				applyBlinkForceTicks = 10;
 			}
 		}
-		else if (!useTime || !(TimeC.time - _chargeStartTime > 2f))
+		else if (!useTime || !(TimeC.time - _chargeStartTime > MAX_CHARGE_TIME))
 		{
 			// Charge factor from 1 to 2. Held 1 s gives 1.5; held 2 s or more gives 2.
-			float num = 1f + 0.5f * Mathf.Clamp(TimeC.time - _chargeStartTime, 0f, 2f) * 1f;
+			float num = 1f + 0.5f * Mathf.Clamp(TimeC.time - _chargeStartTime, 0f, MAX_CHARGE_TIME) * EXTRA_FORCE_MULTIPLIER;
 			// Pushes up and backward. Level forward gives about 0.89 up and 0.45 back after
 			// normalising.
-			Vector3 vector = Vector3.up - 0.5f * cacheRBT.forward;
+			Vector3 vector = Vector3.up - BACKWARDS_FACTOR * cacheRBT.forward;
 			vector.Normalize();
 			// Mass is capped at maxMass, so heavier vehicles get the same impulse.
 			vector *= Mathf.Clamp(RB.mass, 0f, maxMass) * accel;
@@ -311,7 +311,7 @@ internal sealed class CubeHAR : MonoBehaviour
 	public void FireSFX(bool useTime)
 	{
 		// This window is 2 s unless blink data supplies chargeTime.
-		float num = 2f;
+		float num = MAX_CHARGE_TIME;
 		if (ARBlinkDataContainer.IsLogicActive)
 		{
 			num = ARBlinkDataContainer.Data.chargeTime;
@@ -445,7 +445,7 @@ internal sealed class CubeHAR : MonoBehaviour
 			harManager.StartCharge();
 			_lastInput = true;
 		}
-		if (cubeInput.PulseAR && _lastInput && isActive && TimeC.time - _chargeStartTime > 2f)
+		if (cubeInput.PulseAR && _lastInput && isActive && TimeC.time - _chargeStartTime > MAX_CHARGE_TIME)
 		{
 			harManager.PulseAR(false);
 		}
