@@ -194,7 +194,7 @@ internal sealed class CubeHoverBlade : MonoBehaviour, IDisableOffScreen, IRemote
 
 	internal DiminishingReturnsScalar brakeDiminishingReturns;
 
-	private float _brakeMultiplier = 1800f;
+	private float _brakeMultiplier = BRAKE_FORCE;
 
 	private float arBlinkMult = 1f;
 
@@ -206,9 +206,9 @@ internal sealed class CubeHoverBlade : MonoBehaviour, IDisableOffScreen, IRemote
 
 	private float _hoverForceDistRatio;
 
-	private float _angularVelDragEffect = 0.9f;
+	private float _angularVelDragEffect = ANGULAR_VELOCITY_DRAG_EFFECT;
 
-	private float _velDragEffect = 0.98f;
+	private float _velDragEffect = SIDEWAYS_VELOCITY_DRAG_EFFECT;
 
 	private const float STARTING_HOVER_HEIGHT = 0.3333f;
 
