@@ -512,22 +512,22 @@ internal sealed class InternalPlasmaCannon : InternalBaseWeapon, IProjectileWeap
                 {
                     if (_isMegaWeapon)
                     {
-                        electronivity = 0.5f;
+                        electronivity = ELECTRONIVITY_AT_RADIUS_EDGE;
                     }
                     else
                     {
-                        electronivity = 0.5f;
+                        electronivity = ELECTRONIVITY_AT_RADIUS_EDGE;
                     }
                 }
                 else
                 {
                     if (_isMegaWeapon)
                     {
-                        electronivity = Mathf.Lerp(0.5f, ELECTRONIVITY_MEGA, damageAsPercent);
+                        electronivity = Mathf.Lerp(ELECTRONIVITY_AT_RADIUS_EDGE, ELECTRONIVITY_MEGA, damageAsPercent);
                     }
                     else
                     {
-                        electronivity = Mathf.Lerp(0.5f, ELECTRONIVITY, damageAsPercent);
+                        electronivity = Mathf.Lerp(ELECTRONIVITY_AT_RADIUS_EDGE, ELECTRONIVITY, damageAsPercent);
                     }
                 }
 
