@@ -233,12 +233,12 @@ public sealed class IndependentWheelGraphics : MonoBehaviour, IDisableOffScreen,
 			{
 				// The stored angle is within ±3.33, scaled by the modifier, so ×10 gives up to about
 				// ±33° times the modifier before the per-wheel limit.
-				float num = Mathf.Clamp(this._steerAngle * this._steerAngleModifier * 10f, -this._maxSteeringAngle, this._maxSteeringAngle);
+				float num = Mathf.Clamp(this._steerAngle * this._steerAngleModifier * IndependentWheelGraphics.STEER_SCALE, -this._maxSteeringAngle, this._maxSteeringAngle);
 				this.steeringNode.localRotation = Quaternion.AngleAxis(-num, Vector3.up);
 			}
 			else
 			{
-				float num2 = Mathf.Clamp(this._steerAngle * this._steerAngleModifier * 10f, -this._maxSteeringAngle, this._maxSteeringAngle);
+				float num2 = Mathf.Clamp(this._steerAngle * this._steerAngleModifier * IndependentWheelGraphics.STEER_SCALE, -this._maxSteeringAngle, this._maxSteeringAngle);
 				this.steeringNode.localRotation = Quaternion.AngleAxis(num2, Vector3.up);
 			}
 		}
