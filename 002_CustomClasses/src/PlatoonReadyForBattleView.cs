@@ -36,7 +36,7 @@ public class PlatoonReadyForBattleView : MonoBehaviour, IInitialize
 
 	private bool _waiting;
 
-	private float _timeToSound = 1f;
+	private float _timeToSound = SOUND_PERIOD;
 
 	[Inject(true)]
 	internal PlatoonReadyForBattleDisplay platoonReadyForBattleDisplay { private get; set; }
@@ -160,7 +160,7 @@ public class PlatoonReadyForBattleView : MonoBehaviour, IInitialize
 			_timeToSound -= Time.deltaTime;
 			if (_timeToSound < 0f)
 			{
-				_timeToSound = 1f;
+				_timeToSound = SOUND_PERIOD;
 				PlaySound();
 			}
 		}
