@@ -74,12 +74,9 @@ internal static class InputInjector
 
     }
 
-    /// <summary>
-    /// Replays uses the literal 6, which equals CAT_REPLAY.
-    /// </summary>
     private static void CreateNewCategories(List<InputCategory> inputCategories, List<InputMapCategory> inputMapCategories)
     {
-        var newInputCategory = new InputCategoryBuilder(6, "Replays", "Battle Replays", true);
+        var newInputCategory = new InputCategoryBuilder(CAT_REPLAY, "Replays", "Battle Replays", true);
         inputCategories.Add(newInputCategory.Build());
         inputMapCategories.Add(newInputCategory.BuildMap());
         
