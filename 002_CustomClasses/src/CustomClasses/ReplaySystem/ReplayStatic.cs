@@ -15,7 +15,7 @@ namespace CustomClasses.ReplaySystem
         /// Magic bytes at the start of every replay file; a file without them fails the metadata
         /// read as a header error.
         /// </summary>
-        internal static readonly byte[] Header = new byte[7] { 0x3C, 0x52, 0x43, 0xFF, 0x31, 0x35, 0x3E };
+        internal static readonly byte[] Header = new byte[HEADER_SIZE] { 0x3C, 0x52, 0x43, 0xFF, 0x31, 0x35, 0x3E };
 
         /// <summary>
         /// Metadata keys are written into replay files, so renaming a value breaks reading existing
