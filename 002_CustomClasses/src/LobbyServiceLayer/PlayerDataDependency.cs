@@ -76,7 +76,7 @@ namespace LobbyServiceLayer
 
             _userName = PlayerIOUtility.Instance.MyPlayerName;
             teamId = 0;
-            platoonId = 255;
+            platoonId = LobbyClientUnity.NO_PLATOON_ID;
         }
 
         public PlayerDataDependency(string _name, string _robotName, WeaponCategory _weaponCategory, uint _armourTier, RobotClass _robotClass)
@@ -88,7 +88,7 @@ namespace LobbyServiceLayer
             armourTier = _armourTier;
             robotClass = _robotClass;
 
-            platoonId = 255;
+            platoonId = LobbyClientUnity.NO_PLATOON_ID;
         }
 
         /// <summary>
