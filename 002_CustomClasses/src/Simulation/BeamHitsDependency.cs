@@ -140,7 +140,7 @@ namespace Simulation
                 if (machineInstances.Count == 0 || instances != hitCubeInfo[i].machineOwner)
                 {
                     instances = (byte)hitCubeInfo[i].machineOwner;
-                    machineInstances.Add((byte)instances);
+                    machineInstances.Add(instances);
                     // This stores each group's start index. The Count appended after the loop lets
                     // index i+1 minus index i give every group's length.
                     machineSeperateCount.Add(i);
@@ -154,7 +154,7 @@ namespace Simulation
             bw.WriteByte((byte)machineInstances.Count);
             for (int i = 0; i < machineInstances.Count; i++)
             {
-                bw.WriteByte((byte)machineInstances[i]);
+                bw.WriteByte(machineInstances[i]);
 
                 ushort cubeCount = (ushort)(machineSeperateCount[i + 1] - machineSeperateCount[i]);
                 

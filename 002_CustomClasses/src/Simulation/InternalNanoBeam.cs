@@ -132,12 +132,12 @@ namespace Simulation
 			// Base damage is 10 percent above the stat, and deathmatch-style modes add another 10
 			// percent and cut heal to 75 percent. Example: 100 becomes 110, then 121; heal 100
 			// becomes 75.
-			_initialDamagePerSecond = Mathf.FloorToInt((float)bw.beamStats.damagePerSecond * 1.1f);
+			_initialDamagePerSecond = Mathf.FloorToInt(bw.beamStats.damagePerSecond * 1.1f);
 			_initialHealPerSecond = bw.beamStats.healPerSecond;
 			if (GameModeUtil.IsDeathmatchStyle(WorldSwitching.GetGameModeType()))
 			{
-				_initialDamagePerSecond = Mathf.FloorToInt((float)_initialDamagePerSecond * 1.1f);
-				_initialHealPerSecond = Mathf.FloorToInt((float)_initialHealPerSecond * 0.75f);
+				_initialDamagePerSecond = Mathf.FloorToInt(_initialDamagePerSecond * 1.1f);
+				_initialHealPerSecond = Mathf.FloorToInt(_initialHealPerSecond * 0.75f);
 			}
 			_damagePerSecond = _initialDamagePerSecond;
 			_healPerSecond = _initialHealPerSecond;
@@ -177,8 +177,8 @@ namespace Simulation
 		{
 			// Levels scale the initial values, not the current ones, so repeated level ups don't
 			// compound.
-			_damagePerSecond = Mathf.FloorToInt(levelData.nanoDamagePower * (float)_initialDamagePerSecond);
-			_healPerSecond = Mathf.FloorToInt(levelData.nanoHealPower * (float)_initialHealPerSecond);
+			_damagePerSecond = Mathf.FloorToInt(levelData.nanoDamagePower * _initialDamagePerSecond);
+			_healPerSecond = Mathf.FloorToInt(levelData.nanoHealPower * _initialHealPerSecond);
 			_rangeOC = levelData.nanoRange;
 			UpdateMaxRange();
 		}
@@ -607,7 +607,7 @@ namespace Simulation
 					// Damage is the seconds spent on the cube, divided by the target's modifier,
 					// times damage per second and the owner's two modifiers, floored and clamped
 					// to 0..3245. Example: 0.2 s at 110 per second with all modifiers 1 gives 22.
-					int damage = Mathf.Clamp(Mathf.FloorToInt((float)_damagePerSecond * time * num), 0, 3245);
+					int damage = Mathf.Clamp(Mathf.FloorToInt(_damagePerSecond * time * num), 0, 3245);
 					_damagePropagator.ComputeProposedDamage(key, item.Key, damage, weaponStats.DamageRatioPassedToChasis, weaponStats.DamageRatioConducted, 1f, weaponStats.ProtoniumDamageScale * 0.5f * _gameStats.GetProtonivityForTeam(targetType, playerTeam), machineMap, ref dictionary, targetType);
 				}
 				DestructionGroup destructionGroup = _damagePropagator.GenerateDestructionGroup(dictionary, rigidBody, key, targetType);
@@ -646,7 +646,7 @@ namespace Simulation
 					float time = item.Value;
 					// The heal cap scales with the crit multiplier and the missing bonus, so a
 					// crit raises both the heal and its cap.
-					int healing = Mathf.Clamp(Mathf.FloorToInt((float)_healPerSecond * time * multiplier * num2), 0, Mathf.FloorToInt(4667f * multiplier * num2));
+					int healing = Mathf.Clamp(Mathf.FloorToInt(_healPerSecond * time * multiplier * num2), 0, Mathf.FloorToInt(4667f * multiplier * num2));
 					_healingPropagator.ComputeProposedHeal(TargetType.Player, key, item.Key, healing, ref dictionary, _autoAimEnabled);
 				}
 				DestructionGroup destructionGroup = _healingPropagator.GenerateHealingGroup(key, dictionary);

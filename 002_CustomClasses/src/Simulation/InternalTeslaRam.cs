@@ -843,7 +843,7 @@ namespace Simulation
             float totalMod = damageMultiplier * _modifiers.GetModifierValue(_ownerId, (int)PlayerModifier.TeslaDamagePercent);
             // For example, damage 100, multiplier 1.2 and modifier 1.1 give 132. The cast
             // truncates toward zero.
-            int totalBaseDamage = (int)((float)_currentDamage * totalMod);
+            int totalBaseDamage = (int)(_currentDamage * totalMod);
 
             DestructionGroup damageGroup = _damagePropagator.GetProposedDamage(hitPlayerId, hitCube,
                 totalBaseDamage,

@@ -21,8 +21,8 @@ namespace Simulation {
                 using (BinaryWriter writer = new BinaryWriter(stream)) {
                     // Each id is written as a single byte, so Convert.ToByte throws
                     // OverflowException for any id below 0 or above 255.
-                    writer.Write(Convert.ToByte((int)requestingPlayerId));
-                    writer.Write(Convert.ToByte((int)awardedPlayerId));
+                    writer.Write(Convert.ToByte(requestingPlayerId));
+                    writer.Write(Convert.ToByte(awardedPlayerId));
 
                     return stream.ToArray();
                 }

@@ -16,7 +16,7 @@ namespace Simulation
 		static float _lerp;
 
 		public static double Time { get { return _Time; } }
-		public static float FloatTime { get { return (float) _FloatTime; } }
+		public static float FloatTime { get { return _FloatTime; } }
 		/// <summary>
 		/// Blends from the time before the last server correction to the current time while _lerp
 		/// climbs to 1, so corrections show smoothly.

@@ -322,7 +322,7 @@ namespace Simulation
 
                 if (playerOverclockData.overclockLevelIndex > 0)
                 {
-                    previousClockCycles = (float)_levelThresholds[playerOverclockData.overclockLevelIndex - 1].threshold;
+                    previousClockCycles = _levelThresholds[playerOverclockData.overclockLevelIndex - 1].threshold;
                 }
 
                 // Example: previous 100, target 300 and total 250 give 1 - 50/200 = 0.75. Equal

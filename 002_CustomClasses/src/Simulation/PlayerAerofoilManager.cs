@@ -373,7 +373,7 @@ namespace Simulation
                 }
                 // This is the fraction of aerofoils still present compared with the average count
                 // needed for maximum drag, clamped to the range 0 to 1.
-                float percentageAerofoilsActive = _numAerofoilsForMaxAngularDrag > 0 ? Mathf.Clamp01((float)aerofoils.Count / _numAerofoilsForMaxAngularDrag) : 0f;
+                float percentageAerofoilsActive = _numAerofoilsForMaxAngularDrag > 0 ? Mathf.Clamp01(aerofoils.Count / _numAerofoilsForMaxAngularDrag) : 0f;
                 float angularDragChange = (Mathf.Max(_avgAngularDragMax, _startAngularDrag) - _startAngularDrag) * percentageAerofoilsActive;
 
                 // Extra drag grows with speed up to the average optimum velocity. For example,

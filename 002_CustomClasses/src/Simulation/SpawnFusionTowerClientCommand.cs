@@ -158,7 +158,7 @@ namespace Simulation
                 bool isFriendlyTower = LobbyClientUnity.GetMyTeam() == team;
                 playerTeamsContainer.RegisterPlayerTeam(TargetType.FusionTower, positionIndex, team);
                 minimapPresenter.SetTowerOwner(isFriendlyTower, positionIndex, team);
-                TeamColourUtility.SetRobotTeamColors(!isFriendlyTower, preloadedMachine.machineBoard, (int) team, false, true, false);
+                TeamColourUtility.SetRobotTeamColors(!isFriendlyTower, preloadedMachine.machineBoard, team, false, true, false);
             }
         }
 
