@@ -81,7 +81,7 @@ namespace Mothership
 
         private void GetPlatoonData(Action<Platoon> onGetData)
         {
-            IGetPlatoonDataRequest request = ((IServiceRequestFactory)socialRequestFactory).Create<IGetPlatoonDataRequest>();
+            IGetPlatoonDataRequest request = socialRequestFactory.Create<IGetPlatoonDataRequest>();
             request.SetAnswer(new ServiceAnswer<Platoon>(onGetData, ErrorWindow.ShowStandardErrorWindow));
             request.Execute();
         }

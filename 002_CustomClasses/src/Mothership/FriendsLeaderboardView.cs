@@ -289,7 +289,7 @@ namespace Mothership
 
 			// Unsigned subtraction wraps when the player is above this page, giving a value over
 			// the row count; the checks below then skip highlighting and the arrow is hidden.
-			var newCurPlayerLine = (uint)leaderboardResponse.playerIndexInList - _firstDrawnLine;
+			var newCurPlayerLine = leaderboardResponse.playerIndexInList - _firstDrawnLine;
 
 			if (_curPlayerLine < playerLines.GetLength(0))
 			{

@@ -109,7 +109,7 @@ namespace Mothership
             {
                 // The generic T is boxed to object so it can be converted to an int and matched
                 // against the ButtonType values.
-                switch (Convert.ToInt32((object)message))
+                switch (Convert.ToInt32(message))
                 {
                 // confirmation dialog with GC
                 case (int)ButtonType.CONFIRM_PURCHASE_GARAGE_SLOT_DIALOG:

@@ -154,7 +154,7 @@ namespace Mothership
             // wide.
             if( (float)_cpuMax > 0 )
             {
-                mintScalar = Mathf.Clamp01( (float)_localMinCPU / (float)_cpuMax );
+                mintScalar = Mathf.Clamp01( (float)_localMinCPU / _cpuMax );
             }
             try
             {

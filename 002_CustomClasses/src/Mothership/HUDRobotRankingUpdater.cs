@@ -148,7 +148,7 @@ namespace Mothership
                     float startOfTierOffset = (tierWidth) * ((float)_localCurrentTier - 1);
                     // Same mapping with CPU bounds. The subtraction is done in uint, so CPU is
                     // expected to be at or above the tier's lower bound.
-                    float tierOffset = tierWidth / (float)(_tierCPUBoundMax - _tierCPUBoundMin) * (float)(_localCurrentRobotCPU - _tierCPUBoundMin);
+                    float tierOffset = tierWidth / (_tierCPUBoundMax - _tierCPUBoundMin) * (_localCurrentRobotCPU - _tierCPUBoundMin);
                     float sliderValue = startOfTierOffset + tierOffset;
 
                     currentRRSlider.value = sliderValue;

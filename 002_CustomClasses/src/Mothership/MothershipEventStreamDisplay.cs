@@ -159,7 +159,7 @@ namespace Mothership
 			// Alpha step per slot. With maxAlpha 1, minAlpha 0.5 and 4 events the step is 0.5 / 5
 			// = 0.1, so slots show 1.0, 0.9, 0.8, 0.7, and the last visible one stays above
 			// minAlpha.
-			float alpha = (maxAlpha - minAlpha) / (float)(messageCount + 1);
+			float alpha = (maxAlpha - minAlpha) / (messageCount + 1);
 
 			// Index 0 is the oldest event, since events are appended. It gets full alpha, and
 			// newer ones fade.

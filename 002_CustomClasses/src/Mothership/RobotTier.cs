@@ -220,7 +220,7 @@ namespace Mothership
                 {
                     // On the top tier, CPU difference is signed so current CPU below the
                     // threshold gives a negative value.
-                    limited = (_currentRobotRanking - _tierDataRating[tierIndex]) > ((long)_currentCPU - (long)_tierDataCpu[tierIndex]);
+                    limited = (_currentRobotRanking - _tierDataRating[tierIndex]) > ((long)_currentCPU - _tierDataCpu[tierIndex]);
                 }
                 else
                 {
@@ -241,11 +241,11 @@ namespace Mothership
                     float cpu = 0f;
                     if (_tierDataCpu[lastTierIndex] != _tierDataCpu[tierIndex])
                     {
-                        cpu = (float)((long)_currentCPU - (long)_tierDataCpu[lastTierIndex]) / (float)(_tierDataCpu[tierIndex] - _tierDataCpu[lastTierIndex]);
+                        cpu = (float)((long)_currentCPU - _tierDataCpu[lastTierIndex]) / (_tierDataCpu[tierIndex] - _tierDataCpu[lastTierIndex]);
                     }
                     else if (_tierDataCpu[0] != 0)
                     {
-                        cpu = (float)_currentCPU / (float)_tierDataCpu[0];
+                        cpu = (float)_currentCPU / _tierDataCpu[0];
                     }
 
                     // True means rating progress exceeds CPU progress, so rating is the limiter.

@@ -709,7 +709,7 @@ namespace Mothership
                 }
                 else if (needsPremiumItem)
                 {
-                    thisCube.SetTimeAvailable((float)node.readyTime);
+                    thisCube.SetTimeAvailable(node.readyTime);
                     thisCube.SetStateNonPremium();
                 }
                 else if (IsAnyAdjacentNodeUnlocked(node) || IsAdjacentTostart(node))
