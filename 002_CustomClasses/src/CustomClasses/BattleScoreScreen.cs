@@ -69,7 +69,7 @@ namespace CustomClasses
             if (playerCount > 12)
             {
                 float currentScale = this.transform.localScale.x;
-                float newScale = currentScale - Mathf.Clamp01((float)(playerCount - 12) / 12f) * 0.5f;
+                float newScale = currentScale - Mathf.Clamp01((playerCount - 12) / 12f) * 0.5f;
                 this.transform.localScale = Vector3.one * newScale;
                 Utility.Console.Log($"Updated Scoreboard scale to {newScale} with {playerCount} players");
             }

@@ -65,7 +65,7 @@ namespace CustomClasses
                     var critMultiplier = UnityEngine.Mathf.Clamp(critHeal.GetMultiplier(playerId), 0.98f, 1.2f);
                     // Example: 20000 HPS × 0.5 s × 1.2 = 12000 heal points, rounded up to a whole
                     // number.
-                    var total = UnityEngine.Mathf.CeilToInt((float) healingPerSecond * timeHealed * critMultiplier);
+                    var total = UnityEngine.Mathf.CeilToInt(healingPerSecond * timeHealed * critMultiplier);
                     healingPropagator.ComputeProposedAuraHeal(TargetType.Player, playerId, total, ref _proposedResult);
                     var group = healingPropagator.GenerateHealingGroup(playerId, _proposedResult);
                     if (group.cubes.Count > 0)

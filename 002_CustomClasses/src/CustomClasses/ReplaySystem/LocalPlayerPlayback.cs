@@ -86,7 +86,7 @@ namespace CustomClasses.ReplaySystem
                     float num2 = key - currentTick;
                     int num3 = key - this._lastNonInterpFrame.tick;
                     float num4 = num2 / num3;
-                    float num5 = 1f / (float)num3;
+                    float num5 = 1f / num3;
                     float t = 1f - num4 + num * num5;
                     localPlayerFrame = LocalPlayerFrame.Interpolate(this._lastNonInterpFrame, localPlayerFrame3, t);
                 }

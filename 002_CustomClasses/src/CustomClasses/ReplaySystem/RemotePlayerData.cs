@@ -45,7 +45,7 @@ namespace CustomClasses.ReplaySystem
 			{
 				// Caps the preallocation at the bytes left so a corrupt count cannot force a huge
 				// allocation.
-				capacity = (int)Math.Min((long)capacity, baseStream.Length - baseStream.Position);
+				capacity = (int)Math.Min(capacity, baseStream.Length - baseStream.Position);
 			}
 			this._dataPerTick = new Dictionary<int, MachineMotionDependency>(capacity);
 			for (int i = 0; i < (int)num; i++)

@@ -161,7 +161,7 @@ namespace CustomClasses.ReplaySystem
                         try
                         {
                             byte b = binaryReader.ReadByte();
-                            for (int i = 0; i < (int)b; i++)
+                            for (int i = 0; i < b; i++)
                             {
                                 uint num = int24Serializer.ReadUInt24(binaryReader);
                                 byte[] item = binaryReader.ReadBytes((int)num);
@@ -178,8 +178,8 @@ namespace CustomClasses.ReplaySystem
                             {
                                 ushort count = binaryReader.ReadUInt16();
                                 ushort count2 = binaryReader.ReadUInt16();
-                                this.fusionTowerModel = binaryReader.ReadBytes((int)count);
-                                this.teamBaseModel = binaryReader.ReadBytes((int)count2);
+                                this.fusionTowerModel = binaryReader.ReadBytes(count);
+                                this.teamBaseModel = binaryReader.ReadBytes(count2);
                             }
                             catch (Exception ex2)
                             {
@@ -218,12 +218,12 @@ namespace CustomClasses.ReplaySystem
                         }
                         try
                         {
-                            int num3 = (int)binaryReader.ReadByte();
+                            int num3 = binaryReader.ReadByte();
                             this.remotePlayerMotionData = new Dictionary<int, RemotePlayerData>(num3);
                             for (int k = 0; k < num3; k++)
                             {
                                 byte b2 = binaryReader.ReadByte();
-                                this.remotePlayerMotionData[(int)b2] = new RemotePlayerData(binaryReader);
+                                this.remotePlayerMotionData[b2] = new RemotePlayerData(binaryReader);
                             }
                         }
                         catch (Exception ex5)
@@ -289,7 +289,7 @@ namespace CustomClasses.ReplaySystem
         /// </summary>
         private static int CapacityForRemaining(int count, Stream stream)
         {
-            return (int)Math.Min((long)count, stream.Length - stream.Position);
+            return (int)Math.Min(count, stream.Length - stream.Position);
         }
 
         public const string REPLAY_EXTENSION = "rc15replay";

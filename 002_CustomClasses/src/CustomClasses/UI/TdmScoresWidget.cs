@@ -68,7 +68,7 @@ namespace CustomClasses.UI
                     }
                     else
                     {
-                        targetScoreDisplay.text = "TARGET:\n" + TextFormattingUtility.ToStringWithSpacing((uint)scoreTarget.Value);
+                        targetScoreDisplay.text = "TARGET:\n" + TextFormattingUtility.ToStringWithSpacing(scoreTarget.Value);
                     }
                 }
             }

@@ -15,7 +15,7 @@ internal sealed class SaveCubeHotbarLayout : BaseService, IAbstractTask, ISaveCu
 	/// <summary>
 	/// The string code passed to the base is the error code for this service.
 	/// </summary>
-	public SaveCubeHotbarLayout() : base((Enum) StringCode.CUBE_HOTBAR_SAVE_ERROR)
+	public SaveCubeHotbarLayout() : base(StringCode.CUBE_HOTBAR_SAVE_ERROR)
 	{
 	}
 

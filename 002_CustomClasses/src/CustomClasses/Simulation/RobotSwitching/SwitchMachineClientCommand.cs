@@ -61,7 +61,7 @@ namespace CustomClasses.Simulation.RobotSwitching
 
             // This must be read before SetActiveMachineId, while oldMachine is still the active
             // robot's id.
-            UnityEngine.Rigidbody rbd = rigidbodyDataContainer.GetRigidBodyData(TargetType.Player, (int)_dependency.playerId, oldMachine);
+            UnityEngine.Rigidbody rbd = rigidbodyDataContainer.GetRigidBodyData(TargetType.Player, _dependency.playerId, oldMachine);
             if (livePlayersContainer.IsPlayerAlive(TargetType.Player, _dependency.playerId))
             {
                 // Position, rotation, velocity and angular velocity are captured before the
@@ -69,7 +69,7 @@ namespace CustomClasses.Simulation.RobotSwitching
                 // motion.
                 var spawnpointDependency = new SpawnPointDependency(rbd.worldCenterOfMass,
                                                                     rbd.rotation,
-                                                                    (int)_dependency.playerId,
+                                                                    _dependency.playerId,
                                                                     rbd.velocity,
                                                                     rbd.angularVelocity);
 
