@@ -442,34 +442,34 @@ internal static class AnalyticsEvent
 		{
 			// Above the top tier, the price scales from the 150000 rate, so 300000 coins gives
 			// 159.90.
-			return (float)amountToBuy / 150000f * 79.95f;
+			return amountToBuy / 150000f * 79.95f;
 		}
 		if (amountToBuy >= 65000)
 		{
-			float num = ((float)amountToBuy - 65000f) / 85000f;
+			float num = (amountToBuy - 65000f) / 85000f;
 			// Example: 107500 coins is halfway through this band and gives 59.95.
 			return 39.95f + (79.95f - 39.95f) * num;
 		}
 		if (amountToBuy >= 25000)
 		{
-			float num2 = ((float)amountToBuy - 25000f) / 40000f;
+			float num2 = (amountToBuy - 25000f) / 40000f;
 			// 20 is the gap from 19.95 to 39.95. Example: 45000 coins gives 29.95.
 			return 19.95f + 20f * num2;
 		}
 		if (amountToBuy >= 10000)
 		{
-			float num3 = ((float)amountToBuy - 10000f) / 15000f;
+			float num3 = (amountToBuy - 10000f) / 15000f;
 			// Example: 17500 coins is halfway through this band and gives 14.95.
 			return 9.95f + (19.95f - 9.95f) * num3;
 		}
 		if (amountToBuy >= 4500)
 		{
-			float num4 = ((float)amountToBuy - 4500f) / 5500f;
+			float num4 = (amountToBuy - 4500f) / 5500f;
 			// 5 is the gap from 4.95 to 9.95. Example: 7250 coins gives 7.45.
 			return 4.95f + 5f * num4;
 		}
 		// Below the first tier, the price scales from zero, so 2250 coins gives 2.475.
-		return (float)amountToBuy / 4500f * 4.95f;
+		return amountToBuy / 4500f * 4.95f;
 	}
 
 	public static void BI_CubeUnlock(string cubeID, int amount)

@@ -55,7 +55,7 @@ internal static class BinaryReaderWriterExtensions
         // If the stream ends early, ReadBytes returns fewer bytes, so the string comes back
         // shorter.
         byte length = reader.ReadByte();
-        return Encoding.ASCII.GetString( reader.ReadBytes( (int)length ) );
+        return Encoding.ASCII.GetString( reader.ReadBytes( length ) );
     }
 
     /// <summary>
@@ -96,7 +96,7 @@ internal static class BinaryReaderWriterExtensions
     internal static string ReadStringUInt16Length( this BinaryReader reader )
     {
         UInt16 length = reader.ReadUInt16();
-        return Encoding.ASCII.GetString( reader.ReadBytes( (int)length ) );
+        return Encoding.ASCII.GetString( reader.ReadBytes( length ) );
     }
 
     /// <summary>
@@ -119,7 +119,7 @@ internal static class BinaryReaderWriterExtensions
         // Null and empty strings are both written as a 3 byte zero length.
         if ( string.IsNullOrEmpty( str ) )
         {
-            int24Serializer.WriteUInt24( writer, (UInt32)0 );
+            int24Serializer.WriteUInt24( writer, 0 );
             return;
         }
 

@@ -1109,7 +1109,7 @@ internal sealed class ChatController : Svelto.Context.IWaitForFrameworkDestructi
         {
             return _friendChats[chatIndex]._name.Substring(0, 2);
         }
-        return ((int)chatIndex + 1).ToString();
+        return (chatIndex + 1).ToString();
     }
 
     private void ProcessRoomMessage(ChatRoomType roomType, string sender, string text, ChatColour colour, List<string> senderUserFlags, bool isLocal, bool isEnemy = false)

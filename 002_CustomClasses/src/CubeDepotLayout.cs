@@ -149,7 +149,7 @@ public sealed class CubeDepotLayout : MonoBehaviour, IChainListener, Framework.T
         // Free width after the borders and buttons, shared between buttonsInWidth + 1 gaps.
         // Example: width 1000, borders 100, 4 buttons of 150 give 300 / 5 = 60.
         float actualSpacing = UnityEngine.Screen.width - leftBorder - rightBorder - buttonsInWidth * cubeWidgetSize.x;
-        actualSpacing /= (float)(buttonsInWidth + 1);
+        actualSpacing /= (buttonsInWidth + 1);
 
         // Half of the width left after the buttons and their gaps centres the grid. Example above:
         // (800 - 4 * 210) / 2 = -20.

@@ -364,7 +364,7 @@ public sealed class CubeEnemyRadar : MonoBehaviour, IOverclockable, IOverclockab
 			float num2 = Vector3.Distance(this._currentTarget.worldCenterOfMass, this.vertTrans.position);
 			// Range split into bands: with range 60 and 4 lights, light i turns on under 60 - 15i,
 			// so the lights need under 45, 30 and 15. Light 0 is always on.
-			float num3 = this._currentRange / (float)num;
+			float num3 = this._currentRange / num;
 			for (int i = 0; i < num; i++)
 			{
 				GameObject gameObject = this.indicators[i];
@@ -374,7 +374,7 @@ public sealed class CubeEnemyRadar : MonoBehaviour, IOverclockable, IOverclockab
 					{
 						gameObject.SetActive(true);
 					}
-					else if (num2 < this._currentRange - (float)i * num3)
+					else if (num2 < this._currentRange - i * num3)
 					{
 						gameObject.SetActive(true);
 					}

@@ -539,7 +539,7 @@ internal sealed class CubeHoverBlade : MonoBehaviour, IDisableOffScreen, IRemote
 			flag = true;
 		}
 		// Damping grows with blade count, reaching full at 5.5 or more blades.
-		float t = Mathf.Clamp01((float)this.numHoverBlades / 5.5f);
+		float t = Mathf.Clamp01(this.numHoverBlades / 5.5f);
 		float t2 = Mathf.Clamp01(this.maxHoverHeight * 1.5f / this._distToGround);
 		float num = this._angularVelDragEffect;
 		// At zero weight this gives 1.05, which the early return below skips; damping only happens

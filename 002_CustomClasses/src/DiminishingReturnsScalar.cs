@@ -36,27 +36,27 @@ public sealed class DiminishingReturnsScalar
 		float num = 0f;
 		if (numItems > numValidItems)
 		{
-			num += (float)numValidItems;
+			num += numValidItems;
 			int num2 = numItemsMinScale - numValidItems;
 			if (numItems > numItemsMinScale)
 			{
-				num += (float)num2 * (diminishingReturnsStart - diminishingReturnsScale) * 0.5f + (float)num2 * diminishingReturnsScale;
+				num += num2 * (diminishingReturnsStart - diminishingReturnsScale) * 0.5f + num2 * diminishingReturnsScale;
 				int num3 = numItems - numItemsMinScale;
-				num += (float)num3 * diminishingReturnsScale;
+				num += num3 * diminishingReturnsScale;
 			}
 			else
 			{
 				int num3 = numItems - numValidItems;
-				float t = (float)num3 / (float)num2;
+				float t = (float)num3 / num2;
 				float num4 = diminishingReturnsStart - t * (diminishingReturnsStart - diminishingReturnsScale);
-				num += (float)num3 * (diminishingReturnsStart - num4) * 0.5f + (float)num3 * num4;
+				num += num3 * (diminishingReturnsStart - num4) * 0.5f + num3 * num4;
 			}
 		}
 		else
 		{
-			num += (float)numItems;
+			num += numItems;
 		}
-		diminishingReturnsValue = num / (float)numItems;
+		diminishingReturnsValue = num / numItems;
 		return diminishingReturnsValue;
 	}
 

@@ -15,13 +15,13 @@ internal sealed class GameStatsDependency : NetworkEvents.NetworkDependency
 		{
 			// The per-team arrays are sized from the count byte, so they may differ from the
 			// container's fixed two.
-			int num = (int)fastBinaryReader.ReadByte();
+			int num = fastBinaryReader.ReadByte();
 			this.protonivity = new float[num];
 			this.respawnReduction = new int[num];
 			for (int i = 0; i < num; i++)
 			{
 				this.protonivity[i] = fastBinaryReader.ReadSingle();
-				this.respawnReduction[i] = (int)fastBinaryReader.ReadInt16();
+				this.respawnReduction[i] = fastBinaryReader.ReadInt16();
 			}
 			this.fusionShieldHealMult = fastBinaryReader.ReadSingle();
 			this.baseDamageMult = fastBinaryReader.ReadSingle();

@@ -7,7 +7,7 @@ class GuiUtilities
     /// </summary>
     public static string FormatTime(float seconds)
     {
-        int flooredMinutes = Mathf.FloorToInt(seconds / (float)60);
+        int flooredMinutes = Mathf.FloorToInt(seconds / 60);
         string secondsFlooredString = Mathf.FloorToInt(seconds - flooredMinutes*60).ToString("D2");
         return flooredMinutes + ":" + secondsFlooredString;
     }

@@ -920,7 +920,7 @@ abstract class InternalBaseWeapon : IInternalWeapon, IComponent
         float animTime = lifeTime / 0.1f;
         float alpha = 1.0f - animTime;
         // Floor of 0.25, so levels below 3 all light the same.
-        float levelScale = Mathf.Max((float)Level * 0.1f, 0.25f);
+        float levelScale = Mathf.Max(Level * 0.1f, 0.25f);
 
         light.intensity = 10 + (5 * levelScale);
         if (Level == 11)

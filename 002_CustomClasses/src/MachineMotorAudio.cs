@@ -97,7 +97,7 @@ internal sealed class MachineMotorAudio : MonoBehaviour, ITickable
 					}
 				}
 
-				float meanLevel = (float)sumLevel / (float)_wheels.Length;
+				float meanLevel = (float)sumLevel / _wheels.Length;
 				Fabric.EventManager.Instance.SetParameter( _wheelSound, "Level", meanLevel, _audioSource );
 
 			}

@@ -205,7 +205,7 @@ internal sealed class MachineSimulationBuilder : IInitialize
                 }
 
                 //Spread out the updates
-                weaponTrail.updateIntervalOffset = (float)i / (float)numFlags * 1f / weaponTrail.Fps;
+                weaponTrail.updateIntervalOffset = (float)i / numFlags * 1f / weaponTrail.Fps;
 
             }
         }

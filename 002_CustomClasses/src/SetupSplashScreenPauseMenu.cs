@@ -18,7 +18,7 @@ public sealed class SetupSplashScreenPauseMenu : MonoBehaviour, IChainListener {
         if (message is ButtonType)
         {
             // Converts the boxed enum to its underlying int, then casts it back to ButtonType.
-            ButtonType type = (ButtonType)((int)Convert.ToInt32(message));
+            ButtonType type = (ButtonType)(Convert.ToInt32(message));
             if (type == ButtonType.Confirm)
             {
                 Application.Quit();

@@ -125,7 +125,7 @@ internal sealed class SingleplayerData
                 {
                     // Share of the team using this category. For example, 2 of 6 gives 0.333,
                     // which is not below 0.33, so the machine is kept only on the 11% roll.
-                    var percent = ((float)teamWeaponCategoryTypeCount / (float)playerTeamCounts);
+                    var percent = ((float)teamWeaponCategoryTypeCount / playerTeamCounts);
                     
                     var result = (percent < 0.33f || UnityEngine.Random.value < 0.11f/*It's rare*/) 
                         && aiMachine.escalatorData.IsValid(currentEscalatorLevel);

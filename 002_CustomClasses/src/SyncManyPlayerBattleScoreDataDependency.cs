@@ -17,8 +17,8 @@ internal sealed class SyncManyPlayerBattleScoreDataDependency : NetworkEvents.Ne
 		{
 			// The count is one byte, so at most 255 players fit.
 			byte b = fastBinaryReader.ReadByte();
-			this.dependencies = new SyncPlayerBattleScoreDataDependency[(int)b];
-			for (int i = 0; i < (int)b; i++)
+			this.dependencies = new SyncPlayerBattleScoreDataDependency[b];
+			for (int i = 0; i < b; i++)
 			{
 				// Every record reads from the same reader in turn, so their layouts must match
 				// exactly.

@@ -440,7 +440,7 @@ public class TankTrackGraphics : MonoBehaviour, IDisableOffScreen, IRemoteMultip
             totalRadius += trackScroll.wheels[i].radius;
         }
         // Example: radius 0.5 gives a circumference of about 3.14 m, so 3.14 m/s is 60 RPM.
-        totalRadius /= (float)trackScroll.wheels.Length;
+        totalRadius /= trackScroll.wheels.Length;
 
         //  Calculate wheel rotation spin
         float wheelRotationSpin = _remoteSpeed / (totalRadius * Mathf.PI * 2f);
@@ -492,7 +492,7 @@ public class TankTrackGraphics : MonoBehaviour, IDisableOffScreen, IRemoteMultip
             foreach (float rpmValue in trackScroll.pastRPM)
                 totalRPM += rpmValue;
 
-            return totalRPM / (float)numFrames;
+            return totalRPM / numFrames;
         }
 
         return 0;       // Remote tanks are calculating differently

@@ -529,7 +529,7 @@ sealed class WheelManager : IComponent, ITickable, IPhysicallyTickable, IAlignme
 
             // Calculate angular drag scaler based on wheel counts from 0 to ANGULAR_DRAG_MAX_OUT_WHEEL_COUNT.
             // This is to reduce the too-easy-to-land problem with high wheel counts.
-            float angularDragScaler = Mathf.Min(1f, (float)wheelCount / (float)ANGULAR_DRAG_MAX_OUT_WHEEL_COUNT);
+            float angularDragScaler = Mathf.Min(1f, (float)wheelCount / ANGULAR_DRAG_MAX_OUT_WHEEL_COUNT);
             // Scaler grows with wheel count up to 6 wheels; e.g. 3 wheels give 0.5, while 2 wheels
             // give 2/6 * 0.25 ≈ 0.083.
             if (wheelCount <= 2)
@@ -935,7 +935,7 @@ sealed class WheelManager : IComponent, ITickable, IPhysicallyTickable, IAlignme
 
         int localSuspensionCount = wheelCount + _hoverBlades.Count + _aerofoils.Count;
         // Mass is split across wheels, hover blades and aerofoils in proportion to their counts.
-        float massPerSuspension = _mass * ((float)wheelCount / (float)localSuspensionCount);
+        float massPerSuspension = _mass * ((float)wheelCount / localSuspensionCount);
         for (int i = 0; i < wheelCount; ++i)
         {
             CubeWheel wheel = _wheels[i];

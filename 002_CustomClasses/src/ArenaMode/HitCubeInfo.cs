@@ -5,7 +5,7 @@ namespace ArenaMode
 {
 	internal sealed class HitCubeInfo
 	{
-		public Byte3 gridLoc = new Byte3((byte)0, (byte)0, (byte)0);
+		public Byte3 gridLoc = new Byte3(0, 0, 0);
 
 		public int damage;
 

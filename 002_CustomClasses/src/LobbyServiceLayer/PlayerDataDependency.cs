@@ -136,7 +136,7 @@ namespace LobbyServiceLayer
                 if (CustomClasses.ReplaySystem.ReplayStatic.CompatibilityGameVersion >= 6300)
                 {
                     byte alternativeMachinesCount = reader.ReadByte();
-                    alternativeMachines = new AlternativeMachineData[(int)alternativeMachinesCount];
+                    alternativeMachines = new AlternativeMachineData[alternativeMachinesCount];
                     for (int i = 0; i < alternativeMachinesCount; i++)
                     {
                         AlternativeMachineData aMdata = new AlternativeMachineData();
