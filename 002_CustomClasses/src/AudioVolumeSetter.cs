@@ -22,7 +22,7 @@ public sealed class AudioVolumeSetter : UnityEngine.MonoBehaviour
   {
     if (this.masterVolumeController != null)
     {
-      this.masterVolumeController.OnChangeMasterVolumes += (System.Action<float, float>)this.WhenChangeMasterVolumes;
+      this.masterVolumeController.OnChangeMasterVolumes += this.WhenChangeMasterVolumes;
       if (this.masterVolumeController.GetMasterVolumesSaved())
       {
         this.musicGroupComp.Volume = this.masterVolumeController.GetMusicVolume();

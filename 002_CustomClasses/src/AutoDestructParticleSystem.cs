@@ -9,7 +9,7 @@ public sealed class AutoDestructParticleSystem : UnityEngine.MonoBehaviour, Fram
   private void OnEnable()
   {
     if ((UnityEngine.Object) TickBehaviour.Instance != (UnityEngine.Object) null)
-      TickBehaviour.Instance.AddLate((Framework.Tick.ILateTickable) this);
+      TickBehaviour.Instance.AddLate(this);
     this._recycled = false;
     // Starting at -0.5 puts the first check about 1.25 s after enabling. Later checks run every
     // 0.75 s.
@@ -19,7 +19,7 @@ public sealed class AutoDestructParticleSystem : UnityEngine.MonoBehaviour, Fram
   private void OnDisable()
   {
     if ((UnityEngine.Object) TickBehaviour.Instance != (UnityEngine.Object) null)
-      TickBehaviour.Instance.RemoveLate((Framework.Tick.ILateTickable) this);
+      TickBehaviour.Instance.RemoveLate(this);
     this._recycled = true;
     this._checkTime = 0.0f;
   }
@@ -27,7 +27,7 @@ public sealed class AutoDestructParticleSystem : UnityEngine.MonoBehaviour, Fram
   public void LateTick(float deltaSec)
   {
     this._checkTime += deltaSec;
-    if (this._recycled || (UnityEngine.Object) this._particleSystem == (UnityEngine.Object) null || (double) this._checkTime <= 0.75)
+    if (this._recycled || (UnityEngine.Object) this._particleSystem == (UnityEngine.Object) null || this._checkTime <= 0.75)
       return;
     this._checkTime = 0.0f;
     // IsAlive(true) also counts child systems, so the object stays active until every particle is

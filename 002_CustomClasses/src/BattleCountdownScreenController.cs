@@ -84,7 +84,7 @@ internal sealed class BattleCountdownScreenController : IWaitForFrameworkDestruc
     /// Joins the social event room on startup; the platoon tier listener is registered only once
     /// the connection exists. A connection failure is rethrown as an exception.
     /// </summary>
-    public void OnFrameworkInitialized() => PlayerIOComms.Instance.CreateJoinSocialEventRoom(new Action<Connection>(this.OnEventWrapperCreated), (Action<PlayerIOError>) (error => this.OnFailedToConnect((Exception) new Exception(error.ToString()))), 0, 0);
+    public void OnFrameworkInitialized() => PlayerIOComms.Instance.CreateJoinSocialEventRoom(new Action<Connection>(this.OnEventWrapperCreated), (Action<PlayerIOError>) (error => this.OnFailedToConnect(new Exception(error.ToString()))), 0, 0);
 
     public void OnFrameworkDestroyed()
     {
@@ -99,7 +99,7 @@ internal sealed class BattleCountdownScreenController : IWaitForFrameworkDestruc
 
     private void OnFailedToConnect(Exception exception) => throw exception;
 
-    private void RegisterListeners() => PlayerIOComms.Instance.AddMessageEventHandler<uint>(SocialEventCode.PlatoonTierChanged, (SocialEventListener<uint>) this.socialEventHandlerFactory.Create<PlatoonTierChangedEventListener, uint>((Action<uint>) (a => this.OnPlatoonTierChanged())));
+    private void RegisterListeners() => PlayerIOComms.Instance.AddMessageEventHandler<uint>(SocialEventCode.PlatoonTierChanged, this.socialEventHandlerFactory.Create<PlatoonTierChangedEventListener, uint>((Action<uint>) (a => this.OnPlatoonTierChanged())));
 
     public void SetView(BattleCountdownScreen view) => this._view = view;
 

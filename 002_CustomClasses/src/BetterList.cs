@@ -68,9 +68,9 @@ public class BetterList<T>
     {
         // Capacity doubles with a floor of 32: a null buffer gets 32, a 10-slot buffer gets 32 and
         // a 40-slot buffer gets 80.
-        T[] array = this.buffer != null ? (T[]) new T[Mathf.Max(this.buffer.Length << 1, 32)] : (T[]) new T[32];
+        T[] array = this.buffer != null ? new T[Mathf.Max(this.buffer.Length << 1, 32)] : new T[32];
         if (this.buffer != null && this.size > 0)
-            this.buffer.CopyTo((System.Array) array, 0);
+            this.buffer.CopyTo(array, 0);
         this.buffer = array;
     }
 
@@ -89,7 +89,7 @@ public class BetterList<T>
             this.buffer = objArray;
         }
         else
-            this.buffer = (T[]) null;
+            this.buffer = null;
     }
 
     /// <summary>
@@ -100,7 +100,7 @@ public class BetterList<T>
     public void Release()
     {
         this.size = 0;
-        this.buffer = (T[]) null;
+        this.buffer = null;
     }
 
     public void Add(T item)
@@ -136,7 +136,7 @@ public class BetterList<T>
         {
             // Uses the stored element's own Equals, unlike Remove, which uses
             // EqualityComparer<T>.Default.
-            if (object.Equals((object) this.buffer[index], (object) item))
+            if (object.Equals(this.buffer[index], item))
                 return true;
         }
         return false;
@@ -148,7 +148,7 @@ public class BetterList<T>
             return -1;
         for (int index = 0; index < this.size; ++index)
         {
-            if (object.Equals((object) this.buffer[index], (object) item))
+            if (object.Equals(this.buffer[index], item))
                 return index;
         }
         return -1;

@@ -57,7 +57,7 @@ sealed class FireMissClientCommand : ICommand, IInjectableCommand
                 break;
             case WeaponCategory.RailGun:
                 ((InternalRailGun)internalBaseWeapon.weapon).PerformFireEffect(false, _dependency.hit, _dependency.hitSelf,
-                    _dependency.normal, normalVector, false, (InstantiatedCube)null, _dependency.targetType, distance);
+                    _dependency.normal, normalVector, false, null, _dependency.targetType, distance);
                 break;
             case WeaponCategory.PlasmaCannon:
                 ((InternalPlasmaCannon)internalBaseWeapon.weapon).PerformExplosionEffect(_dependency.hitPoint, _dependency.hitPoint, 

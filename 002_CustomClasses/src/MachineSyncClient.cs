@@ -62,7 +62,7 @@ internal sealed class MachineSyncClient : IMachineSyncClient
         var history = remoteClientHistory.GetMachineHistory(playerId, machineId);
 
         if (history != null)
-            history.Flush(new PlayerMachineMotionHistoryFrame((List<RBEntity>)null, motion));
+            history.Flush(new PlayerMachineMotionHistoryFrame(null, motion));
     }
 
     void Receive(int playerId, MachineMotionDependency motion)

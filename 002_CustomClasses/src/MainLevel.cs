@@ -84,8 +84,8 @@ internal sealed class MainLevel : SystemRoot, IUnityContext, IEntitySystemContex
     // _processed is handed to the container, and its hooks are notified at framework start and
     // stop. Every Bind call below is only a registration; no instance exists until Build or Inject
     // asks for it.
-    this.container = (IContainer) new ContextContainer(this._processed, new BaseContainerHooks());
-    this._gameObjectFactory = (IGameObjectFactory) new ContextGameObjectFactory((IUnityContext) this);
+    this.container = new ContextContainer(this._processed, new BaseContainerHooks());
+    this._gameObjectFactory = new ContextGameObjectFactory(this);
     this.container.Bind<MapTheater>().AsInstance<MapTheater>(new MapTheater());
     this.container.Bind<IMonoBehaviourFactory>().AsInstance<ContextMonoBehaviourFactory>(new ContextMonoBehaviourFactory(this));
     this.container.Bind<IGameObjectFactory>().AsInstance<IGameObjectFactory>(this._gameObjectFactory);
@@ -297,7 +297,7 @@ internal sealed class MainLevel : SystemRoot, IUnityContext, IEntitySystemContex
     // below, which read its results in the same frame.
     this.AddPriorityTickable(entitysystem);
     this.AddEngine(new WorldSwitchingEngine(this.container.Build<WorldSwitching>()));
-    this.AddTickable(new GUIShortcutTicker((GUIInputController) builder));
+    this.AddTickable(new GUIShortcutTicker(builder));
     this.AddTickable(this.container.Build<HintSystemController>());
     this.AddTickable(this.container.Build<BalanceRefresher>());
     this.AddTickable(this.container.Build<PremiumMembership>());
@@ -315,14 +315,14 @@ internal sealed class MainLevel : SystemRoot, IUnityContext, IEntitySystemContex
     // it.
     this.container.Build<CustomClasses.Mothership.PaintModeGhostCube>();
     this.AddLateTickable(this.container.Build<CustomClasses.Mothership.EditorMassUtility>());
-    WorldSwitchInputMothership worldSwitchInput = new WorldSwitchInputMothership((GUIInputController) builder, this.container.Build<Mothership.NormalBattleAvailability>(), this.container.Build<ChallengeBattleAvailability>(), this.container.Build<MegabossBattleAvailability>(), this.container.Build<ClassicModeAvailability>(), this.container.Build<DesiredGameMode>());
-    this.AddComponent((IComponent) worldSwitchInput);
+    WorldSwitchInputMothership worldSwitchInput = new WorldSwitchInputMothership(builder, this.container.Build<Mothership.NormalBattleAvailability>(), this.container.Build<ChallengeBattleAvailability>(), this.container.Build<MegabossBattleAvailability>(), this.container.Build<ClassicModeAvailability>(), this.container.Build<DesiredGameMode>());
+    this.AddComponent(worldSwitchInput);
     // This object is created outside the container, so Inject supplies its dependencies before it
     // is added. AddComponent then injects it a second time.
-    this.AddComponent((IComponent) this.container.Inject<PlatoonChatMotherShip>(new PlatoonChatMotherShip()));
-    this.AddComponent((IComponent) this.container.Build<MirrorMode>());
-    this.AddComponent((IComponent) this.container.Build<TechPointsTradePresenter>());
-    this.AddComponent((IComponent) this.container.Build<RobotNudgeManager>());
+    this.AddComponent(this.container.Inject<PlatoonChatMotherShip>(new PlatoonChatMotherShip()));
+    this.AddComponent(this.container.Build<MirrorMode>());
+    this.AddComponent(this.container.Build<TechPointsTradePresenter>());
+    this.AddComponent(this.container.Build<RobotNudgeManager>());
     HUDEngine hudEngine = this.container.Build<HUDEngine>();
     this.AddEngine(hudEngine);
     // The HUD engine is both an engine and a priority tickable, so it updates early in the frame
@@ -332,7 +332,7 @@ internal sealed class MainLevel : SystemRoot, IUnityContext, IEntitySystemContex
     if (Utility.FramerateDisplay.ShouldBeShownInGame())
     {
       Utility.FramerateDisplay component = Utility.FramerateDisplayFactory.ResolveAndCreate();
-      this.AddComponent((IComponent) component);
+      this.AddComponent(component);
       this.AddLateTickable(component);
     }
     // Also registered as both an engine and a plain tickable.
@@ -342,7 +342,7 @@ internal sealed class MainLevel : SystemRoot, IUnityContext, IEntitySystemContex
     // These services are built only so that they exist. None of them is ticked or added, and each
     // one hooks itself up while it is being constructed.
     this.BuildClasses();
-    this.AddComponent((IComponent) this.container.Build<CustomClasses.UndoController>());
+    this.AddComponent(this.container.Build<CustomClasses.UndoController>());
     this.AddLateTickable(this.container.Build<CustomClasses.Mothership.GarageAdvertScreen>());
     this.AddLateTickable(this.container.Build<AutoSaveController>());
     // This must match the check in SetupContainer. Building the hotbar when it was never bound
@@ -353,7 +353,7 @@ internal sealed class MainLevel : SystemRoot, IUnityContext, IEntitySystemContex
     this.AddLateTickable(o);
     // Maintenance mode gets the same GUI controller, so its screen goes through the same display
     // handling.
-    MaintenanceMode.Instance.Init(this._gameObjectFactory, (GUIInputController) builder);
+    MaintenanceMode.Instance.Init(this._gameObjectFactory, builder);
   }
 
   private void BuildClasses()
@@ -417,7 +417,7 @@ internal sealed class MainLevel : SystemRoot, IUnityContext, IEntitySystemContex
       this.container.Inject<MonoBehaviour>(behaviour);
     if (!(behaviour is IContextAware contextAware))
       return;
-    contextAware.OnAddedToContext((IEntitySystemContext) this);
+    contextAware.OnAddedToContext(this);
   }
 
   public void OnMonoBehaviourRemoved(MonoBehaviour behaviour)
@@ -430,7 +430,7 @@ internal sealed class MainLevel : SystemRoot, IUnityContext, IEntitySystemContex
       this.RemoveComponent(component);
     if (!(behaviour is IContextAware contextAware))
       return;
-    contextAware.OnRemovedFromContext((IEntitySystemContext) this);
+    contextAware.OnRemovedFromContext(this);
   }
 
   /// <summary>
