@@ -268,10 +268,8 @@ namespace CustomClasses.Mothership
                     // If the mirrored cell is empty, mirrorReplacedCubeID stays 0 and the
                     // mirror-only check and placement below are skipped.
                     if (nullableMirrorCell != null)
-                        mirrorReplacedCubeID = nullableMirrorCell.info.CubeType;
-
-                    if (nullableMirrorCell != null)
                     {
+                        mirrorReplacedCubeID = nullableMirrorCell.info.CubeType;
                         //Add mirror cube gridPos
                         gridPossToReplace.Add(mirroredGridPos);
 
