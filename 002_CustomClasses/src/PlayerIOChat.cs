@@ -213,6 +213,8 @@ internal class PlayerIOChat
 		// The name is cached after the first lookup. ClearMothershipRoomName forces a new query.
 		if (_mothershipRoomName == null)
 		{
+			// Each failed step falls back to a room name that no listed room holds.
+			Action useUnusedRoomName = () => roomNameGeneratedCallback(FindUnusedRoomName(baseRoomName, language, new RoomInfo[0]));
 			PlayerIOUtility.Instance.WaitForClientToBeReady(delegate(PlayerIOClient.Client client)
 			{
 				PlayerIOUtility.Instance.QueryWebService(delegate(WebServiceConnection serviceConnection)
@@ -231,21 +233,21 @@ internal class PlayerIOChat
 							}, delegate(PlayerIOError error)
 							{
 								Utility.Console.LogError("GenerateMothershipRoomName() failed " + error.ToString());
-								roomNameGeneratedCallback(FindUnusedRoomName(baseRoomName, language, new RoomInfo[0]));
+								useUnusedRoomName();
 							});
 						});
 						serviceConnection.Send(message, delegate
 						{
-							roomNameGeneratedCallback(FindUnusedRoomName(baseRoomName, language, new RoomInfo[0]));
+							useUnusedRoomName();
 						});
 					}
 					catch
 					{
-						roomNameGeneratedCallback(FindUnusedRoomName(baseRoomName, language, new RoomInfo[0]));
+						useUnusedRoomName();
 					}
 				}, delegate
 				{
-					roomNameGeneratedCallback(FindUnusedRoomName(baseRoomName, language, new RoomInfo[0]));
+					useUnusedRoomName();
 				});
 			});
 		}
