@@ -333,18 +333,17 @@ public sealed class CubeEnemyRadar : MonoBehaviour, IOverclockable, IOverclockab
 			}
 			float num4 = num2 * num3;
 			Vector3 localEulerAngles = this.vertTrans.localEulerAngles;
-			// Pitch is applied only when the new local Z angle falls at or outside the
-			// (minDishAngle, maxDishAngle) range; inside that range the pitch step is skipped.
+			// Pitch is applied only when the new local Z angle stays inside the
+			// (minDishAngle, maxDishAngle) range; at or outside it the pitch step is skipped.
 			if (num4 + localEulerAngles.z > this.minDishAngle)
 			{
 				float num5 = num2 * num3;
 				Vector3 localEulerAngles2 = this.vertTrans.localEulerAngles;
 				if (num5 + localEulerAngles2.z < this.maxDishAngle)
 				{
-					return;
+					this.vertTrans.Rotate(new Vector3(0f, 0f, num2 * num3), Space.Self);
 				}
 			}
-			this.vertTrans.Rotate(new Vector3(0f, 0f, num2 * num3), Space.Self);
 			return;
 		}
 		// With no target, the dish sweeps around continuously.
