@@ -92,8 +92,8 @@ namespace Services.Web
 				{
 					answer.succeed(response);
 				}
+				TaskComplete();
 			};
-			TaskComplete();
 		}
 
 		void TaskComplete()

@@ -72,9 +72,9 @@ namespace Svelto.ServiceLayer
                 {
                     answer.succeed(new BlinkData(isActive, forceMult, cooldownTime, chargeTime));
                 }
-            };
 
-            TaskComplete();
+                TaskComplete();
+            };
         }
 
         private void TaskComplete()

@@ -110,9 +110,9 @@ namespace Svelto.ServiceLayer
                 {
                     answer.succeed(new OverclockerAdvancementData(CacheDTO.overclockerAdvancementData));
                 }
+                TaskComplete();
             };
             CacheDTO.overclockerAdvancementDataExpire = DateTime.UtcNow + TimeSpan.FromHours(1);
-            TaskComplete();
         }
 
         /// <summary>

@@ -187,9 +187,9 @@ namespace Svelto.ServiceLayer
                 var answer = _answer as IServiceAnswer<SingleplayerData>;
                 if (answer != null && answer.succeed != null)
                     answer.succeed(CacheDTO.singleplayerData[_tier - 1]);
-            };
 
-            TaskComplete();
+                TaskComplete();
+            };
         }
 
         private void TaskComplete()
