@@ -68,6 +68,24 @@ namespace Mothership
             mirrorMode.OnMirrorModeChanged += OnMirrorModeStateChanged;
         }
 
+        void OnDestroy()
+        {
+            if( cpuPower != null )
+            {
+                cpuPower.UnregisterOnMaxCPUChanged(OnCPUPowerChange);
+                cpuPower.UnregisterOnUsedCPUChanged(OnCPULoadChange);
+            }
+
+            if( robotTier != null )
+                robotTier.UnregisterOnRobotTierChanged(OnTierChanged);
+
+            if( cubeHolder != null )
+                cubeHolder.OnCubeSelectedChanged -= OnCubeSelectedChanged;
+
+            if( mirrorMode != null )
+                mirrorMode.OnMirrorModeChanged -= OnMirrorModeStateChanged;
+        }
+
         void OnCubeSelectedChanged(CubeTypeID iD)
         {
             UpdateHUD();
