@@ -23,13 +23,12 @@ public sealed class AudioVolumeSetter : UnityEngine.MonoBehaviour
     if (this.masterVolumeController != null)
     {
       this.masterVolumeController.OnChangeMasterVolumes += this.WhenChangeMasterVolumes;
+      // The voice-over group is the fourth child of the music group's parent.
+      this._voGroupComp = this.musicGroupComp.transform.parent.GetChild(3).GetComponent<Fabric.GroupComponent>();
       if (this.masterVolumeController.GetMasterVolumesSaved())
       {
         this.musicGroupComp.Volume = this.masterVolumeController.GetMusicVolume();
         this.afxGroupComp.Volume = this.masterVolumeController.GetAFXVolume();
-        // The voice-over group is the fourth child of the music group's parent. It is only looked
-        // up when saved volumes exist, so on the other path it stays null.
-        this._voGroupComp = this.musicGroupComp.transform.parent.GetChild(3).GetComponent<Fabric.GroupComponent>();
         // Voice-over follows the effects volume, e.g. 0.8 effects × 0.5 multiplier = 0.4.
         this._voGroupComp.Volume = this.afxGroupComp.Volume * Config.Current.Audio.VoiceoverVolumeMultiplier;
         this.volumeInitializer.Initialize(this.musicGroupComp.Volume, this.afxGroupComp.Volume);
@@ -47,7 +46,7 @@ public sealed class AudioVolumeSetter : UnityEngine.MonoBehaviour
   {
     this.musicGroupComp.Volume = musicVolume;
     this.afxGroupComp.Volume = afxVolume;
-    // Null when no saved volumes existed at Start.
+    // Null only when the fourth child holds no group.
     if ((UnityEngine.Object) this._voGroupComp != (UnityEngine.Object) null)
       this._voGroupComp.Volume = afxVolume * Config.Current.Audio.VoiceoverVolumeMultiplier;
   }
