@@ -9,7 +9,7 @@ public sealed class EventRouterClientUnity : MonoBehaviour
 		// Sends only when this peer is a client with a live connection; otherwise the event is
 		// dropped without error.
 		if (Network.peerType == NetworkPeerType.Client && Network.connections.Length > 0)
-			networkView.RPC("ReceiveRemoteEvent", RPCMode.Server, (int)type, data);
+			networkView.RPC("ReceiveRemoteEvent", RPCMode.Server, (short)type, data);
 	}
 	
 	[RPC]
