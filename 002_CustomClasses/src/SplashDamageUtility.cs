@@ -270,9 +270,8 @@ internal class SplashDamageUtility
     public void SplashDamageCubes(int shooterId, Sphere sphere, ref HitResult hitResult, bool hitDirectCube, TargetType hitTargetType, int directHitPlayerId)
     {
         HashSet<int> playersHitDone = new HashSet<int>();
-        // Shared across all colliders and types, so a target is stored only if no nearer one was
-        // met earlier in the loop. Results depend on collider order.
-        float minDistance = float.MaxValue;
+        // Kept per machine, so each target keeps the nearest of its cubes that the colliders reach.
+        Dictionary<int, float> minDistance = new Dictionary<int, float>();
 
         hitResult.players = new Dictionary<int, Target>();
         hitResult.teamBases = new Dictionary<int, Target>();
@@ -342,10 +341,11 @@ internal class SplashDamageUtility
                         Vector3 cubePosition = GridScaleUtility.GetCubeWorldPosition(_gridAlignedCheckResult.hitGridPos, rigidbodyDataContainer.GetRigidBodyData(type, player), type);
                         result.distance = (cubePosition - pos).magnitude;
 
-                        if (result.distance > minDistance)
+                        float nearest;
+                        if (minDistance.TryGetValue(lookupKey, out nearest) && result.distance > nearest)
                             continue;
 
-                        minDistance = result.distance;
+                        minDistance[lookupKey] = result.distance;
 
                         switch (type)
                         {
