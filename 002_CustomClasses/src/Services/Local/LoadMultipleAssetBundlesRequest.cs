@@ -79,6 +79,9 @@ namespace Services.Local
             progress = 1f;
 
             if (_answer != null && _answer.succeed != null) _answer.succeed(assets);
+
+            if (_onComplete != null)
+                _onComplete(true);
         }
 
         void LoadingDone(AssetBundle asset, string actualPath)
@@ -112,10 +115,6 @@ namespace Services.Local
             var fileName = fileNameArr[fileNameArr.Length - 1].Replace(".unity3d", "");
 
             AssetBundleContainer.HandleLoadedBundle(fileName, asset);
-
-            // Fires once per loaded bundle, not once for the whole list.
-            if (_onComplete != null)
-                _onComplete(true);
         }
     }
 }
