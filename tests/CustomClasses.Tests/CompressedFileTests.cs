@@ -92,6 +92,21 @@ public class CompressedFileTests : IDisposable
 		Assert.False(File.Exists(Path.Combine(dir, "outside.unity3d")));
 	}
 
+	// The login loads the unpacked bundles as one list: its completion comes once, after the answer holds them all.
+	[Fact]
+	public void ABundleListCompletesOnceAfterItsAnswer()
+	{
+		var paths = new List<string> { Path.Combine(dir, "one.unity3d"), Path.Combine(dir, "two.unity3d") };
+		paths.ForEach(path => File.WriteAllText(path, ""));
+		var request = new Services.Local.LoadMultipleAssetBundlesRequest();
+		var seen = new List<string>();
+		request.Inject(paths);
+		request.SetAnswer(new Svelto.ServiceLayer.ServiceAnswer<List<AssetBundle>>(loaded => seen.Add("answer " + loaded.Count), failed => seen.Add("failed")));
+		request.OnComplete(succeeded => seen.Add("complete " + succeeded + " " + request.isDone));
+		request.Execute();
+		Assert.Equal(new[] { "answer 2", "complete True True" }, seen);
+	}
+
 	[Fact]
 	public void AnUnknownHashTypeThrows()
 	{
